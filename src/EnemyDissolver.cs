@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EnemyDissolver : MonoBehaviour
+{
+    public EnemyDissolver ()
+    {
+    }
+}

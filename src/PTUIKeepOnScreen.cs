@@ -1,0 +1,79 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Moves a UI element so it stays inside a full-screen panel.
+/// </summary>
+public class PTUIKeepOnScreen : MonoBehaviour
+{
+    [SerializeField]
+    RectTransform m_UiElement;
+    [SerializeField]
+    RectTransform m_parentFullScreenPanel;
+    [SerializeField]
+    bool m_FixPositionOnEnable = true;
+
+    private void OnEnable()
+    {
+        if (m_FixPositionOnEnable)
+            MoveObjectInsideScreen();
+    }
+
+    public void MoveObjectInsideScreen()
+    {
+        StartCoroutine(FixObjectPos());
+        
+    }
+
+    IEnumerator FixObjectPos()
+    {
+        // Waits three frames so layout has sized the element before its rect is read.
+        yield return null;
+        yield return null;
+        yield return null;
+
+        CheckAndFixPositionObj(m_UiElement.anchoredPosition);
+    }
+
+    void CheckAndFixPositionObj(Vector2 desiredPosition)
+    {
+
+        Vector2 status = Vector2.zero;
+        Vector2 origPosition = desiredPosition;
+
+        // The x checks allow for the pivot, but the y checks measure from the element's bottom
+        // edge whatever its pivot is.
+        if (origPosition.x + m_UiElement.rect.width * m_UiElement.pivot.x > m_parentFullScreenPanel.rect.width)
+        {
+            status += -Vector2.right * (origPosition.x + m_UiElement.pivot.x * m_UiElement.rect.width - m_parentFullScreenPanel.rect.width);
+        }
+
+        if (origPosition.x - m_UiElement.rect.width * m_UiElement.pivot.x < 0)
+        {
+            status += Vector2.right * Mathf.Abs(origPosition.x - m_UiElement.rect.width * m_UiElement.pivot.x);
+        }
+
+        if (origPosition.y + m_UiElement.rect.height > m_parentFullScreenPanel.rect.height)
+        {
+            status += -Vector2.up * (origPosition.y + m_UiElement.rect.height - m_parentFullScreenPanel.rect.height);
+        }
+
+        if (origPosition.y < 0)
+        {
+            status += Vector2.up * Mathf.Abs(origPosition.y);
+        }
+
+        // Both corrections can apply, so an element wider than the panel ends up pushed to both
+        // sides at once.
+        m_UiElement.anchoredPosition = desiredPosition + status;
+    }
+
+    /// <summary>
+    /// Places the element at once, with no frame wait.
+    /// </summary>
+    public void SetDesiredPosition(Vector2 desiredPosition)
+    {
+        CheckAndFixPositionObj(desiredPosition);
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using TMPro;
+
+public class StarsDisplay : MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI m_numberText;
+
+    public void Refresh()
+    {
+        int num = GameDataUnlocking.GetCurrentTotalStars();
+        // Shows the current total stars with the shared integer format.
+        m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), num);
+    }
+}

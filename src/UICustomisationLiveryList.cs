@@ -1,0 +1,9 @@
+using UnityEngine;
+using Rotorz.ReorderableList;
+
+/// <summary>
+/// Scroll list whose rows carry WargearLiveryData.
+/// </summary>
+public class UICustomisationLiveryList : UICustomisationScrollList<WargearLiveryData>
+{
+}

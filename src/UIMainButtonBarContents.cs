@@ -1,0 +1,16 @@
+using PowerUI;
+using UnityEngine;
+
+/// <summary>
+/// A MonoBehaviour whose Awake and LateUpdate bodies are empty.
+/// </summary>
+public class UIMainButtonBarContents : MonoBehaviour
+{
+    private void Awake()
+    {
+    }
+
+    private void LateUpdate()
+    {
+    }
+}
