@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using PTSDK;
-using com.ootii.Messages;
 using TMPro;
 
 /// <summary>

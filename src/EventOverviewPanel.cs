@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.ootii.Messages;
 
 /// <summary>
 /// One timed event entry in the event list. It shows the state, requirements, rewards, a countdown

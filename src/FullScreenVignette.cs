@@ -1,5 +1,4 @@
 using UnityEngine;
-using PT;
 
 /// <summary>
 /// Blurred background with a round hole, used to spotlight one point on the screen.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using ProjectDarkness.JsonHelpers;
 
 /// <summary>
 /// The short class and field names below are kept as they stand, matching the data they are loaded

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FreeblIAP;
 
 /// <summary>
 /// Controls the deals, and determines if a pack needs to be activated

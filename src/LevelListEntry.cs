@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using PTSDK;
-using com.ootii.Messages;
 using TMPro;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.IO;
 using System.Text;
 using System.Security.Cryptography;
-using PriteRia;
 
 // This class wraps the cloud save interface on a given platform allowing us to
 // mimic save / load behaviour with the same keys.

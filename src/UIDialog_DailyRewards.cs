@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PTSDK;
-using com.ootii.Messages;
 using GameSparks.Core;
 using GameSparks.Api.Requests;
 

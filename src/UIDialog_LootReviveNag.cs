@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;
-using PTSDK;
-using PT;
 using com.ootii.Messages;		// Message Handler
 using TMPro;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using IFUPackage.Pattern;
 
 /// <summary>
 /// Asks the player to allow notifications, with wording that depends on the category set before

@@ -1,4 +1,3 @@
-using PowerUI;
 using UnityEngine;
 
 /// <summary>

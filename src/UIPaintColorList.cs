@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rotorz.ReorderableList;
 
 /// <summary>
 /// Scroll list whose rows carry WargearColor.

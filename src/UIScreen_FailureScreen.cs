@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using Prime31;
-using AI;
 using GameSparks.Core;
 using GameSparks.RT;
 

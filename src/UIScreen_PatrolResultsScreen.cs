@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using FacebookScore;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using NewEnums = TelroNo.Enums;
 
 /// <summary>
 /// Shows the end-of-patrol results: rank, time, health and accuracy bonuses, XP split, and salvaged

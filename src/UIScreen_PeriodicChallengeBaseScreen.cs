@@ -1,5 +1,4 @@
 using UnityEngine;
-using NewEnums = TelroNo.Enums;
 
 /// <summary>
 /// Event-challenge screen offering a paid restart, or a free restart after a rewarded video when an

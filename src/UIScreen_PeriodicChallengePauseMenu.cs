@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelroNo.LiveData;
 using NewEnums = TelroNo.Enums;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using MyListExtensions;
 using UnityEngine.UI;
 
 /// <summary>

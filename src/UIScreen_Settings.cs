@@ -1,5 +1,4 @@
 using UnityEngine;
-using FacebookEx.DataModels;
 
 /// <summary>
 /// Settings screen. It shows the audio and damage-text toggles, the player ID and the version, and

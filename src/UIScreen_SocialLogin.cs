@@ -1,5 +1,4 @@
 using System;
-using PTUI.Core;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using WeaponKnight;
 
 /// <summary>
 /// Tutorial overlay that drives its hand animation and ripples with unscaled time, so it keeps
