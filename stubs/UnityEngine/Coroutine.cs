@@ -20,7 +20,7 @@ namespace UnityEngine
 		internal bool m_done;
 		internal int m_lastFrame = -1;
 		internal CoroutineScheduler.Wait m_wait;
-		internal float m_resumeAt;
+		internal double m_resumeAt;
 		internal object m_pollTarget;
 		internal Coroutine m_child;
 		internal readonly List<Coroutine> m_waiters = new List<Coroutine>();
@@ -158,7 +158,7 @@ namespace UnityEngine
 			if (seconds != null)
 			{
 				c.m_wait = Wait.Seconds;
-				c.m_resumeAt = Time.time + seconds.m_Seconds;
+				c.m_resumeAt = Time.s_time + seconds.m_Seconds - 1e-6;
 				return;
 			}
 			if (y is WaitForEndOfFrame)
@@ -321,7 +321,7 @@ namespace UnityEngine
 						due = false;
 						break;
 					case Wait.Seconds:
-						due = !endOfFrame && c.m_lastFrame < frame && Time.time >= c.m_resumeAt;
+						due = !endOfFrame && c.m_lastFrame < frame && Time.s_time >= c.m_resumeAt;
 						break;
 					case Wait.Poll:
 						due = !endOfFrame && c.m_lastFrame < frame && !KeepWaitingGuarded(c);

@@ -21,7 +21,7 @@ namespace UnityEngine
 		{
 			public MonoBehaviour m_owner;
 			public string m_method;
-			public float m_at;
+			public double m_at;
 			public float m_repeat;
 			public bool m_cancelled;
 		}
@@ -199,7 +199,7 @@ namespace UnityEngine
 		{
 			for (int i = s_delayedDestroy.Count - 1; i >= 0; i--)
 			{
-				if (s_delayedDestroy[i].Key <= Time.s_time)
+				if (s_delayedDestroy[i].Key <= Time.s_time + 1e-6)
 				{
 					Object.Destroy(s_delayedDestroy[i].Value);
 					s_delayedDestroy.RemoveAt(i);
@@ -223,7 +223,7 @@ namespace UnityEngine
 			InvokeEntry e = new InvokeEntry();
 			e.m_owner = owner;
 			e.m_method = method;
-			e.m_at = Time.s_time + Math.Max(0f, delay);
+			e.m_at = Time.s_time + Math.Max(0f, delay) - 1e-6;
 			e.m_repeat = repeat;
 			s_invokes.Add(e);
 		}

@@ -4,19 +4,19 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float s_time;
-		internal static float s_unscaledTime;
+		internal static double s_time;
+		internal static double s_unscaledTime;
 		internal static float s_deltaTime = 1f / 30f;
 		internal static float s_unscaledDeltaTime = 1f / 30f;
 		internal static float s_timeScale = 1f;
 		internal static float s_fixedDeltaTime = 0.02f;
 		internal static int s_frameCount;
-		internal static float s_levelLoadTime;
+		internal static double s_levelLoadTime;
 		internal static bool s_inFixedUpdate;
 
 		public static float time
 		{
-			get { return s_time; }
+			get { return (float)s_time; }
 		}
 
 		public static float deltaTime
@@ -26,7 +26,7 @@ namespace UnityEngine
 
 		public static float unscaledTime
 		{
-			get { return s_unscaledTime; }
+			get { return (float)s_unscaledTime; }
 		}
 
 		public static float unscaledDeltaTime
@@ -53,12 +53,12 @@ namespace UnityEngine
 
 		public static float realtimeSinceStartup
 		{
-			get { return s_unscaledTime; }
+			get { return (float)s_unscaledTime; }
 		}
 
 		public static float timeSinceLevelLoad
 		{
-			get { return s_time - s_levelLoadTime; }
+			get { return (float)(s_time - s_levelLoadTime); }
 		}
 
 		internal static void Reset(float frameTime)
