@@ -1,4 +1,7 @@
-// Stand-in for the Unity engine's Color32: a colour of four bytes.
+// Stand-in for the Unity engine's Color32: a colour of four bytes, with real conversions.
+using System;
+using System.Globalization;
+
 namespace UnityEngine
 {
 	public partial struct Color32
@@ -11,6 +14,26 @@ namespace UnityEngine
 			this.g = g;
 			this.b = b;
 			this.a = a;
+		}
+
+		static byte ToByte(float f)
+		{
+			return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+		}
+
+		public static implicit operator Color32(Color c)
+		{
+			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+		}
+
+		public static implicit operator Color(Color32 c)
+		{
+			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
 		}
 	}
 }

@@ -1,7 +1,126 @@
 // Stand-in for the Unity engine's Rect: a 2D rectangle with real arithmetic.
+using System.Globalization;
+
 namespace UnityEngine
 {
 	public partial struct Rect
 	{
+		float m_XMin, m_YMin, m_Width, m_Height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			m_XMin = x;
+			m_YMin = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		public Rect(Vector2 position, Vector2 size)
+			: this(position.x, position.y, size.x, size.y)
+		{
+		}
+
+		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
+		{
+			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+		}
+
+		public float x { get { return m_XMin; } set { m_XMin = value; } }
+		public float y { get { return m_YMin; } set { m_YMin = value; } }
+		public float width { get { return m_Width; } set { m_Width = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+
+		public Vector2 position
+		{
+			get { return new Vector2(m_XMin, m_YMin); }
+			set { m_XMin = value.x; m_YMin = value.y; }
+		}
+
+		public Vector2 size
+		{
+			get { return new Vector2(m_Width, m_Height); }
+			set { m_Width = value.x; m_Height = value.y; }
+		}
+
+		public Vector2 center
+		{
+			get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); }
+			set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
+		}
+
+		public Vector2 min
+		{
+			get { return new Vector2(xMin, yMin); }
+			set { xMin = value.x; yMin = value.y; }
+		}
+
+		public Vector2 max
+		{
+			get { return new Vector2(xMax, yMax); }
+			set { xMax = value.x; yMax = value.y; }
+		}
+
+		// Moving a min edge keeps the max edge where it is.
+		public float xMin
+		{
+			get { return m_XMin; }
+			set { float oldMax = xMax; m_XMin = value; m_Width = oldMax - m_XMin; }
+		}
+
+		public float yMin
+		{
+			get { return m_YMin; }
+			set { float oldMax = yMax; m_YMin = value; m_Height = oldMax - m_YMin; }
+		}
+
+		public float xMax
+		{
+			get { return m_Width + m_XMin; }
+			set { m_Width = value - m_XMin; }
+		}
+
+		public float yMax
+		{
+			get { return m_Height + m_YMin; }
+			set { m_Height = value - m_YMin; }
+		}
+
+		// Min edges inside, max edges outside.
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			return Contains(new Vector2(point.x, point.y));
+		}
+
+		public bool Overlaps(Rect other)
+		{
+			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+		}
+
+		public static bool operator ==(Rect a, Rect b)
+		{
+			return a.m_XMin == b.m_XMin && a.m_YMin == b.m_YMin && a.m_Width == b.m_Width && a.m_Height == b.m_Height;
+		}
+
+		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+
+		public override bool Equals(object other)
+		{
+			return other is Rect && this == (Rect)other;
+		}
+
+		public override int GetHashCode()
+		{
+			return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+		}
 	}
 }
