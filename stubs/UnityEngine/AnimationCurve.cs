@@ -31,23 +31,6 @@ namespace UnityEngine
 
 		public int length { get { return m_Keys.Count; } }
 
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		// Returns the new key's index, or -1 when a key already has that time.
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-			if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-			m_Keys.Insert(i, key);
-			return i;
-		}
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Count;

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's Bounds: an axis-aligned box with real arithmetic.
-using System;
 using System.Globalization;
 
 namespace UnityEngine
@@ -27,41 +26,10 @@ namespace UnityEngine
 			m_Center = min + m_Extents;
 		}
 
-		static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
-		static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
-
-		public void Encapsulate(Vector3 point)
-		{
-			SetMinMax(Min(min, point), Max(max, point));
-		}
-
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
-		// Grows the size by amount on each axis.
-		public void Expand(float amount)
-		{
-			m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
 
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }

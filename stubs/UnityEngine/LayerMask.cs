@@ -43,22 +43,5 @@ namespace UnityEngine
 			if (layerName == null) return -1;
 			return Array.IndexOf(s_LayerNames, layerName);
 		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32) return "";
-			return s_LayerNames[layer] ?? "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1) mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 }
