@@ -26,12 +26,6 @@ namespace UnityEngine
 			m_Center = min + m_Extents;
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 
