@@ -30,7 +30,6 @@ namespace UnityEngine
 
 		internal static readonly SortedDictionary<int, MonoBehaviour> s_behaviours = new SortedDictionary<int, MonoBehaviour>();
 		internal static readonly List<Object> s_pendingDestroy = new List<Object>();
-		internal static readonly List<KeyValuePair<float, Object>> s_delayedDestroy = new List<KeyValuePair<float, Object>>();
 		static readonly List<PendingLoad> s_pendingLoads = new List<PendingLoad>();
 		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static float s_fixedAccumulator;
@@ -197,14 +196,6 @@ namespace UnityEngine
 
 		static void DestroyMarked()
 		{
-			for (int i = s_delayedDestroy.Count - 1; i >= 0; i--)
-			{
-				if (s_delayedDestroy[i].Key <= Time.s_time + 1e-6)
-				{
-					Object.Destroy(s_delayedDestroy[i].Value);
-					s_delayedDestroy.RemoveAt(i);
-				}
-			}
 			while (s_pendingDestroy.Count > 0)
 			{
 				Object[] batch = s_pendingDestroy.ToArray();
@@ -357,7 +348,6 @@ namespace UnityEngine
 			}
 			s_behaviours.Clear();
 			s_pendingDestroy.Clear();
-			s_delayedDestroy.Clear();
 			s_pendingLoads.Clear();
 			s_invokes.Clear();
 			CoroutineScheduler.Clear();

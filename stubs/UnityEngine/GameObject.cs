@@ -271,20 +271,14 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
-			GetComponents(found);
-			return found.ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
 			foreach (Component c in m_components)
 			{
 				if (!c.m_destroyed && c is T)
 				{
-					results.Add((T)(object)c);
+					found.Add((T)(object)c);
 				}
 			}
+			return found.ToArray();
 		}
 
 		void CollectInChildren<T>(List<T> found, bool includeInactive, bool firstOnly)
@@ -352,17 +346,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			GetComponentsInChildren(false, results);
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			CollectInChildren(results, includeInactive, false);
-		}
-
 		public Component[] GetComponentsInChildren(Type type)
 		{
 			return GetComponentsInChildren(type, false);
@@ -405,24 +388,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> found = new List<T>();
-			for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-			{
-				if (includeInactive || t.m_gameObject.activeInHierarchy)
-				{
-					found.AddRange(t.m_gameObject.GetComponents<T>());
-				}
-			}
-			return found.ToArray();
 		}
 
 		// --- Messages --------------------------------------------------------------------------------

@@ -101,19 +101,8 @@ namespace UnityEngine
 			return (T)ObjectCloner.Clone(original, null, true, position, rotation);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return ObjectCloner.Clone(original, parent, false, default(Vector3), default(Quaternion));
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)ObjectCloner.Clone(original, parent, false, default(Vector3), default(Quaternion));
-		}
-
 		// --- Destroy ---------------------------------------------------------------------------------
 
-		// Destroyed at the end of the current frame (by the player loop).
 		static bool IsTransform(Object obj)
 		{
 			if (obj is Transform)
@@ -124,6 +113,7 @@ namespace UnityEngine
 			return false;
 		}
 
+		// Destroyed at the end of the current frame (by the player loop).
 		public static void Destroy(Object obj)
 		{
 			if (IsNull(obj) || obj.m_markedForDestroy || IsTransform(obj))
@@ -134,20 +124,6 @@ namespace UnityEngine
 			EnginePlayer.s_pendingDestroy.Add(obj);
 		}
 
-		public static void Destroy(Object obj, float t)
-		{
-			if (t <= 0f)
-			{
-				Destroy(obj);
-				return;
-			}
-			if (IsNull(obj))
-			{
-				return;
-			}
-			EnginePlayer.s_delayedDestroy.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
-		}
-
 		public static void DestroyImmediate(Object obj)
 		{
 			if (IsNull(obj) || IsTransform(obj))
@@ -155,11 +131,6 @@ namespace UnityEngine
 				return;
 			}
 			obj.DestroyNow();
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyImmediate(obj);
 		}
 
 		internal void DestroyNow()
@@ -184,6 +155,8 @@ namespace UnityEngine
 		{
 		}
 
+		// Keeps a root object (or the root object a component sits on) across non-additive scene loads;
+		// as in Unity, a child object is not kept on its own.
 		public static void DontDestroyOnLoad(Object target)
 		{
 			if (IsNull(target))
@@ -196,14 +169,17 @@ namespace UnityEngine
 				Component c = target as Component;
 				go = ReferenceEquals(c, null) ? null : c.gameObject;
 			}
-			if (!ReferenceEquals(go, null))
-			{
-				go.transform.root.gameObject.m_dontDestroyOnLoad = true;
-			}
-			else
+			if (ReferenceEquals(go, null))
 			{
 				target.m_dontDestroyOnLoad = true;
+				return;
 			}
+			if (!ReferenceEquals(go.transform.parent, null))
+			{
+				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+				return;
+			}
+			go.m_dontDestroyOnLoad = true;
 		}
 
 		// --- Find ------------------------------------------------------------------------------------

@@ -9,12 +9,23 @@ namespace UnityEngine
 	{
 		public static ScriptableObject CreateInstance(Type type)
 		{
+			return CreateInstance(type, null);
+		}
+
+		// For the stand-in's own loaders (Resources): fill runs before Awake and OnEnable, as Unity
+		// deserializes an asset before those messages.
+		internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> fill)
+		{
 			if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract)
 			{
 				Debug.LogError("CreateInstance: " + type + " is not a ScriptableObject type that can be made");
 				return null;
 			}
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			if (fill != null)
+			{
+				fill(so);
+			}
 			so.CallMessage("Awake");
 			so.CallMessage("OnEnable");
 			return so;
