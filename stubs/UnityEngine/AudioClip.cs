@@ -1,7 +1,11 @@
-// Stand-in for the Unity engine's AudioClip: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's AudioClip: plain, a named clip with a length that plays nothing.
 namespace UnityEngine
 {
 	public partial class AudioClip : Object
 	{
+		public float length { get; set; }
+		public int samples { get; set; }
+		public int channels { get; set; } = 1;
+		public int frequency { get; set; } = 44100;
 	}
 }

@@ -1,7 +1,17 @@
-// Stand-in for the Unity engine's Font: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's Font: plain, a named font that draws nothing.
 namespace UnityEngine
 {
 	public partial class Font : Object
 	{
+		public Font()
+		{
+		}
+
+		public Font(string name)
+		{
+			this.name = name;
+		}
+
+		public int fontSize { get; set; }
 	}
 }

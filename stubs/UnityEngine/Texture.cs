@@ -3,5 +3,10 @@ namespace UnityEngine
 {
 	public partial class Texture : Object
 	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public TextureWrapMode wrapMode { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public int anisoLevel { get; set; } = 1;
 	}
 }

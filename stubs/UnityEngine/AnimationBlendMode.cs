@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine's AnimationBlendMode: plain values.
+namespace UnityEngine
+{
+	public enum AnimationBlendMode
+	{
+	}
+}

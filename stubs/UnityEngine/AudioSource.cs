@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine's AudioSource: plain, it keeps what is set and draws or plays nothing.
+namespace UnityEngine
+{
+	public partial class AudioSource : Behaviour
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine's GL: plain, it keeps what is set and draws or plays nothing.
+namespace UnityEngine
+{
+	public static partial class GL
+	{
+	}
+}

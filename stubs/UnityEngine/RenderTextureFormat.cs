@@ -1,0 +1,15 @@
+// Stand-in for the Unity engine's RenderTextureFormat: plain values.
+namespace UnityEngine
+{
+	public enum RenderTextureFormat
+	{
+		ARGB32 = 0,
+		Depth = 1,
+		ARGBHalf = 2,
+		Shadowmap = 3,
+		RGB565 = 4,
+		ARGB4444 = 5,
+		ARGB1555 = 6,
+		Default = 7
+	}
+}
