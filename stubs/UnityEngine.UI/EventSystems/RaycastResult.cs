@@ -1,0 +1,16 @@
+// Stand-in for uGUI's RaycastResult: one UI object a pointer raycast hit.
+namespace UnityEngine.EventSystems
+{
+	public struct RaycastResult
+	{
+		private GameObject m_GameObject;
+
+		public GameObject gameObject
+		{
+			get { return m_GameObject; }
+			set { m_GameObject = value; }
+		}
+
+		public float distance;
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for uGUI's MaskableGraphic: a Graphic that a Mask can clip.
+namespace UnityEngine.UI
+{
+	public abstract class MaskableGraphic : Graphic
+	{
+	}
+}
