@@ -1,4 +1,4 @@
-// Stand-in for uGUI's EventSystem: the current one, its drag threshold and selection. Nothing is drawn, so a UI raycast hits nothing.
+// Stand-in for uGUI's EventSystem: the current one and its drag threshold. Nothing is drawn, so a UI raycast hits nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
 		private static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
 		private int m_DragThreshold = 5;
-		private GameObject m_CurrentSelected;
 
 		protected EventSystem()
 		{
@@ -18,31 +17,12 @@ namespace UnityEngine.EventSystems
 		public static EventSystem current
 		{
 			get { return s_EventSystems.Count > 0 ? s_EventSystems[0] : null; }
-			set
-			{
-				int index = s_EventSystems.IndexOf(value);
-				if (index > 0)
-				{
-					s_EventSystems.RemoveAt(index);
-					s_EventSystems.Insert(0, value);
-				}
-			}
 		}
 
 		public int pixelDragThreshold
 		{
 			get { return m_DragThreshold; }
 			set { m_DragThreshold = value; }
-		}
-
-		public GameObject currentSelectedGameObject
-		{
-			get { return m_CurrentSelected; }
-		}
-
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			m_CurrentSelected = selected;
 		}
 
 		// No graphic is laid out on a screen here, so nothing is under the pointer.

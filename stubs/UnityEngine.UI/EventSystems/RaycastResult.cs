@@ -10,7 +10,5 @@ namespace UnityEngine.EventSystems
 			get { return m_GameObject; }
 			set { m_GameObject = value; }
 		}
-
-		public float distance;
 	}
 }

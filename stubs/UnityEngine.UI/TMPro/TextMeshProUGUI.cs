@@ -202,7 +202,6 @@ namespace TMPro
 			}
 
 			int lineCount = 0;
-			int characterCount = 0;
 			float widest = 0f;
 			string[] paragraphs = plain.Length == 0 ? new string[0] : plain.Split('\n');
 			for (int p = 0; p < paragraphs.Length; p++)
@@ -213,7 +212,6 @@ namespace TMPro
 				for (int w = 0; w < words.Length; w++)
 				{
 					float wordWidth = words[w].Length * charWidth;
-					characterCount += words[w].Length;
 					float available = wrapWidth;
 					if (lineCount * lineHeight < m_indentHeight)
 					{
@@ -236,7 +234,6 @@ namespace TMPro
 				lineCount++;
 			}
 
-			m_textInfo.characterCount = characterCount;
 			m_textInfo.lineCount = lineCount;
 
 			float height = lineCount * lineHeight;

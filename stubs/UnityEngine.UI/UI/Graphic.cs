@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 {
 	public abstract class Graphic : UIBehaviour
 	{
-		protected static Material s_DefaultUI = null;
 		protected static Texture2D s_WhiteTexture = null;
 
 		[SerializeField] protected Material m_Material;
@@ -47,14 +46,9 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual Material defaultMaterial
-		{
-			get { return s_DefaultUI; }
-		}
-
 		public virtual Material material
 		{
-			get { return m_Material != null ? m_Material : defaultMaterial; }
+			get { return m_Material; }
 			set
 			{
 				if (m_Material == value)

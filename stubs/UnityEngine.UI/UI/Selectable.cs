@@ -149,6 +149,15 @@ namespace UnityEngine.UI
 			EvaluateAndTransitionToSelectionState();
 		}
 
+		// The target graphic defaults to the Graphic on the same object.
+		protected override void Awake()
+		{
+			if (m_TargetGraphic == null)
+			{
+				m_TargetGraphic = GetComponent<Graphic>();
+			}
+		}
+
 		protected override void OnEnable()
 		{
 			base.OnEnable();

@@ -7,7 +7,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public Color32 color;
 		public Vector2 uv0;
-		public Vector2 uv1;
 		public Vector4 tangent;
 
 		public static UIVertex simpleVert = new UIVertex
@@ -16,8 +15,7 @@ namespace UnityEngine
 			normal = new Vector3(0f, 0f, -1f),
 			tangent = new Vector4(1f, 0f, 0f, -1f),
 			color = new Color32(255, 255, 255, 255),
-			uv0 = new Vector2(0f, 0f),
-			uv1 = new Vector2(0f, 0f)
+			uv0 = new Vector2(0f, 0f)
 		};
 	}
 }
