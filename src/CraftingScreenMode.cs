@@ -1,0 +1,6 @@
+public enum CraftingScreenMode
+{
+	Normal,
+	Crafting,
+	Upgrading,
+}

@@ -1,0 +1,5 @@
+public enum CustomiseScreenMode
+{
+	Normal,
+	NoExit,
+}

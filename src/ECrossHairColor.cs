@@ -1,0 +1,5 @@
+public enum ECrossHairColor
+{
+	Original,
+	GrayedOut,
+}

@@ -1,0 +1,6 @@
+public enum ECurrencyType
+{
+	Soft,
+	Hard,
+	Count,
+}

@@ -1,0 +1,5 @@
+public enum EGrammaticalGender
+{
+	Masculine,
+	Feminine,
+}

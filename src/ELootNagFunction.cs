@@ -1,0 +1,5 @@
+public enum ELootNagFunction
+{
+	Restart,
+	Quit,
+}

@@ -1,0 +1,4 @@
+public enum ELoyaltyLevels
+{
+	Loyalty_1 = 1,
+}

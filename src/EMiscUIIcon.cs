@@ -1,0 +1,4 @@
+public enum EMiscUIIcon
+{
+	VIPToken,
+}

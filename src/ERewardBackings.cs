@@ -1,0 +1,7 @@
+public enum ERewardBackings
+{
+	Ore,
+	Gold,
+	Blessings,
+	Crate_Uncoloured,
+}

@@ -1,0 +1,7 @@
+public enum EWargearAdvisorActionIcon
+{
+	CampaignMapMissions,
+	CampaignMapPatrols,
+	LockedChapter,
+	SupplyDrop,
+}

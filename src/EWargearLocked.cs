@@ -1,0 +1,5 @@
+public enum EWargearLocked
+{
+	Normal,
+	Cutout,
+}

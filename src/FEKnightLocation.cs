@@ -1,0 +1,6 @@
+public enum FEKnightLocation
+{
+	Default,
+	EventKnight,
+	OtherKnightProfile,
+}

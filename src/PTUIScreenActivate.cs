@@ -1,0 +1,8 @@
+public enum PTUIScreenActivate
+{
+	Normal,
+	SkipFadeIn,
+	SkipFadeOut,
+	ExitUI,
+	ExitUIWithoutFadeOut,
+}

@@ -1,0 +1,8 @@
+public enum PTUIScreenState
+{
+	Inactive,
+	FadingIn,
+	Active,
+	FadingOut,
+	ExitPending,
+}

@@ -1,0 +1,6 @@
+public enum PeriodicChallengeSpecialType
+{
+	None,
+	Renegade,
+	CustomPlayerPatrol,
+}

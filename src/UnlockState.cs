@@ -1,0 +1,8 @@
+public enum UnlockState
+{
+	Locked,
+	Unlocked,
+	ProgressLocked,
+	CurrencyLocked,
+	Locked_Cannot_Afford,
+}

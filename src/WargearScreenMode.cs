@@ -1,0 +1,6 @@
+public enum WargearScreenMode
+{
+	Normal,
+	Deploy,
+	CachelessWargearAfterDeath,
+}
