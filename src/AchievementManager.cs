@@ -534,7 +534,7 @@ public class AchievementManager : MonoBehaviour
 		// Only kills made by the player turret count. Every other source is ignored.
 		switch (attackInfo.Source)
 		{
-			case AttackInfo.EAttackSource.PlayerTurret:
+			case AttackSource.Player:
 			{
 				// These three tank types count only toward the melta gun achievement. They never
 				// reach the air or hover branch.

@@ -275,7 +275,7 @@ public class AttackableOldDropPod : AttackableObject
                     // array.
                     for (int i = 0; i < Spawners.Length; ++i)
                     {
-                        if (Spawners[i].GetState() == ESpawnerState.ReadyToSpawn)
+                        if (Spawners[i].GetState() == ESpawnerState.Ready)
                         {
                             Spawners[i].BeginSpawning();
                         }
@@ -418,11 +418,11 @@ public class AttackableOldDropPod : AttackableObject
 
             // Only after spawning finished are five kills credited for the units riding inside,
             // scored under a faction-based score block.
-            if (bhSpawnUnits.GetSpawningState() == ESpawnerState.Finished)
+            if (bhSpawnUnits.GetSpawningState() == BehaviourHandlerSpawnUnits.ESpawningState.Spawned)
             {
                 for (int Iidx = 0; Iidx < 5; ++Iidx)
                 {
-                    string sScoreBlockID = Faction == FactionType.ChaosSpaceMarine ? "ChaosMarine" : Faction == FactionType.DarkAngel ? "DarkAngelsMarine" : Faction == FactionType.Ork ? "OrkBoy" : String.Empty;
+                    string sScoreBlockID = Faction == FactionType.Chaos ? "ChaosMarine" : Faction == FactionType.DarkAngel ? "DarkAngelsMarine" : Faction == FactionType.Ork ? "OrkBoy" : String.Empty;
 
                     AttackableObject a = new AttackableObject();
                     a.ScoreDefID = sScoreBlockID;

@@ -387,7 +387,7 @@ public class BehaviourHandlerTankFaceTargetAttack : BehaviourHandlerAttack
 
 	public void OnAttackAnimFinished()
 	{
-        if (WeaponType == BehaviourHandlerAttack.EBHWeaponType.Primary)
+        if (WeaponType == EBHWeaponType.Primary)
         {
 		    m_eAnimState = EAnimState.Idle;
 		}
@@ -395,7 +395,7 @@ public class BehaviourHandlerTankFaceTargetAttack : BehaviourHandlerAttack
 
     public void OnSecondaryAttackAnimFinished()
     {
-        if (WeaponType == BehaviourHandlerAttack.EBHWeaponType.Secondary)
+        if (WeaponType == EBHWeaponType.Secondary)
         {
             m_eAnimState = EAnimState.Idle;
         }

@@ -17,7 +17,7 @@ public class InGameUIBanners : MonoBehaviour
     public GameObject m_root;
     public TextMeshProUGUI[] m_labels;
     public Image[] m_images;
-    public PTUITweener[] m_tweeners;
+    public PTTweener[] m_tweeners;
 
     public Color m_successColor;
     public string m_successTextID;
@@ -105,7 +105,7 @@ public class InGameUIBanners : MonoBehaviour
     {
         for (int i = 0; i < m_tweeners.Length; i++)
         {
-            PTUITweener tweener = m_tweeners[i];
+            PTTweener tweener = m_tweeners[i];
             if (active)
             {
                 tweener.Play(true);

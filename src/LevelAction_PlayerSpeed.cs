@@ -29,7 +29,7 @@ public class LevelAction_PlayerSpeed : LevelAction
         }
         else if (m_targetSpeedCondition == EPlayerMovementCondition.IsShooting)
         {
-           if (PlayerWeaponControl.GetInstance().State != PlayerWeaponControl.EState.NONE)
+           if (PlayerWeaponControl.GetInstance().State != WeaponControlState.Idle)
            {
                l_movement.RequestSpeed(m_targetSpeed);
                l_movement.SetDirection(m_directionMul);

@@ -7,7 +7,7 @@ public class LevelAction_UI : LevelAction
   public LevelActionUICommand Command;
   
   public string m_targetID = string.Empty;
-  public TutorialScreen m_tutorialScreen = null;
+  public TutorialScreen m_tutorialScreen;
   
   protected override bool Process( float fTimeStep )
   {

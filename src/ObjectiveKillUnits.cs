@@ -99,7 +99,7 @@ public class ObjectiveKillUnits : Objective
 	{
 		// With no unit IDs any non-destructible unit matches. Highlights apply to matching spawns,
 		// and kills count only non-friendly deaths.
-		if((evt == EObjectiveAttackableEvent.AttackableDied || evt == EObjectiveAttackableEvent.AttackableSpawned))
+		if((evt == EObjectiveAttackableEvent.AttackableKilled || evt == EObjectiveAttackableEvent.AttackableSpawned))
 		{	
 			bool bMatch = false;
 			
@@ -136,7 +136,7 @@ public class ObjectiveKillUnits : Objective
                    UnitHighlightManager.GetInstance().Add(atk.Ref, m_Highlight);
                 }
 
-				if(evt == EObjectiveAttackableEvent.AttackableDied)
+				if(evt == EObjectiveAttackableEvent.AttackableKilled)
 				{
 					if(atk.Friendly == false)
 					{

@@ -123,7 +123,7 @@ public class ObjectiveStopUnits : Objective
 	{
 		if ( evt == EObjectiveAttackableEvent.AttackableDespawned
 			|| evt == EObjectiveAttackableEvent.AttackableSpawned
-			|| evt == EObjectiveAttackableEvent.AttackableDestroyed )
+			|| evt == EObjectiveAttackableEvent.AttackableKilled )
 		{
 			//is this a unit we care about?
 			bool bCanCount = false; 
@@ -159,7 +159,7 @@ public class ObjectiveStopUnits : Objective
 					//missed one :(
 					m_iMissCount++;
 				}
-				if (evt == EObjectiveAttackableEvent.AttackableDestroyed)
+				if (evt == EObjectiveAttackableEvent.AttackableKilled)
 				{
 					//killed one :)
 					m_iKillCount++;

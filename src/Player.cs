@@ -609,7 +609,7 @@ public class Player : AttackableObject
 
     public void StartPlayerSlowWalk(object target, string data = "")
     {
-        StartMotion(EPlayerMovementSpeed.SlowWalk);
+        StartMotion(EPlayerMovementSpeed.Slow);
     }
 
     public void SetGameFeaturesData(object target, string data)

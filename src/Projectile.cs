@@ -31,7 +31,7 @@ public class Projectile : PTPoolable
 
 		// Friendly parents and enemy-sourced attacks use the mask for their source; anything else
 		// collides with both friendly and enemy shot layers.
-		if( parent.IsFriendly() || ( m_AttackInfo.Source == ObjectDefDatabaseEntry.ESource.Enemy ) )
+		if( parent.IsFriendly() || ( m_AttackInfo.Source == AttackSource.Enemy ) )
 		{
 			m_iCollisionLayers = LayerHelper.GetLayerMaskForAttack( m_AttackInfo.Source );
 		}

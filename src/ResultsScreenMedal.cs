@@ -7,7 +7,7 @@ public class ResultsScreenMedal : MonoBehaviour
 	public Image			m_filledImage;
 	public Image			m_skull;
 
-	public PTUITweener[] 	m_tweenOnFilled;
+	public PTTweener[] 	m_tweenOnFilled;
 	public PTPauseFriendlyParticleSystem[] m_particles;
 
 	public string 			m_audioID;
@@ -42,7 +42,7 @@ public class ResultsScreenMedal : MonoBehaviour
 			if( !m_skull.gameObject.activeSelf )
 			{
 				m_skull.gameObject.SetActive(true);
-				foreach(PTUITweener tween in m_tweenOnFilled)
+				foreach(PTTweener tween in m_tweenOnFilled)
 				{
 					tween.Reset();
 					tween.Play(true);

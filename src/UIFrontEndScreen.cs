@@ -51,7 +51,7 @@ public class UIFrontEndScreen : UIScreen
 		// returned and stopped, the root is hidden.
 		if( m_interventionToolTips != null && m_interventionToolTips.activeSelf == true )
 		{
-			PTUITweener toolTipsTweener = m_interventionToolTips.GetComponent<PTUITweener>();
+			PTTweener toolTipsTweener = m_interventionToolTips.GetComponent<PTTweener>();
 			float tweenValue = toolTipsTweener.GetTweenValue();
 			if( tweenValue >= 1f )
 			{

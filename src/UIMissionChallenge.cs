@@ -35,7 +35,7 @@ public class UIMissionChallenge : MonoBehaviour
     private GameObject m_newIndicator;
 
     [SerializeField]
-    private PTUITweener m_selectedTweener;
+    private PTTweener m_selectedTweener;
     [SerializeField]
     private UIMapLineRenderer m_mapLineRenderer;
     [SerializeField]

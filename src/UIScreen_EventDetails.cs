@@ -27,7 +27,7 @@ public class UIScreen_EventDetails : UIFrontEndScreen
 	[SerializeField] Image 						m_eventIcon;
 
     [SerializeField] PeriodicChallengeRewardTierBar m_tierBar;
-    [SerializeField] PTUITweener                    m_tierBarTweener;
+    [SerializeField] PTTweener                    m_tierBarTweener;
 
     [SerializeField] PTTextMeshPro		m_pageTitle;
 	[SerializeField] PTTextMeshPro		m_pageInfo;

@@ -20,8 +20,8 @@ public class UIScreen_LevelUp : UIScreen
 
 	public PTUIScreenButton	m_continueButton;
 
-	public PTUITweener 			m_barGroupTweener;
-	public PTUITweener 			m_rewardsGroupTweener;
+	public PTTweener 			m_barGroupTweener;
+	public PTTweener 			m_rewardsGroupTweener;
 
 	public LevelUpRewardItem 	m_rewardItemForge;
 	public LevelUpRewardItem 	m_rewardItemHP;

@@ -1,0 +1,8 @@
+/// <summary>
+/// Style of hit effect an attack shows.
+/// </summary>
+public enum AttackHitFlash
+{
+	Standard,
+	Small
+}

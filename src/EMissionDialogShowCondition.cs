@@ -1,0 +1,10 @@
+/// <summary>
+/// Condition checked before a mission dialog is shown.
+/// </summary>
+public enum EMissionDialogShowCondition
+{
+	None,
+	UnitIDStillAlive,
+	ForceTouchAvailable,
+	ForceTouchNotAvailable
+}

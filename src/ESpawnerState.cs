@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a spawner.
+/// </summary>
+public enum ESpawnerState
+{
+	Ready,
+	Spawning,
+	Done
+}

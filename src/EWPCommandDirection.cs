@@ -1,0 +1,6 @@
+/// <summary>
+/// Direction carried by a player key event command.
+/// </summary>
+public enum EWPCommandDirection
+{
+}

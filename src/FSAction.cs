@@ -1,0 +1,6 @@
+/// <summary>
+/// Action of a fight sequence timeline entry.
+/// </summary>
+public enum FSAction
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How a level ended.
+/// </summary>
+public enum LevelOutcome
+{
+	Failure,
+	Success
+}

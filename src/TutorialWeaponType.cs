@@ -1,0 +1,11 @@
+/// <summary>
+/// Weapon a weapon tutorial stage is about.
+/// </summary>
+public enum TutorialWeaponType
+{
+	MeltaGun,
+	ThermalCannon,
+	BattleCannon,
+	GatlingCannon,
+	CarapaceWeapon
+}
