@@ -12,7 +12,7 @@ public class WaypointCommand : System.Object
 		fCommandParam = 0.0f;
 	}
 	
-	public WaypointCommand ( EWPCommand eCommand, float fCommandParam )
+	public WaypointCommand ( EWPCommand eCommand, float fCommandParam = 0.0f )
 	{
 		this.eWaypointCommand = eCommand;
 		this.fCommandParam = fCommandParam;
