@@ -19,7 +19,7 @@ public class LevelAction_Wait : LevelAction
 
   protected override bool Process( float fTimeStep )
   {
-    // A key-event wait never finishes while the player is dead or weapons are inactive, even when
+    // A key-event wait never finishes while the player is dead or no weapon is in use, even when
     // the event has already fired.
     if( Condition == ELevelAction_WaitCondition.KeyEvent )
     {
@@ -29,7 +29,7 @@ public class LevelAction_Wait : LevelAction
       {
         bReadyToProceed = false;
       }
-      else if( PlayerWeaponControl.GetInstance().State != PlayerWeaponControl.EWeaponControlState.Active )
+      else if( PlayerWeaponControl.GetInstance().State == WeaponControlState.Idle )
       {
         bReadyToProceed = false;
       }

@@ -296,7 +296,7 @@ public class PlayerMovement
 	{
 		// Resumes the last speed only once weapon control is Idle; the flag clears so it fires
 		// once.
-		if (this.m_bWaitingToStopShootingToResumeSpeed && PlayerWeaponControl.GetInstance().State == PlayerWeaponControl.EWeaponControlState.Idle)
+		if (this.m_bWaitingToStopShootingToResumeSpeed && PlayerWeaponControl.GetInstance().State == WeaponControlState.Idle)
 		{
 			this.RequestSpeed(EPlayerMovementSpeed.Unpause);
 			this.m_bWaitingToStopShootingToResumeSpeed = false;
