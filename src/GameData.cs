@@ -783,9 +783,8 @@ public class GameData
 		// Bump up player level to match targetted mission 
         GameData.GetInstance().GetPlayerData().SetCurrentLevel(enemyLevel);
 
-        // Slots are numbered from 1 to NumOf inclusive, so value 0 is assumed to be a non-slot
-        // entry.
-        for (int i = 1; i <= (int)ItemSlot.NumOf; i++)
+        // Slots are numbered from 1 to Weapon_Melee inclusive; value 0 is None.
+        for (int i = 1; i <= (int)ItemSlot.Weapon_Melee; i++)
         {
             ItemSlot slot = (ItemSlot)i;
             int targetItemLevel = enemyLevel;

@@ -48,7 +48,7 @@ public class HUDBuffBar : MonoBehaviour
 			ItemEffect		buff		= itemEffects.GetEffect( (EItemEffectType)i );
 			// An effect counts as active only when it has a non-default trigger and a positive
 			// active percentage.
-			if (buff.GetTrigger() != default( EItemUseTrigger ) && buff.GetActivePercentage() > 0.0f)
+			if (buff.GetTrigger() != default( EItemEffectTrigger ) && buff.GetActivePercentage() > 0.0f)
 			{
 				m_activeBuffs.Add( buff );
 			}

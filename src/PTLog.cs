@@ -89,13 +89,9 @@ public class TalroLor
 		PTLog.RegisterModuleLog( strModuleName, this );
 	}
 	
-	/// <summary>
-	/// Always returns null, so the constructor never runs and nothing is registered. Callers get
-	/// back a null log.
-	/// </summary>
 	public static TalroLor Create( string strName )
 	{
-        return null;
+        return new TalroLor( strName );
 	}
 	
 	[Conditional("PT_DEBUG")]
