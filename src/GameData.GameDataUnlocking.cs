@@ -132,8 +132,8 @@ public class GameDataUnlocking
 
         // This only reacts to the first clear of an ordinary challenge: patrols, special missions
         // and replays of an already-starred challenge are ignored.
-        if (chal.GetChallengeType() == GameDataChallenge.ChallengeType.Challenge && 
-            chal.GetSpecialMissionType() == GameDataChallenge.SpecialMissionType.None && 
+        if (chal.GetChallengeType() == EChallengeType.Challenge && 
+            chal.GetSpecialMissionType() == SpecialMissionType.None && 
             challengeStarsBefore == 0)
         {
             int levelIndex   = gameData.GetLevelIndexByID(chal.GetLevel().GetID());

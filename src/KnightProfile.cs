@@ -203,7 +203,7 @@ public class KnightProfileStats : GSDataHelper
                     {
                         continue;
                     }
-                    if (challenge.GetSpecialMissionType() != GameDataChallenge.SpecialMissionType.NORMAL)
+                    if (challenge.GetSpecialMissionType() != SpecialMissionType.None)
                     {
                         continue;
                     }

@@ -1,0 +1,11 @@
+/// <summary>
+/// Rendering performance levels, lowest first.
+/// </summary>
+public enum EPerformanceLevel
+{
+	Low,
+	Medium,
+	High,
+	Higher,
+	Ultra
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The knight a periodic challenge hands the player: the quality and level its generated
+/// armour and weapons take.
+/// </summary>
+public class PeriodicChallengeKnight
+{
+	public ItemQuality Quality = ItemQuality.Common;
+	public int Level = 1;
+}
