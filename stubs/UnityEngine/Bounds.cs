@@ -26,6 +26,13 @@ namespace UnityEngine
 			m_Center = min + m_Extents;
 		}
 
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 lo = min, hi = max;
+			SetMinMax(new Vector3(Mathf.Min(lo.x, point.x), Mathf.Min(lo.y, point.y), Mathf.Min(lo.z, point.z)),
+				new Vector3(Mathf.Max(hi.x, point.x), Mathf.Max(hi.y, point.y), Mathf.Max(hi.z, point.z)));
+		}
+
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 

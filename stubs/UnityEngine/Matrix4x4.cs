@@ -161,6 +161,25 @@ namespace UnityEngine
 		}
 
 		// Affine transform: the bottom row is taken as (0, 0, 0, 1).
+		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
+		{
+			Matrix4x4 m = identity;
+			m.m00 = 2f / (right - left);
+			m.m11 = 2f / (top - bottom);
+			m.m22 = -2f / (zFar - zNear);
+			m.m03 = -(right + left) / (right - left);
+			m.m13 = -(top + bottom) / (top - bottom);
+			m.m23 = -(zFar + zNear) / (zFar - zNear);
+			return m;
+		}
+
+		public Vector3 MultiplyPoint(Vector3 p)
+		{
+			Vector4 v = this * new Vector4(p.x, p.y, p.z, 1f);
+			float w = v.w != 0f ? 1f / v.w : 1f;
+			return new Vector3(v.x * w, v.y * w, v.z * w);
+		}
+
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
 			return new Vector3(
