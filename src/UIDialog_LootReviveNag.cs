@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UI;
-using com.ootii.Messages;		// Message Handler
 using TMPro;
 
 

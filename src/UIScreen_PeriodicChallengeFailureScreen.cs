@@ -1,5 +1,4 @@
 using UnityEngine;
-using NewEnums = TelroNo.Enums;
 
 /// <summary>
 /// Failure screen for event challenges. It adds the failure reason and ad analytics tagged with the

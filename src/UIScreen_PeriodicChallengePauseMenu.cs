@@ -1,5 +1,4 @@
 using UnityEngine;
-using NewEnums = TelroNo.Enums;
 
 /// <summary>
 /// Pause menu for event challenges. Quitting goes through a confirmation dialog instead of the loot
