@@ -46,6 +46,27 @@ namespace UnityEngine
 			return m_gameObject.CompareTag(tag);
 		}
 
+		// The older engine's shortcuts to a component of the same object.
+		public Animation animation
+		{
+			get { return m_gameObject.animation; }
+		}
+
+		public Renderer renderer
+		{
+			get { return m_gameObject.renderer; }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return m_gameObject.rigidbody; }
+		}
+
+		public Collider collider
+		{
+			get { return m_gameObject.collider; }
+		}
+
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }

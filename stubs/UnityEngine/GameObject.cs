@@ -147,6 +147,27 @@ namespace UnityEngine
 
 		// --- Components ------------------------------------------------------------------------------
 
+		// The older engine's shortcuts to a component of this object.
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
+		}
+
+		public Renderer renderer
+		{
+			get { return GetComponent<Renderer>(); }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return GetComponent<Rigidbody>(); }
+		}
+
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
