@@ -3,5 +3,7 @@ namespace UnityEngine
 {
 	public enum AnimationBlendMode
 	{
+		Blend = 0,
+		Additive = 1
 	}
 }

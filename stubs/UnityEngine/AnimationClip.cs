@@ -1,7 +1,11 @@
-// Stand-in for the Unity engine's AnimationClip: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's AnimationClip: plain, a named clip with a length that moves nothing.
 namespace UnityEngine
 {
 	public partial class AnimationClip : Object
 	{
+		public float length { get; set; }
+		public float frameRate { get; set; } = 60f;
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; } = true;
 	}
 }

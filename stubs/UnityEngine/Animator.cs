@@ -1,7 +1,119 @@
-// Stand-in for the Unity engine's Animator: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's Animator: plain, it keeps its parameters (triggers, bools, floats,
+// ints) and the state last played, whose normalized time runs on with the game's time (states have no
+// clips here, so a state is taken as one second long); it moves nothing.
+using System.Collections.Generic;
+using System.Text;
+
 namespace UnityEngine
 {
 	public partial class Animator : Behaviour
 	{
+		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
+		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+		readonly HashSet<int> m_Triggers = new HashSet<int>();
+		int m_StateHash;
+		float m_StateTime;
+		float m_StampedAt;
+		float m_Speed = 1f;
+
+		public float speed
+		{
+			get { return m_Speed; }
+			set
+			{
+				Stamp();
+				m_Speed = value;
+			}
+		}
+
+		// A name's hash, the same for the same name (a CRC-32, as the engine uses).
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFFu;
+			foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++)
+				{
+					crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
+				}
+			}
+			return (int)(crc ^ 0xFFFFFFFFu);
+		}
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { m_Triggers.Add(id); }
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+		public void ResetTrigger(int id) { m_Triggers.Remove(id); }
+
+		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
+		public void SetBool(int id, bool value) { m_Bools[id] = value; }
+		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+		public bool GetBool(int id)
+		{
+			bool value;
+			return m_Bools.TryGetValue(id, out value) ? value : m_Triggers.Contains(id);
+		}
+
+		public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
+		public void SetFloat(int id, float value) { m_Floats[id] = value; }
+		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+		public float GetFloat(int id)
+		{
+			float value;
+			return m_Floats.TryGetValue(id, out value) ? value : 0f;
+		}
+
+		public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
+		public void SetInteger(int id, int value) { m_Ints[id] = value; }
+		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+		public int GetInteger(int id)
+		{
+			int value;
+			return m_Ints.TryGetValue(id, out value) ? value : 0;
+		}
+
+		public void Play(string stateName) { Play(stateName, -1, 0f); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			m_StateHash = StringToHash(stateName);
+			m_StateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+			m_StampedAt = Time.time;
+		}
+
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			Play(stateName, -1, 0f);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer)
+		{
+			Play(stateName, layer, 0f);
+		}
+
+		// Transitions take no time here.
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			Stamp();
+			return new AnimatorStateInfo(m_StateHash, m_StateTime, 1f, false);
+		}
+
+		void Stamp()
+		{
+			float now = Time.time;
+			if (enabled)
+			{
+				m_StateTime += (now - m_StampedAt) * m_Speed;
+			}
+			m_StampedAt = now;
+		}
 	}
 }

@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine's AudioLowPassFilter: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's AudioLowPassFilter: plain, it keeps its settings and filters nothing.
 namespace UnityEngine
 {
 	public partial class AudioLowPassFilter : Behaviour
 	{
+		public float cutoffFrequency { get; set; } = 5000f;
+		public float lowpassResonanceQ { get; set; } = 1f;
 	}
 }

@@ -3,5 +3,8 @@ namespace UnityEngine
 {
 	public enum AudioRolloffMode
 	{
+		Logarithmic = 0,
+		Linear = 1,
+		Custom = 2
 	}
 }

@@ -1,7 +1,51 @@
-// Stand-in for the Unity engine's Canvas: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's Canvas: plain, it keeps its settings and draws nothing.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public partial class Canvas : Behaviour
 	{
+		static readonly List<Canvas> s_Canvases = new List<Canvas>();
+
+		public Canvas()
+		{
+			s_Canvases.Add(this);
+		}
+
+		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+		public Camera worldCamera { get; set; }
+		public float planeDistance { get; set; } = 100f;
+		public bool overrideSorting { get; set; }
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public float scaleFactor { get; set; } = 1f;
+		public bool pixelPerfect { get; set; }
+
+		// True when no other canvas is on a parent of this one.
+		public bool isRootCanvas
+		{
+			get
+			{
+				s_Canvases.RemoveAll(c => (Object)c == null);
+				for (Transform t = transform != null ? transform.parent : null; t != null; t = t.parent)
+				{
+					foreach (Canvas other in s_Canvases)
+					{
+						if (other != this && other.transform == t)
+						{
+							return false;
+						}
+					}
+				}
+				return true;
+			}
+		}
+	}
+
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay = 0,
+		ScreenSpaceCamera = 1,
+		WorldSpace = 2
 	}
 }

@@ -1,7 +1,8 @@
-// Stand-in for the Unity engine's LightProbeGroup: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's LightProbeGroup: plain, it keeps its probe positions.
 namespace UnityEngine
 {
 	public partial class LightProbeGroup : Behaviour
 	{
+		public Vector3[] probePositions { get; set; } = new Vector3[0];
 	}
 }

@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine's LightmapData: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's LightmapData: plain, the lightmap textures of one lightmap index.
 namespace UnityEngine
 {
-	public partial class LightmapData
+	public sealed partial class LightmapData
 	{
+		public Texture2D lightmapFar { get; set; }
+		public Texture2D lightmapNear { get; set; }
 	}
 }

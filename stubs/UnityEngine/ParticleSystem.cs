@@ -1,7 +1,157 @@
-// Stand-in for the Unity engine's ParticleSystem: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's ParticleSystem: plain, it keeps its settings and emits no particles.
+// Its playing state is real: it plays from its making (playOnAwake), and one that doesn't loop stops
+// playing when its duration and its particles' lifetime have passed on the game's time.
 namespace UnityEngine
 {
 	public partial class ParticleSystem : Component
 	{
+		bool m_Playing;
+		bool m_Paused;
+		float m_Time;
+		float m_StampedAt;
+
+		public ParticleSystem()
+		{
+			if (playOnAwake)
+			{
+				Play();
+			}
+		}
+
+		public bool playOnAwake { get; set; } = true;
+		public bool loop { get; set; } = true;
+		public float duration { get; set; } = 5f;
+		public float startLifetime { get; set; } = 5f;
+		public Color startColor { get; set; } = Color.white;
+		public bool enableEmission { get; set; } = true;
+		public float emissionRate { get; set; } = 10f;
+		public int maxParticles { get; set; } = 1000;
+		public ParticleSystemSimulationSpace simulationSpace { get; set; }
+
+		// No particles are made here.
+		public int particleCount
+		{
+			get { return 0; }
+		}
+
+		public float time
+		{
+			get
+			{
+				Stamp();
+				return loop && duration > 0f ? m_Time % duration : System.Math.Min(m_Time, duration);
+			}
+			set
+			{
+				m_Time = value;
+				m_StampedAt = Time.time;
+			}
+		}
+
+		public bool isPlaying
+		{
+			get { return IsAlive() && !m_Paused; }
+		}
+
+		public bool isPaused
+		{
+			get { return m_Paused; }
+		}
+
+		public bool isStopped
+		{
+			get { return !IsAlive(); }
+		}
+
+		public bool IsAlive()
+		{
+			Stamp();
+			return m_Playing && (loop || m_Time < duration + startLifetime);
+		}
+
+		public bool IsAlive(bool withChildren)
+		{
+			return IsAlive();
+		}
+
+		void Stamp()
+		{
+			float now = Time.time;
+			if (m_Playing && !m_Paused)
+			{
+				m_Time += now - m_StampedAt;
+			}
+			m_StampedAt = now;
+		}
+
+		public void Play()
+		{
+			Stamp();
+			if (!m_Playing || !IsAlive())
+			{
+				m_Time = 0f;
+			}
+			m_Playing = true;
+			m_Paused = false;
+		}
+
+		public void Play(bool withChildren)
+		{
+			Play();
+		}
+
+		public void Stop()
+		{
+			Stamp();
+			m_Playing = false;
+			m_Paused = false;
+		}
+
+		public void Stop(bool withChildren)
+		{
+			Stop();
+		}
+
+		public void Pause()
+		{
+			Stamp();
+			m_Paused = m_Playing;
+		}
+
+		public void Pause(bool withChildren)
+		{
+			Pause();
+		}
+
+		public void Clear()
+		{
+		}
+
+		public void Clear(bool withChildren)
+		{
+		}
+
+		// Moves the system's time on by t seconds (from the start if restart) and leaves it paused.
+		public void Simulate(float t, bool withChildren, bool restart)
+		{
+			Stamp();
+			if (restart)
+			{
+				m_Time = 0f;
+			}
+			m_Time += t;
+			m_Playing = true;
+			m_Paused = true;
+		}
+
+		public void Simulate(float t, bool withChildren)
+		{
+			Simulate(t, withChildren, true);
+		}
+
+		public void Simulate(float t)
+		{
+			Simulate(t, true, true);
+		}
 	}
 }

@@ -3,5 +3,8 @@ namespace UnityEngine
 {
 	public enum ParticleSystemSimulationSpace
 	{
+		Local = 0,
+		World = 1,
+		Custom = 2
 	}
 }
