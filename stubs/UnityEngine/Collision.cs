@@ -1,7 +1,14 @@
-// Stand-in for the Unity engine's Collision: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's Collision: plain, what a collision reports; no physics makes one here.
 namespace UnityEngine
 {
 	public partial class Collision
 	{
+		public Vector3 relativeVelocity { get; set; }
+		public Collider collider { get; set; }
+
+		public GameObject gameObject
+		{
+			get { return collider != null ? collider.gameObject : null; }
+		}
 	}
 }

@@ -1,7 +1,92 @@
-// Stand-in for the Unity engine's Input: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's Input: no device here, so no touches, keys or buttons unless a host
+// feeds them. The feeding calls are the stand-in's own, not the engine's: SetTouches(Touch[]) sets the
+// touches from now on; SetMousePosition(Vector3); SetMouseButton(button, pressed) and SetKey(key,
+// pressed) press or release, and GetMouseButtonDown/Up and GetKeyDown are true during the frame
+// (Time.frameCount) in which the press or release was fed.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-	public static partial class Input
+	public static class Input
 	{
+		static Touch[] s_Touches = new Touch[0];
+		static readonly bool[] s_Buttons = new bool[3];
+		static readonly int[] s_ButtonChangedFrame = { -1, -1, -1 };
+		static readonly Dictionary<KeyCode, bool> s_Keys = new Dictionary<KeyCode, bool>();
+		static readonly Dictionary<KeyCode, int> s_KeyChangedFrame = new Dictionary<KeyCode, int>();
+
+		public static bool touchSupported { get; set; } = true;
+		public static Vector3 mousePosition { get; private set; }
+
+		public static int touchCount
+		{
+			get { return s_Touches.Length; }
+		}
+
+		public static Touch[] touches
+		{
+			get { return (Touch[])s_Touches.Clone(); }
+		}
+
+		public static Touch GetTouch(int index)
+		{
+			return s_Touches[index];
+		}
+
+		public static bool GetMouseButton(int button)
+		{
+			return button >= 0 && button < s_Buttons.Length && s_Buttons[button];
+		}
+
+		public static bool GetMouseButtonDown(int button)
+		{
+			return GetMouseButton(button) && s_ButtonChangedFrame[button] == Time.frameCount;
+		}
+
+		public static bool GetMouseButtonUp(int button)
+		{
+			return button >= 0 && button < s_Buttons.Length && !s_Buttons[button] && s_ButtonChangedFrame[button] == Time.frameCount;
+		}
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			bool pressed;
+			int frame;
+			return s_Keys.TryGetValue(key, out pressed) && pressed && s_KeyChangedFrame.TryGetValue(key, out frame) && frame == Time.frameCount;
+		}
+
+		// The stand-in's own: the touches Input reports from now on (none by default).
+		public static void SetTouches(Touch[] touches)
+		{
+			s_Touches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
+		}
+
+		// The stand-in's own: where the mouse pointer is, in pixels from the bottom left.
+		public static void SetMousePosition(Vector3 position)
+		{
+			mousePosition = position;
+		}
+
+		// The stand-in's own: presses or releases a mouse button (0 left, 1 right, 2 middle).
+		public static void SetMouseButton(int button, bool pressed)
+		{
+			if (s_Buttons[button] != pressed)
+			{
+				s_Buttons[button] = pressed;
+				s_ButtonChangedFrame[button] = Time.frameCount;
+			}
+		}
+
+		// The stand-in's own: presses or releases a key.
+		public static void SetKey(KeyCode key, bool pressed)
+		{
+			bool was;
+			s_Keys.TryGetValue(key, out was);
+			if (was != pressed)
+			{
+				s_Keys[key] = pressed;
+				s_KeyChangedFrame[key] = Time.frameCount;
+			}
+		}
 	}
 }

@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine's MeshCollider: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's MeshCollider: plain, it keeps its mesh.
 namespace UnityEngine
 {
 	public partial class MeshCollider : Collider
 	{
+		public Mesh sharedMesh { get; set; }
+		public bool convex { get; set; }
 	}
 }

@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine's SphereCollider: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's SphereCollider: plain, it keeps its sphere.
 namespace UnityEngine
 {
 	public partial class SphereCollider : Collider
 	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
 	}
 }
