@@ -6,16 +6,9 @@ namespace UnityEngine
 {
 	public partial class Camera : Behaviour
 	{
-		static readonly List<Camera> s_Cameras = new List<Camera>();
-
 		Matrix4x4? m_ProjectionMatrix;
 		Matrix4x4? m_WorldToCameraMatrix;
 		float? m_Aspect;
-
-		public Camera()
-		{
-			s_Cameras.Add(this);
-		}
 
 		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
@@ -35,16 +28,9 @@ namespace UnityEngine
 			get
 			{
 				List<Camera> result = new List<Camera>();
-				for (int i = s_Cameras.Count - 1; i >= 0; i--)
+				foreach (Camera camera in FindObjectsOfType<Camera>())
 				{
-					if ((Object)s_Cameras[i] == null)
-					{
-						s_Cameras.RemoveAt(i);
-					}
-				}
-				foreach (Camera camera in s_Cameras)
-				{
-					if (camera.enabled && camera.gameObject != null && camera.gameObject.activeInHierarchy)
+					if (camera.enabled)
 					{
 						result.Add(camera);
 					}

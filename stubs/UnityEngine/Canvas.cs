@@ -1,17 +1,8 @@
 // Stand-in for the Unity engine's Canvas: plain, it keeps its settings and draws nothing.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public partial class Canvas : Behaviour
 	{
-		static readonly List<Canvas> s_Canvases = new List<Canvas>();
-
-		public Canvas()
-		{
-			s_Canvases.Add(this);
-		}
-
 		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
 		public Camera worldCamera { get; set; }
 		public float planeDistance { get; set; } = 100f;
@@ -26,10 +17,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				s_Canvases.RemoveAll(c => (Object)c == null);
+				Canvas[] canvases = FindObjectsOfType<Canvas>();
 				for (Transform t = transform != null ? transform.parent : null; t != null; t = t.parent)
 				{
-					foreach (Canvas other in s_Canvases)
+					foreach (Canvas other in canvases)
 					{
 						if (other != this && other.transform == t)
 						{

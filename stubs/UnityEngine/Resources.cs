@@ -225,22 +225,9 @@ namespace UnityEngine
 			ScriptableObject asset = (ScriptableObject)Activator.CreateInstance(type, true);
 			asset.name = name;
 			JsonUtility.FromJsonOverwrite(json, asset);
-			CallIfThere(asset, "Awake");
-			CallIfThere(asset, "OnEnable");
+			asset.CallMessage("Awake");
+			asset.CallMessage("OnEnable");
 			return asset;
-		}
-
-		static void CallIfThere(object target, string method)
-		{
-			for (Type t = target.GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
-			{
-				MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (m != null)
-				{
-					m.Invoke(target, null);
-					return;
-				}
-			}
 		}
 
 		// The class a ScriptableObject's JSON names in "m_Script", else the one named like the file.
