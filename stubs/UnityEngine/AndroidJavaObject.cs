@@ -12,6 +12,10 @@ namespace UnityEngine
 
 		protected string className { get; private set; }
 
+		public void Call(string methodName, params object[] args)
+		{
+		}
+
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
 			return default(ReturnType);
@@ -20,6 +24,11 @@ namespace UnityEngine
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
 			return default(ReturnType);
+		}
+
+		public FieldType GetStatic<FieldType>(string fieldName)
+		{
+			return default(FieldType);
 		}
 
 		public void Dispose()

@@ -14,6 +14,8 @@ namespace UnityEngine
 		public int lightmapIndex { get; set; } = -1;
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
+		public bool useLightProbes { get; set; }
+		public Transform lightProbeAnchor { get; set; }
 
 		public Material sharedMaterial
 		{
