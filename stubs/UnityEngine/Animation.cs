@@ -24,7 +24,6 @@ namespace UnityEngine
 		}
 
 		public WrapMode wrapMode { get; set; }
-		public bool playAutomatically { get; set; } = true;
 
 		public AnimationState this[string name]
 		{
@@ -60,11 +59,6 @@ namespace UnityEngine
 		{
 			AnimationState state = this[name];
 			return state != null && state.isPlaying;
-		}
-
-		public int GetClipCount()
-		{
-			return m_States.Count;
 		}
 
 		public void AddClip(AnimationClip clip, string newName)

@@ -9,7 +9,6 @@ namespace UnityEngine
 	public partial class Animator : Behaviour
 	{
 		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
 		readonly HashSet<int> m_Triggers = new HashSet<int>();
 		int m_StateHash;
@@ -44,8 +43,6 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { m_Triggers.Add(id); }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_Triggers.Remove(id); }
 
 		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
@@ -63,15 +60,6 @@ namespace UnityEngine
 		{
 			float value;
 			return m_Floats.TryGetValue(id, out value) ? value : 0f;
-		}
-
-		public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
-		public void SetInteger(int id, int value) { m_Ints[id] = value; }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public int GetInteger(int id)
-		{
-			int value;
-			return m_Ints.TryGetValue(id, out value) ? value : 0;
 		}
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
@@ -103,7 +91,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Stamp();
-			return new AnimatorStateInfo(m_StateHash, m_StateTime, 1f, false);
+			return new AnimatorStateInfo(m_StateTime, 1f, false);
 		}
 
 		void Stamp()

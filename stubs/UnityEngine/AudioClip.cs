@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public int samples { get; set; }
-		public int channels { get; set; } = 1;
 		public int frequency { get; set; } = 44100;
 	}
 }

@@ -4,6 +4,5 @@ namespace UnityEngine
 	public partial class AudioLowPassFilter : Behaviour
 	{
 		public float cutoffFrequency { get; set; } = 5000f;
-		public float lowpassResonanceQ { get; set; } = 1f;
 	}
 }

@@ -16,9 +16,7 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -37,11 +35,6 @@ namespace UnityEngine
 				}
 				return result.ToArray();
 			}
-		}
-
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
 		}
 
 		// The first enabled camera tagged MainCamera, else the first enabled camera.
@@ -80,9 +73,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
-
 		public float aspect
 		{
 			get
@@ -95,11 +85,6 @@ namespace UnityEngine
 				return r.height > 0f ? r.width / r.height : 1f;
 			}
 			set { m_Aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_Aspect = null;
 		}
 
 		public Matrix4x4 projectionMatrix
@@ -141,12 +126,7 @@ namespace UnityEngine
 			set { m_WorldToCameraMatrix = value; }
 		}
 
-		public void ResetWorldToCameraMatrix()
-		{
-			m_WorldToCameraMatrix = null;
-		}
-
-		public Matrix4x4 cameraToWorldMatrix
+		Matrix4x4 cameraToWorldMatrix
 		{
 			get { return worldToCameraMatrix.inverse; }
 		}
@@ -182,20 +162,20 @@ namespace UnityEngine
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
+		Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
 			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
 		}
 
-		public Vector3 ScreenToViewportPoint(Vector3 position)
+		Vector3 ScreenToViewportPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
 			return new Vector3(r.width != 0f ? (position.x - r.x) / r.width : 0f, r.height != 0f ? (position.y - r.y) / r.height : 0f, position.z);
 		}
 
 		// From the near plane through the point.
-		public Ray ViewportPointToRay(Vector3 position)
+		Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
 			Vector3 further = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
@@ -215,9 +195,7 @@ namespace UnityEngine
 			nearClipPlane = other.nearClipPlane;
 			farClipPlane = other.farClipPlane;
 			depth = other.depth;
-			cullingMask = other.cullingMask;
 			clearFlags = other.clearFlags;
-			backgroundColor = other.backgroundColor;
 			targetTexture = other.targetTexture;
 			rect = other.rect;
 			m_ProjectionMatrix = other.m_ProjectionMatrix;

@@ -3,14 +3,11 @@ namespace UnityEngine
 {
 	public partial class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
 		public Camera worldCamera { get; set; }
-		public float planeDistance { get; set; } = 100f;
 		public bool overrideSorting { get; set; }
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 		public float scaleFactor { get; set; } = 1f;
-		public bool pixelPerfect { get; set; }
 
 		// True when no other canvas is on a parent of this one.
 		public bool isRootCanvas
@@ -31,12 +28,5 @@ namespace UnityEngine
 				return true;
 			}
 		}
-	}
-
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay = 0,
-		ScreenSpaceCamera = 1,
-		WorldSpace = 2
 	}
 }

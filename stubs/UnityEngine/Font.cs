@@ -3,15 +3,5 @@ namespace UnityEngine
 {
 	public partial class Font : Object
 	{
-		public Font()
-		{
-		}
-
-		public Font(string name)
-		{
-			this.name = name;
-		}
-
-		public int fontSize { get; set; }
 	}
 }

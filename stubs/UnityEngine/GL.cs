@@ -6,10 +6,7 @@ namespace UnityEngine
 {
 	public static partial class GL
 	{
-		public const int TRIANGLES = 4;
-		public const int TRIANGLE_STRIP = 5;
 		public const int QUADS = 7;
-		public const int LINES = 1;
 
 		static bool s_Drawing;
 		static int s_MatrixDepth;
@@ -32,15 +29,7 @@ namespace UnityEngine
 		{
 		}
 
-		public static void Vertex(Vector3 v)
-		{
-		}
-
 		public static void TexCoord(Vector3 v)
-		{
-		}
-
-		public static void TexCoord2(float x, float y)
 		{
 		}
 
@@ -63,10 +52,6 @@ namespace UnityEngine
 		}
 
 		public static void LoadOrtho()
-		{
-		}
-
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
 		{
 		}
 	}

@@ -3,10 +3,6 @@ namespace UnityEngine
 {
 	public static partial class Graphics
 	{
-		public static void Blit(Texture source, RenderTexture dest)
-		{
-		}
-
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
 		}
@@ -16,10 +12,6 @@ namespace UnityEngine
 		}
 
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
-		{
-		}
-
-		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
 		{
 		}
 

@@ -26,12 +26,10 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = -1;
-		public int passCount { get { return 1; } }
 
 		public Color color
 		{
-			get { return GetColor("_Color"); }
+			get { return Get("_Color", Color.white); }
 			set { SetColor("_Color", value); }
 		}
 
@@ -47,24 +45,8 @@ namespace UnityEngine
 			set { Vector4 v = Get("_MainTex_ST", new Vector4(1f, 1f, 0f, 0f)); m_Values[Shader.PropertyToID("_MainTex_ST")] = new Vector4(v.x, v.y, value.x, value.y); }
 		}
 
-		public Vector2 mainTextureScale
-		{
-			get { Vector4 v = Get("_MainTex_ST", new Vector4(1f, 1f, 0f, 0f)); return new Vector2(v.x, v.y); }
-			set { Vector4 v = Get("_MainTex_ST", new Vector4(1f, 1f, 0f, 0f)); m_Values[Shader.PropertyToID("_MainTex_ST")] = new Vector4(value.x, value.y, v.z, v.w); }
-		}
-
-		public string[] shaderKeywords
-		{
-			get { return new List<string>(m_Keywords).ToArray(); }
-			set { m_Keywords.Clear(); if (value != null) { m_Keywords.UnionWith(value); } }
-		}
-
-		public bool HasProperty(string name) { return m_Values.ContainsKey(Shader.PropertyToID(name)); }
-		public bool HasProperty(int nameID) { return m_Values.ContainsKey(nameID); }
-
 		public void SetFloat(string name, float value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }
-		public void SetInt(string name, int value) { m_Values[Shader.PropertyToID(name)] = (float)value; }
 		public void SetVector(string name, Vector4 value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
 		public void SetColor(string name, Color value) { m_Values[Shader.PropertyToID(name)] = value; }
@@ -74,11 +56,6 @@ namespace UnityEngine
 
 		public float GetFloat(string name) { return Get(name, 0f); }
 		public float GetFloat(int nameID) { return Get(nameID, 0f); }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
-		public Vector4 GetVector(string name) { return Get(name, default(Vector4)); }
-		public Vector4 GetVector(int nameID) { return Get(nameID, default(Vector4)); }
-		public Color GetColor(string name) { return Get(name, Color.white); }
-		public Color GetColor(int nameID) { return Get(nameID, Color.white); }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
 
@@ -108,7 +85,6 @@ namespace UnityEngine
 
 		public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
 		public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
@@ -119,13 +95,12 @@ namespace UnityEngine
 			}
 			m_Keywords.Clear();
 			m_Keywords.UnionWith(mat.m_Keywords);
-			renderQueue = mat.renderQueue;
 		}
 
 		// Makes this pass current for GL drawing, which draws nothing here.
 		public bool SetPass(int pass)
 		{
-			return pass >= 0 && pass < passCount;
+			return pass == 0;
 		}
 	}
 }

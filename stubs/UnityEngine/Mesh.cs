@@ -10,13 +10,12 @@ namespace UnityEngine
 		List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
 
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
 		public Color32[] colors32 { get; set; } = new Color32[0];
 		public Bounds bounds { get; set; }
-		public bool isDynamic { get; private set; }
+		bool m_IsDynamic;
 
 		public int vertexCount
 		{
@@ -56,11 +55,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int[] GetTriangles(int submesh)
-		{
-			return (int[])m_SubMeshes[submesh].Clone();
-		}
-
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh < 0 || submesh >= m_SubMeshes.Count)
@@ -72,13 +66,12 @@ namespace UnityEngine
 
 		public void MarkDynamic()
 		{
-			isDynamic = true;
+			m_IsDynamic = true;
 		}
 
 		public void Clear()
 		{
 			vertices = new Vector3[0];
-			normals = new Vector3[0];
 			uv = new Vector2[0];
 			uv2 = new Vector2[0];
 			colors = new Color[0];
@@ -107,7 +100,6 @@ namespace UnityEngine
 			Mesh copy = new Mesh();
 			copy.name = name + " Instance";
 			copy.vertices = (Vector3[])vertices.Clone();
-			copy.normals = (Vector3[])normals.Clone();
 			copy.uv = (Vector2[])uv.Clone();
 			copy.uv2 = (Vector2[])uv2.Clone();
 			copy.colors = (Color[])colors.Clone();

@@ -21,7 +21,7 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public bool loop { get; set; } = true;
 		public float duration { get; set; } = 5f;
-		public float startLifetime { get; set; } = 5f;
+		float startLifetime = 5f;
 		public Color startColor { get; set; } = Color.white;
 		public bool enableEmission { get; set; } = true;
 		public float emissionRate { get; set; } = 10f;
@@ -56,11 +56,6 @@ namespace UnityEngine
 		public bool isPaused
 		{
 			get { return m_Paused; }
-		}
-
-		public bool isStopped
-		{
-			get { return !IsAlive(); }
 		}
 
 		public bool IsAlive()

@@ -19,7 +19,6 @@ namespace UnityEngine
 			this.height = height;
 			this.depth = depth;
 			this.format = format;
-			this.readWrite = readWrite;
 		}
 
 		// The target drawing and ReadPixels use; null is the screen.
@@ -27,19 +26,10 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; private set; }
-		public RenderTextureReadWrite readWrite { get; private set; }
 		public int antiAliasing { get; set; } = 1;
-		public bool isCreated { get; private set; }
-
-		public bool Create()
-		{
-			isCreated = true;
-			return true;
-		}
 
 		public void Release()
 		{
-			isCreated = false;
 		}
 
 		public void DiscardContents()

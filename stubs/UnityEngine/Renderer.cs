@@ -81,17 +81,12 @@ namespace UnityEngine
 		{
 			if (properties == null)
 			{
-				m_PropertyBlock.Clear();
+				m_PropertyBlock.m_Values.Clear();
 			}
 			else
 			{
 				m_PropertyBlock.CopyFrom(properties);
 			}
-		}
-
-		public void GetPropertyBlock(MaterialPropertyBlock dest)
-		{
-			dest.CopyFrom(m_PropertyBlock);
 		}
 
 		public bool isVisible

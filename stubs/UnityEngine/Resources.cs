@@ -26,7 +26,7 @@ namespace UnityEngine
 		static readonly string[] k_AudioExtensions = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
 		static string s_RootPath;
-		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		static readonly Dictionary<string, List<Object>> s_Loaded = new Dictionary<string, List<Object>>();
 
 		public static string rootPath
 		{
@@ -56,31 +56,25 @@ namespace UnityEngine
 			}
 			Type type = systemTypeInstance ?? typeof(Object);
 			path = path.Replace('\\', '/').Trim().Trim('/');
-			string key = path + "|" + type.FullName;
-			Object loaded;
-			if (s_Loaded.TryGetValue(key, out loaded) && (object)loaded != null)
+			List<Object> loadedHere;
+			if (!s_Loaded.TryGetValue(path, out loadedHere))
 			{
-				return loaded;
+				loadedHere = new List<Object>();
+				s_Loaded.Add(path, loadedHere);
 			}
-			loaded = LoadFromDisk(path, type);
+			foreach (Object asset in loadedHere)
+			{
+				if (asset != null && type.IsInstanceOfType(asset))
+				{
+					return asset;
+				}
+			}
+			Object loaded = LoadFromDisk(path, type);
 			if ((object)loaded != null)
 			{
-				s_Loaded[key] = loaded;
+				loadedHere.Add(loaded);
 			}
 			return loaded;
-		}
-
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = LoadAll(path, typeof(T));
-			T[] result = new T[all.Length];
-			Array.Copy(all, result, all.Length);
-			return result;
 		}
 
 		// Every asset in the folder and its subfolders that loads as the type.
@@ -120,17 +114,9 @@ namespace UnityEngine
 
 		public static void UnloadAsset(Object assetToUnload)
 		{
-			List<string> keys = new List<string>();
-			foreach (KeyValuePair<string, Object> pair in s_Loaded)
+			foreach (List<Object> loadedHere in s_Loaded.Values)
 			{
-				if (ReferenceEquals(pair.Value, assetToUnload))
-				{
-					keys.Add(pair.Key);
-				}
-			}
-			foreach (string key in keys)
-			{
-				s_Loaded.Remove(key);
+				loadedHere.RemoveAll(asset => ReferenceEquals(asset, assetToUnload));
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 			set { m_Mass = value > 1e-7f ? value : 1e-7f; }
 		}
 
-		public Vector3 position
+		Vector3 position
 		{
 			get { return transform != null ? transform.position : Vector3.zero; }
 			set { if (transform != null) { transform.position = value; } }

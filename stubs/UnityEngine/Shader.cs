@@ -18,8 +18,6 @@ namespace UnityEngine
 		}
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
-		public int maximumLOD { get; set; } = int.MaxValue;
-		public bool isSupported { get { return true; } }
 
 		public static Shader Find(string name)
 		{
@@ -48,32 +46,15 @@ namespace UnityEngine
 			return id;
 		}
 
-		internal static string IDToProperty(int id)
-		{
-			return id >= 0 && id < s_PropertyNames.Count ? s_PropertyNames[id] : null;
-		}
-
 		public static void SetGlobalFloat(string name, float value) { s_Globals[PropertyToID(name)] = value; }
 		public static void SetGlobalFloat(int nameID, float value) { s_Globals[nameID] = value; }
 		public static void SetGlobalVector(string name, Vector4 value) { s_Globals[PropertyToID(name)] = value; }
 		public static void SetGlobalVector(int nameID, Vector4 value) { s_Globals[nameID] = value; }
 		public static void SetGlobalColor(string name, Color value) { s_Globals[PropertyToID(name)] = value; }
 		public static void SetGlobalColor(int nameID, Color value) { s_Globals[nameID] = value; }
-		public static void SetGlobalTexture(string name, Texture value) { s_Globals[PropertyToID(name)] = value; }
-
-		public static float GetGlobalFloat(string name) { return Global<float>(PropertyToID(name)); }
-		public static Vector4 GetGlobalVector(string name) { return Global<Vector4>(PropertyToID(name)); }
-		public static Color GetGlobalColor(string name) { return Global<Color>(PropertyToID(name)); }
-
-		static T Global<T>(int id)
-		{
-			object value;
-			return s_Globals.TryGetValue(id, out value) && value is T ? (T)value : default(T);
-		}
 
 		public static void EnableKeyword(string keyword) { s_Keywords.Add(keyword); }
 		public static void DisableKeyword(string keyword) { s_Keywords.Remove(keyword); }
-		public static bool IsKeywordEnabled(string keyword) { return s_Keywords.Contains(keyword); }
 
 		public static void WarmupAllShaders()
 		{

@@ -7,15 +7,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes = new byte[0];
 
-		public TextAsset()
-		{
-		}
-
-		public TextAsset(string text)
-		{
-			m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
-		}
-
 		internal TextAsset(string name, byte[] bytes)
 		{
 			this.name = name;

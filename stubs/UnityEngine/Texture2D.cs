@@ -19,22 +19,20 @@ namespace UnityEngine
 		{
 			Allocate(width, height);
 			this.format = format;
-			mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
 		}
 
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; }
 
 		public override int width
 		{
 			get { return base.width; }
-			set { throw new NotSupportedException("Texture2D.width can't be set; use Resize."); }
+			set { throw new NotSupportedException("Texture2D.width can't be set; make a new texture."); }
 		}
 
 		public override int height
 		{
 			get { return base.height; }
-			set { throw new NotSupportedException("Texture2D.height can't be set; use Resize."); }
+			set { throw new NotSupportedException("Texture2D.height can't be set; make a new texture."); }
 		}
 
 		void Allocate(int w, int h)
@@ -42,12 +40,6 @@ namespace UnityEngine
 			base.width = Math.Max(0, w);
 			base.height = Math.Max(0, h);
 			m_Pixels = new Color[base.width * base.height];
-		}
-
-		public bool Resize(int width, int height)
-		{
-			Allocate(width, height);
-			return true;
 		}
 
 		public Color GetPixel(int x, int y)
@@ -77,24 +69,6 @@ namespace UnityEngine
 			{
 				m_Pixels[y * base.width + x] = color;
 			}
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])m_Pixels.Clone();
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-			{
-				for (int i = 0; i < blockWidth; i++)
-				{
-					block[j * blockWidth + i] = GetPixel(x + i, y + j);
-				}
-			}
-			return block;
 		}
 
 		public void SetPixels(Color[] colors)

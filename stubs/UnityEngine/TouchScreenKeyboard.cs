@@ -14,7 +14,6 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool done { get; private set; }
-		public bool wasCanceled { get; private set; }
 		public TouchScreenKeyboardType type { get; private set; }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
@@ -22,11 +21,10 @@ namespace UnityEngine
 			return new TouchScreenKeyboard(text, keyboardType);
 		}
 
-		// The stand-in's own: ends the typing, as the user's confirm (or cancel) would.
-		public void Finish(bool canceled)
+		// The stand-in's own: ends the typing, as the user's confirm would.
+		public void Finish()
 		{
 			done = true;
-			wasCanceled = canceled;
 			active = false;
 		}
 	}
