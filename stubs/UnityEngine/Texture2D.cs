@@ -1,8 +1,7 @@
-// Stand-in for the Unity engine's Texture2D: pixels kept in a real Color array (blank until set), PNG
+// Stand-in for the Unity engine's Texture2D: pixels kept in a real Color array (blank until set), JPEG
 // encoding for real; nothing is drawn. A placeholder for art that isn't here is one of these.
 using System;
 using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -42,28 +41,7 @@ namespace UnityEngine
 			m_Pixels = new Color[base.width * base.height];
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Pixels.Length == 0)
-			{
-				return Color.clear;
-			}
-			x = Wrap(x, base.width);
-			y = Wrap(y, base.height);
-			return m_Pixels[y * base.width + x];
-		}
-
-		int Wrap(int v, int size)
-		{
-			if (wrapMode == TextureWrapMode.Repeat)
-			{
-				v %= size;
-				return v < 0 ? v + size : v;
-			}
-			return v < 0 ? 0 : v >= size ? size - 1 : v;
-		}
-
-		public void SetPixel(int x, int y, Color color)
+		void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < base.width && y < base.height)
 			{
@@ -80,26 +58,7 @@ namespace UnityEngine
 			Array.Copy(colors, m_Pixels, colors.Length);
 		}
 
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-			{
-				for (int i = 0; i < blockWidth; i++)
-				{
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-				}
-			}
-		}
-
 		public void Apply()
-		{
-		}
-
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
 		{
 		}
 
@@ -115,109 +74,9 @@ namespace UnityEngine
 			}
 		}
 
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			ReadPixels(source, destX, destY, true);
-		}
-
-		public byte[] EncodeToPNG()
-		{
-			int w = base.width, h = base.height;
-			byte[] raw = new byte[h * (w * 4 + 1)];
-			int o = 0;
-			for (int y = h - 1; y >= 0; y--)
-			{
-				raw[o++] = 0;
-				for (int x = 0; x < w; x++)
-				{
-					Color c = m_Pixels[y * w + x];
-					raw[o++] = ToByte(c.r);
-					raw[o++] = ToByte(c.g);
-					raw[o++] = ToByte(c.b);
-					raw[o++] = ToByte(c.a);
-				}
-			}
-			byte[] compressed;
-			using (MemoryStream ms = new MemoryStream())
-			{
-				using (ZLibStream z = new ZLibStream(ms, CompressionLevel.Optimal, true))
-				{
-					z.Write(raw, 0, raw.Length);
-				}
-				compressed = ms.ToArray();
-			}
-			using (MemoryStream png = new MemoryStream())
-			{
-				png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-				byte[] header = new byte[13];
-				PutInt(header, 0, w);
-				PutInt(header, 4, h);
-				header[8] = 8;
-				header[9] = 6;
-				WriteChunk(png, "IHDR", header);
-				WriteChunk(png, "IDAT", compressed);
-				WriteChunk(png, "IEND", new byte[0]);
-				return png.ToArray();
-			}
-		}
-
-		// The stand-in has no JPEG encoder: the picture comes out as a PNG, whatever the quality asked.
 		public byte[] EncodeToJPG(int quality)
 		{
-			return EncodeToPNG();
-		}
-
-		public byte[] EncodeToJPG()
-		{
-			return EncodeToPNG();
-		}
-
-		static byte ToByte(float f)
-		{
-			return (byte)Math.Round(Math.Max(0f, Math.Min(1f, f)) * 255f);
-		}
-
-		static void PutInt(byte[] b, int at, int v)
-		{
-			b[at] = (byte)(v >> 24);
-			b[at + 1] = (byte)(v >> 16);
-			b[at + 2] = (byte)(v >> 8);
-			b[at + 3] = (byte)v;
-		}
-
-		static void WriteChunk(Stream s, string type, byte[] data)
-		{
-			byte[] head = new byte[8];
-			PutInt(head, 0, data.Length);
-			for (int i = 0; i < 4; i++)
-			{
-				head[4 + i] = (byte)type[i];
-			}
-			s.Write(head, 0, 8);
-			s.Write(data, 0, data.Length);
-			uint crc = 0xFFFFFFFFu;
-			for (int i = 4; i < 8; i++)
-			{
-				crc = Crc(crc, head[i]);
-			}
-			foreach (byte b in data)
-			{
-				crc = Crc(crc, b);
-			}
-			crc ^= 0xFFFFFFFFu;
-			byte[] tail = new byte[4];
-			PutInt(tail, 0, (int)crc);
-			s.Write(tail, 0, 4);
-		}
-
-		static uint Crc(uint crc, byte b)
-		{
-			crc ^= b;
-			for (int k = 0; k < 8; k++)
-			{
-				crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
-			}
-			return crc;
+			return JpegEncoder.Encode(m_Pixels, base.width, base.height, quality);
 		}
 
 		// The width and height a PNG or JPEG file's header gives, for a placeholder of that size.
