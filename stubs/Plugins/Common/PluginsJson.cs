@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace PluginStandIns
@@ -73,7 +74,7 @@ namespace PluginStandIns
 		{
 			using (MemoryStream stream = new MemoryStream())
 			{
-				using (Utf8JsonWriter writer = new Utf8JsonWriter(stream))
+				using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
 				{
 					Write(writer, value);
 				}

@@ -4,134 +4,131 @@
 using System.Collections.Generic;
 using PluginStandIns;
 
-namespace Prime31
+public static class GoogleIAB
 {
-	public static class GoogleIAB
+	/// <summary>Google Play's "billing unavailable" response code.</summary>
+	private const int k_billingUnavailable = 3;
+
+	private static readonly List<GooglePurchase> s_owned = new List<GooglePurchase>();
+
+	public static void init(string publicKey)
 	{
-		/// <summary>Google Play's "billing unavailable" response code.</summary>
-		private const int k_billingUnavailable = 3;
+		PluginsRunner.Post(GoogleIABManager.RaiseBillingSupported);
+	}
 
-		private static readonly List<GooglePurchase> s_owned = new List<GooglePurchase>();
+	public static void setAutoVerifySignatures(bool shouldVerify)
+	{
+	}
 
-		public static void init(string publicKey)
+	/// <summary>Answers with what the inventory holds (nothing unless a test put it there) and no product details.</summary>
+	public static void queryInventory(string[] skus)
+	{
+		List<GooglePurchase> purchases = new List<GooglePurchase>(s_owned);
+		List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
+		PluginsRunner.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));
+	}
+
+	public static void purchaseProduct(string sku)
+	{
+		PluginsRunner.Post(() => GoogleIABManager.RaisePurchaseFailed("Billing unavailable: there is no store on this device", k_billingUnavailable));
+	}
+
+	/// <summary>Consumes the product if the inventory holds it, else fails.</summary>
+	public static void consumeProduct(string sku)
+	{
+		GooglePurchase owned = s_owned.Find(p => p.productId == sku);
+		if (owned != null)
 		{
-			PluginsRunner.Post(GoogleIABManager.RaiseBillingSupported);
+			s_owned.Remove(owned);
+			PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(owned));
 		}
-
-		public static void setAutoVerifySignatures(bool shouldVerify)
+		else
 		{
-		}
-
-		/// <summary>Answers with what the inventory holds (nothing unless a test put it there) and no product details.</summary>
-		public static void queryInventory(string[] skus)
-		{
-			List<GooglePurchase> purchases = new List<GooglePurchase>(s_owned);
-			List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
-			PluginsRunner.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));
-		}
-
-		public static void purchaseProduct(string sku)
-		{
-			PluginsRunner.Post(() => GoogleIABManager.RaisePurchaseFailed("Billing unavailable: there is no store on this device", k_billingUnavailable));
-		}
-
-		/// <summary>Consumes the product if the inventory holds it, else fails.</summary>
-		public static void consumeProduct(string sku)
-		{
-			GooglePurchase owned = s_owned.Find(p => p.productId == sku);
-			if (owned != null)
-			{
-				s_owned.Remove(owned);
-				PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(owned));
-			}
-			else
-			{
-				PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseFailed("The inventory holds no such item: " + sku));
-			}
-		}
-
-		/// <summary>For tests only: puts a purchase of the product in the inventory. The stand-in never calls this.</summary>
-		public static void TestOnly_AddOwnedPurchase(string sku)
-		{
-			s_owned.Add(new GooglePurchase(sku));
+			PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseFailed("The inventory holds no such item: " + sku));
 		}
 	}
 
-	public static class GoogleIABManager
+	/// <summary>For tests only: puts a purchase of the product in the inventory. The stand-in never calls this.</summary>
+	public static void TestOnly_AddOwnedPurchase(string sku)
 	{
-		public static event System.Action billingSupportedEvent;
-		public static event System.Action<string> billingNotSupportedEvent;
-		public static event System.Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
-		public static event System.Action<string, string> purchaseCompleteAwaitingVerificationEvent;
-		public static event System.Action<GooglePurchase> purchaseSucceededEvent;
-		public static event System.Action<string, int> purchaseFailedEvent;
-		public static event System.Action<GooglePurchase> consumePurchaseSucceededEvent;
-		public static event System.Action<string> consumePurchaseFailedEvent;
+		s_owned.Add(new GooglePurchase(sku));
+	}
+}
 
-		internal static void RaiseBillingSupported()
-		{
-			if (billingSupportedEvent != null)
-			{
-				billingSupportedEvent();
-			}
-		}
+public static class GoogleIABManager
+{
+	public static event System.Action billingSupportedEvent;
+	public static event System.Action<string> billingNotSupportedEvent;
+	public static event System.Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	public static event System.Action<string, string> purchaseCompleteAwaitingVerificationEvent;
+	public static event System.Action<GooglePurchase> purchaseSucceededEvent;
+	public static event System.Action<string, int> purchaseFailedEvent;
+	public static event System.Action<GooglePurchase> consumePurchaseSucceededEvent;
+	public static event System.Action<string> consumePurchaseFailedEvent;
 
-		internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+	internal static void RaiseBillingSupported()
+	{
+		if (billingSupportedEvent != null)
 		{
-			if (queryInventorySucceededEvent != null)
-			{
-				queryInventorySucceededEvent(purchases, skus);
-			}
-		}
-
-		internal static void RaisePurchaseFailed(string error, int response)
-		{
-			if (purchaseFailedEvent != null)
-			{
-				purchaseFailedEvent(error, response);
-			}
-		}
-
-		internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase)
-		{
-			if (consumePurchaseSucceededEvent != null)
-			{
-				consumePurchaseSucceededEvent(purchase);
-			}
-		}
-
-		internal static void RaiseConsumePurchaseFailed(string error)
-		{
-			if (consumePurchaseFailedEvent != null)
-			{
-				consumePurchaseFailedEvent(error);
-			}
+			billingSupportedEvent();
 		}
 	}
 
-	/// <summary>A purchase the inventory holds.</summary>
-	public class GooglePurchase
+	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
 	{
-		public GooglePurchase(string productId)
+		if (queryInventorySucceededEvent != null)
 		{
-			this.productId = productId;
-		}
-
-		public string productId { get; private set; }
-
-		public override string ToString()
-		{
-			return string.Format("<GooglePurchase> productId: {0}", productId);
+			queryInventorySucceededEvent(purchases, skus);
 		}
 	}
 
-	/// <summary>A product's store details. The stand-in has no store to ask, so it never makes one.</summary>
-	public class GoogleSkuInfo
+	internal static void RaisePurchaseFailed(string error, int response)
 	{
-		public string productId { get; private set; }
-		public string title { get; private set; }
-		public string price { get; private set; }
-		public long priceAmountMicros { get; private set; }
-		public string priceCurrencyCode { get; private set; }
+		if (purchaseFailedEvent != null)
+		{
+			purchaseFailedEvent(error, response);
+		}
 	}
+
+	internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase)
+	{
+		if (consumePurchaseSucceededEvent != null)
+		{
+			consumePurchaseSucceededEvent(purchase);
+		}
+	}
+
+	internal static void RaiseConsumePurchaseFailed(string error)
+	{
+		if (consumePurchaseFailedEvent != null)
+		{
+			consumePurchaseFailedEvent(error);
+		}
+	}
+}
+
+/// <summary>A purchase the inventory holds.</summary>
+public class GooglePurchase
+{
+	public GooglePurchase(string productId)
+	{
+		this.productId = productId;
+	}
+
+	public string productId { get; private set; }
+
+	public override string ToString()
+	{
+		return string.Format("<GooglePurchase> productId: {0}", productId);
+	}
+}
+
+/// <summary>A product's store details. The stand-in has no store to ask, so it never makes one.</summary>
+public class GoogleSkuInfo
+{
+	public string productId { get; private set; }
+	public string title { get; private set; }
+	public string price { get; private set; }
+	public long priceAmountMicros { get; private set; }
+	public string priceCurrencyCode { get; private set; }
 }
