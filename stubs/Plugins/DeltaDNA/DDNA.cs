@@ -46,7 +46,7 @@ namespace DeltaDNA
 
 		public string UserID { get; private set; }
 
-		public string SessionID { get; private set; }
+		private string m_sessionID;
 
 		/// <summary>The events recorded, oldest first: name and parameters.</summary>
 		public IList<KeyValuePair<string, Dictionary<string, object>>> RecordedEvents
@@ -75,7 +75,7 @@ namespace DeltaDNA
 
 		public void NewSession()
 		{
-			SessionID = Guid.NewGuid().ToString();
+			m_sessionID = Guid.NewGuid().ToString();
 		}
 
 		/// <summary>Keeps the event; nothing is sent.</summary>

@@ -10,11 +10,11 @@ namespace Prime31
 		private static readonly Dictionary<int, AndroidNotificationConfiguration> s_scheduled = new Dictionary<int, AndroidNotificationConfiguration>();
 		private static int s_nextRequestCode = 1;
 
-		public static bool immersiveMode { get; private set; }
+		private static bool s_immersiveMode;
 
 		public static void enableImmersiveMode(bool shouldEnable)
 		{
-			immersiveMode = shouldEnable;
+			s_immersiveMode = shouldEnable;
 		}
 
 		/// <summary>Keeps the notification under its request code (one is given when it has none) and returns that code.</summary>

@@ -19,9 +19,8 @@ namespace UTNotifications
 		public event Action<ReceivedNotification> OnNotificationClicked;
 		public event Action<string, string> OnSendRegistrationId;
 
-		public bool Initialized { get; private set; }
-
-		public bool NotificationsEnabled { get; private set; }
+		private bool m_initialized;
+		private bool m_notificationsEnabled;
 
 		/// <summary>The notifications scheduled and not cancelled.</summary>
 		public ICollection<ScheduledNotification> ScheduledNotifications
@@ -31,13 +30,13 @@ namespace UTNotifications
 
 		public bool Initialize()
 		{
-			Initialized = true;
+			m_initialized = true;
 			return true;
 		}
 
 		public void SetNotificationsEnabled(bool enabled)
 		{
-			NotificationsEnabled = enabled;
+			m_notificationsEnabled = enabled;
 		}
 
 		/// <summary>Keeps the notification under its id, replacing one with the same id.</summary>
