@@ -12,7 +12,7 @@ public class OverviewPanel : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		if(UIActions.GetInstance().GetWargearScreenMode() == eWargearScreenMode.Viewing)
+		if(UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Normal)
 		{
 			return;
 		}

@@ -8,7 +8,13 @@ using UnityEditor;
 
 public enum EPTFontSet{
 	Lite,
-	FullSet
+	FullSet,
+	Latin,
+	Cyrillic,
+	Chinese_Simplified,
+	Chinese_Traditional,
+	Japanese,
+	Korean
 	}
 
 [Serializable]

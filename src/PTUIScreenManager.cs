@@ -607,7 +607,7 @@ public class PTUIScreenManager : MonoBehaviour
 
 		if(assert)
 		{
-			s_Log.LogWarning( "Unable to find back screen for screen:" + screen );
+			s_Log.Write( "Unable to find back screen for screen:" + screen, PTLogLevel.Warning );
 		}
 		return string.Empty;
 	}

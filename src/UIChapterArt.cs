@@ -14,7 +14,7 @@ public class ChapterArtResource
 	public int CampaignMapRef = 0;
 	public string PeriodicChallengeRef = "[HHPatrol]";
 	public string ResourceName = "resource_path";
-	public PTAutocroppedImage.AtlasModes AtlasMode = PTAutocroppedImage.AtlasModes.Single;
+	public PTAutocroppedImage.AtlasModes AtlasMode = PTAutocroppedImage.AtlasModes.Full;
 	public PTAutocroppedImage.VerticalAlign ImageAlignV_PeriodicChallenge = PTAutocroppedImage.VerticalAlign.Center;
 	public PTAutocroppedImage.VerticalAlign ImageAlignV_CampaignMapBanner = PTAutocroppedImage.VerticalAlign.Center;
 	public PTAutocroppedImage.VerticalAlign ImageAlignV_CampaignMapFull = PTAutocroppedImage.VerticalAlign.Center;

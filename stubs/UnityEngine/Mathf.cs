@@ -106,5 +106,15 @@ namespace UnityEngine
 			t = t * t * (3f - 2f * t);
 			return to * t + from * (1f - t);
 		}
+
+		// Steps current towards target by at most maxDelta, never past it.
+		public static float MoveTowards(float current, float target, float maxDelta)
+		{
+			if (Abs(target - current) <= maxDelta)
+			{
+				return target;
+			}
+			return current + Sign(target - current) * maxDelta;
+		}
 	}
 }

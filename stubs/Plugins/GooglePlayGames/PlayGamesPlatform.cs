@@ -46,6 +46,17 @@ namespace GooglePlayGames
 				AnswerSignedOut(callback);
 			}
 
+			public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
+			{
+				PluginsRunner.Post(() =>
+				{
+					if (completedCallback != null)
+					{
+						completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+					}
+				});
+			}
+
 			public void Delete(ISavedGameMetadata metadata)
 			{
 			}
@@ -85,6 +96,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
 		void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
 			Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+
+		void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback);
 
 		void Delete(ISavedGameMetadata metadata);
 	}
