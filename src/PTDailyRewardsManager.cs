@@ -466,7 +466,7 @@ public abstract class PTDailyRewardsManager : MonoBehaviour
                 m_currentDesiredReward = m_latestServerData.IndexOfCurrentReward;
             }
 
-            TryShowDailyRewardsDialog(m_showSocialOverlayNextTime ? UIDialog_DailyRewards.DisplayModes.SocialPromo : UIDialog_DailyRewards.DisplayModes.RewardsDisplay);
+            TryShowDailyRewardsDialog(m_showSocialOverlayNextTime ? UIDialog_DailyRewards.DisplayModes.SuggestSocialConnection : UIDialog_DailyRewards.DisplayModes.Normal);
             m_showSocialOverlayNextTime = false;
         }
     }

@@ -115,7 +115,7 @@ public class ScoreDefs : PTXmlResource
 				if (currentStars < 3 && totalStars >= 3)
 					weightedValue += m_challengeXPDefs [j].m_star3Weight;
 
-				float missionXPScale = GameData.GetInstance().GetLevellingData().GetEnemyScalingData((uint)missionLevel).fMissionXPScale;
+				float missionXPScale = GameData.GetInstance().GetLevellingData().GetEnemyScalingData(missionLevel).fMissionXPScale;
 
 	            float baseXP = m_challengeXPDefs[j].m_xp * missionXPScale;
 				// The result is truncated toward zero; only the first ChallengeXPDef that matches

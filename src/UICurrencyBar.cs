@@ -321,7 +321,7 @@ public class UICurrencyBar : MonoBehaviour
 	}
 
 	/////////////////////////////////////////////////////////////////////////////////////////
-	public void LockDisplay(bool softCurrency, bool hardCurrency, bool xpBar)
+	public void LockDisplay(bool softCurrency = true, bool hardCurrency = true, bool xpBar = true)
 	{
 		m_lockedState.softCurrencyLocked = softCurrency;
 		m_lockedState.hardCurrencyLocked = hardCurrency;
