@@ -903,7 +903,7 @@ public class GameData
             return false;
         }
 
-        if(m_inventory.GetLimitStatus() >= Inventory.LimitStatus.Full)
+        if(m_inventory.GetLimitStatus() >= Inventory.LimitStatus.UltraHard)
         {
             return false;
         }
