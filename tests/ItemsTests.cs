@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Xml;
+using Xunit;
+
+public class ItemsTests
+{
+	[Fact]
+	public void WeightedPickNeverPicksAZeroWeight()
+	{
+		UnityEngine.Random.InitState(7);
+		for (int i = 0; i < 50; ++i)
+		{
+			Assert.Equal(2, PTProbability.Random(new float[] { 0f, 0f, 3f }));
+		}
+	}
+
+	[Fact]
+	public void WeightedPickWithNothingToPickGivesMinusOne()
+	{
+		Assert.Equal(-1, PTProbability.Random(new float[] { 0f, 0f }));
+		Assert.Equal(-1, PTProbability.Random(new List<KeyValuePair<int, float>>()));
+	}
+
+	[Fact]
+	public void WeightedPickReturnsTheEntrysKeyNotItsPlace()
+	{
+		// Supply runs pass the indices of the rewards not yet collected.
+		List<KeyValuePair<int, float>> uncollected = new List<KeyValuePair<int, float>>();
+		uncollected.Add(new KeyValuePair<int, float>(4, 1f));
+		Assert.Equal(4, PTProbability.Random(uncollected));
+	}
+
+	[Fact]
+	public void PastDailyRewardsWrapAroundTheList()
+	{
+		PTDailyRewardsList list = new PTDailyRewardsList(MakeRewards("A", "B", "C"));
+
+		// Day 2, the three days before it: days -1, 0 and 1, which wrap round to B, C and A.
+		List<PTDailyRewardsList.DailyRewardInfo> past = list.GetPastRewards(3, 2);
+		Assert.Equal(new[] { "B", "C", "A" }, past.ConvertAll(r => r.RewardID).ToArray());
+		Assert.Equal("B", list.GetTodaysReward(5).RewardID);
+		Assert.Null(list.GetTodaysReward(0));
+	}
+
+	[Fact]
+	public void RewardScalingInterpolatesBetweenPointsAndRoundsNicely()
+	{
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml("<RewardScalingTable><RewardScalingPoint Level=\"1\" Multiplier=\"1\"/><RewardScalingPoint Level=\"11\" Multiplier=\"2\"/></RewardScalingTable>");
+		RewardScalingTable table = new RewardScalingTable(doc.DocumentElement);
+
+		// Level 6 is half way: 100 * 1.5 = 150; past the last point the multiplier stays at 2.
+		Assert.Equal(150, table.ScaleValue(100, 6));
+		Assert.Equal(200, table.ScaleValue(100, 40));
+	}
+
+	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
+	{
+		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
+		foreach (string id in ids)
+		{
+			PTDailyRewardsList.DailyRewardInfo info = new PTDailyRewardsList.DailyRewardInfo();
+			info.RewardID = id;
+			rewards.Add(info);
+		}
+		return rewards;
+	}
+}
