@@ -57,5 +57,7 @@ public enum InterventionTriggerType
 	InterventionFlagActive,
 	InterventionFlagNotActive,
 	ConditionAlwaysTrue,
-	HoldLCtrl
+	HoldLCtrl,
+	ExistingCustomer,
+	NotExistingCustomer
 }
