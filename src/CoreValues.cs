@@ -256,14 +256,14 @@ public class FB_IAPItem : PTIAPItem
         // Soft Currency 
         if (SoftCurrency > 0)
         {
-            PlayerData pd = gameData.GetPlayerData();
+            GameDataPlayer pd = gameData.GetPlayerData();
             pd.AddCurrency(SoftCurrency, ECurrencyType.Soft);
         }
 
         // Hard Currency.
         if (HardCurrency > 0)
         {
-            PlayerData pd = gameData.GetPlayerData();
+            GameDataPlayer pd = gameData.GetPlayerData();
             pd.AddCurrency(HardCurrency, ECurrencyType.Hard);
         }
 

@@ -34,7 +34,7 @@ public class DailyRewards : PTDailyRewardsManager
 				// While the listed dialog is still populated from an earlier request, the flag
 				// stays set and this branch is checked again every frame until that dialog is no
 				// longer populated.
-				if ((m_createdDialog as UIDialog).IsPopulated) // Already populated due to multiple try show call.
+				if ((m_createdDialog as UIDialog_DailyRewards).IsPopulated) // Already populated due to multiple try show call.
 				{
 					// NOTE: Right now, the daily rewards can only be queued once since we have no clear rule about whether to use a new dialog object or to have multiple try show calls relate to the same dialog.
 				}
