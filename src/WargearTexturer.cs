@@ -15,7 +15,18 @@ public class WargearTexturer
 	private class CachedTexture
 	{
 		public Texture2D m_texture;
+		public Color[] m_pixels;
 		public bool m_bUsed;
+
+		// Read once; the maps are sources only and never change.
+		public Color[] GetPixels()
+		{
+			if (m_pixels == null && m_texture != null)
+			{
+				m_pixels = m_texture.GetPixels();
+			}
+			return m_pixels;
+		}
 	}
 
 	private WargearManager m_manager;
@@ -24,6 +35,7 @@ public class WargearTexturer
 
 	private Texture2D m_liveryTexture;
 	private Color[] m_liveryPixels;
+	private bool m_bLiveryUpdating;
 	private List<WargearSlotState> m_liverySlotsUpdated = new List<WargearSlotState>();
 
 	public WargearTexturer(WargearManager manager)
@@ -105,7 +117,7 @@ public class WargearTexturer
 		}
 	}
 
-	private Texture2D CacheTexture(string path)
+	private CachedTexture CacheTexture(string path)
 	{
 		if (path == null)
 		{
@@ -119,7 +131,7 @@ public class WargearTexturer
 			m_cache.Add(path, cached);
 		}
 		cached.m_bUsed = true;
-		return cached.m_texture;
+		return (cached.m_texture != null) ? cached : null;
 	}
 
 	private static string ItemTexturePath(string fileName)
@@ -145,15 +157,15 @@ public class WargearTexturer
 		{
 			return;
 		}
-		Texture2D diffuse = CacheTexture(ItemTexturePath(item.m_DiffuseMapFileName));
+		CachedTexture diffuse = CacheTexture(ItemTexturePath(item.m_DiffuseMapFileName));
 		if (diffuse == null)
 		{
 			return;
 		}
 
-		int width = diffuse.width;
-		int height = diffuse.height;
-		Color[] pixels = diffuse.GetPixels();
+		int width = diffuse.m_texture.width;
+		int height = diffuse.m_texture.height;
+		Color[] pixels = (Color[])diffuse.GetPixels().Clone();
 
 		if (slotState.m_paintState != ItemPaintState.Unpainted)
 		{
@@ -185,7 +197,7 @@ public class WargearTexturer
 	/// Multiplies each pixel towards the colour as far as the mask's red channel says. A mask of
 	/// another size than the diffuse map is sampled at the matching place.
 	/// </summary>
-	private static void Tint(Color[] pixels, Texture2D mask, int width, int height, Color color)
+	private static void Tint(Color[] pixels, CachedTexture mask, int width, int height, Color color)
 	{
 		if (mask == null)
 		{
@@ -196,7 +208,7 @@ public class WargearTexturer
 		{
 			for (int x = 0; x < width; ++x)
 			{
-				float amount = Sample(maskPixels, mask.width, mask.height, x, y, width, height).r;
+				float amount = Sample(maskPixels, mask.m_texture.width, mask.m_texture.height, x, y, width, height).r;
 				int i = y * width + x;
 				Color tinted = pixels[i] * Color.Lerp(Color.white, color, amount);
 				tinted.a = pixels[i].a;
@@ -213,8 +225,9 @@ public class WargearTexturer
 		{
 			m_liveryTexture = new Texture2D(k_iLiveryTextureSize, k_iLiveryTextureSize);
 			m_liveryTexture.name = "WargearLivery";
+			m_liveryPixels = new Color[k_iLiveryTextureSize * k_iLiveryTextureSize];
 		}
-		m_liveryPixels = m_liveryTexture.GetPixels();
+		m_bLiveryUpdating = true;
 		m_liverySlotsUpdated.Clear();
 	}
 
@@ -225,21 +238,21 @@ public class WargearTexturer
 	public void UpdateLiveryTextureRegion(KnightState knightState, WargearSlotState slotState)
 	{
 		WargearLiveryData livery = slotState.m_livery;
-		if (m_liveryPixels == null || livery == null || slotState.m_itemDef == null)
+		if (!m_bLiveryUpdating || livery == null || slotState.m_itemDef == null)
 		{
 			return;
 		}
-		Texture2D diffuse = CacheTexture(LiveryTexturePath(livery.m_diffuseMapFileName));
+		CachedTexture diffuse = CacheTexture(LiveryTexturePath(livery.m_diffuseMapFileName));
 		if (diffuse == null)
 		{
 			return;
 		}
-		Texture2D baseMask = CacheTexture(LiveryTexturePath(livery.m_baseColMaskFileName));
-		Texture2D trimMask = CacheTexture(LiveryTexturePath(livery.m_trimMaskFileName));
+		CachedTexture baseMask = CacheTexture(LiveryTexturePath(livery.m_baseColMaskFileName));
+		CachedTexture trimMask = CacheTexture(LiveryTexturePath(livery.m_trimMaskFileName));
 		WargearTextureListEntry pattern = livery.GetPattern(knightState.CurrentPattern);
 		WargearTextureListEntry layout = livery.GetPatternLayout(knightState.CurrentPatternLayout);
-		Texture2D patternTex = (pattern != null) ? CacheTexture(LiveryTexturePath(pattern.m_textureFileName)) : null;
-		Texture2D layoutTex = (layout != null) ? CacheTexture(LiveryTexturePath(layout.m_textureFileName)) : null;
+		CachedTexture patternTex = (pattern != null) ? CacheTexture(LiveryTexturePath(pattern.m_textureFileName)) : null;
+		CachedTexture layoutTex = (layout != null) ? CacheTexture(LiveryTexturePath(layout.m_textureFileName)) : null;
 
 		bool bPainted = slotState.m_paintState != ItemPaintState.Unpainted;
 		Color primary, secondary, trim;
@@ -262,20 +275,20 @@ public class WargearTexturer
 		{
 			for (int x = xMin; x < xMax; ++x)
 			{
-				Color pixel = Sample(diffusePixels, diffuse.width, diffuse.height, x, y, size, size);
+				Color pixel = Sample(diffusePixels, diffuse.m_texture.width, diffuse.m_texture.height, x, y, size, size);
 				if (bPainted)
 				{
-					Color baseAmount = (basePixels != null) ? Sample(basePixels, baseMask.width, baseMask.height, x, y, size, size) : Color.black;
-					float patternAmount = (patternPixels != null) ? Sample(patternPixels, patternTex.width, patternTex.height, x, y, size, size).r : 0f;
+					Color baseAmount = (basePixels != null) ? Sample(basePixels, baseMask.m_texture.width, baseMask.m_texture.height, x, y, size, size) : Color.black;
+					float patternAmount = (patternPixels != null) ? Sample(patternPixels, patternTex.m_texture.width, patternTex.m_texture.height, x, y, size, size).r : 0f;
 					if (layoutPixels != null)
 					{
-						patternAmount *= Sample(layoutPixels, layoutTex.width, layoutTex.height, x, y, size, size).r;
+						patternAmount *= Sample(layoutPixels, layoutTex.m_texture.width, layoutTex.m_texture.height, x, y, size, size).r;
 					}
 					Color primaryArea = Color.Lerp(primary, secondary, patternAmount);
 					Color tint = Color.Lerp(Color.white, primaryArea, baseAmount.r) * Color.Lerp(Color.white, secondary, baseAmount.g);
 					if (trimPixels != null)
 					{
-						tint *= Color.Lerp(Color.white, trim, Sample(trimPixels, trimMask.width, trimMask.height, x, y, size, size).r);
+						tint *= Color.Lerp(Color.white, trim, Sample(trimPixels, trimMask.m_texture.width, trimMask.m_texture.height, x, y, size, size).r);
 					}
 					float alpha = pixel.a;
 					pixel *= tint;
@@ -292,13 +305,13 @@ public class WargearTexturer
 	/// </summary>
 	public void EndLiveryTextureUpdate()
 	{
-		if (m_liveryPixels == null)
+		if (!m_bLiveryUpdating)
 		{
 			return;
 		}
 		m_liveryTexture.SetPixels(m_liveryPixels);
 		m_liveryTexture.Apply();
-		m_liveryPixels = null;
+		m_bLiveryUpdating = false;
 
 		foreach (WargearSlotState slotState in m_liverySlotsUpdated)
 		{
