@@ -51,7 +51,7 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
 			}
-			object obj = Activator.CreateInstance(type, true);
+			object obj = NewInstance(type);
 			using (JsonDocument doc = Parse(json))
 			{
 				ReadInto(doc.RootElement, obj, type, 0);
@@ -278,7 +278,7 @@ namespace UnityEngine
 			{
 				if (value == null)
 				{
-					value = Activator.CreateInstance(type, true);
+					value = NewInstance(type);
 				}
 				WriteObject(sb, value, type, pretty, depth);
 			}
@@ -487,7 +487,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			object target = current ?? Activator.CreateInstance(type, true);
+			object target = current ?? NewInstance(type);
 			ReadInto(json, target, type, depth);
 			result = target;
 			return true;
@@ -503,7 +503,18 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			return Activator.CreateInstance(t, true);
+			return NewInstance(t);
+		}
+
+		// Like the engine, a class without a parameterless constructor is still made (its constructor and
+		// field initializers don't run).
+		static object NewInstance(Type t)
+		{
+			if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				return Activator.CreateInstance(t, true);
+			}
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 	}
 }
