@@ -238,7 +238,7 @@ public class FrontEnd : MonoBehaviour
 				m_iScreenFadeDelay = 2;
 					
 				KnightState state = SetupKnight(FEKnightLocation.Default, null, false);
-				WargearManager.GetInstance().Init(state, m_KnightRoot, m_KnightReflectionRoot);
+				WargearManager.GetInstance().Init(state, m_KnightRoot, m_KnightReflectionRoot, true);
 	
 				PTUIScreenManager.EnableCameras(false, true, true, true);
 			}			

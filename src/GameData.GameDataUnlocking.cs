@@ -533,14 +533,14 @@ public class GameDataUnlocking
         return gameData.GetLevel(levelIndex).GetEnabled();
     }
 
-    public static bool GetLevelCompleted(int levelIndex, int challengeIndex, int starLevel)
+    public static bool GetLevelCompleted(int levelIndex, int challengeIndex = 0, int starLevel = 0)
     {
         GameData gameData = GameData.GetInstance();
         GameDataLevel level = gameData.GetLevel(levelIndex);
         return (level.GetChallenges()[challengeIndex].GetBestStars() > starLevel);
     }
 
-    public static bool GetLevelCompleted(string levelID, int challengeIndex, int starLevel)
+    public static bool GetLevelCompleted(string levelID, int challengeIndex = 0, int starLevel = 0)
     {
         GameData gameData = GameData.GetInstance();
         int levelId = gameData.GetLevelIndexByID(levelID);

@@ -1016,7 +1016,7 @@ public class GameData
         return m_activeKnightState;
     }
 
-    public void SetActiveKnightState(KnightState ks, bool refreshFEKnight = false)
+    public void SetActiveKnightState(KnightState ks = null, bool refreshFEKnight = false)
     {
         if (ks == null)
         {

@@ -284,7 +284,7 @@ public class Inventory
     /// <summary>
     /// Crates are always left out. The sort puts the highest gear score first.
     /// </summary>
-    public List<InventoryItem> GetItemListForSlot(ItemSlot eSlot, bool bIncludeEquipped, bool sort = true)
+    public List<InventoryItem> GetItemListForSlot(ItemSlot eSlot, bool bIncludeEquipped = true, bool sort = true)
     {
         List<InventoryItem> inventoryItemList = new List<InventoryItem>();
 

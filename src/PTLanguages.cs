@@ -32,7 +32,11 @@ public enum PTLanguage
     pt_PT,
     ro_RO,
     sk_SK, 
-    uk_UA
+    uk_UA,
+    en_US,
+    es_ES,
+    fr_CA,
+    Null
 }
 
 /// <summary>

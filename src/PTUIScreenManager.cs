@@ -461,7 +461,7 @@ public class PTUIScreenManager : MonoBehaviour
 	}
 
 	//==================================================================================================
-	public static void ActivateScreen(string strScreen, PTUIScreenActivate eActivateType, bool allowReEntry = false, bool goingBack = false)
+	public static void ActivateScreen(string strScreen, PTUIScreenActivate eActivateType = PTUIScreenActivate.Normal, bool allowReEntry = false, bool goingBack = false)
 	{
 		CreateInstanceIfRequired();
 
@@ -485,7 +485,7 @@ public class PTUIScreenManager : MonoBehaviour
 	}
 
 	//==================================================================================================
-	public static void GoBackToPreviousScreen(PTUIScreenActivate eActivateType, bool allowReEntry = false)
+	public static void GoBackToPreviousScreen(PTUIScreenActivate eActivateType = PTUIScreenActivate.Normal, bool allowReEntry = false)
 	{
 		if (s_Instance.m_CurrentScreen != null)
 		{
@@ -497,7 +497,7 @@ public class PTUIScreenManager : MonoBehaviour
 	}
 
 	//==================================================================================================
-	public static void GoBackToScreen(string strScreen, PTUIScreenActivate eActivateType, bool allowReEntry = false)
+	public static void GoBackToScreen(string strScreen, PTUIScreenActivate eActivateType = PTUIScreenActivate.Normal, bool allowReEntry = false)
 	{
 		ActivateScreen(strScreen, eActivateType, allowReEntry, true);
 	}

@@ -1145,7 +1145,7 @@ public class ScoreData
         m_currentData.m_loot.Add(item);
     }
 
-    public static string FormatTimeString(float time, bool showHundredths, int monoSpace = 0, bool allowNegativeTime = false)
+    public static string FormatTimeString(float time, bool showHundredths = false, int monoSpace = 0, bool allowNegativeTime = false)
     {
         s_formatTimeString.Length = 0;
 

@@ -47,7 +47,7 @@ public class ScoreLineTweener : PTTweener
 		base.InternalUpdate(fTimeStep);
 	}
 
-	public void Init(string scoreValue, string scoreStat)
+	public void Init(string scoreValue, string scoreStat = "")
 	{
 		if (m_ScoreValue != null)
 		{

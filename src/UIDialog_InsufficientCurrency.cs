@@ -12,7 +12,7 @@ class UIDialog_InsufficientCurrency : PTUIDialogBase
     [SerializeField] private GameObject m_shopButton;
     PTUIDialogBase m_previousDialog = null;
     UIPurchaseHelper.PostPurchaseAction m_postPurchaseAction = null;
-    public void PopulatePanels( ECurrencyType type, int costOfPurchase, UIPurchaseHelper.PurchaseFlowCompletedFunc purchaseFlowCompletedFunc, UIPurchaseHelper.PurchaseFlowAcknowledgedFunc purchaseFlowAcknowledgedFunc, PTUIDialogBase previousDialog )
+    public void PopulatePanels( ECurrencyType type, int costOfPurchase, UIPurchaseHelper.PurchaseFlowCompletedFunc purchaseFlowCompletedFunc, UIPurchaseHelper.PurchaseFlowAcknowledgedFunc purchaseFlowAcknowledgedFunc = null, PTUIDialogBase previousDialog = null )
     {
         if(PTInternet.IsConnected())
         {

@@ -45,7 +45,7 @@ public class UIIcons : ScriptableObject
             return m_WargearSlot[index];
         }
     }
-    public Sprite GetWargearIconSmall(ItemSubType item, bool cutout)
+    public Sprite GetWargearIconSmall(ItemSubType item, bool cutout = false)
     {
         int index = (int)item;
         if (cutout)

@@ -233,7 +233,7 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
 
         SetUpCampaignView();
 
-        PTAudio.GetInstance().Play("FrontEnd_Campaign");
+        PTAudio.GetInstance().Play("FrontEnd_Campaign", Vector3.zero);
 
         UICampaignMapComponent[] mapComponents = this.GetComponentsInChildren<UICampaignMapComponent>();
         foreach(UICampaignMapComponent mc in mapComponents)

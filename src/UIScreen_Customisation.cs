@@ -204,7 +204,7 @@ public class UIScreen_Customisation : UIFrontEndScreen
 			m_lastSlotSelected = customisationPreviewStateInfo.m_selectedSlot;
 			// Resuming after a temporary exit keeps the locked selection and revert snapshot.
 			// Calling BeginCurrentTab without the flag would wipe both.
-			m_tabs.SelectTab((int)m_selectedTab, skipAnimation: false);
+			m_tabs.SelectTab((int)m_selectedTab, invokeEvent: false);
 			BeginCurrentTab(preserveLockedSelectionAndRevertState: true);
 		}
 		else if (activeKnightState.HasSpecialLiveryEquipped())
@@ -314,7 +314,7 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		}
 		else
 		{
-			m_tabs.SelectTab((int)m_selectedTab, skipAnimation: false);
+			m_tabs.SelectTab((int)m_selectedTab, invokeEvent: false);
 		}
 	}
 
@@ -693,7 +693,7 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		WargearLiveryData selection = m_liveryList.GetSelection();
 		if (selection != null)
 		{
-			if (selection.m_type == LiveryType.Customisable)
+			if (selection.m_type == WargearLiveryType.Customizable)
 			{
 				m_gdwg.ApplyStoredCustomisableLivery();
 				customisationKnightState.ClearSpecialLivery();
@@ -1021,6 +1021,6 @@ public class UIScreen_Customisation : UIFrontEndScreen
 
 	public override void ProcessEndToolTips()
 	{
-		m_finishedButton.SetHighlighted(highlight: true);
+		m_finishedButton.SetHighlighted(highlighted: true);
 	}
 }

@@ -215,7 +215,7 @@ public class UIScreen_EventDetails : UIFrontEndScreen
                 m_eventSubTitle.text = m_periodicChallengeData.GetFormattedChallengeNumberOrDateString(m_periodicChallengeData.GetChallengeData().m_ChallengeState.LeaderboardID, true);
             }
             m_eventIcon.sprite = UIEventIcons.GetInstance().GetSpriteFromRef( m_periodicChallengeData.GetChallengeData().m_ChallengeDef.ChallengeImage );
-            m_tierBar.Init( m_periodicChallengeData, showTextLabel: true );
+            m_tierBar.Init( m_periodicChallengeData, highlightImmediately: true );
             int lbRankTier = m_periodicChallengeData.GetLBRankTier();
             // Only plays the tier bar animation once the player has a leaderboard tier above 0.
             bool needsTweener = lbRankTier > 0;
@@ -348,7 +348,7 @@ public class UIScreen_EventDetails : UIFrontEndScreen
 			string env_id			= history.Substring(first_dot + 1, split_pos1);
 			string challenge_id		= history.Substring(second_dot + 1);
 
-            m_leaderboardPanel.GetComponent<LeaderboardPanel>().Refresh( leaderboard_id, env_id, challenge_id, LeaderboardView.Default, force: true );
+            m_leaderboardPanel.GetComponent<LeaderboardPanel>().Refresh( leaderboard_id, env_id, challenge_id, LeaderboardView.Default, requestDataNow: true );
             
         	// Only the newest history page of an enterable event counts as live. It keeps
         	// m_pageInfo for the countdown that UpdatePageTitles writes every frame.

@@ -23,7 +23,7 @@ public class UIScreen_EventRewards : UIFrontEndScreen
 		
         m_periodicChallengeData = GameData.GetInstance().GetActivePeriodicChallenge();
         m_tierBar.Init(m_periodicChallengeData
-                      , showTextLabel:true );
+                      , highlightImmediately:true );
 		
 		m_title.text = m_periodicChallengeData.GetFormattedEventName();
 		

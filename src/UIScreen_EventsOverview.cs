@@ -200,9 +200,9 @@ public class UIScreen_EventsOverview : UIFrontEndScreen
         // Requirements are checked after the activity and expiry checks, so an expired locked
         // event shows as ProcessingRewards. AttemptCount 0 or below counts as never entered.
         if (!challenge.DoesPlayerMeetRequirements())
-            return challenge.AttemptCount <= 0 ? EventOverviewPanel.State.LockedNewEvent : EventOverviewPanel.State.LockedOldEvent;
+            return challenge.AttemptCount <= 0 ? EventOverviewPanel.State.LockedByRequirements : EventOverviewPanel.State.Locked_AndEntered;
 
-        return challenge.AttemptCount <= 0 ? EventOverviewPanel.State.NewEvent : EventOverviewPanel.State.ActiveEvent;
+        return challenge.AttemptCount <= 0 ? EventOverviewPanel.State.Available_New : EventOverviewPanel.State.Available_Entered;
     }
 
     bool IsPlayerKnightLevelTooHigh(GameDataPeriodicChallengeBase challenge)

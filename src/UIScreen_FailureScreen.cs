@@ -356,7 +356,7 @@ public class UIScreen_FailureScreen : UIScreen
 
             // Analytics
             PTDeltaDNAProducts productBags = new PTDeltaDNAProducts();
-            PTDeltaDNAProduct product = AnalyticsHelper.CreateConsumableItem( EConsumable.Revive, 1 );
+            PTDeltaDNAItem product = AnalyticsHelper.CreateConsumableItem( EConsumable.Revive, 1 );
             productBags.AddItem( product );
 
             // Recorded as a zero-cost hard-currency purchase so the ad reward shows up alongside

@@ -238,7 +238,7 @@ public class UIScreen_PauseMenu : UIScreen
 
     private void UpdateAudioButtonText()
     {
-        Settings settings = GameData.GetInstance().GetSettings();
+        GameDataSettings settings = GameData.GetInstance().GetSettings();
         float sfxVol = settings.SfxVolume;
         float musicVol = settings.MusicVolume;
         float voVol = settings.VOVolume;

@@ -312,7 +312,7 @@ public class UIScreen_PreMission : UIScreen
                 m_ActiveLoadingScreenContent.ShowVideoAdButton(false);
 
             PTDeltaDNAProducts products = new PTDeltaDNAProducts();
-            AnalyticsHelper.SConsumableItem consumableItem = AnalyticsHelper.CreateConsumableItem(consumableType, 1);
+            PTDeltaDNAItem consumableItem = AnalyticsHelper.CreateConsumableItem(consumableType, 1);
             products.AddItem(consumableItem);
 
             // The free reward is recorded as a hard-currency transaction with a price of 0.

@@ -200,7 +200,7 @@ public class UIScreen_ShopPackDetails : UIScreen
 	{
 		// The post-purchase action is pushed before the purchase starts, so PurchaseSuccessful
 		// runs once it completes.
-		UIPurchaseHelper.GetInstance().PushPostPurchaseAction(PurchaseSuccessful);
+		UIPurchaseHelper.GetInstance().PushPostPurchaseAction(PurchaseSuccessful, null);
 		UIActions.GetInstance().ShopPurchase(item);
 	}
 

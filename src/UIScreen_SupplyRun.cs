@@ -98,13 +98,13 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 			SetUpFreeSalvage(available: true);
 			// While the free run is pending, back and currency buttons stay disabled, so the
 			// player has to take it first.
-			UICurrencyBar.GetInstance().SetButtonsEnabled(flag: false);
+			UICurrencyBar.GetInstance().SetButtonsEnabled(enabled: false);
 			m_costText.text = string.Format(GameText.Get("STR_SUPPLY_RUN_BUY_SALVAGE"), string.Empty);
 		}
 		else
 		{
 			SetUpFreeSalvage(available: false);
-			UICurrencyBar.GetInstance().SetButtonsEnabled(flag: true);
+			UICurrencyBar.GetInstance().SetButtonsEnabled(enabled: true);
 			// The stored index is used unchecked, so it must stay within SupplyRunCosts;
 			// PurchaseSuccessful caps it at the last entry.
 			m_spinIndex = GameData.GetInstance().GetPlayerData().GetSalvageSpinCostIndex();
@@ -126,8 +126,8 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		if (SupplyRun.IsCollectedAllRewards())
 		{
 			m_noRewardsText.gameObject.SetActive(value: true);
-			m_buyButton.SetInteractable(interactable: false);
-			m_freeButton.SetInteractable(interactable: false);
+			m_buyButton.SetInteractable(interact: false);
+			m_freeButton.SetInteractable(interact: false);
 			m_subtitlePanel.SetActive(value: false);
 			m_timer.gameObject.SetActive(value: true);
 			m_costText.text = string.Format(GameText.Get("STR_SUPPLY_RUN_BUY_SALVAGE"), string.Empty);
@@ -158,7 +158,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		m_activeDropsite = null;
 		SupplyRun supplyRun = FrontEnd.GetInstance().GetSupplyRun();
 		supplyRun.gameObject.SetActive(value: false);
-		UICurrencyBar.GetInstance().SetButtonsEnabled(flag: true);
+		UICurrencyBar.GetInstance().SetButtonsEnabled(enabled: true);
 	}
 
 	private void Update()
@@ -166,7 +166,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		if (!SupplyRun.IsFreeSalvageAvailable())
 		{
 			TimeSpan leftTime = SupplyRun.GetLeftTime();
-			m_timer.SetState(active: true, leftTime, forceSeconds: true);
+			m_timer.SetState(enabled: true, leftTime);
 			// The exact zero test relies on GetLeftTime clamping to zero; CanReset keeps Reset
 			// from repeating every frame once the time is zero.
 			if (leftTime.TotalSeconds == 0.0 && SupplyRun.CanReset())
@@ -208,7 +208,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 			SupplyRun supplyRun = FrontEnd.GetInstance().GetSupplyRun();
 			supplyRun.SetNextFreeSalvage();
 			// Re-arms the video offer for the new timer period.
-			instance.GetAdvertisingData().SetFreeSalvageAvailable(available: true);
+			instance.GetAdvertisingData().SetFreeSalvageAvailable(isAvailable: true);
 			instance.RequestSaveGame();
 		}
 	}
@@ -236,7 +236,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		{
 			m_adReceivedReward = true;
 			GiveReward();
-			GameData.GetInstance().GetAdvertisingData().SetFreeSalvageAvailable(available: false);
+			GameData.GetInstance().GetAdvertisingData().SetFreeSalvageAvailable(isAvailable: false);
 		}
 		Analytics.GetCastedInstance().RecordEvent_AdVideoFinished("SupplyRun_FreeSalvage", isAllowReward);
 	}
@@ -252,7 +252,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		// started ad gets a finished event.
 		if (!Analytics.GetCastedInstance().GetStatsTracker().IsVideoAdvertFinished())
 		{
-			Analytics.GetCastedInstance().RecordEvent_AdVideoFinished("SupplyRun_FreeSalvage", isAllowReward: false);
+			Analytics.GetCastedInstance().RecordEvent_AdVideoFinished("SupplyRun_FreeSalvage", adRewarded: false);
 		}
 	}
 
@@ -292,17 +292,17 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		m_videoAdButton.gameObject.SetActive(value: false);
 		m_freeButton.gameObject.SetActive(value: true);
 		SupplyRun supplyRun = FrontEnd.GetInstance().GetSupplyRun();
-		m_buyButton.SetInteractable(interactable: false);
-		m_freeButton.SetInteractable(interactable: false);
-		m_backButton.SetInteractable(interactable: false);
+		m_buyButton.SetInteractable(interact: false);
+		m_freeButton.SetInteractable(interact: false);
+		m_backButton.SetInteractable(interact: false);
 		m_rewardsPanel.SetActive(value: false);
 		m_costText.text = string.Format(GameText.Get("STR_SUPPLY_RUN_BUY_SALVAGE"), string.Empty);
 		supplyRun.StartScanning();
 		// The scan sound loops, so its source is kept to be stopped in SendSalvageTeamCoroutine.
-		m_audioSrc = PTAudio.GetInstance().Play("FrontEnd_SalvageScan", Vector3.zero, 1f, loop: true, base.transform);
+		m_audioSrc = PTAudio.GetInstance().Play("FrontEnd_SalvageScan", Vector3.zero, 1f, Looping: true, base.transform);
 		m_scanning = true;
 		s_runningSequence = true;
-		UICurrencyBar.GetInstance().SetButtonsEnabled(flag: false);
+		UICurrencyBar.GetInstance().SetButtonsEnabled(enabled: false);
 	}
 
 	private IEnumerator SendSalvageTeamCoroutine(GameObject dropsite)
@@ -312,8 +312,8 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		{
 			PTAudio.GetInstance().StopLoopingSound(m_audioSrc);
 		}
-		PTAudio.GetInstance().Play("FrontEnd_SalvageDrop", Vector3.zero, 1f, loop: false, dropPodTransform);
-		PTAudio.GetInstance().Play("FrontEnd_SalvageWhoosh", Vector3.zero, 1f, loop: false, dropPodTransform);
+		PTAudio.GetInstance().Play("FrontEnd_SalvageDrop", Vector3.zero, 1f, Looping: false, dropPodTransform);
+		PTAudio.GetInstance().Play("FrontEnd_SalvageWhoosh", Vector3.zero, 1f, Looping: false, dropPodTransform);
 		// Gives the drop and whoosh sounds time to play before the salvage screen opens.
 		yield return new WaitForSeconds(2.6f);
 		UIScreen_OpenSalvage.GetInstance().EnterSalvageScreen(null, null, "SupplyRun");
@@ -468,17 +468,17 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		m_noRewardsText.gameObject.SetActive(value: false);
 		if (available)
 		{
-			m_buyButton.SetInteractable(interactable: false);
-			m_freeButton.SetInteractable(interactable: true);
-			m_backButton.SetInteractable(interactable: false);
+			m_buyButton.SetInteractable(interact: false);
+			m_freeButton.SetInteractable(interact: true);
+			m_backButton.SetInteractable(interact: false);
 			m_timer.gameObject.SetActive(value: false);
 			return;
 		}
-		m_buyButton.SetInteractable(interactable: true);
-		m_freeButton.SetInteractable(interactable: false);
-		m_backButton.SetInteractable(interactable: true);
+		m_buyButton.SetInteractable(interact: true);
+		m_freeButton.SetInteractable(interact: false);
+		m_backButton.SetInteractable(interact: true);
 		m_timer.gameObject.SetActive(value: true);
-		m_timer.SetState(active: true, SupplyRun.GetLeftTime(), forceSeconds: true);
+		m_timer.SetState(enabled: true, SupplyRun.GetLeftTime());
 	}
 
 	private void UpdateRewardsChances()

@@ -112,7 +112,7 @@ public class WargearManager : MonoBehaviour
         RefreshKnight();
     }
 
-    public void Init(KnightState knightState, GameObject knightRoot, GameObject knightReflection, bool isFrontEnd)
+    public void Init(KnightState knightState, GameObject knightRoot, GameObject knightReflection = null, bool isFrontEnd = false)
     {
         m_isFrontEnd = isFrontEnd;
         m_knightState = knightState;
