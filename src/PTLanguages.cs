@@ -35,8 +35,7 @@ public enum PTLanguage
     uk_UA,
     en_US,
     es_ES,
-    fr_CA,
-    Null
+    fr_CA
 }
 
 /// <summary>
