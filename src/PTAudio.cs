@@ -409,7 +409,7 @@ public class PTAudio : MonoBehaviour
 		}
 	}
 
-	public void Play2D(string strID, float fVol)
+	public void Play2D(string strID, float fVol = 1f)
 	{
 		Play(strID, Vector3.zero, fVol);
 	}
