@@ -264,12 +264,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		// The older shortcut to the legacy Animation component.
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
-
 		public T GetComponent<T>()
 		{
 			foreach (Component c in m_components)
