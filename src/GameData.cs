@@ -903,7 +903,7 @@ public class GameData
             return false;
         }
 
-        if(m_inventory.GetLimitStatus() >= Inventory.LimitStatus.Full)
+        if(m_inventory.GetLimitStatus() >= Inventory.LimitStatus.UltraHard)
         {
             return false;
         }
@@ -1016,7 +1016,7 @@ public class GameData
         return m_activeKnightState;
     }
 
-    public void SetActiveKnightState(KnightState ks, bool refreshFEKnight = false)
+    public void SetActiveKnightState(KnightState ks = null, bool refreshFEKnight = false)
     {
         if (ks == null)
         {

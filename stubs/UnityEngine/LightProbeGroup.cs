@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's LightProbeGroup: plain, it keeps what is set and draws or plays nothing.
+// Stand-in for the Unity engine's LightProbeGroup: plain, lights nothing.
 namespace UnityEngine
 {
 	public partial class LightProbeGroup : Behaviour

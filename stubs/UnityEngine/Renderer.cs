@@ -14,6 +14,8 @@ namespace UnityEngine
 		public int lightmapIndex { get; set; } = -1;
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
+		public bool useLightProbes { get; set; }
+		public Transform lightProbeAnchor { get; set; }
 
 		public Material sharedMaterial
 		{
@@ -79,17 +81,12 @@ namespace UnityEngine
 		{
 			if (properties == null)
 			{
-				m_PropertyBlock.Clear();
+				m_PropertyBlock.m_Values.Clear();
 			}
 			else
 			{
 				m_PropertyBlock.CopyFrom(properties);
 			}
-		}
-
-		public void GetPropertyBlock(MaterialPropertyBlock dest)
-		{
-			dest.CopyFrom(m_PropertyBlock);
 		}
 
 		public bool isVisible
