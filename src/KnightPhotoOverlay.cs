@@ -24,7 +24,7 @@ public class KnightPhotoOverlay : MonoBehaviour
 		m_knightName.text = dataPlayer.GetKnightName().ToUpper();
 		m_knightLevel.text = dataPlayer.GetCurrentLevel().ToString();
 		
-		CalculatedKnightState knight = GameData.GetInstance().GetMainKnightState();
+		KnightState knight = GameData.GetInstance().GetMainKnightState();
 		m_knightGearRating.text = GameText.GetGearScoreString( knight.CalcTotalGearScore() );
 	}
 }

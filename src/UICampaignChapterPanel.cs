@@ -491,7 +491,7 @@ public class UICampaignChapterPanel : MonoBehaviour
 			bool ignored = false;
 			// A chapter counts as Locked (almost unlocked, can be bought) once every level of the
 			// previous chapter is complete; before that it is Unavailable.
-			if(GameDataUnlocking.GetChapterUnlocked(m_chapterIndex, out ignored))
+			if(GameDataUnlocking.GetChapterUnlocked(m_chapterIndex, ref ignored))
 				m_state = State.Unlocked;
 			else if(GameDataUnlocking.GetAllChapterLevelsCompleted(m_chapterIndex - 1, 0))
 				m_state = State.Locked;

@@ -481,7 +481,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 	public void AllowUnlockAnimToBePlayed()
 	{
 		m_allowedToPlayUnlockAnim = true;
-		m_level.ClearNeedToPlayUnlockAnim();
+		m_level.ClearNeedToPlayUnlockAnim(0);
 	}
 
 	private void Update()
