@@ -33,6 +33,23 @@ public class UiFrameworkTests
 	}
 
 	[Fact]
+	public void TweenWithACurveAppliesTheCurvesValueOfItsProgress()
+	{
+		EnginePlayer.FrameTime = 0.25f;
+		GameObject go = new GameObject("curvedTween", typeof(RectTransform));
+		PTTweenScale tween = go.AddComponent<PTTweenScale>();
+		tween.duration = 1f;
+		// Flat at 1 from half way: half the duration already shows the end scale.
+		tween.curve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 2f), new Keyframe(0.5f, 1f, 0f, 0f), new Keyframe(1f, 1f, 0f, 0f));
+
+		tween.Play(true);
+		EnginePlayer.RunFrames(2);
+		Assert.Equal(1.5f, go.transform.localScale.x, 3);
+		Assert.True(tween.IsTweening());
+		Object.DestroyImmediate(go);
+	}
+
+	[Fact]
 	public void TextBlockGivesThePlatformsStringOverTheSharedOneAndMarksMissingOnes()
 	{
 		const string xml =
