@@ -213,14 +213,23 @@ public class UIActions : MonoBehaviour
 	// =========================================================================
 	// Dialogs
 
+	/// <summary>
+	/// Queues the dialog behind any already waiting; a missing one (not listed) is ignored.
+	/// </summary>
 	public void RequestDialog( PTUIDialogDefinition dialogDef )
 	{
-		PTUIDialogManager.QueueDialog( dialogDef, PTUIDialogManager.BackgroundMode.Blur );
+		if ( dialogDef != null )
+		{
+			PTUIDialogManager.QueueDialog( dialogDef, PTUIDialogManager.BackgroundMode.Blur );
+		}
 	}
 
 	public void RequestDialog( PTUIDialogBase dialog )
 	{
-		PTUIDialogManager.QueueDialog( dialog, PTUIDialogManager.BackgroundMode.Blur );
+		if ( dialog != null )
+		{
+			PTUIDialogManager.QueueDialog( dialog, PTUIDialogManager.BackgroundMode.Blur );
+		}
 	}
 
 	// =========================================================================
