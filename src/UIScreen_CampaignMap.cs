@@ -107,7 +107,7 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
             s_instance.UpdateDisplay();
     }
 
-    public static void SelectMissionBeforeEnter(string missionID, bool pinMapOnThisChapter, bool disableOtherMissions)
+    public static void SelectMissionBeforeEnter(string missionID, bool pinMapOnThisChapter = false, bool disableOtherMissions = false)
     {
         int missionIndex = GameData.GetInstance().GetLevelIndexByID(missionID);
         UIActions_Missions.GetInstance().SetCurrentMission(missionIndex);
@@ -119,7 +119,7 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
             s_restrictToMission = missionIndex;
     }
 
-    public static void SelectChapterBeforeEnter(int chapterIndex, bool pinMapOnThisChapter)
+    public static void SelectChapterBeforeEnter(int chapterIndex, bool pinMapOnThisChapter = false)
     {
         if (chapterIndex >= 0 && chapterIndex < GameData.GetInstance().GetNumAvailableCampaignMapChapters())
         {
