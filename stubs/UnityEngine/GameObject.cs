@@ -147,6 +147,27 @@ namespace UnityEngine
 
 		// --- Components ------------------------------------------------------------------------------
 
+		// The older engine's shortcuts to a component of this object.
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
+		}
+
+		public Renderer renderer
+		{
+			get { return GetComponent<Renderer>(); }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return GetComponent<Rigidbody>(); }
+		}
+
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
@@ -271,20 +292,14 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
-			GetComponents(found);
-			return found.ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
 			foreach (Component c in m_components)
 			{
 				if (!c.m_destroyed && c is T)
 				{
-					results.Add((T)(object)c);
+					found.Add((T)(object)c);
 				}
 			}
+			return found.ToArray();
 		}
 
 		void CollectInChildren<T>(List<T> found, bool includeInactive, bool firstOnly)
@@ -352,17 +367,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			GetComponentsInChildren(false, results);
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			CollectInChildren(results, includeInactive, false);
-		}
-
 		public Component[] GetComponentsInChildren(Type type)
 		{
 			return GetComponentsInChildren(type, false);
@@ -405,24 +409,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> found = new List<T>();
-			for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-			{
-				if (includeInactive || t.m_gameObject.activeInHierarchy)
-				{
-					found.AddRange(t.m_gameObject.GetComponents<T>());
-				}
-			}
-			return found.ToArray();
 		}
 
 		// --- Messages --------------------------------------------------------------------------------
