@@ -6,6 +6,7 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 }
