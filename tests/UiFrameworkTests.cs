@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-[Collection("EnginePlayer")]
+[Collection("Engine")]
 public class UiFrameworkTests
 {
 	[Fact]
