@@ -67,7 +67,7 @@ public class LevelAction_Camera : LevelAction
                     // camera knows which camera to return to.
                     pCineCam.SetData(cameraManager.GetCurrentGameCamera().m_CameraName,
                         CamData);
-                    cameraManager.SwitchGameCamera("CinematicCamera");
+                    cameraManager.SwitchGameCamera("CinematicCamera", BlendTime);
                 }
                 break;
 
