@@ -459,7 +459,7 @@ public class Player : AttackableObject
 
     public override void OnAttacked(AttackInfo atk)
     {
-        if (m_bEnableDamage && atk.SourceFaction != this.Faction && IsDead() == false && atk.Source != AttackInfo.EDamageSource.NONE)
+        if (m_bEnableDamage && atk.SourceFaction != this.Faction && IsDead() == false && atk.Source != AttackSource.NONE)
         {
             // Reduce the incoming damage if the item effect is in the battery
             float fDmgReductionPercentAmount = ItemEffects.GetInstance().GetItemEffectPercentage(EItemEffectType.DamageReduction);
@@ -500,7 +500,7 @@ public class Player : AttackableObject
             }
 
             // Hit Flash!
-            if (atk.HitFlash != AttackInfo.EHitFlashType.NONE)
+            if (atk.HitFlash != AttackHitFlash.NONE)
             {
                 Game.GetInstance().GetHUD().TriggerHitFlash(atk);
             }
@@ -714,7 +714,7 @@ public class Player : AttackableObject
     public Vector3 GetSplinePosition(float fDistanceAhead)
     {
         float fLookAheadDist = m_fSplineDistance + fDistanceAhead;
-        SplineSample ss = m_CurrentSpline.SampleAtDistance(fLookAheadDist);
+        GameSplineSample ss = m_CurrentSpline.SampleAtDistance(fLookAheadDist);
 
         return ss.vPos;
     }
