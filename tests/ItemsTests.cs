@@ -54,6 +54,16 @@ public class ItemsTests
 		Assert.Equal(200, table.ScaleValue(100, 40));
 	}
 
+	[Fact]
+	public void WargearItemNamesComeFromTheSubTypeKeptAsWrittenForWeaponsOnly()
+	{
+		WargearItemDef cannon = new WargearItemDef("LightningCannon", ItemSlot.Weapon_Cannon, ItemSubType.LightningCannon, true, false, "WT1", new UnityEngine.Rect(0f, 0f, 1f, 1f));
+		WargearItemDef legs = new WargearItemDef("Legs", ItemSlot.Legs, ItemSubType.Legs, false, true, "LC1", new UnityEngine.Rect(0f, 0f, 390f, 414f));
+
+		Assert.Equal("STRI_WEAPONSUBTYPE_LightningCannon", cannon.GetStringID());
+		Assert.Equal("STR_ITEMSLOTNAME_LEGS", legs.GetStringID());
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
