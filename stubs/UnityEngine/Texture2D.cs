@@ -49,6 +49,11 @@ namespace UnityEngine
 			}
 		}
 
+		public Color[] GetPixels()
+		{
+			return (Color[])m_Pixels.Clone();
+		}
+
 		public void SetPixels(Color[] colors)
 		{
 			if (colors == null || colors.Length != m_Pixels.Length)
