@@ -1,0 +1,146 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class ScreensTests
+{
+	static Touch Finger(int id, Vector2 position, Vector2 moved)
+	{
+		Touch touch = new Touch();
+		touch.fingerId = id;
+		touch.position = position;
+		touch.deltaPosition = moved;
+		touch.phase = (moved == Vector2.zero) ? TouchPhase.Stationary : TouchPhase.Moved;
+		return touch;
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	[Fact]
+	public void PhotoGesturesPinchAndTwist()
+	{
+		// The fingers were 80 apart, side by side; now 100 apart.
+		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), new Vector2(-10f, 0f)), Finger(1, new Vector2(200f, 100f), new Vector2(10f, 0f)) });
+		DetectTouchMovement.Calculate();
+		Assert.Equal(20f, DetectTouchMovement.pinchDistanceDelta, 3);
+		Assert.Equal(0f, DetectTouchMovement.turnAngleDelta, 3);
+
+		// The second finger goes a quarter turn anticlockwise round the first.
+		Input.SetTouches(new[] { Finger(0, Vector2.zero, Vector2.zero), Finger(1, new Vector2(0f, 100f), new Vector2(-100f, 100f)) });
+		DetectTouchMovement.Calculate();
+		Assert.Equal(90f, DetectTouchMovement.turnAngleDelta, 3);
+		Assert.Equal(0f, DetectTouchMovement.pinchDistanceDelta, 3);
+
+		// From 170 to -170 degrees is a 20 degree turn, not one of -340.
+		Vector2 before = new Vector2(Mathf.Cos(170f * Mathf.Deg2Rad), Mathf.Sin(170f * Mathf.Deg2Rad)) * 100f;
+		Vector2 after = new Vector2(Mathf.Cos(-170f * Mathf.Deg2Rad), Mathf.Sin(-170f * Mathf.Deg2Rad)) * 100f;
+		Input.SetTouches(new[] { Finger(0, Vector2.zero, Vector2.zero), Finger(1, after, after - before) });
+		DetectTouchMovement.Calculate();
+		Assert.Equal(20f, DetectTouchMovement.turnAngleDelta, 2);
+		Input.SetTouches(null);
+	}
+
+	[Fact]
+	public void PhotoGesturesNeedTwoMovingFingers()
+	{
+		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), new Vector2(-10f, 0f)), Finger(1, new Vector2(200f, 100f), new Vector2(10f, 0f)) });
+		DetectTouchMovement.Calculate();
+
+		// A gesture from an earlier frame does not linger once the fingers stop or one lifts.
+		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), Vector2.zero), Finger(1, new Vector2(200f, 100f), Vector2.zero) });
+		DetectTouchMovement.Calculate();
+		Assert.Equal(0f, DetectTouchMovement.pinchDistanceDelta);
+
+		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), new Vector2(30f, 30f)) });
+		DetectTouchMovement.Calculate();
+		Assert.Equal(0f, DetectTouchMovement.pinchDistanceDelta);
+		Assert.Equal(0f, DetectTouchMovement.turnAngleDelta);
+		Input.SetTouches(null);
+	}
+
+	[Fact]
+	public void ForgeCastsCloseInAsTheirPistonsStretch()
+	{
+		GameObject forge = new GameObject("Forge");
+		forge.SetActive(false);
+		Crafting_Cast cast = forge.AddComponent<Crafting_Cast>();
+
+		GameObject left = new GameObject("Left");
+		GameObject right = new GameObject("Right");
+		left.transform.localPosition = new Vector3(-50f, 5f, 0f);
+		right.transform.localPosition = new Vector3(50f, 5f, 0f);
+		RectTransform[] leftPistons = new RectTransform[3];
+		RectTransform[] rightPistons = new RectTransform[3];
+		for (int i = 0; i < 3; ++i)
+		{
+			leftPistons[i] = new GameObject("LeftPiston", typeof(RectTransform)).GetComponent<RectTransform>();
+			rightPistons[i] = new GameObject("RightPiston", typeof(RectTransform)).GetComponent<RectTransform>();
+			leftPistons[i].sizeDelta = new Vector2(10f, 4f);
+			rightPistons[i].sizeDelta = new Vector2(10f, 4f);
+		}
+		SetField(cast, "m_leftCast", left);
+		SetField(cast, "m_rightCast", right);
+		SetField(cast, "m_leftPistons", leftPistons);
+		SetField(cast, "m_rightPistons", rightPistons);
+		forge.SetActive(true);
+
+		// Halfway with the default 36: each cast moves 18 towards the middle, each piston grows 18.
+		cast.UpdateObjects(0.5f);
+		Assert.Equal(-32f, left.transform.localPosition.x, 3);
+		Assert.Equal(32f, right.transform.localPosition.x, 3);
+		Assert.Equal(5f, right.transform.localPosition.y, 3);
+		Assert.Equal(28f, leftPistons[2].sizeDelta.x, 3);
+		Assert.Equal(28f, rightPistons[0].sizeDelta.x, 3);
+		Assert.Equal(4f, rightPistons[0].sizeDelta.y, 3);
+
+		// Going back opens them again from where they started, not from where they are.
+		cast.UpdateObjects(0f);
+		Assert.Equal(-50f, left.transform.localPosition.x, 3);
+		Assert.Equal(10f, rightPistons[1].sizeDelta.x, 3);
+	}
+
+	[Fact]
+	public void AdConfirmationRunsTheChosenButtonsCallbackAndCloses()
+	{
+		UIDialog_AdConfirmation dialog = new GameObject("AdConfirmation").AddComponent<UIDialog_AdConfirmation>();
+		int yes = 0;
+		int no = 0;
+		dialog.SetOnPositiveButton(() => ++yes);
+		dialog.SetOnNegativeButton(() => ++no);
+
+		dialog.Continue();
+		Assert.Equal(1, yes);
+		Assert.Equal(0, no);
+		Assert.False(dialog.gameObject.activeSelf);
+
+		dialog.gameObject.SetActive(true);
+		dialog.Cancel();
+		Assert.Equal(1, no);
+
+		// Closed, the dialog forgets the request's callbacks, so its next use fires none of them.
+		dialog.gameObject.SetActive(true);
+		dialog.Close();
+		dialog.gameObject.SetActive(true);
+		dialog.Continue();
+		dialog.Cancel();
+		Assert.Equal(1, yes);
+		Assert.Equal(1, no);
+	}
+
+	[Fact]
+	public void AdRewardContinuesOnlyOnce()
+	{
+		UIDialog_AdReward dialog = new GameObject("AdReward").AddComponent<UIDialog_AdReward>();
+		int revived = 0;
+		dialog.SetOnContinuePressed(() => ++revived);
+
+		dialog.Continue();
+		dialog.gameObject.SetActive(true);
+		dialog.Continue();
+		Assert.Equal(1, revived);
+		Assert.False(dialog.gameObject.activeSelf);
+	}
+}
