@@ -2,6 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class ScreensTests
 {
 	static Touch Finger(int id, Vector2 position, Vector2 moved)
