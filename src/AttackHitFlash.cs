@@ -4,5 +4,6 @@
 public enum AttackHitFlash
 {
 	Standard,
-	Small
+	Small,
+	None
 }

@@ -5,5 +5,6 @@ public enum AttackSource
 {
 	Player,
 	Enemy,
-	Environment
+	Environment,
+	None
 }

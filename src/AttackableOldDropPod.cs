@@ -211,7 +211,7 @@ public class AttackableOldDropPod : AttackableObject
                         PTAudio.GetInstance().Play(m_LandAudioID, transform.position);
 
                         Vector3 p = transform.position; p.y += 1f;
-                        DecalManager.SpawnDecal("DropPodScorchMark", p, Vector3.up);
+                        DecalManager.SpawnDecal("DropPodScorchMark", p, Vector3.up, 2f);
 
                         for (int i = 0; i < ImpactParticles.Length; ++i)
                         {

@@ -151,7 +151,7 @@ public class MissionModel : MonoBehaviour
         if (patrol != null)
         {
             bool unlockGroup = false;
-            m_unlocked = m_level.GetUnlocked(out unlockGroup);
+            m_unlocked = m_level.GetUnlocked(ref unlockGroup);
 
             GameDataPatrolEnvironment environment = patrol.GetPatrolEnvironment();
             // "Scanning" is shown until the patrol has recharged and has an environment; "Locked"

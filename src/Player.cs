@@ -78,7 +78,7 @@ public class Player : AttackableObject
         FindRenderers();
         m_Materials.Init(Renderers);
 
-        GameFeatures.GetInstance().ResetAllWeaponsAndShield();
+        GameFeatures.GetInstance().ResetAllWeaponsAndShield(true);
 
         Init();
         Friendly = true;
@@ -357,7 +357,7 @@ public class Player : AttackableObject
                 {
                     // The tutorial is told whether the aim point lies inside the big focus circle,
                     // and the weapon press is still processed afterwards.
-                    bool bInsideLargeFocusCircle = TutorialScreenManager.GetInstance().CheckInputIsInsideFocusCircle(PlayerWeaponControl.GetInstance().GetAimPosition(rec.touch().position), ETutorialBackgroundHoleScale.Big);
+                    bool bInsideLargeFocusCircle = TutorialScreenManager.GetInstance().CheckInputIsInsideFocusCircle(PlayerWeaponControl.GetInstance().GetAimPosition(rec.touch().position, 1.0f), ETutorialBackgroundHoleScale.Big);
                     
                     OnWeaponPress(bInsideLargeFocusCircle);
                     m_playerWeaponControl.OnPress(rec);
@@ -459,7 +459,7 @@ public class Player : AttackableObject
 
     public override void OnAttacked(AttackInfo atk)
     {
-        if (m_bEnableDamage && atk.SourceFaction != this.Faction && IsDead() == false && atk.Source != AttackInfo.EDamageSource.NONE)
+        if (m_bEnableDamage && atk.SourceFaction != this.Faction && IsDead() == false && atk.Source != AttackSource.None)
         {
             // Reduce the incoming damage if the item effect is in the battery
             float fDmgReductionPercentAmount = ItemEffects.GetInstance().GetItemEffectPercentage(EItemEffectType.DamageReduction);
@@ -500,7 +500,7 @@ public class Player : AttackableObject
             }
 
             // Hit Flash!
-            if (atk.HitFlash != AttackInfo.EHitFlashType.NONE)
+            if (atk.HitFlash != AttackHitFlash.None)
             {
                 Game.GetInstance().GetHUD().TriggerHitFlash(atk);
             }
@@ -714,7 +714,7 @@ public class Player : AttackableObject
     public Vector3 GetSplinePosition(float fDistanceAhead)
     {
         float fLookAheadDist = m_fSplineDistance + fDistanceAhead;
-        SplineSample ss = m_CurrentSpline.SampleAtDistance(fLookAheadDist);
+        GameSplineSample ss = m_CurrentSpline.SampleAtDistance(fLookAheadDist);
 
         return ss.vPos;
     }

@@ -416,7 +416,7 @@ public class PlayerGatlingCannon : PlayerCannon
 			newRayDir.Normalize();
 			r.direction = newRayDir;
 
-			didHit |= m_shotRaycaster.Fire(m_attackDefinition, r, out rh, out attackable);
+			didHit |= m_shotRaycaster.Fire(m_attackDefinition, r, ref rh, ref attackable);
 
 			// Tracer, impact and decal come only from the first sample, so each simulated shot
 			// shows at most one.

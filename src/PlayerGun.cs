@@ -276,7 +276,7 @@ public class PlayerGun : MonoBehaviour
 				RaycastHit rh = new RaycastHit();
 				
 				AttackableObject attackable = null;
-				if ( m_ShotRaycaster.Fire( AttackDefinition, r, out rh, out attackable ) == true )
+				if ( m_ShotRaycaster.Fire( AttackDefinition, r, ref rh, ref attackable ) == true )
 				{
 					// With a beam prefab the beam projectile carries the hit and no direct damage
 					// is applied here.

@@ -67,7 +67,7 @@ public class PlayerShield : AttackableObject
 		bool overrideLimitedByLevel = false;
 		// The miss prompt is offered only while the cap level is still locked and the player level
 		// is within the configured maximum.
-		this.m_showShieldTutorialWhenTooManyMisses = !GameDataUnlocking.GetLevelUnlocked(CoreValues.Get().Tutorials.DynamicShieldSpawnLevelCap, out overrideLimitedByLevel);
+		this.m_showShieldTutorialWhenTooManyMisses = !GameDataUnlocking.GetLevelUnlocked(CoreValues.Get().Tutorials.DynamicShieldSpawnLevelCap, ref overrideLimitedByLevel);
 		this.m_showShieldTutorialWhenTooManyMisses &= GameData.GetInstance().GetPlayerData().GetCurrentLevel() <= CoreValues.Get().Tutorials.DynamicShieldMaxPlayerLevel;
 		this.Friendly = true;
 	}

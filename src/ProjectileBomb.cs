@@ -253,7 +253,7 @@ public class ProjectileBomb : Projectile
                 }
                 else
                 {
-                    AttackInfo atkInfo = AttackableObjectManager.ApplyDamage(m_AttackInfo, attackableObject);
+                    AttackableObjectManager.ApplyDamage(m_AttackInfo, attackableObject);
 
                     // A part-blocked hit still applies damage but does not spawn the explosion.
                     if (eResult != EShieldHitResult.PartBlocked)

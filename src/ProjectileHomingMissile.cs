@@ -318,7 +318,7 @@ public class ProjectileHomingMissile : Projectile
                 }
                 else
                 {
-                    AttackInfo atkInfo = AttackableObjectManager.ApplyDamage(m_AttackInfo, attackableObject);
+                    AttackableObjectManager.ApplyDamage(m_AttackInfo, attackableObject);
 
                     if (eResult != EShieldHitResult.PartBlocked)
                     {

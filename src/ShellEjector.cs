@@ -54,7 +54,7 @@ public class ShellEjector : MonoBehaviour {
 	public void SetContinuousEjection(bool enabled)
 	{
 		// performance check
-		if(PerformanceManager.GetPerformanceLevel() < PerformanceLevel.Medium)
+		if(PerformanceManager.GetPerformanceLevel() < EPerformanceLevel.Medium)
 		{
 			return;
 		}

@@ -67,6 +67,11 @@ namespace UnityEngine
 			get { return m_gameObject.collider; }
 		}
 
+		public Camera camera
+		{
+			get { return m_gameObject.camera; }
+		}
+
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }

@@ -168,6 +168,11 @@ namespace UnityEngine
 			get { return GetComponent<Collider>(); }
 		}
 
+		public Camera camera
+		{
+			get { return GetComponent<Camera>(); }
+		}
+
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));

@@ -3,6 +3,10 @@ namespace UnityEngine
 {
 	public static partial class Graphics
 	{
+		public static void Blit(Texture source, RenderTexture dest)
+		{
+		}
+
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
 		}

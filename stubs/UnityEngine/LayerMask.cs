@@ -24,6 +24,13 @@ namespace UnityEngine
 			names[10] = "Hitbox - Vehicle";
 			names[11] = "Hitbox - FriendlyVehicle";
 			names[12] = "UI - Main";
+			names[13] = "Player";
+			names[14] = "Shield";
+			names[15] = "Scenery";
+			names[16] = "Corpse";
+			names[17] = "StaticEnv";
+			names[18] = "WeaponSelect";
+			names[19] = "HUD";
 			return names;
 		}
 
@@ -42,6 +49,19 @@ namespace UnityEngine
 		{
 			if (layerName == null) return -1;
 			return Array.IndexOf(s_LayerNames, layerName);
+		}
+
+		// The mask of the named layers; a name not in the table adds nothing.
+		public static int GetMask(params string[] layerNames)
+		{
+			if (layerNames == null) throw new ArgumentNullException("layerNames");
+			int mask = 0;
+			foreach (string name in layerNames)
+			{
+				int layer = NameToLayer(name);
+				if (layer != -1) mask |= 1 << layer;
+			}
+			return mask;
 		}
 	}
 }
