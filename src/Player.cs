@@ -459,7 +459,7 @@ public class Player : AttackableObject
 
     public override void OnAttacked(AttackInfo atk)
     {
-        if (m_bEnableDamage && atk.SourceFaction != this.Faction && IsDead() == false && atk.Source != AttackSource.None)
+        if (m_bEnableDamage && atk.SourceFaction != this.Faction && IsDead() == false && atk.Source != AttackSource.NONE)
         {
             // Reduce the incoming damage if the item effect is in the battery
             float fDmgReductionPercentAmount = ItemEffects.GetInstance().GetItemEffectPercentage(EItemEffectType.DamageReduction);
@@ -500,7 +500,7 @@ public class Player : AttackableObject
             }
 
             // Hit Flash!
-            if (atk.HitFlash != AttackHitFlash.None)
+            if (atk.HitFlash != AttackHitFlash.NONE)
             {
                 Game.GetInstance().GetHUD().TriggerHitFlash(atk);
             }

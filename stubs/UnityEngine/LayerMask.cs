@@ -51,11 +51,10 @@ namespace UnityEngine
 			return Array.IndexOf(s_LayerNames, layerName);
 		}
 
-		// The mask of the named layers; a name not in the table adds nothing.
 		public static int GetMask(params string[] layerNames)
 		{
-			if (layerNames == null) throw new ArgumentNullException("layerNames");
 			int mask = 0;
+			if (layerNames == null) return mask;
 			foreach (string name in layerNames)
 			{
 				int layer = NameToLayer(name);
