@@ -209,4 +209,22 @@ public class GameplayTests
 		Assert.True(seq.IsCameraValid(2, true));
 		Assert.False(seq.IsCameraValid(3, false));
 	}
+
+	[Fact]
+	public void SpawnLineSplitsIntoCellsAndJumpsEndAheadAndAbove()
+	{
+		EnginePlayer.Reset();
+		GameObject go = new GameObject("spawnLine");
+		go.transform.position = new Vector3(10f, 0f, 5f);
+		// Turned a quarter: its right is world -z, its forward world +x.
+		go.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		CustomSpawnLocationData line = go.AddComponent<CustomSpawnLocationData>();
+		line.fWidth = 8f;
+		line.SetAmountOfSpawnPoints(4);
+
+		// Cells of 2 across 8 units centred on the transform: -3, -1, 1, 3 along its right.
+		Assert.Equal(0f, (line.GetWorldPositionOfSpawnLocation(0) - new Vector3(10f, 0f, 8f)).magnitude, 3);
+		Assert.Equal(0f, (line.GetWorldPositionOfSpawnLocation(3) - new Vector3(10f, 0f, 2f)).magnitude, 3);
+		Assert.Equal(0f, (line.GetWorldPositionOfJumpEndLocation(1) - new Vector3(15f, 2f, 6f)).magnitude, 3);
+	}
 }
