@@ -78,7 +78,7 @@ public class Player : AttackableObject
         FindRenderers();
         m_Materials.Init(Renderers);
 
-        GameFeatures.GetInstance().ResetAllWeaponsAndShield();
+        GameFeatures.GetInstance().ResetAllWeaponsAndShield(true);
 
         Init();
         Friendly = true;
@@ -357,7 +357,7 @@ public class Player : AttackableObject
                 {
                     // The tutorial is told whether the aim point lies inside the big focus circle,
                     // and the weapon press is still processed afterwards.
-                    bool bInsideLargeFocusCircle = TutorialScreenManager.GetInstance().CheckInputIsInsideFocusCircle(PlayerWeaponControl.GetInstance().GetAimPosition(rec.touch().position), ETutorialBackgroundHoleScale.Big);
+                    bool bInsideLargeFocusCircle = TutorialScreenManager.GetInstance().CheckInputIsInsideFocusCircle(PlayerWeaponControl.GetInstance().GetAimPosition(rec.touch().position, 1.0f), ETutorialBackgroundHoleScale.Big);
                     
                     OnWeaponPress(bInsideLargeFocusCircle);
                     m_playerWeaponControl.OnPress(rec);
