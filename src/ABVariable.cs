@@ -111,11 +111,11 @@ public class ABVariable
 	public void OnLoad(PTKeyValueStore kvs)
 	{
 		// First load the variable state (inactive, vs active).
-		if (kvs.GetBool(SaveID_Activated))
+		if (kvs.GetBool(SaveID_Activated, false))
 		{
 			// If it's active, then we load the value, otherwise we leave it as the default value when constructed.
 			HasBeenActivated = true;
-			m_currentValue = kvs.GetString(SaveID_Value);
+			m_currentValue = kvs.GetString(SaveID_Value, m_currentValue);
 		}
 		else
 		{

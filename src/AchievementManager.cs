@@ -657,7 +657,7 @@ public class AchievementManager : MonoBehaviour
 		giveAchievement = AchievementManager.GetInstance().GetAchievement("Achievement_ThreeStars") as Achievement_Binary;
 		if (giveAchievement != null && !giveAchievement.IsUnlocked)
 		{
-			Challenge challenge = GameData.GetInstance().GetSelectedChallenge();
+			GameDataChallenge challenge = GameData.GetInstance().GetSelectedChallenge();
 			// The achievement unlocks once any selected challenge has a best of 3 or more stars.
 			int bestScore = challenge.GetBestStars();
 			if (bestScore >= 3)

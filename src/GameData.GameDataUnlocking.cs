@@ -417,7 +417,7 @@ public class GameDataUnlocking
         }
     }
 
-    public static bool GetAllChapterLevelsCompleted(int chapterIndex, int starLevel)
+    public static bool GetAllChapterLevelsCompleted(int chapterIndex, int starLevel = 0)
     {
         GameData gameData = GameData.GetInstance();
         GameDataChapter chapter = gameData.GetChapter(chapterIndex);

@@ -96,7 +96,7 @@ public class GameFeatures
 	/// <summary>
 	/// Combat damage text is left unchanged, and no change event is raised here.
 	/// </summary>
-	public void ResetAllWeaponsAndShield(bool available)
+	public void ResetAllWeaponsAndShield(bool available = true)
 	{
 		m_playerCurrentAvailableAbilities.BasicWeapon	= available;
 		m_playerCurrentAvailableAbilities.BasicZoom		= available;

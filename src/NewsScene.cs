@@ -24,7 +24,7 @@ public class NewsScene
             case NewsAction.Purchase:
                 {
                     // The item returned by the lookup goes to ShopPurchase without a null check.
-                    FB_IAPItem iapItem = PTIAPs.GetInstance().GetItem(ActionData);
+                    FB_IAPItem iapItem = (FB_IAPItem)PTIAPs.GetInstance().GetItem(ActionData);
                     UIActions.GetInstance().ShopPurchase(iapItem);
                     break;
                 }

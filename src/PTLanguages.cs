@@ -35,7 +35,8 @@ public enum PTLanguage
     uk_UA,
     en_US,
     es_ES,
-    fr_CA
+    fr_CA,
+    Null
 }
 
 /// <summary>

@@ -66,7 +66,7 @@ public class PTPhotoCapture : MonoBehaviour
         // performance level has no effect until then.
         if( m_captureCamera.targetTexture == null )
         {
-            if( PerformanceManager.GetPerformanceLevel() >= PerformanceManager.PerformanceLevel.High )
+            if( PerformanceManager.GetPerformanceLevel() >= EPerformanceLevel.High )
             {
                 // High performance renders at double resolution without MSAA. For example, 480x540
                 // becomes 960x1080, and the gamma blit down to copyRT then supersamples it.

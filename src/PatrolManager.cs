@@ -182,7 +182,7 @@ public class PatrolManager : MonoBehaviour
         // Every later random pick (faction, enemies, sections, gameplays) draws from this one
         // generator in a fixed order, so the same seed rebuilds the same patrol only while the
         // order of draws stays unchanged.
-        m_seededRandom = new PTRandom((uint)m_seed, seededRandomNotDeterministic: false);
+        m_seededRandom = new PTRandom((uint)m_seed, false);
 
         // Set up the amounts of enemy in each spawner type (also what priority is)
         m_enemySubGroupData.Add(PatrolSpawnerGroupType.Human, new SpawnerGroupData(numToChoose: 3, alwaysSelectOne: true, alwaysSelectType: PatrolSpawnerTypes.Human_Assault));

@@ -16,6 +16,14 @@ namespace GameSparks.Core
 			get { return false; }
 		}
 
+		/// <summary>Called when the connection comes up or goes down; it never changes here.</summary>
+		public static System.Action<bool> GameSparksAvailable;
+
+		/// <summary>There is no server to connect to.</summary>
+		public static void Reconnect()
+		{
+		}
+
 		/// <summary>There is no connection to close.</summary>
 		public static void Disconnect()
 		{
