@@ -321,12 +321,12 @@ public class PTKeyValueStore
                 continue; // cut out invalid/broken strings.
             }
 			
-            stringBuilder.Append(bValue[i]);
-			
-            if ( i != (bValue.Count - 1) )
+            if ( stringBuilder.Length > 0 )
             {
                 stringBuilder.Append('*');
             }
+
+            stringBuilder.Append(bValue[i]);
         }
 		
         SetValue( strKey, stringBuilder.ToString(), PTDataType.StringList );
@@ -489,6 +489,10 @@ public class PTKeyValueStore
     private List<string> ParseStringListValue( string m_strValue )
     {
         List< string > result = new List< string >();
+        if ( m_strValue.Length == 0 )
+        {
+            return result;
+        }
         string [] stringResult = m_strValue.Split( c_stringListDelimiterChar );
         for ( int i = 0; i < stringResult.Length; ++i )
         {
