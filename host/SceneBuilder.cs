@@ -1,0 +1,261 @@
+// Makes a scene's objects as the engine would when it loads the scene: the root objects of the scene
+// table, built inactive, given their scene values and blanks, then woken root by root (Awake, OnEnable).
+// The game's classes are found by name, so the host builds while some of them don't compile yet.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	public static class SceneBuilder
+	{
+		const int k_maxBlankDepth = 4;
+		const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		static Dictionary<string, Type> s_types;
+		static Assembly s_game;
+
+		// A type by its name: the game's classes first, then the engine's and the SDKs' stand-ins.
+		public static Type FindType(string name)
+		{
+			if (s_types == null)
+			{
+				s_types = new Dictionary<string, Type>();
+				s_game = Assembly.Load("Assembly-CSharp");
+				Assembly[] assemblies =
+				{
+					s_game,
+					typeof(GameObject).Assembly,
+					typeof(UnityEngine.UI.CanvasScaler).Assembly,
+					Assembly.Load("Plugins"),
+				};
+				foreach (Assembly a in assemblies)
+				{
+					foreach (Type t in a.GetTypes())
+					{
+						if (!t.IsNested && !s_types.ContainsKey(t.Name))
+						{
+							s_types[t.Name] = t;
+						}
+					}
+				}
+			}
+			Type found;
+			return s_types.TryGetValue(name, out found) ? found : null;
+		}
+
+		// Builds one scene: each root (its component types), then wakes the roots in order.
+		public static List<GameObject> Build(IList<Scenes.Root> roots)
+		{
+			List<Component> made = new List<Component>();
+			List<GameObject> objects = new List<GameObject>();
+			foreach (Scenes.Root root in roots)
+			{
+				GameObject go = new GameObject(root.m_name);
+				go.SetActive(false);
+				foreach (string typeName in root.m_components)
+				{
+					Component c = Add(go, typeName);
+					if (c != null)
+					{
+						made.Add(c);
+					}
+				}
+				foreach (Scenes.Root child in root.m_children)
+				{
+					GameObject childGo = new GameObject(child.m_name);
+					childGo.transform.SetParent(go.transform, false);
+					foreach (string typeName in child.m_components)
+					{
+						Component c = Add(childGo, typeName);
+						if (c != null)
+						{
+							made.Add(c);
+						}
+					}
+					SetValues(childGo, child.m_values);
+				}
+				SetValues(go, root.m_values);
+				objects.Add(go);
+			}
+			foreach (Component c in made.ToArray())
+			{
+				Fill(c, made, 0);
+			}
+			foreach (GameObject go in objects)
+			{
+				go.SetActive(true);
+			}
+			return objects;
+		}
+
+		static Component Add(GameObject go, string typeName)
+		{
+			Type t = FindType(typeName);
+			if (t == null)
+			{
+				throw new InvalidOperationException("The scene table names " + typeName + ", which is not in the build");
+			}
+			return go.GetComponent(t) ?? go.AddComponent(t);
+		}
+
+		// Scene values: "Type.field=value" set on the object's component of that type.
+		static void SetValues(GameObject go, string[] values)
+		{
+			foreach (string v in values)
+			{
+				int dot = v.IndexOf('.');
+				int eq = v.IndexOf('=');
+				Component c = go.GetComponent(FindType(v.Substring(0, dot)));
+				FieldInfo f = FindField(c.GetType(), v.Substring(dot + 1, eq - dot - 1));
+				f.SetValue(c, Convert.ChangeType(v.Substring(eq + 1), f.FieldType));
+			}
+		}
+
+		// What deserializing the scene gives a component: serialized strings, lists, arrays and plain
+		// serializable classes are never null; its named children; and a blank for each reference the
+		// scene table says the code reads without a null check (another object of the scene when the
+		// scene has one of that type).
+		static void Fill(Component c, List<Component> scene, int depth)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(k_fields))
+				{
+					if (t.Assembly == s_game && IsSerialized(f) && f.GetValue(c) == null)
+					{
+						object value = PlainDefault(f.FieldType, 0);
+						if (value != null)
+						{
+							f.SetValue(c, value);
+						}
+					}
+				}
+				string[] names;
+				if (Scenes.Children.TryGetValue(t.Name, out names))
+				{
+					foreach (string name in names)
+					{
+						new GameObject(name).transform.SetParent(c.transform, false);
+					}
+				}
+				if (Scenes.Blanks.TryGetValue(t.Name, out names) && depth < k_maxBlankDepth)
+				{
+					foreach (string spec in names)
+					{
+						string[] parts = spec.Split(':');
+						FieldInfo f = FindField(c.GetType(), parts[0]);
+						if (f == null)
+						{
+							throw new InvalidOperationException("The scene table names " + t.Name + "." + parts[0] + ", which is not a field of it");
+						}
+						if (IsNull(f.GetValue(c)))
+						{
+							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth));
+						}
+					}
+				}
+			}
+		}
+
+		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth)
+		{
+			Type type = f.FieldType;
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				return ScriptableObject.CreateInstance(type);
+			}
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				foreach (Component other in scene)
+				{
+					if (type.IsInstanceOfType(other) && other != owner)
+					{
+						return other;
+					}
+				}
+			}
+			GameObject go = new GameObject(f.Name);
+			go.transform.SetParent(owner.transform, false);
+			if (withComponent != null)
+			{
+				Fill(Add(go, withComponent), scene, depth + 1);
+			}
+			if (type == typeof(GameObject))
+			{
+				return go;
+			}
+			if (type == typeof(Transform))
+			{
+				return go.transform;
+			}
+			Component c = go.GetComponent(type) ?? go.AddComponent(type);
+			Fill(c, scene, depth + 1);
+			return c;
+		}
+
+		static bool IsSerialized(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized)
+			{
+				return false;
+			}
+			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+		}
+
+		static object PlainDefault(Type type, int depth)
+		{
+			if (type == typeof(string))
+			{
+				return "";
+			}
+			if (type.IsArray && type.GetArrayRank() == 1)
+			{
+				return Array.CreateInstance(type.GetElementType(), 0);
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				return Activator.CreateInstance(type);
+			}
+			if (depth < 3 && type.IsClass && !type.IsAbstract && type.IsSerializable && type.Assembly != typeof(object).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(type)
+				&& !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object o = Activator.CreateInstance(type);
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					if (IsSerialized(f) && f.GetValue(o) == null)
+					{
+						object value = PlainDefault(f.FieldType, depth + 1);
+						if (value != null)
+						{
+							f.SetValue(o, value);
+						}
+					}
+				}
+				return o;
+			}
+			return null;
+		}
+
+		static bool IsNull(object value)
+		{
+			UnityEngine.Object o = value as UnityEngine.Object;
+			return value == null || (!ReferenceEquals(o, null) && o == null);
+		}
+
+		static FieldInfo FindField(Type type, string name)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, k_fields);
+				if (f != null)
+				{
+					return f;
+				}
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,102 @@
+// The scene table: what each scene the game loads by name holds, read from the code. A scene's roots are
+// the game's own classes that live there (the singletons whose Awake sets the instance others reach by
+// GetInstance, and the scene's controller); Blanks are the serialized references the code reads without
+// a null check, filled with a blank object of their type. No data: that comes from Resources/.
+using System.Collections.Generic;
+
+namespace Host
+{
+	public static class Scenes
+	{
+		public sealed class Root
+		{
+			public string m_name;
+			public string[] m_components;
+			public string[] m_values = new string[0];
+			public Root[] m_children = new Root[0];
+		}
+
+		// The scene a phone build starts with: Preloader and its OBBManager.
+		public const string First = "Preloader";
+
+		public const string HomeScreen = "Home";
+
+		static Root R(string name, params string[] components)
+		{
+			Root r = new Root();
+			r.m_name = name;
+			r.m_components = components;
+			return r;
+		}
+
+		static Root With(this Root r, params string[] values)
+		{
+			r.m_values = values;
+			return r;
+		}
+
+		static Root Holding(this Root r, params Root[] children)
+		{
+			r.m_children = children;
+			return r;
+		}
+
+		// The loading screen: BootScene holds it too (the only way on from BootScene is LoadingScreen's
+		// Load, which loads the screen groups and then Global.GetNextScene(), the front end at first).
+		static Root LoadingScreenRoot()
+		{
+			return R("LoadingScreen", "LoadingScreen").Holding(R("Content", "LoadingScreenContent", "Animation"));
+		}
+
+		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
+		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
+		// for them go under that root too, as the manager keeps a group alive by keeping its root.
+		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
+		{
+			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
+			{ "BootScene", new[] { LoadingScreenRoot() } },
+			{ "LoadingScreen", new[] { LoadingScreenRoot() } },
+			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen) } },
+			{ "UIScreenGroup_SharedElements", new[]
+				{
+					R("PTAudio", "PTAudio"),
+					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions"),
+					R("UICurrencyBar", "UICurrencyBar"),
+					R("UICurrencySpew", "UICurrencySpew"),
+					R("UISharedButtonBar", "UISharedButtonBar"),
+				}
+			},
+			{ "UIScreenGroup_Dialogs", new[] { R("PTUIDialogManager", "PTUIDialogManager") } },
+			{ "UIScreenGroup_Notifications", new[] { R("PTUINotificationManager", "PTUINotificationManager") } },
+		};
+
+		// A screen's class is UIScreen_<name> but for these.
+		public static readonly Dictionary<string, string> ScreenClasses = new Dictionary<string, string>
+		{
+			{ "Customise", "UIScreen_Customisation" },
+		};
+
+		// Component type -> its serialized references that the code reads without a null check: "field"
+		// gets a blank of the field's type (another object of the scene when it holds one of that type),
+		// "field:Type" a blank GameObject holding that component.
+		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
+		{
+			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
+			{ "OBBManager", new[] { "m_LoadingOBBScreen" } },
+			{ "LoadingScreen", new[] { "m_loadingCamera", "m_loadingScreenContent", "m_audioListener", "m_canvas", "m_skipToFEButton", "m_lowPerformanceWarningDialogDef" } },
+			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
+			{ "Global", new[] { "m_ScreenFades" } },
+			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
+			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot", "m_KnightReflectionRoot", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun" } },
+			{ "PTUIScreenGroup", new[] { "UICommon" } },
+			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
+		};
+
+		// Component type -> children the code finds by name.
+		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
+		{
+			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
+		};
+	}
+}
