@@ -106,7 +106,13 @@ namespace Host
 				}
 				Scenes.Root child = new Scenes.Root();
 				child.m_name = screen;
-				child.m_components = new[] { cls };
+				List<string> components = new List<string> { cls };
+				string[] more;
+				if (Scenes.ScreenComponents.TryGetValue(screen, out more))
+				{
+					components.AddRange(more);
+				}
+				child.m_components = components.ToArray();
 				child.m_values = new[] { "PTUIScreen.ScreenName=" + screen };
 				children.Add(child);
 			}

@@ -77,6 +77,13 @@ namespace Host
 			{ "Customise", "UIScreen_Customisation" },
 		};
 
+		// Screen name -> the components its object holds besides the screen's class (read with
+		// GetComponent and used without a null check).
+		public static readonly Dictionary<string, string[]> ScreenComponents = new Dictionary<string, string[]>
+		{
+			{ "Home", new[] { "FrontEndPopupManager" } },
+		};
+
 		// Component type -> its serialized references that the code reads without a null check: "field"
 		// gets a blank of the field's type (another object of the scene when it holds one of that type),
 		// "field:Type" a blank GameObject holding that component.
@@ -89,6 +96,7 @@ namespace Host
 			{ "Global", new[] { "m_ScreenFades" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
 			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot", "m_KnightReflectionRoot", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun" } },
+			{ "UIScreen_Home", new[] { "m_supplyRunButton", "m_supplyRunTimer", "m_supplyRunNotifier", "m_dailyChallengeButton", "m_challengesNotifier", "m_questsButton", "m_multiplayerButton", "m_specialOfferPanel", "m_devMenuButton", "m_facebookButton", "m_facebookButtonTextA", "m_facebookButtonTextB", "m_confirmExitGameDialogDef" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
