@@ -14,11 +14,16 @@ namespace Host
 	{
 		const BindingFlags k_any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
-		// Runs the game from its first scene in a fresh player until Home is active or frameLimit frames
-		// have run, then leaves it as a player does (paused, then quit), which lets the game save into
-		// dataPath. True if Home was reached.
+		// The screen the front end opened on once it is active (Home, or the screen the game opens the
+		// front end on first, such as EnterName for a new player); null if it never came up.
+		public static string FrontEndScreen { get; private set; }
+
+		// Runs the game from its first scene in a fresh player until the front end's opening screen is
+		// active or frameLimit frames have run, then leaves it as a player does (paused, then quit),
+		// which lets the game save into dataPath. True if that screen is Home.
 		public static bool Run(string dataPath, int frameLimit, TextWriter log)
 		{
+			FrontEndScreen = null;
 			EnginePlayer.Reset();
 			Directory.CreateDirectory(dataPath);
 			EnginePlayer.PersistentDataPath = dataPath;
@@ -28,9 +33,8 @@ namespace Host
 			try
 			{
 				EnginePlayer.LoadSceneNow(Scenes.First, false);
-				bool home = false;
 				string shown = null;
-				for (int frame = 1; frame <= frameLimit && !home && !EnginePlayer.QuitRequested; frame++)
+				for (int frame = 1; frame <= frameLimit && FrontEndScreen == null && !EnginePlayer.QuitRequested; frame++)
 				{
 					EnginePlayer.RunFrame();
 					string screen = ActiveScreen();
@@ -42,7 +46,10 @@ namespace Host
 							log.WriteLine("frame " + frame + ": screen " + screen + " active");
 						}
 					}
-					home = screen == Scenes.HomeScreen;
+					if (screen != null && (screen == Scenes.HomeScreen || screen == FrontEndStartScreen()))
+					{
+						FrontEndScreen = screen;
+					}
 				}
 				if (EnginePlayer.QuitRequested)
 				{
@@ -54,7 +61,7 @@ namespace Host
 					Application.Quit();
 					EnginePlayer.RunFrame();
 				}
-				return home;
+				return FrontEndScreen == Scenes.HomeScreen;
 			}
 			finally
 			{
@@ -141,6 +148,19 @@ namespace Host
 				}
 			}
 			return false;
+		}
+
+		// The screen FrontEnd opens on (its m_StartScreen, which its Awake may change), while a FrontEnd
+		// is up.
+		static string FrontEndStartScreen()
+		{
+			Type frontEnd = SceneBuilder.FindType("FrontEnd");
+			UnityEngine.Object instance = frontEnd == null ? null : (UnityEngine.Object)frontEnd.GetField("s_Instance", k_any).GetValue(null);
+			if (instance == null)
+			{
+				return null;
+			}
+			return (string)frontEnd.GetField("m_StartScreen", k_any).GetValue(instance);
 		}
 
 		// The name of the screen manager's current screen once it is Active; null before.

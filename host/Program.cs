@@ -1,5 +1,6 @@
 // The start: `dotnet run --project host [-- --data <folder>] [--frames <n>]`. Runs the boot; the exit
-// code is 0 when the front end's Home screen came up with no exception, 1 otherwise.
+// code is 0 when the front end came up (on Home, or on the screen the game shows a new player first)
+// with no exception, 1 otherwise.
 using System;
 using System.IO;
 using UnityEngine;
@@ -46,12 +47,16 @@ namespace Host
 				Console.Error.WriteLine(EnginePlayer.ExceptionCount + " exception(s) in the game's scripts (logged above)");
 				return 1;
 			}
-			if (!home)
+			if (Boot.FrontEndScreen == null)
 			{
-				Console.Error.WriteLine("the Home screen was not active after " + frames + " frames");
+				Console.Error.WriteLine("the front end was not up after " + frames + " frames");
 				return 1;
 			}
-			Console.WriteLine("Home is active; the save is in " + data);
+			if (!home)
+			{
+				Console.WriteLine("the front end opened on " + Boot.FrontEndScreen + ", which the game shows before Home (a new player names the knight first)");
+			}
+			Console.WriteLine("the front end is up on " + Boot.FrontEndScreen + "; the save is in " + data);
 			return 0;
 		}
 	}
