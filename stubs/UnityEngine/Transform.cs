@@ -332,7 +332,9 @@ namespace UnityEngine
 				m_localScale = ReferenceEquals(newParent, null) ? worldScale : CoreMath.InvScale(worldScale, newParent.lossyScale);
 			}
 			bool now = m_gameObject.activeInHierarchy;
-			if (was != now)
+			// Also when it stays active: scripts moved out of a tree that is being woken (a loaded scene's
+			// object reparented by another's Awake) are woken here, as the engine wakes all of a scene.
+			if (was != now || now)
 			{
 				m_gameObject.PropagateActivation(now);
 			}
