@@ -191,8 +191,16 @@ namespace Host
 			{
 				return go.transform;
 			}
-			Component c = go.GetComponent(type) ?? go.AddComponent(type);
-			Fill(c, scene, depth + 1);
+			Component c = go.GetComponent(type);
+			if (c == null)
+			{
+				if (type.IsAbstract)
+				{
+					throw new InvalidOperationException("The scene table gives " + owner.GetType().Name + "." + f.Name + " a blank of " + type.Name + ", which is abstract: name a component (field:Type)");
+				}
+				c = go.AddComponent(type);
+				Fill(c, scene, depth + 1);
+			}
 			return c;
 		}
 
