@@ -30,6 +30,15 @@ namespace Host
 
 			Action<string> onLoad = name => LoadScene(name, log);
 			EnginePlayer.SceneLoading += onLoad;
+			// The engine's console shows an exception's message; its stack goes here.
+			Application.LogCallback onLog = (message, stack, type) =>
+			{
+				if (type == LogType.Exception)
+				{
+					log.WriteLine(stack);
+				}
+			};
+			Application.logMessageReceived += onLog;
 			try
 			{
 				EnginePlayer.LoadSceneNow(Scenes.First, false);
@@ -66,6 +75,7 @@ namespace Host
 			finally
 			{
 				EnginePlayer.SceneLoading -= onLoad;
+				Application.logMessageReceived -= onLog;
 			}
 		}
 
@@ -91,13 +101,13 @@ namespace Host
 			SceneBuilder.Build(roots);
 		}
 
-		// A screen group scene: its PTUIScreenGroup with a CanvasScaler (Awake reads it), the scene's
-		// name, no parent scene (as a serialized empty string), and a child per screen it registered.
+		// A screen group scene: its PTUIScreenGroup with the scene's name and no parent scene (as a
+		// serialized empty string), and a child per screen it registered.
 		static Scenes.Root ScreenGroupRoot(string scene, string[] screens, Scenes.Root[] extra)
 		{
 			Scenes.Root root = new Scenes.Root();
 			root.m_name = scene;
-			root.m_components = new[] { "PTUIScreenGroup", "CanvasScaler" };
+			root.m_components = new[] { "PTUIScreenGroup" };
 			root.m_values = new[] { "PTUIScreenGroup.ThisScene=" + scene, "PTUIScreenGroup.ParentScene=" };
 			List<Scenes.Root> children = new List<Scenes.Root>();
 			foreach (string screen in screens ?? new string[0])
@@ -113,13 +123,7 @@ namespace Host
 				}
 				Scenes.Root child = new Scenes.Root();
 				child.m_name = screen;
-				List<string> components = new List<string> { cls };
-				string[] more;
-				if (Scenes.ScreenComponents.TryGetValue(screen, out more))
-				{
-					components.AddRange(more);
-				}
-				child.m_components = components.ToArray();
+				child.m_components = new[] { cls };
 				child.m_values = new[] { "PTUIScreen.ScreenName=" + screen };
 				children.Add(child);
 			}

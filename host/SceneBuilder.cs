@@ -98,7 +98,25 @@ namespace Host
 			{
 				throw new InvalidOperationException("The scene table names " + typeName + ", which is not in the build");
 			}
-			return go.GetComponent(t) ?? go.AddComponent(t);
+			return Add(go, t);
+		}
+
+		// The component, and those the scene table says its object holds besides.
+		static Component Add(GameObject go, Type t)
+		{
+			Component c = go.GetComponent(t) ?? go.AddComponent(t);
+			for (Type b = t; b != null && b != typeof(MonoBehaviour); b = b.BaseType)
+			{
+				string[] held;
+				if (Scenes.Holds.TryGetValue(b.Name, out held))
+				{
+					foreach (string other in held)
+					{
+						Add(go, other);
+					}
+				}
+			}
+			return c;
 		}
 
 		// Scene values: "Type.field=value" set on the object's component of that type.
@@ -151,7 +169,19 @@ namespace Host
 						{
 							throw new InvalidOperationException("The scene table names " + t.Name + "." + parts[0] + ", which is not a field of it");
 						}
-						if (IsNull(f.GetValue(c)))
+						object value = f.GetValue(c);
+						IList list = value as IList;
+						if (list != null && !f.FieldType.IsArray && parts.Length > 1)
+						{
+							// "field:Type=name": a list the code searches by name holds a blank of that name.
+							string[] typeAndName = parts[1].Split('=');
+							GameObject go = new GameObject(typeAndName[1]);
+							go.transform.SetParent(c.transform, false);
+							Component item = Add(go, typeAndName[0]);
+							Fill(item, scene, depth + 1);
+							list.Add(item);
+						}
+						else if (IsNull(value) || (list != null && list.Count == 0))
 						{
 							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth));
 						}
@@ -177,8 +207,23 @@ namespace Host
 					}
 				}
 			}
+			if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
+			{
+				// An array the code indexes without a length check: one blank element.
+				Array one = Array.CreateInstance(type.GetElementType(), 1);
+				one.SetValue(Activator.CreateInstance(type.GetElementType(), true), 0);
+				return one;
+			}
 			GameObject go = new GameObject(f.Name);
 			go.transform.SetParent(owner.transform, false);
+			string[] children;
+			if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out children))
+			{
+				foreach (string name in children)
+				{
+					new GameObject(name).transform.SetParent(go.transform, false);
+				}
+			}
 			if (withComponent != null)
 			{
 				Fill(Add(go, withComponent), scene, depth + 1);
@@ -198,7 +243,7 @@ namespace Host
 				{
 					throw new InvalidOperationException("The scene table gives " + owner.GetType().Name + "." + f.Name + " a blank of " + type.Name + ", which is abstract: name a component (field:Type)");
 				}
-				c = go.AddComponent(type);
+				c = Add(go, type);
 				Fill(c, scene, depth + 1);
 			}
 			return c;

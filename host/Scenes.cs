@@ -43,9 +43,26 @@ namespace Host
 
 		// The loading screen: BootScene holds it too (the only way on from BootScene is LoadingScreen's
 		// Load, which loads the screen groups and then Global.GetNextScene(), the front end at first).
-		static Root LoadingScreenRoot()
+		// The dialog and notification managers come with it: each keeps only the first of itself across
+		// loads (DontDestroyOnLoad; later copies stay unused), and the game reaches them from the first
+		// loading screen on (its perf warning dialog; GameData's repair notification).
+		static Root[] LoadingScreenRoots()
 		{
-			return R("LoadingScreen", "LoadingScreen").Holding(R("Content", "LoadingScreenContent", "Animation"));
+			return new[]
+			{
+				R("LoadingScreen", "LoadingScreen").Holding(R("Content", "LoadingScreenContent")),
+				R("PTUIDialogManager", "PTUIDialogManager"),
+				R("PTUINotificationManager", "PTUINotificationManager"),
+				ForceTouch(),
+			};
+		}
+
+		// ForceTouchProcessor's Awake makes it the instance, it does not keep itself across loads, and
+		// the kept UI (PTUICommon.Update) and Analytics reach it every frame: every scene loaded
+		// single holds one.
+		static Root ForceTouch()
+		{
+			return R("ForceTouchProcessor", "ForceTouchProcessor");
 		}
 
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
@@ -54,10 +71,10 @@ namespace Host
 		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
 		{
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
-			{ "BootScene", new[] { LoadingScreenRoot() } },
-			{ "LoadingScreen", new[] { LoadingScreenRoot() } },
+			{ "BootScene", LoadingScreenRoots() },
+			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen) } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), ForceTouch() } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -67,8 +84,6 @@ namespace Host
 					R("UISharedButtonBar", "UISharedButtonBar"),
 				}
 			},
-			{ "UIScreenGroup_Dialogs", new[] { R("PTUIDialogManager", "PTUIDialogManager") } },
-			{ "UIScreenGroup_Notifications", new[] { R("PTUINotificationManager", "PTUINotificationManager") } },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
@@ -77,16 +92,20 @@ namespace Host
 			{ "Customise", "UIScreen_Customisation" },
 		};
 
-		// Screen name -> the components its object holds besides the screen's class (read with
-		// GetComponent and used without a null check).
-		public static readonly Dictionary<string, string[]> ScreenComponents = new Dictionary<string, string[]>
+		// Component type -> the components its object holds besides (read with GetComponent and used
+		// without a null check).
+		public static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
-			{ "Home", new[] { "FrontEndPopupManager" } },
+			{ "PTUIScreenGroup", new[] { "CanvasScaler" } },
+			{ "LoadingScreenContent", new[] { "Animation" } },
+			{ "UIScreen_Home", new[] { "FrontEndPopupManager" } },
+			{ "UINotification", new[] { "RectTransform" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
-		// gets a blank of the field's type (another object of the scene when it holds one of that type),
-		// "field:Type" a blank GameObject holding that component.
+		// gets a blank of the field's type (another object of the scene when it holds one of that type;
+		// an array, one blank element), "field:Type" a blank GameObject holding that component, and for a
+		// list the code searches by name, "field:Type=name" a blank of that name in it.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
@@ -105,14 +124,23 @@ namespace Host
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
 			{ "PTUIDialogManager", new[] { "m_backgroundBlur", "m_backgroundSolid" } },
+			{ "PTUINotificationManager", new[] { "m_externallyReferencedNotifications:UINotificationSimple=UISimpleNotification" } },
+			{ "UINotificationSimple", new[] { "m_titleText", "m_messageText" } },
+			{ "SupplyRunScaner", new[] { "m_up", "m_down", "m_left", "m_right" } },
+			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename" } },
+			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
+			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 
-		// Component type -> children the code finds by name.
+		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
+			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
+			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
+			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
 		};
 	}
 }

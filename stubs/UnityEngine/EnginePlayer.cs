@@ -27,6 +27,7 @@ namespace UnityEngine
 		}
 
 		const int k_maxFixedStepsPerFrame = 10;
+		const int k_maxLoadPasses = 16;
 
 		internal static readonly SortedDictionary<int, MonoBehaviour> s_behaviours = new SortedDictionary<int, MonoBehaviour>();
 		internal static readonly List<Object> s_pendingDestroy = new List<Object>();
@@ -279,28 +280,33 @@ namespace UnityEngine
 			s_pendingLoads.Add(load);
 		}
 
+		// Loads asked for while loading (by the Awake of a loaded scene's objects) are done in the same
+		// pass, so they too are in before the next frame's scripts run.
 		static void RunLoads()
 		{
-			PendingLoad[] loads = s_pendingLoads.ToArray();
-			s_pendingLoads.Clear();
-			for (int i = 0; i < loads.Length; i++)
+			for (int pass = 0; pass < k_maxLoadPasses && s_pendingLoads.Count > 0; pass++)
 			{
-				PendingLoad load = loads[i];
-				if (load.m_op != null && !load.m_op.allowSceneActivation)
+				PendingLoad[] loads = s_pendingLoads.ToArray();
+				s_pendingLoads.Clear();
+				for (int i = 0; i < loads.Length; i++)
 				{
-					// Held at 0.9 until activation is allowed; the loads after it wait too.
-					load.m_op.m_progress = 0.9f;
-					for (int j = loads.Length - 1; j >= i; j--)
+					PendingLoad load = loads[i];
+					if (load.m_op != null && !load.m_op.allowSceneActivation)
 					{
-						s_pendingLoads.Insert(0, loads[j]);
+						// Held at 0.9 until activation is allowed; the loads after it wait too.
+						load.m_op.m_progress = 0.9f;
+						for (int j = loads.Length - 1; j >= i; j--)
+						{
+							s_pendingLoads.Insert(0, loads[j]);
+						}
+						return;
 					}
-					return;
-				}
-				LoadSceneNow(load.m_name, load.m_additive);
-				if (load.m_op != null)
-				{
-					load.m_op.m_progress = 1f;
-					load.m_op.m_isDone = true;
+					LoadSceneNow(load.m_name, load.m_additive);
+					if (load.m_op != null)
+					{
+						load.m_op.m_progress = 1f;
+						load.m_op.m_isDone = true;
+					}
 				}
 			}
 		}
