@@ -88,4 +88,86 @@ public class UiFrameworkTests
 		Assert.Equal(1, pressed);
 		Object.DestroyImmediate(go);
 	}
+
+	[Fact]
+	public void GrammarPicksTheAdjectivesFormAndPlaceFromItsTag()
+	{
+		const string adjective = "[A]superieur|superieure|superieurs|superieures";
+		Assert.True(GrammarHelper.IsAfterNounFromAdjectiveString(GrammarHelper.GetGrammarTag(adjective)));
+		Assert.Equal("superieurs", GrammarHelper.GetAdjective(adjective, true, EGrammaticalGender.Masculine, true));
+		Assert.Equal("superieure", GrammarHelper.GetAdjective(adjective, false, EGrammaticalGender.Feminine, true));
+		Assert.False(GrammarHelper.IsAfterNounFromAdjectiveString(GrammarHelper.GetGrammarTag("Superior")));
+		Assert.Equal("Superior", GrammarHelper.GetAdjective("Superior", true, EGrammaticalGender.Masculine, true));
+	}
+
+	[Fact]
+	public void RewardTiersAndTheirRewardIdsAreReadFromTheServersData()
+	{
+		PeriodicChallengeRewards rewards = new PeriodicChallengeRewards();
+		rewards.Init(new System.Collections.Generic.Dictionary<string, object>
+		{
+			{ "tiers", new System.Collections.Generic.List<object> { -10L, 25.5 } },
+			{ "rewards", new System.Collections.Generic.List<object> { new System.Collections.Generic.List<object> { "R1", "R2" }, new System.Collections.Generic.List<object> { "R3" } } },
+		});
+		Assert.Equal(new float[] { -10f, 25.5f }, rewards.Tiers);
+		Assert.Equal(2, rewards.Rewards[0].Count);
+		Assert.Equal("R3", rewards.Rewards[1][0]);
+		Assert.Equal(string.Empty, rewards.GetTopPlayersString(PeriodicChallengeRewards.StringType.TopX, 2));
+	}
+
+	[Fact]
+	public void ReplaysCostByPaidAttemptsAfterTheFreeFirstAndStartAgainWithANewEvent()
+	{
+		GameDataPeriodicChallengeBase challenge = new GameDataPeriodicChallengeBase();
+		challenge.Init(MakeChallengeData(5));
+		Assert.Equal(0, challenge.GetReplayCost());
+
+		challenge.AttemptCount = 1;
+		Assert.Equal(10, challenge.GetReplayCost());
+		challenge.HardCurrencyAttemptCount = 4;
+		Assert.Equal(20, challenge.GetReplayCost());
+
+		challenge.RefreshPeriodicChallengeData(MakeChallengeData(6));
+		Assert.Equal(0, challenge.AttemptCount);
+		Assert.Equal(0, challenge.GetReplayCost());
+	}
+
+	[Fact]
+	public void RecentlyEnteredEventsLookBackAndForgetOldOnes()
+	{
+		GameDataPeriodicChallengeBase challenge = new GameDataPeriodicChallengeBase();
+		challenge.Init(MakeChallengeData(5));
+		challenge.RecentlyEnteredEvents = new System.Collections.Generic.List<string> { "1", "3" };
+
+		Assert.False(challenge.WasRecentlyEntered(1));
+		Assert.True(challenge.WasRecentlyEntered(2));
+
+		challenge.RemoveOldEntriesFromRecentlyEnteredEvents();
+		Assert.Equal(new[] { "3" }, challenge.RecentlyEnteredEvents.ToArray());
+	}
+
+	[Fact]
+	public void SpendMessagePutsTheCostInItsPlaceOrAfterTheText()
+	{
+		UIActions.SpendCurrencyOptions options = new UIActions.SpendCurrencyOptions();
+		options.descIsText = true;
+		string cost = GameText.GetCurrencyString(ECurrencyType.Soft, 50);
+
+		Assert.Equal("Unlock " + cost + "?", UIActions.GetSpendMessage("Unlock {0}?", 0, 50, options));
+		Assert.Equal("Repair " + cost, UIActions.GetSpendMessage("Repair", 0, 50, options));
+		options.dontAppendCost = true;
+		Assert.Equal("Repair", UIActions.GetSpendMessage("Repair", 0, 50, options));
+	}
+
+	private static PeriodicChallengeData MakeChallengeData(int eventIndex)
+	{
+		PeriodicChallengeData data = new PeriodicChallengeData();
+		data.Init(new System.Collections.Generic.Dictionary<string, object>
+		{
+			{ "challengeID", "PC_TEST" },
+			{ "def", new System.Collections.Generic.Dictionary<string, object> { { "replayCosts", new System.Collections.Generic.List<object> { 10L, 20L } } } },
+			{ "state", new System.Collections.Generic.Dictionary<string, object> { { "index", (long)eventIndex }, { "active", true } } },
+		});
+		return data;
+	}
 }
