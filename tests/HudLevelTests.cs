@@ -2,8 +2,17 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class HudLevelTests
 {
+	static LevelAction_Wait TimedWait(float fSeconds)
+	{
+		LevelAction_Wait wait = new LevelAction_Wait();
+		wait.Condition = ELevelAction_WaitCondition.Time;
+		wait.Duration = fSeconds;
+		return wait;
+	}
+
 	[Fact]
 	public void ObjectiveBarMapsHealthFromPassThresholdToFull()
 	{
@@ -31,5 +40,41 @@ public class HudLevelTests
 
 		Assert.Equal(new[] { first, command, second }, list.GetKeyEventSubs());
 		Assert.Empty(list.m_Types);
+	}
+
+	[Fact]
+	public void SequencerRunsItsActionsOneAfterAnother()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.05f;
+		LevelActionSequencer sequencer = new GameObject("sequence").AddComponent<LevelActionSequencer>();
+		sequencer.GetLevelActions().Add(TimedWait(0.1f));
+		sequencer.GetLevelActions().Add(TimedWait(0.1f));
+
+		sequencer.Begin();
+		// Each frame runs only the first unfinished action, so the second wait starts on frame 3.
+		EnginePlayer.RunFrames(3);
+		Assert.True(sequencer.IsProcessing);
+		Assert.Single(sequencer.GetLevelActions());
+		EnginePlayer.RunFrames(1);
+		Assert.True(sequencer.IsFinished);
+	}
+
+	[Fact]
+	public void CutsceneCountsAsActiveWhilePlayingUntilRemoved()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.05f;
+		CutsceneSequencer cutscene = new GameObject("cutscene").AddComponent<CutsceneSequencer>();
+		cutscene.GetLevelActions().Add(TimedWait(1f));
+		Assert.False(CutsceneSequencer.IsActive);
+
+		cutscene.Begin();
+		EnginePlayer.RunFrames(2);
+		Assert.True(CutsceneSequencer.IsActive);
+
+		Object.Destroy(cutscene.gameObject);
+		EnginePlayer.RunFrames(1);
+		Assert.False(CutsceneSequencer.IsActive);
 	}
 }
