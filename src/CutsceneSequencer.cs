@@ -29,7 +29,7 @@ public class CutsceneSequencer : LevelActionSequencer
 		base.Update();
 		RefreshActive();
 
-		if (bWasProcessing && IsFinished && ScoreData.GetInstance() != null)
+		if (bWasProcessing && IsFinished)
 		{
 			ScoreData.GetInstance().FreezeMultiplierForCutscene();
 		}
