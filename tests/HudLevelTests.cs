@@ -77,4 +77,24 @@ public class HudLevelTests
 		EnginePlayer.RunFrames(1);
 		Assert.False(CutsceneSequencer.IsActive);
 	}
+
+	[Fact]
+	public void LevelActionsKeepTheirOrderThroughSerialization()
+	{
+		LevelActionList list = new LevelActionList();
+		LevelAction first = TimedWait(1f);
+		LevelAction ui = new LevelAction_UI();
+		LevelAction second = TimedWait(2f);
+		list.m_LevelActions.Add(first);
+		list.m_LevelActions.Add(ui);
+		list.m_LevelActions.Add(second);
+
+		ISerializationCallbackReceiver receiver = list;
+		receiver.OnBeforeSerialize();
+		Assert.Equal(new[] { "LevelAction_Wait", "LevelAction_UI", "LevelAction_Wait" }, list.m_Types);
+		receiver.OnAfterDeserialize();
+
+		Assert.Equal(new[] { first, ui, second }, list.GetLevelActions());
+		Assert.Empty(list.m_LevelActions_Wait);
+	}
 }
