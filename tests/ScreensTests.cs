@@ -144,4 +144,33 @@ public class ScreensTests
 		Assert.Equal(1, revived);
 		Assert.False(dialog.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void ScreenAskedForOutsideTheFrontEndWaitsForIt()
+	{
+		UIActions actions = new GameObject("UIActions").AddComponent<UIActions>();
+		actions.GoToScreen("Shop");
+		Assert.Equal("Shop", actions.GetDelayedGoToScreenID());
+		actions.ClearDelayedGoToScreenID();
+		Assert.Equal(string.Empty, actions.GetDelayedGoToScreenID());
+	}
+
+	[Fact]
+	public void SpendMessagePutsTheCostWhereTheTextAsks()
+	{
+		UIActions.SpendCurrencyOptions asText = new UIActions.SpendCurrencyOptions();
+		asText.descIsText = true;
+		string hard5 = GameText.GetCurrencyString(ECurrencyType.Hard, 5);
+
+		Assert.Equal("Unlock for " + hard5 + "?", UIActions.GetSpendMessage("Unlock for {0}?", 5, 0, asText));
+		Assert.Equal("Hurry " + hard5, UIActions.GetSpendMessage("Hurry", 5, 0, asText));
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Soft, 30), UIActions.GetSpendMessage(null, 0, 30, new UIActions.SpendCurrencyOptions()));
+		Assert.Equal(GameText.GetDualCurrencyString(5, 30), UIActions.GetSpendMessage(null, 5, 30, new UIActions.SpendCurrencyOptions()));
+
+		asText.dontAppendCost = true;
+		Assert.Equal("Unlock it", UIActions.GetSpendMessage("Unlock it", 5, 0, asText));
+
+		// Text passed where a string ID is expected is shown as it is.
+		Assert.Equal("Repair " + hard5, UIActions.GetSpendMessage("Repair", 5, 0, new UIActions.SpendCurrencyOptions()));
+	}
 }
