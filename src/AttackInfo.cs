@@ -17,7 +17,7 @@ public class AttackInfo
 	public float				Damage;				// the basic damage
 	public float				AoEPercentage;		// the area of effect damage as a percentage of main damage
     public float				BlastRadius;		// if not 0 then blast radius is overridden
-	public float				FalloffPercentage;	// damage drops to this percentage at the edge of the blast radius
+	public float				FalloffPercentage;	// share of the blast radius where damage starts to drop, reaching none at the edge
 	public bool					Crit;				// double damage, for knights.
 	public bool					DirectHit;			// was it a direct hit or blast?
 	public Vector3				HitPos = Vector3.zero;		// spot where the action happens

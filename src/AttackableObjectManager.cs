@@ -187,9 +187,8 @@ public class AttackableObjectManager
 						if ( fDist > fFalloffStartDist )
 						{
 							// Example: radius 10 with FalloffPercentage 0.5 starts falloff at 5; a
-							// unit at 8 gets 1 - (8 - 5) / 5 = 0.4. With FalloffPercentage 0 the
-							// divisor is zero.
-							float fFalloffT = 1.0f - ( ( fDist - ( atk.BlastRadius - fFalloffStartDist ) ) / fFalloffStartDist );
+							// unit at 8 gets 1 - (8 - 5) / (10 - 5) = 0.4.
+							float fFalloffT = 1.0f - ( ( fDist - fFalloffStartDist ) / ( atk.BlastRadius - fFalloffStartDist ) );
 							fDmgScale *= fFalloffT;// use a falloff index
 						}
 
