@@ -97,9 +97,9 @@ public class QuestTypeKillWithSpecificWeapon : QuestTypeBase
             AttackInfo ai = param2 as AttackInfo;
             if (ai != null)
             {
-                // Only weapon damage counts; other damage sources are ignored even when the kill
-                // happens.
-                if (ai.Source == DamageSource.Weapon)
+                // Only the player's attacks count; kills by enemies or the environment are
+                // ignored.
+                if (ai.Source == AttackSource.Player)
                 {
                     // The attack's slot picks which equipped subtype is compared, so a matching
                     // subtype in a different slot does not count.

@@ -1,0 +1,14 @@
+/// <summary>
+/// Fixed values of the build. The store page's address is one of the build's named values
+/// (PTData), empty when the build carries none.
+/// </summary>
+public static class Constants
+{
+	public static string pt_AppStoreURL
+	{
+		get
+		{
+			return PTData.GetInstance().GetValue("AppStoreURL");
+		}
+	}
+}
