@@ -117,4 +117,90 @@ public class ServicesTests : IDisposable
 
 		Assert.Equal(new[] { "a", "b" }, store.GetStringList("List").ToArray());
 	}
+
+	// --- The server's wrapper, with no server ---------------------------------------------------
+
+	private static string s_timedOutPost;
+	private static int s_postsSucceeded;
+
+	private static GSManager InitServer()
+	{
+		s_timedOutPost = null;
+		s_postsSucceeded = 0;
+		GSManager.Init(null, null, postType => s_timedOutPost = postType, score => ++s_postsSucceeded, null);
+		return GSManager.GetInstance();
+	}
+
+	[Fact]
+	public void SignInWithNoServerFailsAndLeavesNobodySignedIn()
+	{
+		GSManager server = InitServer();
+		bool succeeded = false;
+		bool failed = false;
+		server.FacebookConnectionRequest("token", response => succeeded = true, response => failed = true);
+		UnityEngine.EnginePlayer.RunFrames(2);
+
+		Assert.True(failed);
+		Assert.False(succeeded);
+		Assert.False(server.IsLoggedIn());
+		Assert.False(server.IsAvailable());
+		Assert.Equal(string.Empty, server.UserID);
+	}
+
+	[Fact]
+	public void DailyRewardsWithNoServerAreNeitherOfferedNorClaimed()
+	{
+		GSManager server = InitServer();
+		bool answered = false;
+		DailyRewardResponse rewards = new DailyRewardResponse();
+		bool? claimed = null;
+		server.CheckDailyRewards(response => { answered = true; rewards = response; }, 3, 0);
+		server.ClaimDailyRewardFromServer(result => claimed = result, true, false);
+		UnityEngine.EnginePlayer.RunFrames(2);
+
+		Assert.True(answered);
+		Assert.Null(rewards);
+		Assert.False(claimed);
+	}
+
+	[Fact]
+	public void ScorePostThatReachesNoServerIsReportedAsTimedOutForARetry()
+	{
+		GSManager server = InitServer();
+		bool friendBeaten = false;
+		server.PostScore(1200, "FD01_Story", 5, new List<BackEndFriend>(), (friend, challenge) => friendBeaten = true);
+		UnityEngine.EnginePlayer.RunFrames(2);
+
+		Assert.Equal("Campaign", s_timedOutPost);
+		Assert.Equal(0, s_postsSucceeded);
+		Assert.False(friendBeaten);
+	}
+
+	[Fact]
+	public void PendingRewardIsNotGivenUnlessTheServerRemovedIt()
+	{
+		GSManager server = InitServer();
+		GSRewardsData reward = new GSRewardsData();
+		reward.ServerRewardUID = "reward-1";
+		string removed = null;
+		string failure = null;
+		server.TryRemovingPendingRewards(reward, uid => removed = uid, message => failure = message);
+		UnityEngine.EnginePlayer.RunFrames(2);
+
+		Assert.Null(removed);
+		Assert.NotNull(failure);
+	}
+
+	[Fact]
+	public void ActivationStatusChangeIsReportedOnlyOnTheChange()
+	{
+		GSManager.ActivationStatus = GameSparksActivationStatus.Active;
+		GSManager.ActivationStatus = GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion;
+		Assert.True(GSManager.ActivationStatusHasJustChangedTo(GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion));
+
+		// Settings checked again with the same outcome: no second notice.
+		GSManager.ActivationStatus = GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion;
+		Assert.False(GSManager.ActivationStatusHasJustChangedTo(GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion));
+		GSManager.ActivationStatus = GameSparksActivationStatus.Unset;
+	}
 }
