@@ -24,6 +24,10 @@ namespace UnityEngine
 			else
 			{
 				Console.Error.WriteLine(type + ": " + text);
+				if (type == LogType.Exception && stackTrace != null)
+				{
+					Console.Error.WriteLine(stackTrace);
+				}
 			}
 			if (s_inCallback)
 			{
