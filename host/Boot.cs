@@ -30,11 +30,12 @@ namespace Host
 
 			Action<string> onLoad = name => LoadScene(name, log);
 			EnginePlayer.SceneLoading += onLoad;
-			// The engine's console shows an exception's message; its stack goes here.
+			// An exception the game's scripts threw, with its stack.
 			Application.LogCallback onLog = (message, stack, type) =>
 			{
 				if (type == LogType.Exception)
 				{
+					log.WriteLine(message);
 					log.WriteLine(stack);
 				}
 			};

@@ -9,13 +9,20 @@ public class HostTests
 {
 	const int k_frames = 3000;
 
-	[Fact(Skip = "The boot chain (Preloader, Global, LoadingScreen, FrontEnd, GameData, PTUIScreenManager, UIScreen_Home) is still in src-pending.txt")]
-	public void BootFromThePreloaderReachesHome()
+	// A returning player (name entered, saved): the boot from the Preloader ends on Home.
+	[Fact(Skip = "Resources/InterventionData.xml: the Home intervention's IsInterventionNotDone trigger has Data 0, which names no intervention's ActionData, so Intervention.Check_IsInterventionNotDone throws each frame and Home never turns Active")]
+	public void BootOfAReturningPlayerReachesHome()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		EnginePlayer.PersistentDataPath = data;
 		StringWriter log = new StringWriter();
 		try
 		{
+			GameData.GetInstance().ResetToDefaults();
+			GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+			GameData.GetInstance().SaveGameNow();
+
 			bool home = Boot.Run(data, k_frames, log);
 
 			Assert.True(home, log.ToString());
