@@ -175,10 +175,10 @@ namespace Host
 						{
 							// "field:Type=name": a list the code searches by name holds a blank of that name.
 							string[] typeAndName = parts[1].Split('=');
-							GameObject go = new GameObject(typeAndName[1]);
-							go.transform.SetParent(c.transform, false);
+							GameObject go = Blank(typeAndName[1], c);
 							Component item = Add(go, typeAndName[0]);
 							Fill(item, scene, depth + 1);
+							SetInitialActive(item);
 							list.Add(item);
 						}
 						else if (IsNull(value) || (list != null && list.Count == 0))
@@ -214,8 +214,7 @@ namespace Host
 				one.SetValue(Activator.CreateInstance(type.GetElementType(), true), 0);
 				return one;
 			}
-			GameObject go = new GameObject(f.Name);
-			go.transform.SetParent(owner.transform, false);
+			GameObject go = Blank(f.Name, owner);
 			string[] children;
 			if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out children))
 			{
@@ -245,8 +244,30 @@ namespace Host
 				}
 				c = Add(go, type);
 				Fill(c, scene, depth + 1);
+				SetInitialActive(c);
 			}
 			return c;
+		}
+
+		static void SetInitialActive(Component c)
+		{
+			foreach (string name in Scenes.Inactive)
+			{
+				Type t = FindType(name);
+				if (t != null && t.IsInstanceOfType(c))
+				{
+					c.gameObject.SetActive(false);
+				}
+			}
+		}
+
+		// A blank object under the one whose field it fills. The references filled are nearly all of the
+		// interface, whose objects have a RectTransform (code casts their transforms to it).
+		static GameObject Blank(string name, Component owner)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(owner.transform, false);
+			return go;
 		}
 
 		static bool IsSerialized(FieldInfo f)

@@ -128,8 +128,15 @@ namespace Host
 			{ "SupplyRun", new[] { "m_scaner" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
-			{ "PTUIDialogManager", new[] { "m_backgroundBlur", "m_backgroundSolid" } },
-			{ "PTUINotificationManager", new[] { "m_externallyReferencedNotifications:UINotificationSimple=UISimpleNotification" } },
+			{ "PTUIDialogManager", Listed(new[] { "m_backgroundBlur", "m_backgroundSolid", "m_defaultDialog" }, "m_externallyReferencedDialogs", null,
+				"UIDialog_AdReward", "UIDialog_CurrencyMessage", "UIDialog_DailyRewards", "UIDialog_DEVSeededPatrolTest", "UIDialog_InsufficientConsumables",
+				"UIDialog_InsufficientCurrency", "UIDialog_LastChanceDeal", "UIDialog_LootReviveNag", "UIDialog_PatrolRescan", "UIDialog_RepairKnight",
+				"UIDialog_ReviewGame", "UIDialog_ServerRewardsPending", "UIDialog_ShopPackDetails", "UIDialog_SoftNotifications", "UIDialog_SpecialMission",
+				"UIDialog_StoryPopup", "UIDialog_VIPBenefit") },
+			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle" } },
+			{ "PTUIDefaultDialog", new[] { "m_definition", "m_title", "m_message", "m_buttonAText", "m_buttonBText", "m_buttonCText", "m_buttonA", "m_buttonB", "m_buttonC" } },
+			{ "PTUIDialogBoxBackground", new[] { "m_image" } },
+			{ "PTUINotificationManager", Listed(new string[0], "m_externallyReferencedNotifications", "UINotificationSimple", "UISimpleNotification") },
 			{ "UINotificationSimple", new[] { "m_titleText", "m_messageText" } },
 			{ "SupplyRunScaner", new[] { "m_up", "m_down", "m_left", "m_right" } },
 			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename" } },
@@ -138,6 +145,22 @@ namespace Host
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
+
+		// The blanks a list the code searches by name holds: "field:Type=name" for each name, the type
+		// being the name itself when type is null (a dialog's class is named as its object).
+		static string[] Listed(string[] blanks, string field, string type, params string[] names)
+		{
+			List<string> specs = new List<string>(blanks);
+			foreach (string name in names)
+			{
+				specs.Add(field + ":" + (type ?? name) + "=" + name);
+			}
+			return specs.ToArray();
+		}
+
+		// Component types whose objects the scene holds inactive: the code shows them with
+		// SetActive(true) (dialogs when opened, notifications when shown).
+		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
 
 		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>

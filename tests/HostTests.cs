@@ -22,6 +22,8 @@ public class HostTests
 			GameData.GetInstance().ResetToDefaults();
 			GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
 			GameData.GetInstance().SaveGameNow();
+			// As a new start does: the player's data comes from the save.
+			GameData.GetInstance().LoadGame();
 
 			bool home = Boot.Run(data, k_frames, log);
 
