@@ -97,7 +97,6 @@ public class PTMusic : MonoBehaviour
 		m_storedVolume = volume;
 		m_current.clip = clip;
 		m_current.loop = looping;
-		m_current.time = startTime;
 
 		if ( fadeIn && fadeInTime > 0.0f )
 		{
@@ -112,6 +111,7 @@ public class PTMusic : MonoBehaviour
 		}
 		ApplyVolumes();
 		m_current.Play();
+		m_current.time = startTime;
 	}
 
 	/// <summary>
@@ -286,6 +286,6 @@ public class PTMusic : MonoBehaviour
 				return m_musicList[i].MusicClip;
 			}
 		}
-		return Resources.Load( k_resourceFolder + musicID ) as AudioClip;
+		return Resources.Load<AudioClip>( k_resourceFolder + musicID );
 	}
 }

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 /// Where the wargear and crafting tutorials stand. An intervention raises a tutorial's flag when it
 /// shows (SetFlagOnDisplay) and drops it when it completes (ClearFlagOnComplete): a tutorial is
 /// active while its flag is up. Crafting's tutorial is complete once full crafting is available
-/// (its intervention done or the feature unlocked) and it isn't running; the others are complete
-/// unless running. UpdateTutorialFlags refreshes what the Is...Complete checks report.
+/// (its intervention done or the feature unlocked) and it isn't running, as UpdateTutorialFlags
+/// last found; the others are complete unless running.
 /// </summary>
 public static class WargearTutorialsChecker
 {
@@ -18,10 +18,7 @@ public static class WargearTutorialsChecker
 	private static HashSet<string> s_activeFlags = new HashSet<string>();
 
 	private static bool s_upToDate = false;
-	private static bool s_craftingComplete;
-	private static bool s_craftingCollectComplete;
-	private static bool s_wargearDragEquipComplete;
-	private static bool s_wargearDetailEquipComplete;
+	private static bool s_fullCraftingAvailable;
 
 	public static bool IsCraftingTutorialActive
 	{
@@ -41,9 +38,11 @@ public static class WargearTutorialsChecker
 	public static void SetTutorialFlag( string flag )
 	{
 		s_activeFlags.Add( flag );
-		s_upToDate = false;
 	}
 
+	/// <summary>
+	/// The tutorial finished: what it unlocked is looked at again.
+	/// </summary>
 	public static void ClearTutorialFlag( string flag )
 	{
 		s_activeFlags.Remove( flag );
@@ -57,42 +56,31 @@ public static class WargearTutorialsChecker
 
 	public static void UpdateTutorialFlags()
 	{
-		s_craftingComplete = GameDataUnlocking.IsFullCraftingAvailable() && !IsTutorialFlagActive( k_craftingFlag );
-		s_craftingCollectComplete = !IsTutorialFlagActive( k_craftingCollectFlag );
-		s_wargearDragEquipComplete = !IsTutorialFlagActive( k_wargearDragEquipFlag );
-		s_wargearDetailEquipComplete = !IsTutorialFlagActive( k_wargearDetailEquipFlag );
+		s_fullCraftingAvailable = GameDataUnlocking.IsFullCraftingAvailable();
 		s_upToDate = true;
 	}
 
 	public static bool IsCraftingTutorialComplete()
 	{
-		UpdateIfNeeded();
-		return s_craftingComplete;
-	}
-
-	public static bool IsCraftingCollectTutorialComplete()
-	{
-		UpdateIfNeeded();
-		return s_craftingCollectComplete;
-	}
-
-	public static bool IsWargearDragEquipTutorialComplete()
-	{
-		UpdateIfNeeded();
-		return s_wargearDragEquipComplete;
-	}
-
-	public static bool IsWargearDetailEquipTutorialComplete()
-	{
-		UpdateIfNeeded();
-		return s_wargearDetailEquipComplete;
-	}
-
-	private static void UpdateIfNeeded()
-	{
 		if ( !s_upToDate )
 		{
 			UpdateTutorialFlags();
 		}
+		return s_fullCraftingAvailable && !IsTutorialFlagActive( k_craftingFlag );
+	}
+
+	public static bool IsCraftingCollectTutorialComplete()
+	{
+		return !IsTutorialFlagActive( k_craftingCollectFlag );
+	}
+
+	public static bool IsWargearDragEquipTutorialComplete()
+	{
+		return !IsTutorialFlagActive( k_wargearDragEquipFlag );
+	}
+
+	public static bool IsWargearDetailEquipTutorialComplete()
+	{
+		return !IsTutorialFlagActive( k_wargearDetailEquipFlag );
 	}
 }

@@ -159,6 +159,30 @@ public class UiFrameworkTests
 		Assert.Equal("Repair", UIActions.GetSpendMessage("Repair", 0, 50, options));
 	}
 
+	[Fact]
+	public void AWargearTutorialIsUnfinishedWhileItsFlagIsUp()
+	{
+		WargearTutorialsChecker.SetTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
+		Assert.False(WargearTutorialsChecker.IsWargearDragEquipTutorialComplete());
+
+		WargearTutorialsChecker.ClearTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
+		Assert.True(WargearTutorialsChecker.IsWargearDragEquipTutorialComplete());
+	}
+
+	[Fact]
+	public void MusicKeepsTheTrackAskedForUntilStopped()
+	{
+		PTMusic music = PTMusic.GetInstance();
+		music.PlayMusic("UiTestTrack", true, 0.5f);
+		Assert.Equal("UiTestTrack", music.GetCurrentClipMusicID());
+		Assert.Equal(0.5f, music.GetStoredVolume());
+
+		music.StopCurrentMusic(0f);
+		Assert.Equal(string.Empty, music.GetCurrentClipMusicID());
+		Assert.False(music.IsMusicPlaying());
+		music.Reset();
+	}
+
 	private static PeriodicChallengeData MakeChallengeData(int eventIndex)
 	{
 		PeriodicChallengeData data = new PeriodicChallengeData();
