@@ -183,6 +183,29 @@ public class UiFrameworkTests
 		music.Reset();
 	}
 
+	[Fact]
+	public void ColourTagsTruncateEachChannelToTwoHexDigits()
+	{
+		Assert.Equal("<#7FFF00>", GameText.GetTMProColorTag(new Color(0.5f, 1f, 0f, 0.3f)));
+	}
+
+	[Fact]
+	public void DualCurrencyShowsADashForNothingAndOnlyTheCurrenciesThereAre()
+	{
+		Assert.Equal("-", GameText.GetDualCurrencyString(0, 0));
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Soft, 40), GameText.GetDualCurrencyString(0, 40));
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, 3) + "  " + GameText.GetCurrencyString(ECurrencyType.Soft, 40), GameText.GetDualCurrencyString(3, 40));
+	}
+
+	[Fact]
+	public void InventoryListsWarnOfRequirementsOnlyWhenDeployingAndScrapOnlyWhereAllowed()
+	{
+		Assert.True(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Wargear_Deploy, InventoryItemListMode.RequirementsWarning));
+		Assert.False(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Wargear_Normal, InventoryItemListMode.RequirementsWarning));
+		Assert.True(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Wargear_Normal, InventoryItemListMode.ScrappingAllowed));
+		Assert.False(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Rewards, InventoryItemListMode.ScrappingAllowed));
+	}
+
 	private static PeriodicChallengeData MakeChallengeData(int eventIndex)
 	{
 		PeriodicChallengeData data = new PeriodicChallengeData();
