@@ -11,9 +11,11 @@ public static class GrammarHelper
 	private const char k_tagClose = ']';
 	private const char k_formSeparator = '|';
 	private const string k_afterNounTag = "A";
+	private const string k_beforeNounTag = "B";
 
 	/// <summary>
-	/// The tag the string opens with, without its brackets; empty when it has none.
+	/// The tag the string opens with, without its brackets; empty when it has none. Only the grammar
+	/// tags count, so other bracketed text (the missing text marker) stays text.
 	/// </summary>
 	public static string GetGrammarTag( string str )
 	{
@@ -27,7 +29,12 @@ public static class GrammarHelper
 		{
 			return string.Empty;
 		}
-		return str.Substring( 1, close - 1 ).Trim();
+		string tag = str.Substring( 1, close - 1 ).Trim();
+		if ( !string.Equals( tag, k_afterNounTag, System.StringComparison.OrdinalIgnoreCase ) && !string.Equals( tag, k_beforeNounTag, System.StringComparison.OrdinalIgnoreCase ) )
+		{
+			return string.Empty;
+		}
+		return tag;
 	}
 
 	public static bool IsAfterNounFromAdjectiveString( string tag )
@@ -77,7 +84,7 @@ public static class GrammarHelper
 			return new string[] { string.Empty };
 		}
 
-		if ( str.Length > 0 && str[0] == k_tagOpen && str.IndexOf( k_tagClose ) > 0 )
+		if ( GetGrammarTag( str ).Length > 0 )
 		{
 			str = str.Substring( str.IndexOf( k_tagClose ) + 1 );
 		}

@@ -98,6 +98,7 @@ public class UiFrameworkTests
 		Assert.Equal("superieure", GrammarHelper.GetAdjective(adjective, false, EGrammaticalGender.Feminine, true));
 		Assert.False(GrammarHelper.IsAfterNounFromAdjectiveString(GrammarHelper.GetGrammarTag("Superior")));
 		Assert.Equal("Superior", GrammarHelper.GetAdjective("Superior", true, EGrammaticalGender.Masculine, true));
+		Assert.Equal("[MISSING!]", GrammarHelper.GetAdjective("[MISSING!]", false, EGrammaticalGender.Masculine, true));
 	}
 
 	[Fact]
