@@ -64,6 +64,31 @@ public class ItemsTests
 		Assert.Equal("STR_ITEMSLOTNAME_LEGS", legs.GetStringID());
 	}
 
+	[Fact]
+	public void GearScoreIsLevelTimesFiveTimesTheQualitysModifier()
+	{
+		// Superior is the middle quality (1.0), Artifact the top (1.4).
+		Assert.Equal(50, InventoryItem.CalcGearScore(10, ItemQuality.Superior));
+		Assert.Equal(70, InventoryItem.CalcGearScore(10, ItemQuality.Artifact));
+	}
+
+	[Fact]
+	public void NamedItemQualitiesAreReadAsDigits()
+	{
+		Assert.True(ItemGenerator.QualityInString(ItemQuality.Superior, "234"));
+		Assert.False(ItemGenerator.QualityInString(ItemQuality.Common, "234"));
+	}
+
+	[Fact]
+	public void ItemEffectsAreFoundByTypeAndByStatLetter()
+	{
+		ItemEffects effects = new ItemEffects();
+		Assert.Equal(EItemEffectTrigger.OnBlock, effects.GetEffect(EItemEffectType.DamageReduction).GetTrigger());
+		Assert.Equal(EItemEffectType.HealthGainOnKill, effects.GetEffectFromStatID('H'));
+		Assert.Equal(EItemEffectType.None, effects.GetEffectFromStatID('Z'));
+		Assert.Null(effects.GetEffect(EItemEffectType.None));
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
