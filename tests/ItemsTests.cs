@@ -1,9 +1,30 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Xml;
+using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class ItemsTests
 {
+	static readonly object s_lock = new object();
+
+	// GameData is one for the whole test program, built from the data files in Resources; the tests
+	// below leave the equipped items as they are.
+	static GameData Data()
+	{
+		lock (s_lock)
+		{
+			if (!GameData.IsInitialised())
+			{
+				string folder = Path.Combine(Path.GetTempPath(), "ItemsTests-" + System.Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				EnginePlayer.PersistentDataPath = folder;
+			}
+			return GameData.GetInstance();
+		}
+	}
+
 	[Fact]
 	public void WeightedPickNeverPicksAZeroWeight()
 	{
@@ -87,6 +108,56 @@ public class ItemsTests
 		Assert.Equal(EItemEffectType.HealthGainOnKill, effects.GetEffectFromStatID('H'));
 		Assert.Equal(EItemEffectType.None, effects.GetEffectFromStatID('Z'));
 		Assert.Null(effects.GetEffect(EItemEffectType.None));
+	}
+
+	[Fact]
+	public void PatrolsAreDrawnInFreeEnvironmentsAndRechargeOnceCompleted()
+	{
+		GameData data = Data();
+		GameDataPatrol first = (GameDataPatrol)data.GetLevelByID("PL01").GetChallenge(0);
+		GameDataPatrol second = (GameDataPatrol)data.GetLevelByID("PL02").GetChallenge(0);
+		Assert.True(first.NeedsRefresh());
+		first.Refresh();
+		second.Refresh();
+
+		// Both are initial patrols (two are set in CoreValues): each in its own place, at the
+		// initial enemy level whatever the level's own.
+		Assert.NotEqual(first.GetPatrolEnvironment().GetEnvID(), second.GetPatrolEnvironment().GetEnvID());
+		Assert.True(second.IsInitialPatrol());
+		Assert.Equal(2, second.GetEnemyLevel());
+		Assert.False(first.NeedsRefresh());
+
+		first.UpdatePatrolResult(true);
+		Assert.False(first.HasRecharged());
+		Assert.InRange(first.GetRechargeTimeRemaining().TotalSeconds, 3590, 3600);
+		first.RechargeInstantly();
+		Assert.True(first.NeedsRefresh());
+	}
+
+	[Fact]
+	public void ArmedReviveIsSpentWhenTheMissionStarts()
+	{
+		GameDataConsumables consumables = Data().GetConsumables();
+		GameDataConsumable revive = consumables.Get(EConsumable.Revive);
+		int before = revive.GetCount();
+
+		// Gaining a revive arms it.
+		revive.IncrementCount(1);
+		consumables.OnMissionStart();
+		Assert.True(consumables.IsCurrentlyActive(EConsumable.Revive));
+		Assert.Equal(before, revive.GetCount());
+		consumables.DisableAllConsumables();
+	}
+
+	[Fact]
+	public void CurrencyRewardsScaleWithTheLevel()
+	{
+		RewardSystem rewards = Data().GetRewardSystem();
+
+		// 200 soft currency, scaled 1x at level 1 up to 3x at level 25: level 13 is half way, 2x.
+		RewardInstanceDataCurrency soft = (RewardInstanceDataCurrency)rewards.GetRewardInstance("Quest_Progress", "Progress_Small", 13, 0, 0).GetInstanceData();
+		Assert.Equal(ECurrencyType.Soft, soft.m_curType);
+		Assert.Equal(400, soft.m_count);
 	}
 
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
