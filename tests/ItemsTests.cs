@@ -160,6 +160,38 @@ public class ItemsTests
 		Assert.Equal(400, soft.m_count);
 	}
 
+	[Fact]
+	public void CrateOpensIntoAnItemOfItsSlotQualityAndLevelTheSameForTheSameSeed()
+	{
+		ItemGenerator generator = Data().GetItemGenerator();
+		InventoryItem crate = new InventoryItem(ItemSlot.Shield, ItemQuality.Masterwork, 7);
+		crate.SetAsCrate(ItemCrateType.Bonus);
+		InventoryItem again = new InventoryItem(ItemSlot.Shield, ItemQuality.Masterwork, 7);
+		again.SetAsCrate(ItemCrateType.Bonus);
+
+		InventoryItem item = generator.GenerateItemFromCrate(crate, new PTRandom(99));
+		Assert.Equal(ItemSlot.Shield, item.GetSlot());
+		Assert.Equal(ItemQuality.Masterwork, item.GetQuality());
+		Assert.Equal(7, item.GetLevel());
+		Assert.False(item.IsCrate());
+		Assert.True(item.IsNew());
+		Assert.NotEmpty(item.GetFullStrNameById());
+		Assert.Equal(item.GetFullStrNameById(), generator.GenerateItemFromCrate(again, new PTRandom(99)).GetFullStrNameById());
+	}
+
+	[Fact]
+	public void PaintingASlotMarksOnlyThatSlotPainted()
+	{
+		KnightState knight = new KnightState();
+		WargearColor red = new WargearColor();
+		red.m_id = "RED";
+
+		knight.SetPrimaryColor(ItemSlot.Helm, red);
+		Assert.Equal(ItemPaintState.Painted, knight.GetSlot(ItemSlot.Helm).PaintState);
+		Assert.Equal("RED", knight.GetSlot(ItemSlot.Helm).PrimaryColor);
+		Assert.Equal(ItemPaintState.Unpainted, knight.GetSlot(ItemSlot.Legs).PaintState);
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
