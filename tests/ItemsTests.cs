@@ -1,9 +1,30 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Xml;
+using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class ItemsTests
 {
+	static readonly object s_lock = new object();
+
+	// GameData is one for the whole test program, built from the data files in Resources; the tests
+	// below leave the equipped items as they are.
+	static GameData Data()
+	{
+		lock (s_lock)
+		{
+			if (!GameData.IsInitialised())
+			{
+				string folder = Path.Combine(Path.GetTempPath(), "ItemsTests-" + System.Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				EnginePlayer.PersistentDataPath = folder;
+			}
+			return GameData.GetInstance();
+		}
+	}
+
 	[Fact]
 	public void WeightedPickNeverPicksAZeroWeight()
 	{
@@ -62,6 +83,113 @@ public class ItemsTests
 
 		Assert.Equal("STRI_WEAPONSUBTYPE_LightningCannon", cannon.GetStringID());
 		Assert.Equal("STR_ITEMSLOTNAME_LEGS", legs.GetStringID());
+	}
+
+	[Fact]
+	public void GearScoreIsLevelTimesFiveTimesTheQualitysModifier()
+	{
+		// Superior is the middle quality (1.0), Artifact the top (1.4).
+		Assert.Equal(50, InventoryItem.CalcGearScore(10, ItemQuality.Superior));
+		Assert.Equal(70, InventoryItem.CalcGearScore(10, ItemQuality.Artifact));
+	}
+
+	[Fact]
+	public void NamedItemQualitiesAreReadAsDigits()
+	{
+		Assert.True(ItemGenerator.QualityInString(ItemQuality.Superior, "234"));
+		Assert.False(ItemGenerator.QualityInString(ItemQuality.Common, "234"));
+	}
+
+	[Fact]
+	public void ItemEffectsAreFoundByTypeAndByStatLetter()
+	{
+		ItemEffects effects = new ItemEffects();
+		Assert.Equal(EItemEffectTrigger.OnBlock, effects.GetEffect(EItemEffectType.DamageReduction).GetTrigger());
+		Assert.Equal(EItemEffectType.HealthGainOnKill, effects.GetEffectFromStatID('H'));
+		Assert.Equal(EItemEffectType.None, effects.GetEffectFromStatID('Z'));
+		Assert.Null(effects.GetEffect(EItemEffectType.None));
+	}
+
+	[Fact]
+	public void PatrolsAreDrawnInFreeEnvironmentsAndRechargeOnceCompleted()
+	{
+		GameData data = Data();
+		GameDataPatrol first = (GameDataPatrol)data.GetLevelByID("PL01").GetChallenge(0);
+		GameDataPatrol second = (GameDataPatrol)data.GetLevelByID("PL02").GetChallenge(0);
+		Assert.True(first.NeedsRefresh());
+		first.Refresh();
+		second.Refresh();
+
+		// Both are initial patrols (two are set in CoreValues): each in its own place, at the
+		// initial enemy level whatever the level's own.
+		Assert.NotEqual(first.GetPatrolEnvironment().GetEnvID(), second.GetPatrolEnvironment().GetEnvID());
+		Assert.True(second.IsInitialPatrol());
+		Assert.Equal(2, second.GetEnemyLevel());
+		Assert.False(first.NeedsRefresh());
+
+		first.UpdatePatrolResult(true);
+		Assert.False(first.HasRecharged());
+		Assert.InRange(first.GetRechargeTimeRemaining().TotalSeconds, 3590, 3600);
+		first.RechargeInstantly();
+		Assert.True(first.NeedsRefresh());
+	}
+
+	[Fact]
+	public void ArmedReviveIsSpentWhenTheMissionStarts()
+	{
+		GameDataConsumables consumables = Data().GetConsumables();
+		GameDataConsumable revive = consumables.Get(EConsumable.Revive);
+		int before = revive.GetCount();
+
+		// Gaining a revive arms it.
+		revive.IncrementCount(1);
+		consumables.OnMissionStart();
+		Assert.True(consumables.IsCurrentlyActive(EConsumable.Revive));
+		Assert.Equal(before, revive.GetCount());
+		consumables.DisableAllConsumables();
+	}
+
+	[Fact]
+	public void CurrencyRewardsScaleWithTheLevel()
+	{
+		RewardSystem rewards = Data().GetRewardSystem();
+
+		// 200 soft currency, scaled 1x at level 1 up to 3x at level 25: level 13 is half way, 2x.
+		RewardInstanceDataCurrency soft = (RewardInstanceDataCurrency)rewards.GetRewardInstance("Quest_Progress", "Progress_Small", 13, 0, 0).GetInstanceData();
+		Assert.Equal(ECurrencyType.Soft, soft.m_curType);
+		Assert.Equal(400, soft.m_count);
+	}
+
+	[Fact]
+	public void CrateOpensIntoAnItemOfItsSlotQualityAndLevelTheSameForTheSameSeed()
+	{
+		ItemGenerator generator = Data().GetItemGenerator();
+		InventoryItem crate = new InventoryItem(ItemSlot.Shield, ItemQuality.Masterwork, 7);
+		crate.SetAsCrate(ItemCrateType.Bonus);
+		InventoryItem again = new InventoryItem(ItemSlot.Shield, ItemQuality.Masterwork, 7);
+		again.SetAsCrate(ItemCrateType.Bonus);
+
+		InventoryItem item = generator.GenerateItemFromCrate(crate, new PTRandom(99));
+		Assert.Equal(ItemSlot.Shield, item.GetSlot());
+		Assert.Equal(ItemQuality.Masterwork, item.GetQuality());
+		Assert.Equal(7, item.GetLevel());
+		Assert.False(item.IsCrate());
+		Assert.True(item.IsNew());
+		Assert.NotEmpty(item.GetFullStrNameById());
+		Assert.Equal(item.GetFullStrNameById(), generator.GenerateItemFromCrate(again, new PTRandom(99)).GetFullStrNameById());
+	}
+
+	[Fact]
+	public void PaintingASlotMarksOnlyThatSlotPainted()
+	{
+		KnightState knight = new KnightState();
+		WargearColor red = new WargearColor();
+		red.m_id = "RED";
+
+		knight.SetPrimaryColor(ItemSlot.Helm, red);
+		Assert.Equal(ItemPaintState.Painted, knight.GetSlot(ItemSlot.Helm).PaintState);
+		Assert.Equal("RED", knight.GetSlot(ItemSlot.Helm).PrimaryColor);
+		Assert.Equal(ItemPaintState.Unpainted, knight.GetSlot(ItemSlot.Legs).PaintState);
 	}
 
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
