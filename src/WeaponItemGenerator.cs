@@ -198,9 +198,7 @@ public class WeaponItemGenerator {
             if (eSlot == template.eSlot) {
                 //only add item if it is appropriate level and quality
                 template.bValid = (iLevel >= template.iMinLevel && ItemGenerator.QualityInString(eQuality, template.strAllowedQualities));
-                // A subtype is offered even when all of its templates fail the level or quality
-                // test. In that case the second list is empty and the method returns null.
-                if (!itemTypes.Contains(template.subType)) {
+                if (template.bValid && !itemTypes.Contains(template.subType)) {
                     if (subType == ItemSubType.None || template.subType == subType) {
                         itemTypes.Add(template.subType);
                     }

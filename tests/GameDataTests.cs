@@ -81,6 +81,20 @@ public class GameDataTests
 	}
 
 	[Fact]
+	public void RandomWeaponsComeOnlyFromTemplatesThatAllowTheQuality()
+	{
+		// The power fist template allows Superior and up only, so a Common melee weapon is always
+		// a chainsword.
+		ItemGenerator generator = Data().GetItemGenerator();
+		PTRandom rng = new PTRandom(7u, false);
+		for (int i = 0; i < 20; i++)
+		{
+			InventoryItem melee = generator.GenerateItem(ItemSlot.Weapon_Melee, ItemQuality.Common, 5, ItemSubType.None, rng);
+			Assert.Equal(ItemSubType.Chainsword, melee.GetSubType());
+		}
+	}
+
+	[Fact]
 	public void NamedWeaponModifiersAddMultiplyOrReplace()
 	{
 		Assert.Equal(15f, new ItemDatabaseStatModifier("+5").Modify(10f));
