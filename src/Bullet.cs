@@ -203,6 +203,7 @@ public class Bullet
 		{
 			// Compares squared distances to avoid a square root.
 			if((m_vPos - m_vFrom).sqrMagnitude > m_range*m_range){
+				m_eState = EState.Dead;
 				return true;
 			}
 			else {
