@@ -3,8 +3,21 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class GameplayTests
+public class GameplayTests : System.IDisposable
 {
+	readonly string m_oldPersistentDataPath = EnginePlayer.PersistentDataPath;
+	string m_tempFolder;
+
+	public void Dispose()
+	{
+		EnginePlayer.PersistentDataPath = m_oldPersistentDataPath;
+		EnginePlayer.Reset();
+		if (m_tempFolder != null && System.IO.Directory.Exists(m_tempFolder))
+		{
+			System.IO.Directory.Delete(m_tempFolder, true);
+		}
+	}
+
 	// A gun whose script is set up as a prefab would be: fields filled before it wakes.
 	static T MakeGunPart<T>(out GameObject child) where T : MonoBehaviour
 	{
@@ -226,5 +239,273 @@ public class GameplayTests
 		Assert.Equal(0f, (line.GetWorldPositionOfSpawnLocation(0) - new Vector3(10f, 0f, 8f)).magnitude, 3);
 		Assert.Equal(0f, (line.GetWorldPositionOfSpawnLocation(3) - new Vector3(10f, 0f, 2f)).magnitude, 3);
 		Assert.Equal(0f, (line.GetWorldPositionOfJumpEndLocation(1) - new Vector3(15f, 2f, 6f)).magnitude, 3);
+	}
+
+	// The level's objects the game's units reach for, on a save of their own.
+	void MakeLevelInput()
+	{
+		m_tempFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gameplay-tests-" + System.Guid.NewGuid().ToString("N"));
+		EnginePlayer.PersistentDataPath = m_tempFolder;
+		new GameObject("input").AddComponent<ForceTouchProcessor>();
+		new GameObject("audio").AddComponent<PTAudio>();
+		// The knight's integrity thresholds, as the code reads them: fractions of full integrity.
+		PTXmlResourceContainer.Load("CoreValues");
+		CoreValues.Init();
+		CoreValues.Get().StrInt.MH = 0.2f;
+		CoreValues.Get().StrInt.TFP = 0.4f;
+		CoreValues.Get().StrInt.LM = 0.5f;
+		// As the level does when it starts.
+		ScoreData.GetInstance().OnLevelStarted();
+	}
+
+	static AttackableObject MakeUnit(string name, Vector3 pos, float baseHP)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.position = pos;
+		AttackableObject unit = go.AddComponent<AttackableObject>();
+		unit.Faction = FactionType.Ork;
+		unit.ApproxHeight = 2f;
+		ArmorDef armor = ScriptableObject.CreateInstance<ArmorDef>();
+		armor.BaseHP = baseHP;
+		for (int i = 0; i < armor.Resistances.Length; i++) armor.Resistances[i] = 1f;
+		unit.Armor = armor;
+		go.SetActive(true);
+		return unit;
+	}
+
+	static AttackInfo Blast(float damage, float falloff)
+	{
+		AttackInfo atk = new AttackInfo(AttackType.VehicleExplosion, AttackSource.Environment, damage);
+		atk.SourceFaction = FactionType.DarkAngel;
+		atk.DamageType = AttackDamageType.AOE;
+		atk.AoEPercentage = 0.5f;
+		atk.BlastRadius = 10f;
+		atk.FalloffPercentage = falloff;
+		atk.HitPos = new Vector3(0f, 1f, 0f);
+		return atk;
+	}
+
+	[Fact]
+	public void BlastHitsTheDirectTargetInFullAndOthersInItsRadiusByDistance()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		AttackableObjectManager.Reset();
+		AttackableObject direct = MakeUnit("direct", Vector3.zero, 100f);
+		AttackableObject near = MakeUnit("near", new Vector3(3f, 0f, 0f), 100f);
+		AttackableObject edge = MakeUnit("edge", new Vector3(8f, 0f, 0f), 100f);
+		AttackableObject outside = MakeUnit("outside", new Vector3(0f, 0f, 12f), 100f);
+		EnginePlayer.RunFrames(1);
+		float fScale = direct.GetInitialHP() / 100f;
+
+		AttackableObjectManager.ApplyDamage(Blast(40f, 0.5f), direct);
+		// 40 to the direct hit; half of it spread: 20 inside the falloff start (5), 8 at 8 of 10.
+		Assert.Equal(100f * fScale - 40f, direct.GetHP(), 3);
+		Assert.Equal(100f * fScale - 20f, near.GetHP(), 3);
+		Assert.Equal(100f * fScale - 8f, edge.GetHP(), 3);
+		Assert.Equal(100f * fScale, outside.GetHP(), 3);
+	}
+
+	[Fact]
+	public void BlastFalloffStartsAtItsShareOfTheRadiusAndEndsAtTheEdge()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		AttackableObjectManager.Reset();
+		AttackableObject direct = MakeUnit("direct", Vector3.zero, 100f);
+		AttackableObject atStart = MakeUnit("atStart", new Vector3(8f, 0f, 0f), 100f);
+		AttackableObject between = MakeUnit("between", new Vector3(0f, 0f, 9f), 100f);
+		EnginePlayer.RunFrames(1);
+		float fFull = atStart.GetHP();
+
+		// Falloff from 8 of 10: full share just at 8, half of it at 9.
+		AttackableObjectManager.ApplyDamage(Blast(40f, 0.8f), direct);
+		Assert.Equal(fFull - 20f, atStart.GetHP(), 3);
+		Assert.Equal(fFull - 10f, between.GetHP(), 3);
+
+		// No falloff start: the share falls evenly from the centre, and stays finite.
+		AttackableObjectManager.ApplyDamage(Blast(40f, 0f), direct);
+		Assert.Equal(fFull - 20f - 4f, atStart.GetHP(), 3);
+		Assert.False(between.IsDead());
+	}
+
+	[Fact]
+	public void ArmourResistanceScalesDamageAndAKilledUnitTakesNoMore()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		AttackableObjectManager.Reset();
+		AttackableObject unit = MakeUnit("tank", Vector3.zero, 100f);
+		unit.Armor.Resistances[(int)AttackType.VehicleExplosion] = 0.5f;
+		EnginePlayer.RunFrames(1);
+		float fFull = unit.GetHP();
+
+		AttackInfo atk = new AttackInfo(AttackType.VehicleExplosion, AttackSource.Environment, 30f);
+		atk.SourceFaction = FactionType.DarkAngel;
+		unit.OnAttacked(atk);
+		Assert.Equal(fFull - 15f, unit.GetHP(), 3);
+
+		// Its own side does it no harm.
+		AttackInfo friendly = new AttackInfo(AttackType.VehicleExplosion, AttackSource.Environment, 30f);
+		friendly.SourceFaction = FactionType.Ork;
+		unit.OnAttacked(friendly);
+		Assert.Equal(fFull - 15f, unit.GetHP(), 3);
+
+		// The level's unit highlights, which a death clears (not run here: it draws over the game's frame).
+		new GameObject("highlights").AddComponent<UnitHighlightManager>();
+		Assert.Equal(1, AttackableObjectManager.GetActiveObjectCount(typeof(AttackableObject)));
+		unit.Kill(AttackType.VehicleExplosion, AttackSource.Environment);
+		Assert.True(unit.IsDead());
+		Assert.Equal(0, AttackableObjectManager.GetActiveObjectCount(typeof(AttackableObject)));
+		Assert.Equal(0f, unit.GetHP());
+		AttackableObjectManager.ApplyDamage(new AttackInfo(AttackType.VehicleExplosion, AttackSource.Environment, 30f), unit);
+		Assert.Equal(0f, unit.GetHP());
+	}
+
+	[Fact]
+	public void CooldownRefillsOneChargeACycleAndSaysWhenFull()
+	{
+		EnginePlayer.Reset();
+		PlayerCooldown ammo = new PlayerCooldown();
+		ammo.Init(3, 2f);
+		int iReady = 0;
+		ammo.Callback = () => iReady++;
+
+		ammo.ConsumeCharge();
+		ammo.ConsumeCharge();
+		Assert.Equal(1, ammo.GetNumCharges());
+		// The first tick arms the timer; a cycle of 2 s then refills one charge.
+		ammo.Process(0.5f);
+		for (int i = 0; i < 4; i++) ammo.Process(0.5f);
+		Assert.Equal(2, ammo.GetNumCharges());
+		Assert.Equal(0, iReady);
+		for (int i = 0; i < 4; i++) ammo.Process(0.5f);
+		Assert.Equal(3, ammo.GetNumCharges());
+		Assert.Equal(1, iReady);
+		for (int i = 0; i < 8; i++) ammo.Process(0.5f);
+		Assert.Equal(3, ammo.GetNumCharges());
+		Assert.Equal(1, iReady);
+
+		// Not recharging (an overheated gun, say): nothing comes back.
+		ammo.ConsumeCharges(5);
+		Assert.Equal(0, ammo.GetNumCharges());
+		for (int i = 0; i < 8; i++) ammo.Process(0.5f, false, true);
+		Assert.Equal(0, ammo.GetNumCharges());
+		Assert.True(ammo.IsOverheated);
+	}
+
+	// A baked path as a level stores it: along x, then turning to z; 5 units up.
+	static GameSpline MakePath()
+	{
+		GameObject go = new GameObject("path");
+		go.SetActive(false);
+		GameSpline spline = go.AddComponent<GameSpline>();
+		JsonUtility.FromJsonOverwrite("{\"m_fLength\":14,\"m_sSplineID\":\"Test\",\"m_iSubdivSteps\":1,\"m_aPoints\":[" +
+			"{\"m_vPos\":{\"x\":0,\"y\":0,\"z\":0},\"m_vDir\":{\"x\":1,\"y\":0,\"z\":0},\"m_fDistance\":0,\"m_iControlPoint\":0}," +
+			"{\"m_vPos\":{\"x\":10,\"y\":0,\"z\":0},\"m_vDir\":{\"x\":1,\"y\":0,\"z\":0},\"m_fDistance\":10,\"m_iControlPoint\":1}," +
+			"{\"m_vPos\":{\"x\":10,\"y\":0,\"z\":4},\"m_vDir\":{\"x\":0,\"y\":0,\"z\":1},\"m_fDistance\":14,\"m_iControlPoint\":2}]}", spline);
+		go.transform.position = new Vector3(0f, 5f, 0f);
+		go.SetActive(true);
+		return spline;
+	}
+
+	[Fact]
+	public void SplineSampleInterpolatesBakedPointsAndExtendsPastTheEnds()
+	{
+		EnginePlayer.Reset();
+		GameSpline spline = MakePath();
+		Assert.Same(spline, GameSpline.SplinesList["Test"]);
+
+		Assert.Equal(0f, (spline.SampleAtDistance(4f).vPos - new Vector3(4f, 5f, 0f)).magnitude, 4);
+		GameSplineSample turning = spline.SampleAtDistance(11f);
+		Assert.Equal(0f, (turning.vPos - new Vector3(10f, 5f, 1f)).magnitude, 4);
+		Assert.Equal(0f, (turning.vDir - new Vector3(0.75f, 0f, 0.25f)).magnitude, 4);
+		// Past the end it goes on straight along the last direction; before the start, back along the first.
+		Assert.Equal(0f, (spline.SampleAtDistance(16f).vPos - new Vector3(10f, 5f, 6f)).magnitude, 4);
+		Assert.Equal(0f, (spline.SampleAtDistance(-2f).vPos - new Vector3(-2f, 5f, 0f)).magnitude, 4);
+		Assert.Equal(1, spline.FindPointByDistance(12f));
+		Assert.Equal(2, spline.ControlPointToRealPoint(7));
+		GameSpline.ClearSplines();
+	}
+
+	[Fact]
+	public void SplineTrackerFollowsProgressAndKeepsTheFurthestPointPassed()
+	{
+		EnginePlayer.Reset();
+		GameSpline spline = MakePath();
+		GameSplineTracker tracker = new GameSplineTracker();
+		tracker.Init(spline);
+
+		tracker.Update(new Vector3(4f, 5f, 0.5f));
+		Assert.True(tracker.IsDistanceValid());
+		Assert.Equal(4f, tracker.GetDistance(), 3);
+		Assert.Equal(0, tracker.GetFurthestControlPointPassed());
+
+		// Round the corner, then back: the distance follows, what was passed stays passed.
+		tracker.Update(new Vector3(10.5f, 5f, 2f));
+		Assert.Equal(10.8f, tracker.GetDistance(), 3);
+		Assert.Equal(1, tracker.GetFurthestControlPointPassed());
+		tracker.Update(new Vector3(3f, 5f, 0f));
+		Assert.Equal(3f, tracker.GetDistance(), 3);
+		Assert.Equal(1, tracker.GetFurthestControlPointPassed());
+		Assert.False(tracker.EndReached());
+
+		// Jumping past the end counts the whole path as passed.
+		tracker.Update(new Vector3(10.5f, 5f, 7f));
+		Assert.Equal(17f, tracker.GetDistance(), 3);
+		Assert.True(tracker.EndReached());
+		GameSpline.ClearSplines();
+	}
+
+	[Fact]
+	public void TracerWithoutAnAttackFliesToItsTargetThenGoes()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		AttackableObject gunner = MakeUnit("gunner", Vector3.zero, 100f);
+		GameObject mgr = new GameObject("bullets");
+		BulletManager bullets = mgr.AddComponent<BulletManager>();
+		BulletDef tracer = ScriptableObject.CreateInstance<BulletDef>();
+		tracer.Speed = 20f;
+		tracer.Length = 4f;
+		tracer.Width = 0.1f;
+		// Everything in view: planes facing inwards from 1000 units out.
+		Plane[] view = new Plane[6];
+		Vector3[] normals = { Vector3.right, -Vector3.right, Vector3.up, -Vector3.up, Vector3.forward, -Vector3.forward };
+		for (int i = 0; i < 6; i++) view[i] = new Plane(normals[i], 1000f);
+
+		Bullet bullet = new Bullet();
+		bullet.Launch(bullets, tracer, Vector3.zero, new Vector3(0f, 0f, 10f), gunner, FactionType.Ork);
+		// 1 unit a step: alive for the 10 units to its target, marked on the step past it, gone on the next.
+		for (int i = 0; i < 11; i++)
+		{
+			Assert.False(bullet.Update(0.05f, view));
+		}
+		Assert.True(bullet.Update(0.05f, view));
+	}
+
+	[Fact]
+	public void BulletOutOfViewGoesAfterAFifthOfASecond()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		AttackableObject gunner = MakeUnit("gunner", Vector3.zero, 100f);
+		BulletManager bullets = new GameObject("bullets").AddComponent<BulletManager>();
+		BulletDef tracer = ScriptableObject.CreateInstance<BulletDef>();
+		tracer.Speed = 20f;
+		// Nothing in view: a plane everything is behind.
+		Plane[] view = new Plane[6];
+		for (int i = 0; i < 6; i++) view[i] = new Plane(Vector3.up, -1000f);
+
+		Bullet bullet = new Bullet();
+		bullet.Launch(bullets, tracer, Vector3.zero, new Vector3(0f, 0f, 100f), gunner, FactionType.Ork);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.False(bullet.Update(0.06f, view));
+		}
+		// Past 0.2 s out of view on the fourth step: marked, then gone.
+		Assert.False(bullet.Update(0.06f, view));
+		Assert.True(bullet.Update(0.06f, view));
 	}
 }
