@@ -508,4 +508,37 @@ public class GameplayTests : System.IDisposable
 		Assert.False(bullet.Update(0.06f, view));
 		Assert.True(bullet.Update(0.06f, view));
 	}
+
+	[Fact]
+	public void ShieldTapBlocksThatAttackForEightSecondsAndUsesACharge()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		EnginePlayer.FrameTime = 0.5f;
+		// The equipped shield's charges and reload (ms), which the knight's item gives it.
+		ItemStats stats = GameData.GetInstance().GetActiveKnightState().GetEquippedItem(ItemSlot.Shield).GetStats();
+		stats.m_fWeaponCapacity = 2f;
+		stats.m_fReloadRate = 3000f;
+		PlayerShield shield = new GameObject("shield").AddComponent<PlayerShield>();
+		PlayerCooldown charges = shield.GetCooldown();
+		Assert.Equal(2, charges.GetNumCharges());
+
+		shield.BlockNPCAttackID(7);
+		shield.BlockNPCAttackID(9);
+		Assert.Equal(0, charges.GetNumCharges());
+		Assert.True(shield.IsOnCooldown());
+		// No charge left: this tap blocks nothing.
+		shield.BlockNPCAttackID(8);
+		Assert.True(shield.IsAttackBlocked(7));
+		Assert.False(shield.IsAttackBlocked(8));
+
+		// A charge back after its 3 s reload (plus the frame that starts it); the taps last 8 s.
+		EnginePlayer.RunFrames(7);
+		Assert.Equal(1, charges.GetNumCharges());
+		EnginePlayer.RunFrames(8);
+		Assert.True(shield.IsAttackBlocked(7));
+		EnginePlayer.RunFrames(1);
+		Assert.False(shield.IsAttackBlocked(7));
+	}
 }
+
