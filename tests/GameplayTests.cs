@@ -540,5 +540,35 @@ public class GameplayTests : System.IDisposable
 		EnginePlayer.RunFrames(1);
 		Assert.False(shield.IsAttackBlocked(7));
 	}
+
+	[Fact]
+	public void LightingHelperStartsInGameLightingAndSwitchesToEachBakeSetUp()
+	{
+		EnginePlayer.Reset();
+		GameObject scene = new GameObject("lighting");
+		scene.SetActive(false);
+		PTLightingHelper helper = scene.AddComponent<PTLightingHelper>();
+		helper.m_gameLight = new GameObject("sun");
+		helper.m_gameLight.AddComponent<Light>();
+		helper.m_bakedLights = new GameObject("baked");
+		helper.m_excludeFromLightmapBake = new GameObject("dynamicProps");
+		helper.m_excludeFromLightprobeBake = new GameObject("bigRocks");
+		scene.SetActive(true);
+
+		Assert.Equal(PTLightingHelperMode.Game, helper.GetMode());
+		Assert.True(helper.m_gameLight.activeSelf);
+		Assert.False(helper.m_bakedLights.activeSelf);
+		Assert.Equal(0.35f, helper.m_gameLight.GetComponent<Light>().shadowStrength, 3);
+
+		helper.SetMode(PTLightingHelperMode.BakeProbes);
+		Assert.Equal(PTLightingHelperMode.BakeProbes, helper.GetMode());
+		Assert.False(helper.m_gameLight.activeSelf);
+		Assert.False(helper.m_excludeFromLightprobeBake.activeSelf);
+
+		helper.SetMode(PTLightingHelperMode.BakeLightmaps);
+		Assert.Equal(PTLightingHelperMode.BakeLightmaps, helper.GetMode());
+		Assert.True(helper.m_excludeFromLightprobeBake.activeSelf);
+		Assert.False(helper.m_excludeFromLightmapBake.activeSelf);
+	}
 }
 
