@@ -570,5 +570,22 @@ public class GameplayTests : System.IDisposable
 		Assert.True(helper.m_excludeFromLightprobeBake.activeSelf);
 		Assert.False(helper.m_excludeFromLightmapBake.activeSelf);
 	}
+
+	[Fact]
+	public void LobbedShotLandsWhereAMovingTargetWillBe()
+	{
+		Vector3 vFrom = new Vector3(0f, 2f, 0f);
+		Vector3 vAt = new Vector3(20f, 0f, 0f);
+		Vector3 vTargetVel = new Vector3(0f, 0f, 3f);
+		float fTime;
+		Vector3 v = Projectile.GetVelocityForShot(vFrom, vAt, vTargetVel, 10f, 1f, 5f, 0.1f, out fTime);
+
+		// Flown under gravity for the flight time it gives, the shot meets the target (aimed 1 up) there.
+		Vector3 vLanding = vFrom + v * fTime + 0.5f * new Vector3(0f, -10f, 0f) * fTime * fTime;
+		Vector3 vTargetThen = vAt + new Vector3(0f, 1f, 0f) + vTargetVel * fTime;
+		Assert.Equal(0f, (vLanding - vTargetThen).magnitude, 3);
+		// Its peak is the base height plus a tenth of the range above the start.
+		Assert.Equal(7f, v.y * v.y / 20f, 3);
+	}
 }
 
