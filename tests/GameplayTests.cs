@@ -587,5 +587,36 @@ public class GameplayTests : System.IDisposable
 		// Its peak is the base height plus a tenth of the range above the start.
 		Assert.Equal(7f, v.y * v.y / 20f, 3);
 	}
+
+	[Fact]
+	public void CamerasBlendInAndOutOverTheirBlendTimeAndSnapWithNone()
+	{
+		EnginePlayer.Reset();
+		CameraBase gun = new GameObject("gunCam").AddComponent<CameraBase>();
+		CameraBase game = new GameObject("gameCam").AddComponent<CameraBase>();
+		gun.SetActive(false, 0f);
+		game.SetActive(true, 0f);
+		Assert.Equal(0f, gun.GetBlendWeight());
+		Assert.Equal(1f, game.GetBlendWeight());
+
+		// Over to the gun camera in half a second.
+		gun.SetActive(true, 0.5f);
+		game.SetActive(false, 0.5f);
+		for (int i = 0; i < 2; i++)
+		{
+			gun.UpdateBlendWeight(0.125f);
+			game.UpdateBlendWeight(0.125f);
+		}
+		Assert.Equal(0.5f, gun.GetBlendWeight(), 4);
+		Assert.Equal(0.5f, game.GetBlendWeight(), 4);
+		for (int i = 0; i < 4; i++)
+		{
+			gun.UpdateBlendWeight(0.125f);
+			game.UpdateBlendWeight(0.125f);
+		}
+		Assert.Equal(1f, gun.GetBlendWeight());
+		Assert.Equal(0f, game.GetBlendWeight());
+		Assert.True(gun.IsActive());
+	}
 }
 
