@@ -618,5 +618,41 @@ public class GameplayTests : System.IDisposable
 		Assert.Equal(0f, game.GetBlendWeight());
 		Assert.True(gun.IsActive());
 	}
+
+	[Fact]
+	public void MuzzleFlashFadesOverItsLengthThenPutsItselfAway()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.25f;
+		GameObject go = new GameObject("muzzle");
+		go.SetActive(false);
+		MuzzleFlash flash = go.AddComponent<MuzzleFlash>();
+		flash.MuzzleFlashParticles = new ParticleSystem[0];
+		GameObject mesh = new GameObject("flashMesh");
+		mesh.transform.SetParent(go.transform);
+		flash.MuzzleFlashMesh = mesh.AddComponent<MeshRenderer>();
+		flash.MuzzleFlashMesh.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+		flash.MuzzleFlashLight = go.AddComponent<PTPointLight>();
+		flash.MuzzleFlashLight.LightData.fIntensity = 2f;
+		go.SetActive(true);
+		flash.Init();
+
+		flash.Play();
+		EnginePlayer.RunFrames(1);
+		// A quarter of the default second gone.
+		Assert.Equal(1.5f, flash.MuzzleFlashLight.LightData.fIntensity, 3);
+		Assert.True(flash.MuzzleFlashMesh.material.color.a < 1f);
+		EnginePlayer.RunFrames(3);
+		Assert.True(go.activeSelf);
+		Assert.Equal(0f, flash.MuzzleFlashLight.LightData.fIntensity, 3);
+		EnginePlayer.RunFrames(1);
+		Assert.False(go.activeSelf);
+		Assert.False(flash.MuzzleFlashLight.enabled);
+
+		// Played again, it is back on.
+		flash.Play();
+		Assert.True(go.activeSelf);
+		Assert.Equal(1f, flash.MuzzleFlashMesh.material.color.a, 3);
+	}
 }
 
