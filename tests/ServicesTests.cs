@@ -69,6 +69,23 @@ public class ServicesTests : IDisposable
 	}
 
 	[Fact]
+	public void GameProgressSavedIsWhatTheNextLoadReads()
+	{
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		GameDataPlayer player = gameData.GetPlayerData();
+		int before = player.GetCurrency(ECurrencyType.Hard);
+		player.AddCurrency(250, ECurrencyType.Hard);
+		gameData.SaveGameNow();
+
+		// Spent after the save, then the game is loaded again from the file.
+		player.AddCurrency(1000, ECurrencyType.Hard);
+		gameData.LoadGame();
+
+		Assert.Equal(before + 250, gameData.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+	}
+
+	[Fact]
 	public void DamagedSaveFileFallsBackToTheCopyBeforeIt()
 	{
 		PTKeyValueStore store = new PTKeyValueStore("test.dat");
