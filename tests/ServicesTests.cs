@@ -220,4 +220,46 @@ public class ServicesTests : IDisposable
 		Assert.False(GSManager.ActivationStatusHasJustChangedTo(GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion));
 		GSManager.ActivationStatus = GameSparksActivationStatus.Unset;
 	}
+
+	[Fact]
+	public void FriendBeatenOnACampaignMissionNamesItsLevelAndChallenge()
+	{
+		GameData.GetInstance();
+		string level;
+		string challenge;
+
+		GSManager.ParseLevelAndChallengeStringIDFromFriendBeaten("FD01_Story", out level, out challenge);
+		Assert.Equal("FD01", level);
+		Assert.Equal("Story", challenge);
+
+		// A periodic challenge's ID has no level, whatever underscores it holds.
+		GSManager.ParseLevelAndChallengeStringIDFromFriendBeaten("STR_PC_WEEKLY", out level, out challenge);
+		Assert.Null(level);
+		Assert.Equal("STR_PC_WEEKLY", challenge);
+	}
+
+	// --- Facebook, with nobody to log in ----------------------------------------------------------
+
+	[Fact]
+	public void CancelledFacebookLoginIsReportedOnceAsFailed()
+	{
+		PTFacebookInterface facebook = PTFacebookInterface.GetInstance();
+		PTFacebookInterface.LoggedInDelegate oldCallback = facebook.LoginCallback;
+		List<bool> reports = new List<bool>();
+		facebook.LoginCallback = (success, isFirstLogin) => reports.Add(success);
+		try
+		{
+			facebook.Login();
+			Assert.True(facebook.LoggingInNow);
+			UnityEngine.EnginePlayer.RunFrames(2);
+
+			Assert.Equal(new[] { false }, reports.ToArray());
+			Assert.False(facebook.LoggingInNow);
+			Assert.False(facebook.IsLoggedIn());
+		}
+		finally
+		{
+			facebook.LoginCallback = oldCallback;
+		}
+	}
 }
