@@ -531,7 +531,7 @@ public class AchievementManager : MonoBehaviour
 			return;
 		}
 
-		// Only kills made by the player turret count. Every other source is ignored.
+		// Only kills made by the player count. Every other source is ignored.
 		switch (attackInfo.Source)
 		{
 			case AttackSource.Player:

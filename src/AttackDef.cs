@@ -13,7 +13,7 @@ public class AttackDef : ScriptableObject
 	public float Damage;						// amount of damage inflicted	
 	public float AoEPercentage;
 	public float BlastRadius;					// radius of area of effect
-	public float FalloffPercentage;				// percentage to reduce damage by towards the edges of blast radius
+	public float FalloffPercentage;				// share of the blast radius where damage starts to drop, reaching none at the edge
 	public float NPCDamageModifier = 1.0f;		// how much should this attack scale based on NPC damage setting in Options
 	public float PlayerDamageScale = 1.0f;		// how much should this attack scale based on player damage 
 

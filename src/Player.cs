@@ -78,7 +78,7 @@ public class Player : AttackableObject
         FindRenderers();
         m_Materials.Init(Renderers);
 
-        GameFeatures.GetInstance().ResetAllWeaponsAndShield(true);
+        GameFeatures.GetInstance().ResetAllWeaponsAndShield();
 
         Init();
         Friendly = true;

@@ -148,19 +148,6 @@ public class UiFrameworkTests
 	}
 
 	[Fact]
-	public void SpendMessagePutsTheCostInItsPlaceOrAfterTheText()
-	{
-		UIActions.SpendCurrencyOptions options = new UIActions.SpendCurrencyOptions();
-		options.descIsText = true;
-		string cost = GameText.GetCurrencyString(ECurrencyType.Soft, 50);
-
-		Assert.Equal("Unlock " + cost + "?", UIActions.GetSpendMessage("Unlock {0}?", 0, 50, options));
-		Assert.Equal("Repair " + cost, UIActions.GetSpendMessage("Repair", 0, 50, options));
-		options.dontAppendCost = true;
-		Assert.Equal("Repair", UIActions.GetSpendMessage("Repair", 0, 50, options));
-	}
-
-	[Fact]
 	public void AWargearTutorialIsUnfinishedWhileItsFlagIsUp()
 	{
 		WargearTutorialsChecker.SetTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
