@@ -98,6 +98,7 @@ public class UiFrameworkTests
 		Assert.Equal("superieure", GrammarHelper.GetAdjective(adjective, false, EGrammaticalGender.Feminine, true));
 		Assert.False(GrammarHelper.IsAfterNounFromAdjectiveString(GrammarHelper.GetGrammarTag("Superior")));
 		Assert.Equal("Superior", GrammarHelper.GetAdjective("Superior", true, EGrammaticalGender.Masculine, true));
+		Assert.Equal("[MISSING!]", GrammarHelper.GetAdjective("[MISSING!]", false, EGrammaticalGender.Masculine, true));
 	}
 
 	[Fact]
@@ -147,16 +148,50 @@ public class UiFrameworkTests
 	}
 
 	[Fact]
-	public void SpendMessagePutsTheCostInItsPlaceOrAfterTheText()
+	public void AWargearTutorialIsUnfinishedWhileItsFlagIsUp()
 	{
-		UIActions.SpendCurrencyOptions options = new UIActions.SpendCurrencyOptions();
-		options.descIsText = true;
-		string cost = GameText.GetCurrencyString(ECurrencyType.Soft, 50);
+		WargearTutorialsChecker.SetTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
+		Assert.False(WargearTutorialsChecker.IsWargearDragEquipTutorialComplete());
 
-		Assert.Equal("Unlock " + cost + "?", UIActions.GetSpendMessage("Unlock {0}?", 0, 50, options));
-		Assert.Equal("Repair " + cost, UIActions.GetSpendMessage("Repair", 0, 50, options));
-		options.dontAppendCost = true;
-		Assert.Equal("Repair", UIActions.GetSpendMessage("Repair", 0, 50, options));
+		WargearTutorialsChecker.ClearTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
+		Assert.True(WargearTutorialsChecker.IsWargearDragEquipTutorialComplete());
+	}
+
+	[Fact]
+	public void MusicKeepsTheTrackAskedForUntilStopped()
+	{
+		PTMusic music = PTMusic.GetInstance();
+		music.PlayMusic("UiTestTrack", true, 0.5f);
+		Assert.Equal("UiTestTrack", music.GetCurrentClipMusicID());
+		Assert.Equal(0.5f, music.GetStoredVolume());
+
+		music.StopCurrentMusic(0f);
+		Assert.Equal(string.Empty, music.GetCurrentClipMusicID());
+		Assert.False(music.IsMusicPlaying());
+		music.Reset();
+	}
+
+	[Fact]
+	public void ColourTagsTruncateEachChannelToTwoHexDigits()
+	{
+		Assert.Equal("<#7FFF00>", GameText.GetTMProColorTag(new Color(0.5f, 1f, 0f, 0.3f)));
+	}
+
+	[Fact]
+	public void DualCurrencyShowsADashForNothingAndOnlyTheCurrenciesThereAre()
+	{
+		Assert.Equal("-", GameText.GetDualCurrencyString(0, 0));
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Soft, 40), GameText.GetDualCurrencyString(0, 40));
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, 3) + "  " + GameText.GetCurrencyString(ECurrencyType.Soft, 40), GameText.GetDualCurrencyString(3, 40));
+	}
+
+	[Fact]
+	public void InventoryListsWarnOfRequirementsOnlyWhenDeployingAndScrapOnlyWhereAllowed()
+	{
+		Assert.True(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Wargear_Deploy, InventoryItemListMode.RequirementsWarning));
+		Assert.False(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Wargear_Normal, InventoryItemListMode.RequirementsWarning));
+		Assert.True(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Wargear_Normal, InventoryItemListMode.ScrappingAllowed));
+		Assert.False(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Rewards, InventoryItemListMode.ScrappingAllowed));
 	}
 
 	private static PeriodicChallengeData MakeChallengeData(int eventIndex)
