@@ -3,6 +3,7 @@
 // GetInstance, and the scene's controller); Blanks are the serialized references the code reads without
 // a null check, filled with a blank object of their type. No data: that comes from Resources/.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Host
 {
@@ -132,7 +133,9 @@ namespace Host
 				"UIDialog_AdReward", "UIDialog_CurrencyMessage", "UIDialog_DailyRewards", "UIDialog_DEVSeededPatrolTest", "UIDialog_InsufficientConsumables",
 				"UIDialog_InsufficientCurrency", "UIDialog_LastChanceDeal", "UIDialog_LootReviveNag", "UIDialog_PatrolRescan", "UIDialog_RepairKnight",
 				"UIDialog_ReviewGame", "UIDialog_ServerRewardsPending", "UIDialog_ShopPackDetails", "UIDialog_SoftNotifications", "UIDialog_SpecialMission",
-				"UIDialog_StoryPopup", "UIDialog_VIPBenefit") },
+				"UIDialog_StoryPopup", "UIDialog_VIPBenefit")
+				.Concat(Listed(new string[0], "m_externallyReferencedDialogDefs", "PTUIDialogDefinition",
+				"DialogDef_GameCenterDisabled", "DialogDef_NoConnectionGeneric", "DialogDef_NoConnectionToFacebook", "DialogDef_OfferwallWarning")).ToArray() },
 			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle" } },
 			{ "PTUIDefaultDialog", new[] { "m_definition", "m_title", "m_message", "m_buttonAText", "m_buttonBText", "m_buttonCText", "m_buttonA", "m_buttonB", "m_buttonC" } },
 			{ "PTUIDialogBoxBackground", new[] { "m_image" } },
