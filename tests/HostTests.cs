@@ -13,9 +13,7 @@ public class HostTests
 	[Fact(Skip = "Resources/InterventionData.xml: the Home intervention's IsInterventionNotDone trigger has Data 0, which names no intervention's ActionData, so Intervention.Check_IsInterventionNotDone throws each frame and Home never turns Active")]
 	public void BootOfAReturningPlayerReachesHome()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(data);
-		EnginePlayer.PersistentDataPath = data;
+		string data = NewDataFolder();
 		StringWriter log = new StringWriter();
 		try
 		{
@@ -32,8 +30,46 @@ public class HostTests
 		}
 		finally
 		{
-			EnginePlayer.Reset();
-			Directory.Delete(data, true);
+			End(data);
 		}
+	}
+
+	// A new player (no save): the front end opens on name entry instead of Home.
+	[Fact]
+	public void BootOfANewPlayerOpensTheFrontEndOnNameEntry()
+	{
+		string data = NewDataFolder();
+		StringWriter log = new StringWriter();
+		try
+		{
+			GameData.GetInstance().ResetToDefaults();
+
+			bool home = Boot.Run(data, k_frames, log);
+
+			Assert.False(home, log.ToString());
+			Assert.Equal("EnterName", Boot.FrontEndScreen);
+			Assert.Equal(0, EnginePlayer.ExceptionCount);
+		}
+		finally
+		{
+			End(data);
+		}
+	}
+
+	// The screen manager keeps its groups and screens for the process; a boot after this one starts
+	// with none, as the game leaves them when it unloads every group.
+	static void End(string data)
+	{
+		PTUIScreenManager.UnloadScreenGroups(0);
+		EnginePlayer.Reset();
+		Directory.Delete(data, true);
+	}
+
+	static string NewDataFolder()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		EnginePlayer.PersistentDataPath = data;
+		return data;
 	}
 }
