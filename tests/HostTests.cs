@@ -10,7 +10,7 @@ public class HostTests
 	const int k_frames = 3000;
 
 	// A returning player (name entered, saved): the boot from the Preloader ends on Home.
-	[Fact(Skip = "Resources/InterventionData.xml: the Home intervention's IsInterventionNotDone trigger has Data 0, which names no intervention's ActionData, so Intervention.Check_IsInterventionNotDone throws each frame and Home never turns Active")]
+	[Fact]
 	public void BootOfAReturningPlayerReachesHome()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
