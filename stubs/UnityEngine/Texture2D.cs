@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's Texture2D: pixels kept in a real Color array (blank until set), JPEG
-// encoding for real; nothing is drawn. A placeholder for art that isn't here is one of these.
+// encoding for real (through SkiaSharp); nothing is drawn. A placeholder for art that isn't here is one of these.
 using System;
 using System.IO;
+using SkiaSharp;
 
 namespace UnityEngine
 {
@@ -79,9 +80,24 @@ namespace UnityEngine
 			}
 		}
 
+		// Encoded by SkiaSharp; the pixels' rows run bottom up, an image's top down.
 		public byte[] EncodeToJPG(int quality)
 		{
-			return JpegEncoder.Encode(m_Pixels, base.width, base.height, quality);
+			using (SKBitmap bitmap = new SKBitmap(base.width, base.height, SKColorType.Rgba8888, SKAlphaType.Unpremul))
+			{
+				for (int y = 0; y < base.height; y++)
+				{
+					for (int x = 0; x < base.width; x++)
+					{
+						Color32 c = m_Pixels[(base.height - 1 - y) * base.width + x];
+						bitmap.SetPixel(x, y, new SKColor(c.r, c.g, c.b, c.a));
+					}
+				}
+				using (SKData data = bitmap.Encode(SKEncodedImageFormat.Jpeg, quality))
+				{
+					return data.ToArray();
+				}
+			}
 		}
 
 		// The width and height a PNG or JPEG file's header gives, for a placeholder of that size.
