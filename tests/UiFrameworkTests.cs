@@ -194,6 +194,46 @@ public class UiFrameworkTests
 		Assert.False(InventoryItemListEntry.CheckModeFlag(InventoryItemListMode.Rewards, InventoryItemListMode.ScrappingAllowed));
 	}
 
+	[Fact]
+	public void SpendingMoreThanThePlayerHasTakesNothingAndRunsNothing()
+	{
+		GameDataPlayer player = StartGameData();
+		UIActions actions = new GameObject("actions").AddComponent<UIActions>();
+		int hard = player.GetCurrency(ECurrencyType.Hard);
+		bool ran = false;
+
+		actions.SpendCurrency(null, false, ECurrencyType.Hard, hard + 1, () => ran = true);
+		Assert.False(ran);
+		Assert.Equal(hard, player.GetCurrency(ECurrencyType.Hard));
+		Object.DestroyImmediate(actions.gameObject);
+	}
+
+	[Fact]
+	public void SpendingTakesThePriceThenRunsTheCompletedAndAcknowledgedFunctions()
+	{
+		GameDataPlayer player = StartGameData();
+		UIActions actions = new GameObject("actions").AddComponent<UIActions>();
+		player.AddCurrency(30, ECurrencyType.Soft);
+		int soft = player.GetCurrency(ECurrencyType.Soft);
+		string order = string.Empty;
+		UIActions.SpendCurrencyOptions options = new UIActions.SpendCurrencyOptions();
+		options.purchaseAcknowledgedFunc = () => order += "acknowledged";
+
+		actions.SpendCurrency(null, false, 0, 30, () => order += "completed,", options);
+		Assert.Equal("completed,acknowledged", order);
+		Assert.Equal(soft - 30, player.GetCurrency(ECurrencyType.Soft));
+		Object.DestroyImmediate(actions.gameObject);
+	}
+
+	private static GameDataPlayer StartGameData()
+	{
+		if (!GameData.IsInitialised())
+		{
+			EnginePlayer.PersistentDataPath = Path.Combine(Path.GetTempPath(), "UiFrameworkTests-" + System.Guid.NewGuid().ToString("N"));
+		}
+		return GameData.GetInstance().GetPlayerData();
+	}
+
 	private static PeriodicChallengeData MakeChallengeData(int eventIndex)
 	{
 		PeriodicChallengeData data = new PeriodicChallengeData();
