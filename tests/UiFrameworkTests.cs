@@ -225,6 +225,27 @@ public class UiFrameworkTests
 		Object.DestroyImmediate(actions.gameObject);
 	}
 
+	[Fact]
+	public void APaidAttemptIsChargedWhenItStartsUnlessAnAdvertPaidForIt()
+	{
+		GameDataPlayer player = StartGameData();
+		player.AddCurrency(10, ECurrencyType.Hard);
+		int hard = player.GetCurrency(ECurrencyType.Hard);
+		GameDataPeriodicChallengeBase challenge = new GameDataPeriodicChallengeBase();
+		challenge.Init(MakeChallengeData(5));
+		challenge.GetReplayCost();
+		challenge.AttemptCount = 1;
+
+		challenge.SetWatchedAdvertForAttempt();
+		challenge.OnPeriodicChallengeLevelLoaded();
+		Assert.Equal(hard, player.GetCurrency(ECurrencyType.Hard));
+
+		challenge.OnPeriodicChallengeLevelLoaded();
+		Assert.Equal(hard - 10, player.GetCurrency(ECurrencyType.Hard));
+		Assert.Equal(3, challenge.AttemptCount);
+		Assert.Equal(1, challenge.HardCurrencyAttemptCount);
+	}
+
 	private static GameDataPlayer StartGameData()
 	{
 		if (!GameData.IsInitialised())
