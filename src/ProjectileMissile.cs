@@ -106,6 +106,7 @@ public class ProjectileMissile : Projectile
 		m_fTimeOffScreen = 0.0f;
 		m_fDespawnTimer = 0.0f;
 		m_eState = EState.Active;
+		m_fCurrentSpeed = BaseSpeed;
 
 		// Trail audio plays here only when this homing overload has run on this instance before
 		// and cached m_AudioSrc.
