@@ -654,5 +654,49 @@ public class GameplayTests : System.IDisposable
 		Assert.True(go.activeSelf);
 		Assert.Equal(1f, flash.MuzzleFlashMesh.material.color.a, 3);
 	}
+
+	[Fact]
+	public void MissileFromThePoolFliesAtItsTargetAndGoesBackAfterItsFlightTime()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		EnginePlayer.FrameTime = 0.1f;
+		PTPoolManager.Init();
+		AttackableObject launcher = MakeUnit("launcher", Vector3.zero, 100f);
+		Camera view = new GameObject("camera").AddComponent<Camera>();
+		view.transform.position = new Vector3(0f, 5f, -20f);
+
+		// A missile as its prefab holds it: smoke, a body and its attack.
+		GameObject prefab = new GameObject("Missile");
+		prefab.SetActive(false);
+		ProjectileMissile missilePrefab = prefab.AddComponent<ProjectileMissile>();
+		missilePrefab.SmokeParticles = prefab.AddComponent<ParticleSystem>();
+		GameObject body = new GameObject("body");
+		body.transform.SetParent(prefab.transform);
+		missilePrefab.MainRenderer = body.AddComponent<MeshRenderer>();
+		missilePrefab.AttackDef = ScriptableObject.CreateInstance<AttackDef>();
+		missilePrefab.AttackDef.Source = AttackSource.Enemy;
+		missilePrefab.AttackDef.Damage = 5f;
+		missilePrefab.BaseSpeed = 10f;
+		missilePrefab.PathType = ProjectileMissile.EPathType.Straight;
+		missilePrefab.SpinRate = 0f;
+		missilePrefab.m_TrailSounds = new AudioClip[0];
+
+		GameObject missile = PTPoolManager.AllocFromPool(prefab, PTPoolManager.EObjectType.Projectile);
+		ProjectileMissile flight = missile.GetComponent<ProjectileMissile>();
+		flight.Launch(Vector3.zero, new Vector3(0f, 0f, 30.5f), Vector3.zero, launcher, Vector3.zero, FactionType.Ork);
+		EnginePlayer.RunFrames(10);
+		Assert.Equal(0f, (missile.transform.position - new Vector3(0f, 0f, 10f)).magnitude, 3);
+		Assert.True(flight.MainRenderer.enabled);
+
+		// Nothing to hit here: on past its target, then put away after 3 s of flight and a fifth of a second more.
+		EnginePlayer.RunFrames(21);
+		Assert.Equal(0f, (missile.transform.position - new Vector3(0f, 0f, 31f)).magnitude, 3);
+		Assert.False(flight.MainRenderer.enabled);
+		Assert.True(missile.activeSelf);
+		EnginePlayer.RunFrames(3);
+		Assert.False(missile.activeSelf);
+		Assert.Same(missile, PTPoolManager.AllocFromPool(prefab, PTPoolManager.EObjectType.Projectile));
+	}
 }
 
