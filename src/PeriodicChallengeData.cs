@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 
 /// <summary>
 /// One periodic challenge as the server sends it (JSON read into dictionaries): "challengeID",
@@ -15,14 +14,14 @@ public class PeriodicChallengeData
 
 	public void Init( Dictionary<string, object> json )
 	{
-		m_challengeID = ReadString( json, "challengeID", m_challengeID );
+		m_challengeID = PTJSONUtil.GetString( json, "challengeID", m_challengeID );
 		m_ChallengeDef.Init( ReadDictionary( json, "def" ) );
 		m_ChallengeState.Init( ReadDictionary( json, "state" ) );
 		m_ChallengeRewards.Init( ReadDictionary( json, "rewards" ) );
 
 		Dictionary<string, object> knight = ReadDictionary( json, "knight" );
-		m_ChallengeKnight.UsePlayerKnight = ReadBool( knight, "usePlayerKnight", true );
-		m_ChallengeKnight.Level = ReadInt( knight, "level", m_ChallengeKnight.Level );
+		m_ChallengeKnight.UsePlayerKnight = PTJSONUtil.GetBool( knight, "usePlayerKnight", true );
+		m_ChallengeKnight.Level = PTJSONUtil.GetInt( knight, "level", m_ChallengeKnight.Level );
 		m_ChallengeKnight.Quality = ReadEnum( knight, "quality", m_ChallengeKnight.Quality );
 	}
 
@@ -56,62 +55,10 @@ public class PeriodicChallengeData
 		return new List<object>();
 	}
 
-	public static string ReadString( Dictionary<string, object> json, string key, string defaultValue )
-	{
-		object value;
-		if ( json != null && json.TryGetValue( key, out value ) && value != null )
-		{
-			return System.Convert.ToString( value, CultureInfo.InvariantCulture );
-		}
-		return defaultValue;
-	}
-
-	public static long ReadLong( Dictionary<string, object> json, string key, long defaultValue )
-	{
-		object value;
-		if ( json != null && json.TryGetValue( key, out value ) && value != null )
-		{
-			try
-			{
-				return System.Convert.ToInt64( value, CultureInfo.InvariantCulture );
-			}
-			catch ( System.FormatException )
-			{
-			}
-			catch ( System.InvalidCastException )
-			{
-			}
-			catch ( System.OverflowException )
-			{
-			}
-		}
-		return defaultValue;
-	}
-
-	public static int ReadInt( Dictionary<string, object> json, string key, int defaultValue )
-	{
-		long value = ReadLong( json, key, defaultValue );
-		if ( value > int.MaxValue || value < int.MinValue )
-		{
-			return defaultValue;
-		}
-		return (int)value;
-	}
-
-	public static bool ReadBool( Dictionary<string, object> json, string key, bool defaultValue )
-	{
-		object value;
-		if ( json != null && json.TryGetValue( key, out value ) && value is bool )
-		{
-			return (bool)value;
-		}
-		return defaultValue;
-	}
-
 	public static T ReadEnum<T>( Dictionary<string, object> json, string key, T defaultValue ) where T : struct
 	{
 		T result;
-		string text = ReadString( json, key, null );
+		string text = PTJSONUtil.GetString( json, key, null );
 		if ( text != null && System.Enum.TryParse( text, out result ) )
 		{
 			return result;

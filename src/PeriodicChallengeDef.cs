@@ -26,16 +26,16 @@ public class PeriodicChallengeDef
 
 	public void Init( Dictionary<string, object> json )
 	{
-		NameID = PeriodicChallengeData.ReadString( json, "name", NameID );
-		DescriptionID = PeriodicChallengeData.ReadString( json, "description", DescriptionID );
-		InfoID = PeriodicChallengeData.ReadString( json, "info", InfoID );
-		ChallengeImage = PeriodicChallengeData.ReadString( json, "image", ChallengeImage );
-		ChallengeListSortOrder = PeriodicChallengeData.ReadInt( json, "sortOrder", ChallengeListSortOrder );
-		MaxLevel = PeriodicChallengeData.ReadInt( json, "maxLevel", MaxLevel );
-		MaxGearRating = PeriodicChallengeData.ReadInt( json, "maxGearRating", MaxGearRating );
+		NameID = PTJSONUtil.GetString( json, "name", NameID );
+		DescriptionID = PTJSONUtil.GetString( json, "description", DescriptionID );
+		InfoID = PTJSONUtil.GetString( json, "info", InfoID );
+		ChallengeImage = PTJSONUtil.GetString( json, "image", ChallengeImage );
+		ChallengeListSortOrder = PTJSONUtil.GetInt( json, "sortOrder", ChallengeListSortOrder );
+		MaxLevel = PTJSONUtil.GetInt( json, "maxLevel", MaxLevel );
+		MaxGearRating = PTJSONUtil.GetInt( json, "maxGearRating", MaxGearRating );
 		SpecialType = PeriodicChallengeData.ReadEnum( json, "specialType", SpecialType );
-		LiveryID = PeriodicChallengeData.ReadString( json, "livery", LiveryID );
-		MaxAdvertAttempts = PeriodicChallengeData.ReadInt( json, "maxAdvertAttempts", MaxAdvertAttempts );
+		LiveryID = PTJSONUtil.GetString( json, "livery", LiveryID );
+		MaxAdvertAttempts = PTJSONUtil.GetInt( json, "maxAdvertAttempts", MaxAdvertAttempts );
 
 		List<ItemSubType> loadout = new List<ItemSubType>();
 		foreach ( object subType in PeriodicChallengeData.ReadList( json, "loadout" ) )

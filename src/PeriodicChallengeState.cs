@@ -21,13 +21,13 @@ public class PeriodicChallengeState
 	/// </summary>
 	public void Init( Dictionary<string, object> json )
 	{
-		Active = PeriodicChallengeData.ReadBool( json, "active", Active );
-		ChallengeIndex = PeriodicChallengeData.ReadInt( json, "index", ChallengeIndex );
-		LeaderboardID = PeriodicChallengeData.ReadString( json, "leaderboardID", LeaderboardID );
-		Environment = PeriodicChallengeData.ReadString( json, "environment", Environment );
-		Seed = PeriodicChallengeData.ReadInt( json, "seed", Seed );
+		Active = PTJSONUtil.GetBool( json, "active", Active );
+		ChallengeIndex = PTJSONUtil.GetInt( json, "index", ChallengeIndex );
+		LeaderboardID = PTJSONUtil.GetString( json, "leaderboardID", LeaderboardID );
+		Environment = PTJSONUtil.GetString( json, "environment", Environment );
+		Seed = PTJSONUtil.GetInt( json, "seed", Seed );
 
-		long endSeconds = PeriodicChallengeData.ReadLong( json, "endTime", 0 );
+		long endSeconds = PTJSONUtil.GetLong( json, "endTime", 0 );
 		EndTime = new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc ).AddSeconds( endSeconds );
 
 		History.Clear();
