@@ -1,6 +1,7 @@
 // The boot as the engine player does it: the first scene's objects, then frames; each scene the game
 // loads by name gets its objects from the scene table. It prints each scene loaded and each screen the
-// screen manager makes active, and stops once the front end's Home screen is active.
+// screen manager makes active, and stops once the front end is up on its opening screen: Home, or the
+// screen the game shows a new player first.
 using System;
 using System.Collections;
 using System.Collections.Generic;
