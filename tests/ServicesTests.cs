@@ -262,4 +262,25 @@ public class ServicesTests : IDisposable
 			facebook.LoginCallback = oldCallback;
 		}
 	}
+
+	// --- Analytics ------------------------------------------------------------------------------
+
+	[Fact]
+	public void AnalyticsEventCarriesThePlayersStateAndIsKeptNotSent()
+	{
+		// The scene object the game's analytics read the touch input from.
+		new UnityEngine.GameObject("ForceTouch").AddComponent<ForceTouchProcessor>();
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		gameData.GetPlayerData().AddCurrency(30, ECurrencyType.Hard);
+		Analytics analytics = Analytics.GetCastedInstance();
+		analytics.Init();
+
+		analytics.RecordEvent_GameSparksConnect("Facebook", "player-1");
+
+		KeyValuePair<string, Dictionary<string, object>> recorded = DeltaDNA.DDNA.Instance.RecordedEvents[DeltaDNA.DDNA.Instance.RecordedEvents.Count - 1];
+		Assert.Equal("gamesparks", recorded.Key);
+		Assert.Equal("player-1", recorded.Value["gamesparksID"]);
+		Assert.Equal(gameData.GetPlayerData().GetCurrency(ECurrencyType.Hard), Convert.ToInt32(recorded.Value["hardCurrencyBalance"]));
+	}
 }
