@@ -43,9 +43,26 @@ namespace Host
 
 		// The loading screen: BootScene holds it too (the only way on from BootScene is LoadingScreen's
 		// Load, which loads the screen groups and then Global.GetNextScene(), the front end at first).
-		static Root LoadingScreenRoot()
+		// The dialog and notification managers come with it: each keeps only the first of itself across
+		// loads (DontDestroyOnLoad; later copies stay unused), and the game reaches them from the first
+		// loading screen on (its perf warning dialog; GameData's repair notification).
+		static Root[] LoadingScreenRoots()
 		{
-			return R("LoadingScreen", "LoadingScreen").Holding(R("Content", "LoadingScreenContent", "Animation"));
+			return new[]
+			{
+				R("LoadingScreen", "LoadingScreen").Holding(R("Content", "LoadingScreenContent")),
+				R("PTUIDialogManager", "PTUIDialogManager"),
+				R("PTUINotificationManager", "PTUINotificationManager"),
+				ForceTouch(),
+			};
+		}
+
+		// ForceTouchProcessor's Awake makes it the instance, it does not keep itself across loads, and
+		// the kept UI (PTUICommon.Update) and Analytics reach it every frame: every scene loaded
+		// single holds one.
+		static Root ForceTouch()
+		{
+			return R("ForceTouchProcessor", "ForceTouchProcessor");
 		}
 
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
@@ -54,10 +71,10 @@ namespace Host
 		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
 		{
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
-			{ "BootScene", new[] { LoadingScreenRoot() } },
-			{ "LoadingScreen", new[] { LoadingScreenRoot() } },
+			{ "BootScene", LoadingScreenRoots() },
+			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen) } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards"), ForceTouch() } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -67,8 +84,6 @@ namespace Host
 					R("UISharedButtonBar", "UISharedButtonBar"),
 				}
 			},
-			{ "UIScreenGroup_Dialogs", new[] { R("PTUIDialogManager", "PTUIDialogManager") } },
-			{ "UIScreenGroup_Notifications", new[] { R("PTUINotificationManager", "PTUINotificationManager") } },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
@@ -77,16 +92,20 @@ namespace Host
 			{ "Customise", "UIScreen_Customisation" },
 		};
 
-		// Screen name -> the components its object holds besides the screen's class (read with
-		// GetComponent and used without a null check).
-		public static readonly Dictionary<string, string[]> ScreenComponents = new Dictionary<string, string[]>
+		// Component type -> the components its object holds besides (read with GetComponent and used
+		// without a null check).
+		public static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
-			{ "Home", new[] { "FrontEndPopupManager" } },
+			{ "PTUIScreenGroup", new[] { "CanvasScaler" } },
+			{ "LoadingScreenContent", new[] { "Animation" } },
+			{ "UIScreen_Home", new[] { "FrontEndPopupManager" } },
+			{ "UINotification", new[] { "RectTransform" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
-		// gets a blank of the field's type (another object of the scene when it holds one of that type),
-		// "field:Type" a blank GameObject holding that component.
+		// gets a blank of the field's type (another object of the scene when it holds one of that type;
+		// an array, one blank element), "field:Type" a blank GameObject holding that component, and for a
+		// list the code searches by name, "field:Type=name" a blank of that name in it.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
@@ -95,24 +114,38 @@ namespace Host
 			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
 			{ "Global", new[] { "m_ScreenFades" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
-			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot", "m_KnightReflectionRoot", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun" } },
+			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot", "m_KnightReflectionRoot", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop" } },
+			{ "SupplyDrop", new[] { "m_cameraAnimObj", "m_cameraFollow" } },
 			{ "UIScreen_Home", new[] { "m_supplyRunButton", "m_supplyRunTimer", "m_supplyRunNotifier", "m_dailyChallengeButton", "m_challengesNotifier", "m_questsButton", "m_multiplayerButton", "m_specialOfferPanel", "m_devMenuButton", "m_facebookButton", "m_facebookButtonTextA", "m_facebookButtonTextB", "m_confirmExitGameDialogDef" } },
-			{ "UINavButtonTimer", new[] { "m_root", "m_label" } },
-			{ "UINavButtonNotifier", new[] { "m_root", "m_label", "m_glow", "m_spikes1", "m_spikes2" } },
-			{ "UISpecialOfferPanel", new[] { "m_valuePackPanel", "m_supplyDropsPanel", "m_title", "m_videoAdButton", "m_offerwallAdButton" } },
+			{ "UINavButtonTimer", new[] { "m_root", "m_label", "m_glow", "m_glow2" } },
+			{ "UINavButtonNotifier", new[] { "m_button:UINavButton", "m_root", "m_label", "m_glow", "m_spikes1", "m_spikes2" } },
+			{ "UISpecialOfferPanel", new[] { "m_valuePackPanel", "m_currencyPackPanel", "m_supplyDropsPanel", "m_title", "m_videoAdButton", "m_offerwallAdButton" } },
+			{ "UIShopPackPanel", new[] { "m_itemsCount" } },
+			{ "UIAdButton", new[] { "m_videoImage", "m_timer", "m_button", "m_textLabel" } },
+			{ "UIPlayerLevelDisplay", new[] { "m_levelText", "m_xpBar" } },
+			{ "UICurrencySpewInstance", new[] { "m_Image" } },
 			{ "MapElements", new[] { "m_grid", "m_mapCameraPositionObj" } },
 			{ "SupplyRun", new[] { "m_scaner" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
 			{ "PTUIDialogManager", new[] { "m_backgroundBlur", "m_backgroundSolid" } },
+			{ "PTUINotificationManager", new[] { "m_externallyReferencedNotifications:UINotificationSimple=UISimpleNotification" } },
+			{ "UINotificationSimple", new[] { "m_titleText", "m_messageText" } },
+			{ "SupplyRunScaner", new[] { "m_up", "m_down", "m_left", "m_right" } },
+			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename" } },
+			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
+			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 
-		// Component type -> children the code finds by name.
+		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
+			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
+			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
+			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
 		};
 	}
 }
