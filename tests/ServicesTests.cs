@@ -283,4 +283,32 @@ public class ServicesTests : IDisposable
 		Assert.Equal("player-1", recorded.Value["gamesparksID"]);
 		Assert.Equal(gameData.GetPlayerData().GetCurrency(ECurrencyType.Hard), Convert.ToInt32(recorded.Value["hardCurrencyBalance"]));
 	}
+
+	// --- Quests ---------------------------------------------------------------------------------
+
+	[Fact]
+	public void CounterQuestCompletesOnItsOwnEventAtItsTargetAndKeepsItThroughASave()
+	{
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		QuestTypeBase quest = gameData.GetQuestSystem().GetQuestDef("Q_OPEN_CRATES").Instantiate(EQuestSlot.Weekly);
+		int target = quest.GetTargetCount();
+		Assert.True(target >= 1);
+
+		quest.HandleQuestEvent(EQuestEvent.FacebookInvite, null, null);
+		for (int i = 0; i < target - 1; ++i)
+		{
+			quest.HandleQuestEvent(EQuestEvent.OpenCrate, null, null);
+		}
+		Assert.False(quest.IsCompleted());
+
+		PTKeyValueStore store = new PTKeyValueStore("quests.dat");
+		quest.Save(store, "Quest");
+		QuestTypeBase reloaded = gameData.GetQuestSystem().GetQuestDef("Q_OPEN_CRATES").Instantiate(EQuestSlot.Weekly);
+		reloaded.Load(store, "Quest");
+		Assert.Equal(target, reloaded.GetTargetCount());
+
+		reloaded.HandleQuestEvent(EQuestEvent.OpenCrate, null, null);
+		Assert.True(reloaded.IsCompleted());
+	}
 }
