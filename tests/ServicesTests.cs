@@ -311,4 +311,19 @@ public class ServicesTests : IDisposable
 		reloaded.HandleQuestEvent(EQuestEvent.OpenCrate, null, null);
 		Assert.True(reloaded.IsCompleted());
 	}
+
+	// --- The back end ---------------------------------------------------------------------------
+
+	[Fact]
+	public void BackEndOnCachedServerSettingsStaysLockedOut()
+	{
+		BackEnd backEnd = BackEnd.GetInstance();
+
+		backEnd.UpdateBackEndSupported(true, true);
+
+		Assert.Equal(GameSparksActivationStatus.Blocked_FromUsingCachedServerSettings, GSManager.ActivationStatus);
+		Assert.True(backEnd.IsGameSparksLockedOut());
+		Assert.False(backEnd.IsGameSparksLoggedIn);
+		GSManager.ActivationStatus = GameSparksActivationStatus.Unset;
+	}
 }
