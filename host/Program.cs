@@ -15,15 +15,14 @@ namespace Host
 		{
 			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "game-host");
 			int frames = k_defaultFrameLimit;
-			for (int i = 0; i + 1 < args.Length; i += 2)
+			for (int i = 0; i < args.Length; i += 2)
 			{
-				if (args[i] == "--data")
+				if (args[i] == "--data" && i + 1 < args.Length)
 				{
 					data = args[i + 1];
 				}
-				else if (args[i] == "--frames")
+				else if (args[i] == "--frames" && i + 1 < args.Length && int.TryParse(args[i + 1], out frames))
 				{
-					frames = int.Parse(args[i + 1]);
 				}
 				else
 				{
