@@ -57,24 +57,18 @@ namespace Host
 				go.SetActive(false);
 				foreach (string typeName in root.m_components)
 				{
-					Component c = Add(go, typeName);
-					if (c != null)
-					{
-						made.Add(c);
-					}
+					Add(go, typeName);
 				}
+				made.AddRange(go.GetComponents<MonoBehaviour>());
 				foreach (Scenes.Root child in root.m_children)
 				{
 					GameObject childGo = new GameObject(child.m_name);
 					childGo.transform.SetParent(go.transform, false);
 					foreach (string typeName in child.m_components)
 					{
-						Component c = Add(childGo, typeName);
-						if (c != null)
-						{
-							made.Add(c);
-						}
+						Add(childGo, typeName);
 					}
+					made.AddRange(childGo.GetComponents<MonoBehaviour>());
 					SetValues(childGo, child.m_values);
 				}
 				SetValues(go, root.m_values);
@@ -177,7 +171,7 @@ namespace Host
 							string[] typeAndName = parts[1].Split('=');
 							GameObject go = Blank(typeAndName[1], c);
 							Component item = Add(go, typeAndName[0]);
-							Fill(item, scene, depth + 1);
+							FillAll(go, scene, depth + 1);
 							SetInitialActive(item);
 							list.Add(item);
 						}
@@ -187,6 +181,14 @@ namespace Host
 						}
 					}
 				}
+			}
+		}
+
+		static void FillAll(GameObject go, List<Component> scene, int depth)
+		{
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			{
+				Fill(mb, scene, depth);
 			}
 		}
 
@@ -225,7 +227,8 @@ namespace Host
 			}
 			if (withComponent != null)
 			{
-				Fill(Add(go, withComponent), scene, depth + 1);
+				Add(go, withComponent);
+				FillAll(go, scene, depth + 1);
 			}
 			if (type == typeof(GameObject))
 			{
@@ -243,7 +246,7 @@ namespace Host
 					throw new InvalidOperationException("The scene table gives " + owner.GetType().Name + "." + f.Name + " a blank of " + type.Name + ", which is abstract: name a component (field:Type)");
 				}
 				c = Add(go, type);
-				Fill(c, scene, depth + 1);
+				FillAll(go, scene, depth + 1);
 				SetInitialActive(c);
 			}
 			return c;
