@@ -227,7 +227,12 @@ namespace Host
 			}
 			if (withComponent != null)
 			{
-				Add(go, withComponent);
+				Renderer renderer = Add(go, withComponent) as Renderer;
+				if (renderer != null)
+				{
+					// Its material, which the code reads (renderer.material) without a null check.
+					renderer.sharedMaterial = new Material((Shader)null);
+				}
 				FillAll(go, scene, depth + 1);
 			}
 			if (type == typeof(GameObject))
