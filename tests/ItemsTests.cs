@@ -192,6 +192,16 @@ public class ItemsTests
 		Assert.Equal(ItemPaintState.Unpainted, knight.GetSlot(ItemSlot.Legs).PaintState);
 	}
 
+	[Fact]
+	public void StorePackIsNotBoughtWithNoConnection()
+	{
+		PTIAPItem pack = Data().IAPCollection.GetPTIAPItem(0);
+		Assert.False(pack.InGamePurchase);
+
+		Assert.False(PTIAPs.GetInstance().PurchaseProduct(pack));
+		Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
