@@ -5,7 +5,7 @@ using System.Xml;
 /// <summary>
 /// A patrol slot: a challenge whose content (seed, environment, enemy level) is drawn anew each
 /// time it has recharged. Completing it starts the recharge (CoreValues Patrols.RechargeTime, in
-/// seconds); once recharged it needs a Refresh, which draws the next patrol. The first
+/// minutes); once recharged it needs a Refresh, which draws the next patrol. The first
 /// Patrols.AmountOfInitialPatrols patrols drawn are initial patrols, at a fixed enemy level.
 /// </summary>
 public class GameDataPatrol : GameDataChallenge
@@ -91,7 +91,7 @@ public class GameDataPatrol : GameDataChallenge
 		{
 			return;
 		}
-		m_rechargedAt = PTAntiCheatTime.GetDeviceDateTimeUTC().AddSeconds(CoreValues.Get().Patrols.RechargeTime);
+		m_rechargedAt = PTAntiCheatTime.GetDeviceDateTimeUTC().AddMinutes(CoreValues.Get().Patrols.RechargeTime);
 		m_needsRefresh = true;
 		m_isDebugPatrol = false;
 		GameData.GetInstance().RequestSaveGame();

@@ -129,7 +129,7 @@ public class ItemsTests
 
 		first.UpdatePatrolResult(true);
 		Assert.False(first.HasRecharged());
-		Assert.InRange(first.GetRechargeTimeRemaining().TotalSeconds, 3590, 3600);
+		Assert.InRange(first.GetRechargeTimeRemaining().TotalMinutes, 59.9, 60);
 		first.RechargeInstantly();
 		Assert.True(first.NeedsRefresh());
 	}
