@@ -202,6 +202,38 @@ public class ItemsTests
 		Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
 	}
 
+	[Fact]
+	public void UnlocksWaitForLevelThenPrice()
+	{
+		UnlockDefs unlocks = Data().GetUnlockDefs();
+
+		// A new player is below level 10; blue costs soft currency; red is free; an unknown unlock
+		// is never locked.
+		Assert.Equal(UnlockState.ProgressLocked, unlocks.GetUnlockDef("UL_COL_GOLD").GetUnlockState());
+		Assert.Equal(UnlockState.CurrencyLocked, unlocks.GetUnlockDef("UL_COL_BLUE").GetUnlockState());
+		Assert.Equal(UnlockState.Unlocked, unlocks.GetUnlockDef("UL_COL_RED").GetUnlockState());
+		Assert.Equal(UnlockState.Unlocked, unlocks.GetUnlockDef("UL_NOT_THERE").GetUnlockState());
+	}
+
+	[Fact]
+	public void ScrappingAnItemPaysItsGearScoreAtTheScrapRateAndRemovesIt()
+	{
+		GameData data = Data();
+		InventoryItem legs = data.GetItemGenerator().GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+		data.GetInventory().AddItem(legs);
+		int softBefore = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+		int hardBefore = data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
+
+		ECurrencyType paidIn = ECurrencyType.Soft;
+		int paid = data.ScrapItemForCurrency(legs, ref paidIn);
+
+		// Gear score 50: a quarter of it in soft currency, or a twentieth in hard.
+		Assert.Equal(paidIn == ECurrencyType.Hard ? 2 : 12, paid);
+		Assert.Equal(paidIn == ECurrencyType.Hard ? hardBefore + paid : hardBefore, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+		Assert.Equal(paidIn == ECurrencyType.Soft ? softBefore + paid : softBefore, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+		Assert.DoesNotContain(legs, data.GetInventory().GetAllItems());
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
