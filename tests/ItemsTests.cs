@@ -234,6 +234,26 @@ public class ItemsTests
 		Assert.DoesNotContain(legs, data.GetInventory().GetAllItems());
 	}
 
+	[Fact]
+	public void StarXPPaysOnlyTheStarsNewlyReached()
+	{
+		GameData data = Data();
+		GameDataChallenge previous = data.GetSelectedChallenge();
+		data.SetSelectedChallenge(data.GetLevelByID("RS01").GetChallenge("Story"));
+		try
+		{
+			ScoreDefs scoreDefs = data.GetScoreDefs();
+			// Story pays 100 XP at level 1: going from one star to three pays the second and third
+			// stars' weights (0.35 + 0.4); stars held already pay nothing.
+			Assert.Equal(75, scoreDefs.CalculateMissionStarXP(EChallengeType.Story, 2, 3, 1));
+			Assert.Equal(0, scoreDefs.CalculateMissionStarXP(EChallengeType.Story, 0, 3, 1));
+		}
+		finally
+		{
+			data.SetSelectedChallenge(previous);
+		}
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
