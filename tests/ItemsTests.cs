@@ -254,6 +254,29 @@ public class ItemsTests
 		}
 	}
 
+	[Fact]
+	public void UpgradeCostGrowsWithLevelUpgradesAndQuality()
+	{
+		Data();
+		// Level 3 base 100, times 1.5 for Superior, times 1.2 for the third upgrade.
+		Assert.Equal(180, InventoryItem.CalcUpgradeCost(3, 2, ItemQuality.Superior));
+	}
+
+	[Fact]
+	public void CraftingPicksTheRecipeTheIngredientsMatchBest()
+	{
+		ItemGenerator generator = Data().GetItemGenerator();
+		List<InventoryItem> stubbers = new List<InventoryItem>();
+		stubbers.Add(generator.GenerateItem(ItemSlot.Weapon_Gun, ItemQuality.Common, 5, ItemSubType.Stubber, new PTRandom(1), '\0', false));
+		stubbers.Add(generator.GenerateItem(ItemSlot.Weapon_Gun, ItemQuality.Common, 5, ItemSubType.Stubber, new PTRandom(2), '\0', false));
+		List<InventoryItem> superiorLegs = new List<InventoryItem>();
+		superiorLegs.Add(generator.GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 5, ItemSubType.None, new PTRandom(3), '\0', false));
+		superiorLegs.Add(generator.GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 5, ItemSubType.None, new PTRandom(4), '\0', false));
+
+		Assert.Equal(ItemSubType.Stubber, CraftingRecipe.FindBest(stubbers).SubTypes[0].SubType);
+		Assert.Equal(ItemQuality.Superior, CraftingRecipe.FindBest(superiorLegs).Qualities[0].Quality);
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
