@@ -262,4 +262,68 @@ public class ServicesTests : IDisposable
 			facebook.LoginCallback = oldCallback;
 		}
 	}
+
+	// --- Analytics ------------------------------------------------------------------------------
+
+	[Fact]
+	public void AnalyticsEventCarriesThePlayersStateAndIsKeptNotSent()
+	{
+		// The scene object the game's analytics read the touch input from.
+		new UnityEngine.GameObject("ForceTouch").AddComponent<ForceTouchProcessor>();
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		gameData.GetPlayerData().AddCurrency(30, ECurrencyType.Hard);
+		Analytics analytics = Analytics.GetCastedInstance();
+		analytics.Init();
+
+		analytics.RecordEvent_GameSparksConnect("Facebook", "player-1");
+
+		KeyValuePair<string, Dictionary<string, object>> recorded = DeltaDNA.DDNA.Instance.RecordedEvents[DeltaDNA.DDNA.Instance.RecordedEvents.Count - 1];
+		Assert.Equal("gamesparks", recorded.Key);
+		Assert.Equal("player-1", recorded.Value["gamesparksID"]);
+		Assert.Equal(gameData.GetPlayerData().GetCurrency(ECurrencyType.Hard), Convert.ToInt32(recorded.Value["hardCurrencyBalance"]));
+	}
+
+	// --- Quests ---------------------------------------------------------------------------------
+
+	[Fact]
+	public void CounterQuestCompletesOnItsOwnEventAtItsTargetAndKeepsItThroughASave()
+	{
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		QuestTypeBase quest = gameData.GetQuestSystem().GetQuestDef("Q_OPEN_CRATES").Instantiate(EQuestSlot.Weekly);
+		int target = quest.GetTargetCount();
+		Assert.True(target >= 1);
+
+		quest.HandleQuestEvent(EQuestEvent.FacebookInvite, null, null);
+		for (int i = 0; i < target - 1; ++i)
+		{
+			quest.HandleQuestEvent(EQuestEvent.OpenCrate, null, null);
+		}
+		Assert.False(quest.IsCompleted());
+
+		PTKeyValueStore store = new PTKeyValueStore("quests.dat");
+		quest.Save(store, "Quest");
+		QuestTypeBase reloaded = gameData.GetQuestSystem().GetQuestDef("Q_OPEN_CRATES").Instantiate(EQuestSlot.Weekly);
+		reloaded.Load(store, "Quest");
+		Assert.Equal(target, reloaded.GetTargetCount());
+
+		reloaded.HandleQuestEvent(EQuestEvent.OpenCrate, null, null);
+		Assert.True(reloaded.IsCompleted());
+	}
+
+	// --- The back end ---------------------------------------------------------------------------
+
+	[Fact]
+	public void BackEndOnCachedServerSettingsStaysLockedOut()
+	{
+		BackEnd backEnd = BackEnd.GetInstance();
+
+		backEnd.UpdateBackEndSupported(true, true);
+
+		Assert.Equal(GameSparksActivationStatus.Blocked_FromUsingCachedServerSettings, GSManager.ActivationStatus);
+		Assert.True(backEnd.IsGameSparksLockedOut());
+		Assert.False(backEnd.IsGameSparksLoggedIn);
+		GSManager.ActivationStatus = GameSparksActivationStatus.Unset;
+	}
 }
