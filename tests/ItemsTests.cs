@@ -180,19 +180,6 @@ public class ItemsTests
 	}
 
 	[Fact]
-	public void PaintingASlotMarksOnlyThatSlotPainted()
-	{
-		KnightState knight = new KnightState();
-		WargearColor red = new WargearColor();
-		red.m_id = "RED";
-
-		knight.SetPrimaryColor(ItemSlot.Helm, red);
-		Assert.Equal(ItemPaintState.Painted, knight.GetSlot(ItemSlot.Helm).PaintState);
-		Assert.Equal("RED", knight.GetSlot(ItemSlot.Helm).PrimaryColor);
-		Assert.Equal(ItemPaintState.Unpainted, knight.GetSlot(ItemSlot.Legs).PaintState);
-	}
-
-	[Fact]
 	public void StorePackIsNotBoughtWithNoConnection()
 	{
 		PTIAPItem pack = Data().IAPCollection.GetPTIAPItem(0);
@@ -275,6 +262,25 @@ public class ItemsTests
 
 		Assert.Equal(ItemSubType.Stubber, CraftingRecipe.FindBest(stubbers).SubTypes[0].SubType);
 		Assert.Equal(ItemQuality.Superior, CraftingRecipe.FindBest(superiorLegs).Qualities[0].Quality);
+	}
+
+	[Fact]
+	public void SavedKnightPaintLoadsBackAndWeaponsTakeTheirArmoursPaint()
+	{
+		WargearColor red = new WargearColor();
+		red.m_id = "RED";
+		KnightStateWithSaveableCustomisation saved = new KnightStateWithSaveableCustomisation();
+		saved.SetPrimaryColor(ItemSlot.Carapace, red);
+		PTKeyValueStore kvs = new PTKeyValueStore("knight");
+		saved.Save(kvs, "Friend");
+
+		KnightStateWithSaveableCustomisation loaded = new KnightStateWithSaveableCustomisation();
+		loaded.Load(kvs, "Friend");
+		Assert.Equal("RED", loaded.GetSlot(ItemSlot.Carapace).PrimaryColor);
+		Assert.Equal(ItemPaintState.Painted, loaded.GetSlot(ItemSlot.Carapace).PaintState);
+		Assert.Equal(ItemPaintState.Unpainted, loaded.GetSlot(ItemSlot.Legs).PaintState);
+		// The gun is coloured as the carapace it hangs from.
+		Assert.Equal("RED", loaded.GetSlot(ItemSlot.Weapon_Gun).PrimaryColor);
 	}
 
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
