@@ -283,6 +283,33 @@ public class ItemsTests
 		Assert.Equal("RED", loaded.GetSlot(ItemSlot.Weapon_Gun).PrimaryColor);
 	}
 
+	[Fact]
+	public void InventoryLimitStatusFollowsTheItemCount()
+	{
+		Inventory inventory = Data().GetInventory();
+		List<InventoryItem> added = new List<InventoryItem>();
+		try
+		{
+			// The low limit is 40 items.
+			while (inventory.GetAllItems().Count < 40)
+			{
+				InventoryItem legs = new InventoryItem(ItemSlot.Legs, ItemQuality.Common, 1);
+				inventory.AddItem(legs);
+				added.Add(legs);
+			}
+			Assert.False(inventory.UpdateAndCheckLimitStatus(Inventory.LimitStatus.Soft));
+			Assert.Equal(Inventory.LimitStatus.Soft, inventory.GetLimitStatus());
+		}
+		finally
+		{
+			foreach (InventoryItem legs in added)
+			{
+				inventory.RemoveItem(legs);
+			}
+		}
+		Assert.True(inventory.UpdateAndCheckLimitStatus(Inventory.LimitStatus.Soft));
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
