@@ -418,11 +418,8 @@ public abstract class PTIAPItem
             {
                 string DateTimeStr = kvs.GetString("IAP." + StoreConnectID + ".ExpiryTime", string.Empty);
 
-                if (DateTimeStr == string.Empty)
-                {
-                    ExpiryTime = new DateTime();
-                }
-                else
+                // With no stored expiry (nothing saved yet), the one set at first play or unlock stands.
+                if (DateTimeStr != string.Empty)
                 {
                     long n = Convert.ToInt64(DateTimeStr);
 

@@ -310,6 +310,65 @@ public class ItemsTests
 		Assert.True(inventory.UpdateAndCheckLimitStatus(Inventory.LimitStatus.Soft));
 	}
 
+	[Fact]
+	public void ExpiredDealStaysExpiredAndReleasesItsFullPricePack()
+	{
+		StorePackFinder finder = new StorePackFinder(Data());
+		PTIAPItem fullPrice = finder.Find("deal_starter_full");
+		Assert.True(fullPrice.IsLocked());
+
+		// A deal open from first play for no hours has run out as soon as it is checked.
+		FB_IAPItem deal = new FB_IAPItem();
+		deal.Items = new List<FB_IAPItem.IAPInventoryItem>();
+		deal.Expires = true;
+		deal.UnlockedAtFirstPlay = true;
+		deal.ExpiryDuration = 0;
+		deal.StoreConnectIDExpired = fullPrice.StoreConnectID;
+		deal.InitExpiryTime();
+		deal.CheckHasExpired();
+
+		Assert.True(deal.HasExpired());
+		Assert.False(deal.IsAvailable());
+		Assert.True(deal.HasJustExpired());
+		Assert.False(deal.HasJustExpired());
+		Assert.False(fullPrice.IsLocked());
+	}
+
+	[Fact]
+	public void DealOpenFromFirstPlayRunsItsWholeTimeOnANewGame()
+	{
+		// The starter deal is open for 48 hours from the first play.
+		FB_IAPItem deal = (FB_IAPItem)new StorePackFinder(Data()).Find("deal_starter");
+		deal.CheckHasExpired();
+
+		Assert.False(deal.HasExpired());
+		Assert.InRange(deal.GetLeftExpiryTime().TotalHours, 47.9, 48);
+	}
+
+	private class StorePackFinder
+	{
+		private readonly GameData m_data;
+
+		public StorePackFinder(GameData data)
+		{
+			m_data = data;
+		}
+
+		// Store IDs carry the store's prefix, so a pack is found by the end of its ID.
+		public PTIAPItem Find(string idEnd)
+		{
+			for (int i = 0; i < m_data.IAPCollection.GetNumItems(); ++i)
+			{
+				PTIAPItem item = m_data.IAPCollection.GetPTIAPItem(i);
+				if (item.StoreConnectID.EndsWith(idEnd))
+				{
+					return item;
+				}
+			}
+			return null;
+		}
+	}
+
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>();
