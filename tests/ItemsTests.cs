@@ -345,6 +345,24 @@ public class ItemsTests
 		Assert.InRange(deal.GetLeftExpiryTime().TotalHours, 47.9, 48);
 	}
 
+	[Fact]
+	public void TriggeredEffectLastsItsDurationThenCoolsDown()
+	{
+		// Certain to fire, 2 s on, 5 s before it can fire again; a 20% bonus from customisation.
+		UnityEngine.Random.InitState(3);
+		ItemEffect effect = new ItemEffect(EItemEffectType.DamageIncrease, 'D', EItemEffectTrigger.OnKill, 1f, 2f, 5f, 1f, 1f, "STR_TEST");
+		effect.RecalcStats(new List<InventoryItem>(), EItemEffectType.DamageIncrease, 20f);
+		Assert.Equal(0f, effect.GetActivePercentage());
+
+		Assert.True(effect.OnTriggerEvent());
+		Assert.Equal(0.2f, effect.GetActivePercentage(), 4);
+		effect.Process(2.5f);
+		Assert.Equal(0f, effect.GetActivePercentage());
+		Assert.False(effect.OnTriggerEvent());
+		effect.Process(3f);
+		Assert.True(effect.OnTriggerEvent());
+	}
+
 	private class StorePackFinder
 	{
 		private readonly GameData m_data;
