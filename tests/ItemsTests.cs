@@ -129,7 +129,7 @@ public class ItemsTests
 
 		first.UpdatePatrolResult(true);
 		Assert.False(first.HasRecharged());
-		Assert.InRange(first.GetRechargeTimeRemaining().TotalSeconds, 3590, 3600);
+		Assert.InRange(first.GetRechargeTimeRemaining().TotalMinutes, 59.9, 60);
 		first.RechargeInstantly();
 		Assert.True(first.NeedsRefresh());
 	}
@@ -180,16 +180,211 @@ public class ItemsTests
 	}
 
 	[Fact]
-	public void PaintingASlotMarksOnlyThatSlotPainted()
+	public void StorePackIsNotBoughtWithNoConnection()
 	{
-		KnightState knight = new KnightState();
+		PTIAPItem pack = Data().IAPCollection.GetPTIAPItem(0);
+		Assert.False(pack.InGamePurchase);
+
+		Assert.False(PTIAPs.GetInstance().PurchaseProduct(pack));
+		Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
+	}
+
+	[Fact]
+	public void UnlocksWaitForLevelThenPrice()
+	{
+		UnlockDefs unlocks = Data().GetUnlockDefs();
+
+		// A new player is below level 10; blue costs soft currency; red is free; an unknown unlock
+		// is never locked.
+		Assert.Equal(UnlockState.ProgressLocked, unlocks.GetUnlockDef("UL_COL_GOLD").GetUnlockState());
+		Assert.Equal(UnlockState.CurrencyLocked, unlocks.GetUnlockDef("UL_COL_BLUE").GetUnlockState());
+		Assert.Equal(UnlockState.Unlocked, unlocks.GetUnlockDef("UL_COL_RED").GetUnlockState());
+		Assert.Equal(UnlockState.Unlocked, unlocks.GetUnlockDef("UL_NOT_THERE").GetUnlockState());
+	}
+
+	[Fact]
+	public void ScrappingAnItemPaysItsGearScoreAtTheScrapRateAndRemovesIt()
+	{
+		GameData data = Data();
+		InventoryItem legs = data.GetItemGenerator().GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+		data.GetInventory().AddItem(legs);
+		int softBefore = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+		int hardBefore = data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
+
+		ECurrencyType paidIn = ECurrencyType.Soft;
+		int paid = data.ScrapItemForCurrency(legs, ref paidIn);
+
+		// Gear score 50: a quarter of it in soft currency, or a twentieth in hard.
+		Assert.Equal(paidIn == ECurrencyType.Hard ? 2 : 12, paid);
+		Assert.Equal(paidIn == ECurrencyType.Hard ? hardBefore + paid : hardBefore, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+		Assert.Equal(paidIn == ECurrencyType.Soft ? softBefore + paid : softBefore, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+		Assert.DoesNotContain(legs, data.GetInventory().GetAllItems());
+	}
+
+	[Fact]
+	public void StarXPPaysOnlyTheStarsNewlyReached()
+	{
+		GameData data = Data();
+		GameDataChallenge previous = data.GetSelectedChallenge();
+		data.SetSelectedChallenge(data.GetLevelByID("RS01").GetChallenge("Story"));
+		try
+		{
+			ScoreDefs scoreDefs = data.GetScoreDefs();
+			// Story pays 100 XP at level 1: going from one star to three pays the second and third
+			// stars' weights (0.35 + 0.4); stars held already pay nothing.
+			Assert.Equal(75, scoreDefs.CalculateMissionStarXP(EChallengeType.Story, 2, 3, 1));
+			Assert.Equal(0, scoreDefs.CalculateMissionStarXP(EChallengeType.Story, 0, 3, 1));
+		}
+		finally
+		{
+			data.SetSelectedChallenge(previous);
+		}
+	}
+
+	[Fact]
+	public void UpgradeCostGrowsWithLevelUpgradesAndQuality()
+	{
+		Data();
+		// Level 3 base 100, times 1.5 for Superior, times 1.2 for the third upgrade.
+		Assert.Equal(180, InventoryItem.CalcUpgradeCost(3, 2, ItemQuality.Superior));
+	}
+
+	[Fact]
+	public void CraftingPicksTheRecipeTheIngredientsMatchBest()
+	{
+		ItemGenerator generator = Data().GetItemGenerator();
+		List<InventoryItem> stubbers = new List<InventoryItem>();
+		stubbers.Add(generator.GenerateItem(ItemSlot.Weapon_Gun, ItemQuality.Common, 5, ItemSubType.Stubber, new PTRandom(1), '\0', false));
+		stubbers.Add(generator.GenerateItem(ItemSlot.Weapon_Gun, ItemQuality.Common, 5, ItemSubType.Stubber, new PTRandom(2), '\0', false));
+		List<InventoryItem> superiorLegs = new List<InventoryItem>();
+		superiorLegs.Add(generator.GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 5, ItemSubType.None, new PTRandom(3), '\0', false));
+		superiorLegs.Add(generator.GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 5, ItemSubType.None, new PTRandom(4), '\0', false));
+
+		Assert.Equal(ItemSubType.Stubber, CraftingRecipe.FindBest(stubbers).SubTypes[0].SubType);
+		Assert.Equal(ItemQuality.Superior, CraftingRecipe.FindBest(superiorLegs).Qualities[0].Quality);
+	}
+
+	[Fact]
+	public void SavedKnightPaintLoadsBackAndWeaponsTakeTheirArmoursPaint()
+	{
 		WargearColor red = new WargearColor();
 		red.m_id = "RED";
+		KnightStateWithSaveableCustomisation saved = new KnightStateWithSaveableCustomisation();
+		saved.SetPrimaryColor(ItemSlot.Carapace, red);
+		PTKeyValueStore kvs = new PTKeyValueStore("knight");
+		saved.Save(kvs, "Friend");
 
-		knight.SetPrimaryColor(ItemSlot.Helm, red);
-		Assert.Equal(ItemPaintState.Painted, knight.GetSlot(ItemSlot.Helm).PaintState);
-		Assert.Equal("RED", knight.GetSlot(ItemSlot.Helm).PrimaryColor);
-		Assert.Equal(ItemPaintState.Unpainted, knight.GetSlot(ItemSlot.Legs).PaintState);
+		KnightStateWithSaveableCustomisation loaded = new KnightStateWithSaveableCustomisation();
+		loaded.Load(kvs, "Friend");
+		Assert.Equal("RED", loaded.GetSlot(ItemSlot.Carapace).PrimaryColor);
+		Assert.Equal(ItemPaintState.Painted, loaded.GetSlot(ItemSlot.Carapace).PaintState);
+		Assert.Equal(ItemPaintState.Unpainted, loaded.GetSlot(ItemSlot.Legs).PaintState);
+		// The gun is coloured as the carapace it hangs from.
+		Assert.Equal("RED", loaded.GetSlot(ItemSlot.Weapon_Gun).PrimaryColor);
+	}
+
+	[Fact]
+	public void InventoryLimitStatusFollowsTheItemCount()
+	{
+		Inventory inventory = Data().GetInventory();
+		List<InventoryItem> added = new List<InventoryItem>();
+		try
+		{
+			// The low limit is 40 items.
+			while (inventory.GetAllItems().Count < 40)
+			{
+				InventoryItem legs = new InventoryItem(ItemSlot.Legs, ItemQuality.Common, 1);
+				inventory.AddItem(legs);
+				added.Add(legs);
+			}
+			Assert.False(inventory.UpdateAndCheckLimitStatus(Inventory.LimitStatus.Soft));
+			Assert.Equal(Inventory.LimitStatus.Soft, inventory.GetLimitStatus());
+		}
+		finally
+		{
+			foreach (InventoryItem legs in added)
+			{
+				inventory.RemoveItem(legs);
+			}
+		}
+		Assert.True(inventory.UpdateAndCheckLimitStatus(Inventory.LimitStatus.Soft));
+	}
+
+	[Fact]
+	public void ExpiredDealStaysExpiredAndReleasesItsFullPricePack()
+	{
+		StorePackFinder finder = new StorePackFinder(Data());
+		PTIAPItem fullPrice = finder.Find("deal_starter_full");
+		Assert.True(fullPrice.IsLocked());
+
+		// A deal open from first play for no hours has run out as soon as it is checked.
+		FB_IAPItem deal = new FB_IAPItem();
+		deal.Items = new List<FB_IAPItem.IAPInventoryItem>();
+		deal.Expires = true;
+		deal.UnlockedAtFirstPlay = true;
+		deal.ExpiryDuration = 0;
+		deal.StoreConnectIDExpired = fullPrice.StoreConnectID;
+		deal.InitExpiryTime();
+		deal.CheckHasExpired();
+
+		Assert.True(deal.HasExpired());
+		Assert.False(deal.IsAvailable());
+		Assert.True(deal.HasJustExpired());
+		Assert.False(deal.HasJustExpired());
+		Assert.False(fullPrice.IsLocked());
+	}
+
+	[Fact]
+	public void DealOpenFromFirstPlayRunsItsWholeTimeOnANewGame()
+	{
+		// The starter deal is open for 48 hours from the first play.
+		FB_IAPItem deal = (FB_IAPItem)new StorePackFinder(Data()).Find("deal_starter");
+		deal.CheckHasExpired();
+
+		Assert.False(deal.HasExpired());
+		Assert.InRange(deal.GetLeftExpiryTime().TotalHours, 47.9, 48);
+	}
+
+	[Fact]
+	public void TriggeredEffectLastsItsDurationThenCoolsDown()
+	{
+		// Certain to fire, 2 s on, 5 s before it can fire again; a 20% bonus from customisation.
+		UnityEngine.Random.InitState(3);
+		ItemEffect effect = new ItemEffect(EItemEffectType.DamageIncrease, 'D', EItemEffectTrigger.OnKill, 1f, 2f, 5f, 1f, 1f, "STR_TEST");
+		effect.RecalcStats(new List<InventoryItem>(), EItemEffectType.DamageIncrease, 20f);
+		Assert.Equal(0f, effect.GetActivePercentage());
+
+		Assert.True(effect.OnTriggerEvent());
+		Assert.Equal(0.2f, effect.GetActivePercentage(), 4);
+		effect.Process(2.5f);
+		Assert.Equal(0f, effect.GetActivePercentage());
+		Assert.False(effect.OnTriggerEvent());
+		effect.Process(3f);
+		Assert.True(effect.OnTriggerEvent());
+	}
+
+	private class StorePackFinder
+	{
+		private readonly GameData m_data;
+
+		public StorePackFinder(GameData data)
+		{
+			m_data = data;
+		}
+
+		// Store IDs carry the store's prefix, so a pack is found by the end of its ID.
+		public PTIAPItem Find(string idEnd)
+		{
+			for (int i = 0; i < m_data.IAPCollection.GetNumItems(); ++i)
+			{
+				PTIAPItem item = m_data.IAPCollection.GetPTIAPItem(i);
+				if (item.StoreConnectID.EndsWith(idEnd))
+				{
+					return item;
+				}
+			}
+			return null;
+		}
 	}
 
 	private static List<PTDailyRewardsList.DailyRewardInfo> MakeRewards(params string[] ids)
