@@ -80,7 +80,7 @@ namespace UnityEngine
 			return a;
 		}
 
-		static Quaternion Normalize(Quaternion q)
+		internal static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
 			if (m < 1e-12f) return identity;

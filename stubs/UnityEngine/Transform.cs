@@ -45,7 +45,7 @@ namespace UnityEngine
 		public Quaternion localRotation
 		{
 			get { return m_localRotation; }
-			set { m_localRotation = CoreMath.Normalize(value); }
+			set { m_localRotation = Quaternion.Normalize(value); }
 		}
 
 		public Vector3 localScale
@@ -56,8 +56,8 @@ namespace UnityEngine
 
 		public Vector3 localEulerAngles
 		{
-			get { return CoreMath.ToEuler(m_localRotation); }
-			set { m_localRotation = CoreMath.Euler(value); }
+			get { return m_localRotation.eulerAngles; }
+			set { m_localRotation = Quaternion.Euler(value); }
 		}
 
 		// --- World values ----------------------------------------------------------------------------
@@ -70,42 +70,42 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return ReferenceEquals(m_parent, null) ? m_localRotation : CoreMath.Mul(m_parent.rotation, m_localRotation); }
+			get { return ReferenceEquals(m_parent, null) ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set
 			{
-				localRotation = ReferenceEquals(m_parent, null) ? value : CoreMath.Mul(CoreMath.Inverse(m_parent.rotation), value);
+				localRotation = ReferenceEquals(m_parent, null) ? value : Quaternion.Inverse(m_parent.rotation) * value;
 			}
 		}
 
 		public Vector3 eulerAngles
 		{
-			get { return CoreMath.ToEuler(rotation); }
-			set { rotation = CoreMath.Euler(value); }
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
 		{
-			get { return ReferenceEquals(m_parent, null) ? m_localScale : CoreMath.Scale(m_parent.lossyScale, m_localScale); }
+			get { return ReferenceEquals(m_parent, null) ? m_localScale : Scale(m_parent.lossyScale, m_localScale); }
 		}
 
 		public Vector3 forward
 		{
-			get { return CoreMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); }
+			get { return rotation * new Vector3(0f, 0f, 1f); }
 		}
 
 		public Vector3 right
 		{
-			get { return CoreMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); }
+			get { return rotation * new Vector3(1f, 0f, 0f); }
 		}
 
 		public Vector3 up
 		{
-			get { return CoreMath.Rotate(rotation, new Vector3(0f, 1f, 0f)); }
+			get { return rotation * new Vector3(0f, 1f, 0f); }
 		}
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 inParent = CoreMath.Add(localPosition, CoreMath.Rotate(m_localRotation, CoreMath.Scale(m_localScale, p)));
+			Vector3 inParent = localPosition + m_localRotation * Scale(m_localScale, p);
 			return ReferenceEquals(m_parent, null) ? inParent : m_parent.TransformPoint(inParent);
 		}
 
@@ -117,13 +117,13 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 inParent = ReferenceEquals(m_parent, null) ? p : m_parent.InverseTransformPoint(p);
-			Vector3 unrotated = CoreMath.Rotate(CoreMath.Inverse(m_localRotation), CoreMath.Sub(inParent, localPosition));
-			return CoreMath.InvScale(unrotated, m_localScale);
+			Vector3 unrotated = Quaternion.Inverse(m_localRotation) * (inParent - localPosition);
+			return InvScale(unrotated, m_localScale);
 		}
 
 		public Vector3 TransformDirection(Vector3 d)
 		{
-			return CoreMath.Rotate(rotation, d);
+			return rotation * d;
 		}
 
 		public Vector3 TransformDirection(float x, float y, float z)
@@ -133,101 +133,47 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformDirection(Vector3 d)
 		{
-			return CoreMath.Rotate(CoreMath.Inverse(rotation), d);
+			return Quaternion.Inverse(rotation) * d;
 		}
 
 		public Vector3 TransformVector(Vector3 v)
 		{
-			Vector3 inParent = CoreMath.Rotate(m_localRotation, CoreMath.Scale(m_localScale, v));
+			Vector3 inParent = m_localRotation * Scale(m_localScale, v);
 			return ReferenceEquals(m_parent, null) ? inParent : m_parent.TransformVector(inParent);
 		}
 
 		public Vector3 InverseTransformVector(Vector3 v)
 		{
 			Vector3 inParent = ReferenceEquals(m_parent, null) ? v : m_parent.InverseTransformVector(v);
-			return CoreMath.InvScale(CoreMath.Rotate(CoreMath.Inverse(m_localRotation), inParent), m_localScale);
+			return InvScale(Quaternion.Inverse(m_localRotation) * inParent, m_localScale);
 		}
 
 		public Matrix4x4 localToWorldMatrix
 		{
-			get { return ToMatrix(LocalToWorld()); }
-		}
-
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return ToMatrix(Invert(LocalToWorld())); }
-		}
-
-		// Row-major 4x4: parent's matrix times TRS(local).
-		float[] LocalToWorld()
-		{
-			Quaternion q = m_localRotation;
-			Vector3 s = m_localScale;
-			Vector3 t = localPosition;
-			Vector3 cx = CoreMath.Mul(CoreMath.Rotate(q, new Vector3(1f, 0f, 0f)), s.x);
-			Vector3 cy = CoreMath.Mul(CoreMath.Rotate(q, new Vector3(0f, 1f, 0f)), s.y);
-			Vector3 cz = CoreMath.Mul(CoreMath.Rotate(q, new Vector3(0f, 0f, 1f)), s.z);
-			float[] local =
+			get
 			{
-				cx.x, cy.x, cz.x, t.x,
-				cx.y, cy.y, cz.y, t.y,
-				cx.z, cy.z, cz.z, t.z,
-				0f, 0f, 0f, 1f,
-			};
-			if (ReferenceEquals(m_parent, null))
-			{
-				return local;
+				Matrix4x4 local = Matrix4x4.TRS(localPosition, m_localRotation, m_localScale);
+				return ReferenceEquals(m_parent, null) ? local : m_parent.localToWorldMatrix * local;
 			}
-			float[] p = m_parent.LocalToWorld();
-			float[] r = new float[16];
-			for (int i = 0; i < 4; i++)
-			{
-				for (int j = 0; j < 4; j++)
-				{
-					float sum = 0f;
-					for (int k = 0; k < 4; k++)
-					{
-						sum += p[i * 4 + k] * local[k * 4 + j];
-					}
-					r[i * 4 + j] = sum;
-				}
-			}
-			return r;
 		}
 
-		// Inverse of an affine matrix (3x3 part by cofactors).
-		static float[] Invert(float[] m)
+		// Multiplies by the scale, axis by axis.
+		static Vector3 Scale(Vector3 a, Vector3 b)
 		{
-			float a = m[0], b = m[1], c = m[2], d = m[4], e = m[5], f = m[6], g = m[8], h = m[9], i = m[10];
-			float det = a * (e * i - f * h) - b * (d * i - f * g) + c * (d * h - e * g);
-			float inv = det != 0f ? 1f / det : 0f;
-			float[] r = new float[16];
-			r[0] = (e * i - f * h) * inv; r[1] = (c * h - b * i) * inv; r[2] = (b * f - c * e) * inv;
-			r[4] = (f * g - d * i) * inv; r[5] = (a * i - c * g) * inv; r[6] = (c * d - a * f) * inv;
-			r[8] = (d * h - e * g) * inv; r[9] = (b * g - a * h) * inv; r[10] = (a * e - b * d) * inv;
-			for (int row = 0; row < 3; row++)
-			{
-				r[row * 4 + 3] = -(r[row * 4] * m[3] + r[row * 4 + 1] * m[7] + r[row * 4 + 2] * m[11]);
-			}
-			r[15] = 1f;
-			return r;
+			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		}
 
-		static Matrix4x4 ToMatrix(float[] m)
+		// Divides by the scale, axis by axis; a zero axis gives zero.
+		static Vector3 InvScale(Vector3 a, Vector3 b)
 		{
-			Matrix4x4 r = new Matrix4x4();
-			r.m00 = m[0]; r.m01 = m[1]; r.m02 = m[2]; r.m03 = m[3];
-			r.m10 = m[4]; r.m11 = m[5]; r.m12 = m[6]; r.m13 = m[7];
-			r.m20 = m[8]; r.m21 = m[9]; r.m22 = m[10]; r.m23 = m[11];
-			r.m30 = m[12]; r.m31 = m[13]; r.m32 = m[14]; r.m33 = m[15];
-			return r;
+			return new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
 		}
 
 		// --- Moving ----------------------------------------------------------------------------------
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
-			position = CoreMath.Add(position, relativeTo == Space.Self ? TransformDirection(translation) : translation);
+			position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
 		}
 
 		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
@@ -237,7 +183,7 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
-			ApplyRotation(CoreMath.Euler(eulers), relativeTo);
+			ApplyRotation(Quaternion.Euler(eulers), relativeTo);
 		}
 
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
@@ -247,18 +193,18 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
 		{
-			ApplyRotation(CoreMath.AngleAxis(angle, axis), relativeTo);
+			ApplyRotation(Quaternion.AngleAxis(angle, axis), relativeTo);
 		}
 
 		void ApplyRotation(Quaternion q, Space relativeTo)
 		{
 			if (relativeTo == Space.Self)
 			{
-				localRotation = CoreMath.Mul(m_localRotation, q);
+				localRotation = m_localRotation * q;
 			}
 			else
 			{
-				rotation = CoreMath.Mul(q, rotation);
+				rotation = q * rotation;
 			}
 		}
 
@@ -279,10 +225,10 @@ namespace UnityEngine
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
-			Vector3 dir = CoreMath.Sub(worldPosition, position);
-			if (CoreMath.Dot(dir, dir) > 0f)
+			Vector3 dir = worldPosition - position;
+			if (dir.sqrMagnitude > 0f)
 			{
-				rotation = CoreMath.LookRotation(dir, worldUp);
+				rotation = Quaternion.LookRotation(dir, worldUp);
 			}
 		}
 
@@ -329,7 +275,7 @@ namespace UnityEngine
 			{
 				position = worldPos;
 				rotation = worldRot;
-				m_localScale = ReferenceEquals(newParent, null) ? worldScale : CoreMath.InvScale(worldScale, newParent.lossyScale);
+				m_localScale = ReferenceEquals(newParent, null) ? worldScale : InvScale(worldScale, newParent.lossyScale);
 			}
 			bool now = m_gameObject.activeInHierarchy;
 			// Also when it stays active: scripts moved out of a tree that is being woken (a loaded scene's
