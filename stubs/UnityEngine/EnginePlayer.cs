@@ -232,18 +232,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeEntry e in s_invokes)
-			{
-				if (!e.m_cancelled && ReferenceEquals(e.m_owner, owner) && (method == null || e.m_method == method))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_invokes.ToArray())

@@ -124,16 +124,6 @@ namespace UnityEngine
 			EnginePlayer.CancelInvokes(this, methodName ?? "");
 		}
 
-		public bool IsInvoking()
-		{
-			return EnginePlayer.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EnginePlayer.IsInvoking(this, methodName ?? "");
-		}
-
 		// --- Coroutines ------------------------------------------------------------------------------
 
 		public Coroutine StartCoroutine(IEnumerator routine)

@@ -4,12 +4,6 @@ namespace UnityEngine
 {
 	public sealed partial class RectTransform : Transform
 	{
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1,
-		}
-
 		Vector2 m_anchorMin = new Vector2(0.5f, 0.5f);
 		Vector2 m_anchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_anchoredPosition = new Vector2(0f, 0f);
@@ -152,32 +146,6 @@ namespace UnityEngine
 			Vector2 r = AnchorReference();
 			m_anchoredPosition = new Vector2(value.x - r.x, value.y - r.y);
 			m_localPosition = new Vector3(0f, 0f, value.z);
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			float px, py, pw, ph;
-			ParentRect(out px, out py, out pw, out ph);
-			if (axis == Axis.Horizontal)
-			{
-				m_sizeDelta = new Vector2(size - pw * (m_anchorMax.x - m_anchorMin.x), m_sizeDelta.y);
-			}
-			else
-			{
-				m_sizeDelta = new Vector2(m_sizeDelta.x, size - ph * (m_anchorMax.y - m_anchorMin.y));
-			}
-		}
-
-		// Bottom-left, top-left, top-right, bottom-right, in world space.
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			float w, h;
-			Size(out w, out h);
-			float x0 = -m_pivot.x * w, y0 = -m_pivot.y * h;
-			fourCornersArray[0] = TransformPoint(new Vector3(x0, y0, 0f));
-			fourCornersArray[1] = TransformPoint(new Vector3(x0, y0 + h, 0f));
-			fourCornersArray[2] = TransformPoint(new Vector3(x0 + w, y0 + h, 0f));
-			fourCornersArray[3] = TransformPoint(new Vector3(x0 + w, y0, 0f));
 		}
 	}
 }

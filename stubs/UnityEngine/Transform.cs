@@ -109,11 +109,6 @@ namespace UnityEngine
 			return ReferenceEquals(m_parent, null) ? inParent : m_parent.TransformPoint(inParent);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 inParent = ReferenceEquals(m_parent, null) ? p : m_parent.InverseTransformPoint(p);
@@ -126,11 +121,6 @@ namespace UnityEngine
 			return rotation * d;
 		}
 
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformDirection(Vector3 d)
 		{
 			return Quaternion.Inverse(rotation) * d;
@@ -140,12 +130,6 @@ namespace UnityEngine
 		{
 			Vector3 inParent = m_localRotation * Scale(m_localScale, v);
 			return ReferenceEquals(m_parent, null) ? inParent : m_parent.TransformVector(inParent);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			Vector3 inParent = ReferenceEquals(m_parent, null) ? v : m_parent.InverseTransformVector(v);
-			return InvScale(Quaternion.Inverse(m_localRotation) * inParent, m_localScale);
 		}
 
 		public Matrix4x4 localToWorldMatrix
@@ -176,11 +160,6 @@ namespace UnityEngine
 			position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
 		}
 
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			ApplyRotation(Quaternion.Euler(eulers), relativeTo);
@@ -206,16 +185,6 @@ namespace UnityEngine
 			{
 				rotation = q * rotation;
 			}
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, new Vector3(0f, 1f, 0f));
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -292,14 +261,6 @@ namespace UnityEngine
 			{
 				m_parent.m_children.Remove(this);
 				m_parent = null;
-			}
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray())
-			{
-				child.SetParent(null, true);
 			}
 		}
 

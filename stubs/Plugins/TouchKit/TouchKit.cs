@@ -183,9 +183,17 @@ public abstract class TKAbstractGestureRecognizer
 	/// <summary>When set, only touches that begin inside it are followed.</summary>
 	public TKRect? boundaryFrame;
 
-	internal bool BeganInside(TKTouch touch, TouchKit kit)
+	internal readonly HashSet<TKTouch> m_following = new HashSet<TKTouch>();
+
+	// Starts following a touch that begins inside the boundary; true while the touch is followed.
+	internal bool Follows(TKTouch touch, TouchKit kit)
 	{
-		return boundaryFrame == null || boundaryFrame.Value.Contains(touch.startPosition, kit.runtimeScaleModifier);
+		if (touch.phase == TouchPhase.Began
+			&& (boundaryFrame == null || boundaryFrame.Value.Contains(touch.startPosition, kit.runtimeScaleModifier)))
+		{
+			m_following.Add(touch);
+		}
+		return m_following.Contains(touch);
 	}
 
 	internal abstract void Recognize(List<TKTouch> touches, float now, TouchKit kit);
@@ -201,7 +209,6 @@ public class TKPressRecognizer : TKAbstractGestureRecognizer
 	public float minimumPressDuration;
 	public float allowableMovement = 10f;
 
-	private readonly HashSet<TKTouch> m_following = new HashSet<TKTouch>();
 	private TKTouch m_touch;
 
 	public event System.Action<TKPressRecognizer> gestureRecognizedEvent;
@@ -220,11 +227,7 @@ public class TKPressRecognizer : TKAbstractGestureRecognizer
 	{
 		foreach (TKTouch t in touches)
 		{
-			if (t.phase == TouchPhase.Began && BeganInside(t, kit))
-			{
-				m_following.Add(t);
-			}
-			if (!m_following.Contains(t))
+			if (!Follows(t, kit))
 			{
 				continue;
 			}
@@ -258,7 +261,6 @@ public class TKArbitrarySwipeRecognizer : TKAbstractGestureRecognizer
 	public float timeToSwipe = 0.5f;
 
 	private readonly float m_minimumDistance;
-	private readonly HashSet<TKTouch> m_following = new HashSet<TKTouch>();
 
 	public event System.Action<TKArbitrarySwipeRecognizer> gestureRecognizedEvent;
 
@@ -273,11 +275,7 @@ public class TKArbitrarySwipeRecognizer : TKAbstractGestureRecognizer
 	{
 		foreach (TKTouch t in touches)
 		{
-			if (t.phase == TouchPhase.Began && BeganInside(t, kit))
-			{
-				m_following.Add(t);
-			}
-			if (!m_following.Contains(t))
+			if (!Follows(t, kit))
 			{
 				continue;
 			}

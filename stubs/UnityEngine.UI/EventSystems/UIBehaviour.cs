@@ -27,10 +27,6 @@ namespace UnityEngine.EventSystems
 		{
 		}
 
-		protected virtual void OnRectTransformDimensionsChange()
-		{
-		}
-
 		public virtual bool IsActive()
 		{
 			return isActiveAndEnabled;

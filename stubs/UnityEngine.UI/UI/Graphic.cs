@@ -121,10 +121,5 @@ namespace UnityEngine.UI
 			base.OnEnable();
 			SetAllDirty();
 		}
-
-		protected override void OnRectTransformDimensionsChange()
-		{
-			SetVerticesDirty();
-		}
 	}
 }
