@@ -5,6 +5,5 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 	}
 }

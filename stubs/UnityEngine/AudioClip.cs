@@ -4,7 +4,5 @@ namespace UnityEngine
 	public partial class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int frequency { get; set; } = 44100;
 	}
 }

@@ -1,13 +1,12 @@
-// Stand-in for the Unity engine's JsonUtility: real JSON in and out by Unity's rules. Public fields and
-// [SerializeField] non-public fields, of primitive, string, enum (as int), nested [Serializable] class or
-// struct, array and List<T> types; no properties, no dictionaries. UnityEngine.Object references are
-// left null on reading and written as {"instanceID":0}. ISerializationCallbackReceiver's methods are called.
+// Stand-in for the Unity engine's JsonUtility: real JSON read by Unity's rules (the game only reads). Public
+// fields and [SerializeField] non-public fields, of primitive, string, enum (as int), nested [Serializable]
+// class or struct, array and List<T> types; no properties, no dictionaries. UnityEngine.Object references
+// are left null. ISerializationCallbackReceiver's OnAfterDeserialize is called.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -15,22 +14,6 @@ namespace UnityEngine
 	public static class JsonUtility
 	{
 		const int k_MaxDepth = 10;
-
-		public static string ToJson(object obj)
-		{
-			return ToJson(obj, false);
-		}
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			if (obj == null)
-			{
-				return "";
-			}
-			StringBuilder sb = new StringBuilder();
-			WriteObject(sb, obj, obj.GetType(), prettyPrint, 0);
-			return sb.ToString();
-		}
 
 		public static T FromJson<T>(string json)
 		{
@@ -175,151 +158,6 @@ namespace UnityEngine
 				return true;
 			}
 			return t.IsSerializable && (t.IsValueType || t.IsClass && !typeof(Delegate).IsAssignableFrom(t));
-		}
-
-		// Writing
-
-		static void WriteObject(StringBuilder sb, object obj, Type type, bool pretty, int depth)
-		{
-			Callback(obj, "OnBeforeSerialize");
-			sb.Append('{');
-			bool first = true;
-			foreach (FieldInfo f in SerializedFields(type))
-			{
-				if (depth >= k_MaxDepth && !IsPrimitive(f.FieldType))
-				{
-					continue;
-				}
-				if (!first)
-				{
-					sb.Append(',');
-				}
-				first = false;
-				NewLine(sb, pretty, depth + 1);
-				WriteString(sb, f.Name);
-				sb.Append(pretty ? ": " : ":");
-				WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, depth + 1);
-			}
-			if (!first)
-			{
-				NewLine(sb, pretty, depth);
-			}
-			sb.Append('}');
-		}
-
-		static void NewLine(StringBuilder sb, bool pretty, int depth)
-		{
-			if (pretty)
-			{
-				sb.Append('\n');
-				sb.Append(' ', depth * 4);
-			}
-		}
-
-		static void WriteValue(StringBuilder sb, object value, Type type, bool pretty, int depth)
-		{
-			Type element = ElementType(type);
-			if (element != null)
-			{
-				sb.Append('[');
-				IList list = value as IList;
-				if (list != null)
-				{
-					for (int i = 0; i < list.Count; i++)
-					{
-						if (i > 0)
-						{
-							sb.Append(',');
-						}
-						NewLine(sb, pretty, depth + 1);
-						WriteValue(sb, list[i], element, pretty, depth + 1);
-					}
-					if (list.Count > 0)
-					{
-						NewLine(sb, pretty, depth);
-					}
-				}
-				sb.Append(']');
-			}
-			else if (type == typeof(string))
-			{
-				WriteString(sb, (string)value ?? "");
-			}
-			else if (type == typeof(bool))
-			{
-				sb.Append((bool)value ? "true" : "false");
-			}
-			else if (type.IsEnum)
-			{
-				sb.Append(Convert.ToInt64(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
-			}
-			else if (type == typeof(char))
-			{
-				sb.Append(((int)(char)value).ToString(CultureInfo.InvariantCulture));
-			}
-			else if (type == typeof(float))
-			{
-				sb.Append(FormatFloat((float)value));
-			}
-			else if (type == typeof(double))
-			{
-				double d = (double)value;
-				sb.Append(double.IsNaN(d) || double.IsInfinity(d) ? "0" : d.ToString("R", CultureInfo.InvariantCulture));
-			}
-			else if (type.IsPrimitive || type == typeof(decimal))
-			{
-				sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
-			}
-			else if (typeof(Object).IsAssignableFrom(type))
-			{
-				sb.Append("{\"instanceID\":0}");
-			}
-			else
-			{
-				if (value == null)
-				{
-					value = NewInstance(type);
-				}
-				WriteObject(sb, value, type, pretty, depth);
-			}
-		}
-
-		static string FormatFloat(float f)
-		{
-			if (float.IsNaN(f) || float.IsInfinity(f))
-			{
-				return "0";
-			}
-			return f.ToString("R", CultureInfo.InvariantCulture);
-		}
-
-		static void WriteString(StringBuilder sb, string s)
-		{
-			sb.Append('"');
-			foreach (char c in s)
-			{
-				switch (c)
-				{
-					case '"': sb.Append("\\\""); break;
-					case '\\': sb.Append("\\\\"); break;
-					case '\n': sb.Append("\\n"); break;
-					case '\r': sb.Append("\\r"); break;
-					case '\t': sb.Append("\\t"); break;
-					case '\b': sb.Append("\\b"); break;
-					case '\f': sb.Append("\\f"); break;
-					default:
-						if (c < ' ')
-						{
-							sb.Append("\\u").Append(((int)c).ToString("x4"));
-						}
-						else
-						{
-							sb.Append(c);
-						}
-						break;
-				}
-			}
-			sb.Append('"');
 		}
 
 		// Reading: only the fields the JSON names are written; the rest keep their values.

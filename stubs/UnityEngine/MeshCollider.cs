@@ -4,6 +4,5 @@ namespace UnityEngine
 	public partial class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 	}
 }

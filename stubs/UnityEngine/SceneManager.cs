@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's SceneManagement (SceneManager) and Assertions (Assert): a load goes
-// through the player loop like Application.LoadLevel; Assert logs a failed check.
+// through the player loop like Application.LoadLevel; Assert is only named by the game (a using alias), so
+// it has no checks.
 namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
@@ -15,12 +16,5 @@ namespace UnityEngine.Assertions
 {
 	public static class Assert
 	{
-		public static void IsTrue(bool condition)
-		{
-			if (!condition)
-			{
-				Debug.LogError("Assertion failed. Value was False");
-			}
-		}
 	}
 }

@@ -4,6 +4,5 @@ namespace UnityEngine
 	public partial class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
 	}
 }

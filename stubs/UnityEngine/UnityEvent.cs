@@ -43,11 +43,6 @@ namespace UnityEngine.Events
 				Listeners.RemoveAt(i);
 			}
 		}
-
-		public void RemoveAllListeners()
-		{
-			Listeners.Clear();
-		}
 	}
 
 	[Serializable]

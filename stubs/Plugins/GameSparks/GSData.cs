@@ -246,19 +246,4 @@ namespace GameSparks.Core
 			get { return GetString("@class"); }
 		}
 	}
-
-	/// <summary>JSON text to and from GameSparks data's plain values.</summary>
-	public static class GSJson
-	{
-		/// <summary>Parses JSON: objects as dictionaries, arrays as lists; null when not valid JSON.</summary>
-		public static object From(string json)
-		{
-			return PluginsJson.Parse(json);
-		}
-
-		public static string To(object value)
-		{
-			return PluginsJson.Serialize(value);
-		}
-	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Supersonic (ads): no ad is ever available. Each init is answered on a later frame with its
-// init-failed event (there is no ad network here), interstitials are never ready, and every show call
-// ends as failed through its show-failed event; no ad opens, closes or rewards.
+// init-failed event (there is no ad network here), interstitials are never ready, and a show call ends as
+// failed through its show-failed event (a rewarded video's, which nothing listens to, just shows nothing);
+// no ad opens, closes or rewards.
 using System;
 using System.Collections.Generic;
 using PluginStandIns;
@@ -70,12 +71,10 @@ public class Supersonic
 
 	public void showRewardedVideo()
 	{
-		Fail(() => SupersonicEvents.RewardedVideoShowFail);
 	}
 
 	public void showRewardedVideo(string placementName)
 	{
-		Fail(() => SupersonicEvents.RewardedVideoShowFail);
 	}
 }
 
@@ -104,7 +103,6 @@ public static class SupersonicEvents
 	public static event Action onRewardedVideoAdOpenedEvent;
 	public static event Action<SupersonicPlacement> onRewardedVideoAdRewardedEvent;
 	public static event Action onRewardedVideoAdClosedEvent;
-	public static event Action<SupersonicError> onRewardedVideoShowFailEvent;
 	public static event Action<bool> onVideoAvailabilityChangedEvent;
 	public static event Action onVideoStartEvent;
 	public static event Action onVideoEndEvent;
@@ -115,7 +113,6 @@ public static class SupersonicEvents
 	internal static Action<SupersonicError> OfferwallShowFail { get { return onOfferwallShowFailEvent; } }
 	internal static Action<SupersonicError> GetOfferwallCreditsFail { get { return onGetOfferwallCreditsFailEvent; } }
 	internal static Action<SupersonicError> RewardedVideoInitFail { get { return onRewardedVideoInitFailEvent; } }
-	internal static Action<SupersonicError> RewardedVideoShowFail { get { return onRewardedVideoShowFailEvent; } }
 }
 
 public class SupersonicConfig
