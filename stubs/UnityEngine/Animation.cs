@@ -83,11 +83,6 @@ namespace UnityEngine
 			m_States.RemoveAll(s => s.name == clipName);
 		}
 
-		public void RemoveClip(AnimationClip clip)
-		{
-			m_States.RemoveAll(s => s.clip == clip);
-		}
-
 		public bool Play()
 		{
 			return m_Clip != null && Play(m_Clip.name);
@@ -110,30 +105,6 @@ namespace UnityEngine
 			}
 			StartState(state);
 			return true;
-		}
-
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength)
-		{
-			Play(animation);
-		}
-
-		// Blends the named clip in without stopping the others.
-		public void Blend(string animation, float targetWeight, float fadeLength)
-		{
-			AnimationState state = this[animation];
-			if (state != null)
-			{
-				if (!state.enabled)
-				{
-					StartState(state);
-				}
-				state.weight = targetWeight;
-			}
 		}
 
 		void StartState(AnimationState state)

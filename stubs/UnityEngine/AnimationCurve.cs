@@ -29,8 +29,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Count; } }
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Count;

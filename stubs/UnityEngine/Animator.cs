@@ -45,8 +45,6 @@ namespace UnityEngine
 		public void SetTrigger(int id) { m_Triggers.Add(id); }
 
 		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
-		public void SetBool(int id, bool value) { m_Bools[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 		public bool GetBool(int id)
 		{
 			bool value;
@@ -54,7 +52,6 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { m_Floats[id] = value; }
 		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 		public float GetFloat(int id)
 		{
@@ -63,7 +60,6 @@ namespace UnityEngine
 		}
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
@@ -75,11 +71,6 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float transitionDuration)
 		{
 			Play(stateName, -1, 0f);
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer)
-		{
-			Play(stateName, layer, 0f);
 		}
 
 		// Transitions take no time here.

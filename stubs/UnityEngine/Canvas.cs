@@ -6,8 +6,6 @@ namespace UnityEngine
 		public Camera worldCamera { get; set; }
 		public bool overrideSorting { get; set; }
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public float scaleFactor { get; set; } = 1f;
 
 		// True when no other canvas is on a parent of this one.
 		public bool isRootCanvas

@@ -5,10 +5,5 @@ namespace UnityEngine
 	{
 		public Vector3 relativeVelocity { get; set; }
 		public Collider collider { get; set; }
-
-		public GameObject gameObject
-		{
-			get { return collider != null ? collider.gameObject : null; }
-		}
 	}
 }

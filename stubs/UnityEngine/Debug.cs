@@ -53,29 +53,14 @@ namespace UnityEngine
 			Write(message, LogType.Log, "");
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write(message, LogType.Log, "");
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write(message, LogType.Warning, Environment.StackTrace);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
-		}
-
 		public static void LogError(object message)
 		{
 			Write(message, LogType.Error, Environment.StackTrace);
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
 		}
 
 		public static void LogException(Exception exception)
@@ -93,18 +78,6 @@ namespace UnityEngine
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
 		{
 		}
 

@@ -26,10 +26,5 @@ namespace UnityEngine
 			}
 			m_Positions[index] = position;
 		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return m_Positions[index];
-		}
 	}
 }

@@ -33,12 +33,6 @@ namespace UnityEngine
 			set { SetColor("_Color", value); }
 		}
 
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public Vector2 mainTextureOffset
 		{
 			get { Vector4 v = Get("_MainTex_ST", new Vector4(1f, 1f, 0f, 0f)); return new Vector2(v.z, v.w); }
@@ -46,18 +40,12 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { m_Values[Shader.PropertyToID(name)] = value; }
-		public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }
 		public void SetVector(string name, Vector4 value) { m_Values[Shader.PropertyToID(name)] = value; }
-		public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
 		public void SetColor(string name, Color value) { m_Values[Shader.PropertyToID(name)] = value; }
-		public void SetColor(int nameID, Color value) { m_Values[nameID] = value; }
 		public void SetTexture(string name, Texture value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
 
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public float GetFloat(int nameID) { return Get(nameID, 0f); }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-		public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
 
 		T Get<T>(string name, T fallback)
 		{

@@ -7,11 +7,8 @@ namespace UnityEngine
 	{
 		internal readonly Dictionary<int, object> m_Values = new Dictionary<int, object>();
 
-		public void SetFloat(string name, float value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }
-		public void SetVector(string name, Vector4 value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
-		public void SetColor(string name, Color value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetColor(int nameID, Color value) { m_Values[nameID] = value; }
 
 		internal void CopyFrom(MaterialPropertyBlock other)

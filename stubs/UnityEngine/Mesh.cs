@@ -17,11 +17,6 @@ namespace UnityEngine
 		public Bounds bounds { get; set; }
 		bool m_IsDynamic;
 
-		public int vertexCount
-		{
-			get { return vertices != null ? vertices.Length : 0; }
-		}
-
 		public int subMeshCount
 		{
 			get { return m_SubMeshes.Count; }
@@ -35,23 +30,6 @@ namespace UnityEngine
 				{
 					m_SubMeshes.RemoveRange(value, m_SubMeshes.Count - value);
 				}
-			}
-		}
-
-		public int[] triangles
-		{
-			get
-			{
-				List<int> all = new List<int>();
-				foreach (int[] sub in m_SubMeshes)
-				{
-					all.AddRange(sub);
-				}
-				return all.ToArray();
-			}
-			set
-			{
-				m_SubMeshes = new List<int[]> { value != null ? (int[])value.Clone() : new int[0] };
 			}
 		}
 

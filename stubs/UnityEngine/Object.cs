@@ -81,19 +81,9 @@ namespace UnityEngine
 
 		// --- Instantiate -----------------------------------------------------------------------------
 
-		public static Object Instantiate(Object original)
-		{
-			return ObjectCloner.Clone(original, null, false, default(Vector3), default(Quaternion));
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)ObjectCloner.Clone(original, null, false, default(Vector3), default(Quaternion));
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return ObjectCloner.Clone(original, null, true, position, rotation);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

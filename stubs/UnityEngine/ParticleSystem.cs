@@ -34,39 +34,15 @@ namespace UnityEngine
 			get { return 0; }
 		}
 
-		public float time
-		{
-			get
-			{
-				Stamp();
-				return loop && duration > 0f ? m_Time % duration : System.Math.Min(m_Time, duration);
-			}
-			set
-			{
-				m_Time = value;
-				m_StampedAt = Time.time;
-			}
-		}
-
 		public bool isPlaying
 		{
 			get { return IsAlive() && !m_Paused; }
-		}
-
-		public bool isPaused
-		{
-			get { return m_Paused; }
 		}
 
 		public bool IsAlive()
 		{
 			Stamp();
 			return m_Playing && (loop || m_Time < duration + startLifetime);
-		}
-
-		public bool IsAlive(bool withChildren)
-		{
-			return IsAlive();
 		}
 
 		void Stamp()
@@ -90,21 +66,11 @@ namespace UnityEngine
 			m_Paused = false;
 		}
 
-		public void Play(bool withChildren)
-		{
-			Play();
-		}
-
 		public void Stop()
 		{
 			Stamp();
 			m_Playing = false;
 			m_Paused = false;
-		}
-
-		public void Stop(bool withChildren)
-		{
-			Stop();
 		}
 
 		public void Pause()
@@ -113,16 +79,7 @@ namespace UnityEngine
 			m_Paused = m_Playing;
 		}
 
-		public void Pause(bool withChildren)
-		{
-			Pause();
-		}
-
 		public void Clear()
-		{
-		}
-
-		public void Clear(bool withChildren)
 		{
 		}
 
@@ -137,16 +94,6 @@ namespace UnityEngine
 			m_Time += t;
 			m_Playing = true;
 			m_Paused = true;
-		}
-
-		public void Simulate(float t, bool withChildren)
-		{
-			Simulate(t, withChildren, true);
-		}
-
-		public void Simulate(float t)
-		{
-			Simulate(t, true, true);
 		}
 	}
 }

@@ -42,11 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
 		public static int GetInt(string key, int defaultValue)
 		{
 			EnsureLoaded();

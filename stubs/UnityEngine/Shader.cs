@@ -47,11 +47,8 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalFloat(string name, float value) { s_Globals[PropertyToID(name)] = value; }
-		public static void SetGlobalFloat(int nameID, float value) { s_Globals[nameID] = value; }
 		public static void SetGlobalVector(string name, Vector4 value) { s_Globals[PropertyToID(name)] = value; }
-		public static void SetGlobalVector(int nameID, Vector4 value) { s_Globals[nameID] = value; }
 		public static void SetGlobalColor(string name, Color value) { s_Globals[PropertyToID(name)] = value; }
-		public static void SetGlobalColor(int nameID, Color value) { s_Globals[nameID] = value; }
 
 		public static void EnableKeyword(string keyword) { s_Keywords.Add(keyword); }
 		public static void DisableKeyword(string keyword) { s_Keywords.Remove(keyword); }

@@ -1,8 +1,7 @@
-// Stand-in for the Unity engine's SkinnedMeshRenderer: plain, a Renderer that keeps its mesh and draws nothing.
+// Stand-in for the Unity engine's SkinnedMeshRenderer: plain, a Renderer that draws nothing.
 namespace UnityEngine
 {
 	public partial class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
 	}
 }

@@ -14,16 +14,6 @@ namespace UnityEngine
 
 		const float k_PixelsPerUnit = 100f;
 
-		public Bounds bounds
-		{
-			get
-			{
-				Vector3 size = new Vector3(rect.width / k_PixelsPerUnit, rect.height / k_PixelsPerUnit, 0f);
-				Vector3 center = new Vector3((rect.width * 0.5f - pivot.x) / k_PixelsPerUnit, (rect.height * 0.5f - pivot.y) / k_PixelsPerUnit, 0f);
-				return new Bounds(center, size);
-			}
-		}
-
 		// pivot is given as a share of the rect and kept in pixels, as the engine does.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{

@@ -264,19 +264,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (!ReferenceEquals(t.m_parent, null))
-				{
-					t = t.m_parent;
-				}
-				return t;
-			}
-		}
-
 		public int childCount
 		{
 			get { return m_children.Count; }

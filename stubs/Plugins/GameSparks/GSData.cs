@@ -88,12 +88,6 @@ namespace GameSparks.Core
 			return Convert.ToInt64(value, CultureInfo.InvariantCulture);
 		}
 
-		public int? GetInt(string name)
-		{
-			long? value = GetLong(name);
-			return value.HasValue ? (int?)(int)value.Value : null;
-		}
-
 		public double? GetDouble(string name)
 		{
 			object value = Get(name);
@@ -102,12 +96,6 @@ namespace GameSparks.Core
 				return null;
 			}
 			return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-		}
-
-		public float? GetFloat(string name)
-		{
-			double? value = GetDouble(name);
-			return value.HasValue ? (float?)(float)value.Value : null;
 		}
 
 		public bool? GetBoolean(string name)
@@ -203,12 +191,6 @@ namespace GameSparks.Core
 			return this;
 		}
 
-		public GSRequestData AddNumber(string name, double value)
-		{
-			_data[name] = value;
-			return this;
-		}
-
 		public GSRequestData AddBoolean(string name, bool value)
 		{
 			_data[name] = value;
@@ -234,16 +216,6 @@ namespace GameSparks.Core
 		public GSObject(string type)
 		{
 			_data["@class"] = type;
-		}
-
-		public GSObject(IDictionary<string, object> data)
-			: base(data)
-		{
-		}
-
-		public string Type
-		{
-			get { return GetString("@class"); }
 		}
 	}
 }

@@ -81,11 +81,6 @@ namespace GameSparks.Api.Responses
 			m_data = data ?? new GSData();
 		}
 
-		public GSData BaseData
-		{
-			get { return m_data; }
-		}
-
 		public string UserId
 		{
 			get { return m_data.GetString("userId"); }

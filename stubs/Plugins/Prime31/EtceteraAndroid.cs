@@ -39,10 +39,6 @@ namespace Prime31
 			get { return s_scheduled.Values; }
 		}
 
-		public static void openReviewPageInPlayStore(bool openedFromAmazonAppStore)
-		{
-		}
-
 		public static bool saveImageToGallery(string pathToPhoto, string title)
 		{
 			return false;
