@@ -45,12 +45,6 @@ namespace UnityEngine
 		public void SetTrigger(int id) { m_Triggers.Add(id); }
 
 		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
-		public bool GetBool(int id)
-		{
-			bool value;
-			return m_Bools.TryGetValue(id, out value) ? value : m_Triggers.Contains(id);
-		}
-
 		public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
 		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 		public float GetFloat(int id)

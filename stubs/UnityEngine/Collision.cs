@@ -4,6 +4,5 @@ namespace UnityEngine
 	public partial class Collision
 	{
 		public Vector3 relativeVelocity { get; set; }
-		public Collider collider { get; set; }
 	}
 }

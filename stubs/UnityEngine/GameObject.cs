@@ -276,19 +276,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> found = new List<Component>();
-			foreach (Component c in m_components)
-			{
-				if (Matches(c, type))
-				{
-					found.Add(c);
-				}
-			}
-			return found.ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
@@ -341,20 +328,6 @@ namespace UnityEngine
 			return found.Count > 0 ? found[0] : default(T);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (Component c in GetComponentsInChildren(type, includeInactive))
-			{
-				return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -365,11 +338,6 @@ namespace UnityEngine
 			List<T> found = new List<T>();
 			CollectInChildren(found, includeInactive, false);
 			return found.ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -393,22 +361,6 @@ namespace UnityEngine
 				}
 			}
 			return default(T);
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-			{
-				if (t.m_gameObject.activeInHierarchy)
-				{
-					Component found = t.m_gameObject.GetComponent(type);
-					if (found != null)
-					{
-						return found;
-					}
-				}
-			}
-			return null;
 		}
 
 		// --- Messages --------------------------------------------------------------------------------

@@ -10,14 +10,6 @@ namespace UnityEngine
 		GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-		{
-			m_ColorKeys = (GradientColorKey[])(colorKeys ?? new GradientColorKey[0]).Clone();
-			m_AlphaKeys = (GradientAlphaKey[])(alphaKeys ?? new GradientAlphaKey[0]).Clone();
-			Array.Sort(m_ColorKeys, (a, b) => a.time.CompareTo(b.time));
-			Array.Sort(m_AlphaKeys, (a, b) => a.time.CompareTo(b.time));
-		}
-
 		public Color Evaluate(float time)
 		{
 			Color c = Color.white;

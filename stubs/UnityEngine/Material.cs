@@ -45,8 +45,6 @@ namespace UnityEngine
 		public void SetTexture(string name, Texture value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
 
-		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-
 		T Get<T>(string name, T fallback)
 		{
 			return Get(Shader.PropertyToID(name), fallback);

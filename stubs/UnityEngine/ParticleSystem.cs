@@ -73,12 +73,6 @@ namespace UnityEngine
 			m_Paused = false;
 		}
 
-		public void Pause()
-		{
-			Stamp();
-			m_Paused = m_Playing;
-		}
-
 		public void Clear()
 		{
 		}

@@ -63,12 +63,6 @@ namespace UnityEngine
 			set { m_Height = value - m_YMin; }
 		}
 
-		// Min edges inside, max edges outside.
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
 		public static bool operator ==(Rect a, Rect b)
 		{
 			return a.m_XMin == b.m_XMin && a.m_YMin == b.m_YMin && a.m_Width == b.m_Width && a.m_Height == b.m_Height;

@@ -88,16 +88,6 @@ namespace GameSparks.Core
 			return Convert.ToInt64(value, CultureInfo.InvariantCulture);
 		}
 
-		public double? GetDouble(string name)
-		{
-			object value = Get(name);
-			if (!IsNumber(value))
-			{
-				return null;
-			}
-			return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-		}
-
 		public bool? GetBoolean(string name)
 		{
 			object value = Get(name);
@@ -171,11 +161,6 @@ namespace GameSparks.Core
 	public class GSRequestData : GSData
 	{
 		public GSRequestData()
-		{
-		}
-
-		public GSRequestData(IDictionary<string, object> data)
-			: base(data)
 		{
 		}
 
