@@ -61,11 +61,6 @@ namespace UnityEngine
 			set { m_tag = value ?? "Untagged"; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_tag == tag;
-		}
-
 		public int layer { get; set; }
 
 		public bool activeSelf
@@ -281,19 +276,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> found = new List<Component>();
-			foreach (Component c in m_components)
-			{
-				if (Matches(c, type))
-				{
-					found.Add(c);
-				}
-			}
-			return found.ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
@@ -346,20 +328,6 @@ namespace UnityEngine
 			return found.Count > 0 ? found[0] : default(T);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (Component c in GetComponentsInChildren(type, includeInactive))
-			{
-				return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -370,11 +338,6 @@ namespace UnityEngine
 			List<T> found = new List<T>();
 			CollectInChildren(found, includeInactive, false);
 			return found.ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -400,22 +363,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-			{
-				if (t.m_gameObject.activeInHierarchy)
-				{
-					Component found = t.m_gameObject.GetComponent(type);
-					if (found != null)
-					{
-						return found;
-					}
-				}
-			}
-			return null;
-		}
-
 		// --- Messages --------------------------------------------------------------------------------
 
 		public void SendMessage(string methodName)
@@ -436,19 +383,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = DeliverMessage(methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-			{
-				received |= t.m_gameObject.DeliverMessage(methodName, value);
-			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
@@ -552,11 +486,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (Object o in LiveSnapshot())
@@ -568,20 +497,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> found = new List<GameObject>();
-			foreach (Object o in LiveSnapshot())
-			{
-				GameObject go = o as GameObject;
-				if (!ReferenceEquals(go, null) && go.m_tag == tag && go.activeInHierarchy)
-				{
-					found.Add(go);
-				}
-			}
-			return found.ToArray();
 		}
 
 		// --- Destroy ---------------------------------------------------------------------------------

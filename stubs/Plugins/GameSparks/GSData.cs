@@ -88,28 +88,6 @@ namespace GameSparks.Core
 			return Convert.ToInt64(value, CultureInfo.InvariantCulture);
 		}
 
-		public int? GetInt(string name)
-		{
-			long? value = GetLong(name);
-			return value.HasValue ? (int?)(int)value.Value : null;
-		}
-
-		public double? GetDouble(string name)
-		{
-			object value = Get(name);
-			if (!IsNumber(value))
-			{
-				return null;
-			}
-			return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-		}
-
-		public float? GetFloat(string name)
-		{
-			double? value = GetDouble(name);
-			return value.HasValue ? (float?)(float)value.Value : null;
-		}
-
 		public bool? GetBoolean(string name)
 		{
 			object value = Get(name);
@@ -186,11 +164,6 @@ namespace GameSparks.Core
 		{
 		}
 
-		public GSRequestData(IDictionary<string, object> data)
-			: base(data)
-		{
-		}
-
 		public GSRequestData AddString(string name, string value)
 		{
 			_data[name] = value;
@@ -198,12 +171,6 @@ namespace GameSparks.Core
 		}
 
 		public GSRequestData AddNumber(string name, long value)
-		{
-			_data[name] = value;
-			return this;
-		}
-
-		public GSRequestData AddNumber(string name, double value)
 		{
 			_data[name] = value;
 			return this;
@@ -234,31 +201,6 @@ namespace GameSparks.Core
 		public GSObject(string type)
 		{
 			_data["@class"] = type;
-		}
-
-		public GSObject(IDictionary<string, object> data)
-			: base(data)
-		{
-		}
-
-		public string Type
-		{
-			get { return GetString("@class"); }
-		}
-	}
-
-	/// <summary>JSON text to and from GameSparks data's plain values.</summary>
-	public static class GSJson
-	{
-		/// <summary>Parses JSON: objects as dictionaries, arrays as lists; null when not valid JSON.</summary>
-		public static object From(string json)
-		{
-			return PluginsJson.Parse(json);
-		}
-
-		public static string To(object value)
-		{
-			return PluginsJson.Serialize(value);
 		}
 	}
 }
