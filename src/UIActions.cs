@@ -422,7 +422,8 @@ public class UIActions : MonoBehaviour
 	// Shop
 
 	/// <summary>
-	/// A pack bought with the game's own currency is paid for first; the store handles the rest.
+	/// Starts the purchase; a pack bought with the game's own currency is paid for by the caller
+	/// first, as the consumables dialog does.
 	/// </summary>
 	public void ShopPurchase( FB_IAPItem item )
 	{
@@ -431,17 +432,7 @@ public class UIActions : MonoBehaviour
 			return;
 		}
 
-		if ( item.InGamePurchase )
-		{
-			SpendCurrencyOptions options = new SpendCurrencyOptions();
-			options.descIsText = true;
-			SpendCurrency( item.GetProductTitle(), true, ( item.InGameCurrencyCostType == ECurrencyType.Hard ) ? item.InGameCurrencyCost : 0,
-				( item.InGameCurrencyCostType == ECurrencyType.Soft ) ? item.InGameCurrencyCost : 0, () => UIPurchaseHelper.GetInstance().StartPurchase( item ), options );
-		}
-		else
-		{
-			UIPurchaseHelper.GetInstance().StartPurchase( item );
-		}
+		UIPurchaseHelper.GetInstance().StartPurchase( item );
 	}
 
 	public bool IsRestorePurchasesInProgress()

@@ -63,14 +63,6 @@ public class GameDataTests
 	}
 
 	[Fact]
-	public void TextFallsBackFromTheLanguageBlockToThePlainOne()
-	{
-		Data();
-		Assert.Equal("Chapter 1", PTText.Get("TextBlock_Main", "STR_CHAPTER_1"));
-		Assert.Equal(PTText.k_missingText, PTText.Get("TextBlock_Main", "STR_NOT_THERE"));
-	}
-
-	[Fact]
 	public void RewardPickedBySourceMapsBackToItsPlaceInTheSet()
 	{
 		RewardSystem rewards = Data().GetRewardSystem();

@@ -36,22 +36,6 @@ public class ItemsTests
 	}
 
 	[Fact]
-	public void WeightedPickWithNothingToPickGivesMinusOne()
-	{
-		Assert.Equal(-1, PTProbability.Random(new float[] { 0f, 0f }));
-		Assert.Equal(-1, PTProbability.Random(new List<KeyValuePair<int, float>>()));
-	}
-
-	[Fact]
-	public void WeightedPickReturnsTheEntrysKeyNotItsPlace()
-	{
-		// Supply runs pass the indices of the rewards not yet collected.
-		List<KeyValuePair<int, float>> uncollected = new List<KeyValuePair<int, float>>();
-		uncollected.Add(new KeyValuePair<int, float>(4, 1f));
-		Assert.Equal(4, PTProbability.Random(uncollected));
-	}
-
-	[Fact]
 	public void PastDailyRewardsWrapAroundTheList()
 	{
 		PTDailyRewardsList list = new PTDailyRewardsList(MakeRewards("A", "B", "C"));

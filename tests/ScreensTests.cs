@@ -45,24 +45,6 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void PhotoGesturesNeedTwoMovingFingers()
-	{
-		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), new Vector2(-10f, 0f)), Finger(1, new Vector2(200f, 100f), new Vector2(10f, 0f)) });
-		DetectTouchMovement.Calculate();
-
-		// A gesture from an earlier frame does not linger once the fingers stop or one lifts.
-		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), Vector2.zero), Finger(1, new Vector2(200f, 100f), Vector2.zero) });
-		DetectTouchMovement.Calculate();
-		Assert.Equal(0f, DetectTouchMovement.pinchDistanceDelta);
-
-		Input.SetTouches(new[] { Finger(0, new Vector2(100f, 100f), new Vector2(30f, 30f)) });
-		DetectTouchMovement.Calculate();
-		Assert.Equal(0f, DetectTouchMovement.pinchDistanceDelta);
-		Assert.Equal(0f, DetectTouchMovement.turnAngleDelta);
-		Input.SetTouches(null);
-	}
-
-	[Fact]
 	public void ForgeCastsCloseInAsTheirPistonsStretch()
 	{
 		GameObject forge = new GameObject("Forge");

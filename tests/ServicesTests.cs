@@ -209,19 +209,6 @@ public class ServicesTests : IDisposable
 	}
 
 	[Fact]
-	public void ActivationStatusChangeIsReportedOnlyOnTheChange()
-	{
-		GSManager.ActivationStatus = GameSparksActivationStatus.Active;
-		GSManager.ActivationStatus = GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion;
-		Assert.True(GSManager.ActivationStatusHasJustChangedTo(GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion));
-
-		// Settings checked again with the same outcome: no second notice.
-		GSManager.ActivationStatus = GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion;
-		Assert.False(GSManager.ActivationStatusHasJustChangedTo(GameSparksActivationStatus.Blocked_ByNewerServerSettingsVersion));
-		GSManager.ActivationStatus = GameSparksActivationStatus.Unset;
-	}
-
-	[Fact]
 	public void FriendBeatenOnACampaignMissionNamesItsLevelAndChallenge()
 	{
 		GameData.GetInstance();

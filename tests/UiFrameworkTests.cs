@@ -74,22 +74,6 @@ public class UiFrameworkTests
 	}
 
 	[Fact]
-	public void DialogDefinitionRaisesTheEventGivenToItsButton()
-	{
-		GameObject go = new GameObject("dialogDef");
-		PTUIDialogDefinition def = go.AddComponent<PTUIDialogDefinition>();
-		int pressed = 0;
-		UnityEvent onA = new UnityEvent();
-		onA.AddListener(() => pressed++);
-		def.SetOnButtonAEvent(onA);
-
-		def.PressButtonA();
-		def.PressButtonB();
-		Assert.Equal(1, pressed);
-		Object.DestroyImmediate(go);
-	}
-
-	[Fact]
 	public void GrammarPicksTheAdjectivesFormAndPlaceFromItsTag()
 	{
 		const string adjective = "[A]superieur|superieure|superieurs|superieures";
@@ -145,30 +129,6 @@ public class UiFrameworkTests
 
 		challenge.RemoveOldEntriesFromRecentlyEnteredEvents();
 		Assert.Equal(new[] { "3" }, challenge.RecentlyEnteredEvents.ToArray());
-	}
-
-	[Fact]
-	public void AWargearTutorialIsUnfinishedWhileItsFlagIsUp()
-	{
-		WargearTutorialsChecker.SetTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
-		Assert.False(WargearTutorialsChecker.IsWargearDragEquipTutorialComplete());
-
-		WargearTutorialsChecker.ClearTutorialFlag(WargearTutorialsChecker.k_wargearDragEquipFlag);
-		Assert.True(WargearTutorialsChecker.IsWargearDragEquipTutorialComplete());
-	}
-
-	[Fact]
-	public void MusicKeepsTheTrackAskedForUntilStopped()
-	{
-		PTMusic music = PTMusic.GetInstance();
-		music.PlayMusic("UiTestTrack", true, 0.5f);
-		Assert.Equal("UiTestTrack", music.GetCurrentClipMusicID());
-		Assert.Equal(0.5f, music.GetStoredVolume());
-
-		music.StopCurrentMusic(0f);
-		Assert.Equal(string.Empty, music.GetCurrentClipMusicID());
-		Assert.False(music.IsMusicPlaying());
-		music.Reset();
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 // Stand-in for Prime31's GoogleIAB (Google Play billing): unpaid. Billing is reported supported after init;
 // the inventory holds nothing bought and no product details (there is no store to ask); a purchase fails
-// through GoogleIABManager.purchaseFailedEvent. Only a test's own call may put a purchase in the inventory.
+// through GoogleIABManager.purchaseFailedEvent, and nothing is ever consumed.
 using System.Collections.Generic;
 using PluginStandIns;
 
@@ -8,8 +8,6 @@ public static class GoogleIAB
 {
 	/// <summary>Google Play's "billing unavailable" response code.</summary>
 	private const int k_billingUnavailable = 3;
-
-	private static readonly List<GooglePurchase> s_owned = new List<GooglePurchase>();
 
 	public static void init(string publicKey)
 	{
@@ -20,10 +18,10 @@ public static class GoogleIAB
 	{
 	}
 
-	/// <summary>Answers with what the inventory holds (nothing unless a test put it there) and no product details.</summary>
+	/// <summary>Answers with an empty inventory and no product details.</summary>
 	public static void queryInventory(string[] skus)
 	{
-		List<GooglePurchase> purchases = new List<GooglePurchase>(s_owned);
+		List<GooglePurchase> purchases = new List<GooglePurchase>();
 		List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
 		PluginsRunner.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));
 	}
@@ -33,25 +31,10 @@ public static class GoogleIAB
 		PluginsRunner.Post(() => GoogleIABManager.RaisePurchaseFailed("Billing unavailable: there is no store on this device", k_billingUnavailable));
 	}
 
-	/// <summary>Consumes the product if the inventory holds it, else fails.</summary>
+	/// <summary>Fails: the inventory holds nothing.</summary>
 	public static void consumeProduct(string sku)
 	{
-		GooglePurchase owned = s_owned.Find(p => p.productId == sku);
-		if (owned != null)
-		{
-			s_owned.Remove(owned);
-			PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(owned));
-		}
-		else
-		{
-			PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseFailed("The inventory holds no such item: " + sku));
-		}
-	}
-
-	/// <summary>For tests only: puts a purchase of the product in the inventory. The stand-in never calls this.</summary>
-	public static void TestOnly_AddOwnedPurchase(string sku)
-	{
-		s_owned.Add(new GooglePurchase(sku));
+		PluginsRunner.Post(() => GoogleIABManager.RaiseConsumePurchaseFailed("The inventory holds no such item: " + sku));
 	}
 }
 
@@ -110,11 +93,6 @@ public static class GoogleIABManager
 /// <summary>A purchase the inventory holds.</summary>
 public class GooglePurchase
 {
-	public GooglePurchase(string productId)
-	{
-		this.productId = productId;
-	}
-
 	public string productId { get; private set; }
 
 	public override string ToString()
