@@ -1,7 +1,7 @@
 // The boot as the engine player does it: the first scene's objects, then frames; each scene the game
 // loads by name gets its objects from the scene table. It prints each scene loaded and each screen the
-// screen manager makes active, and stops once the front end is up on its opening screen: Home, or the
-// screen the game shows a new player first.
+// screen manager makes active, and stops once the front end's Home screen is active, or after a frame
+// limit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,16 +15,15 @@ namespace Host
 	{
 		const BindingFlags k_any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
-		// The screen the front end opened on once it is active (Home, or the screen the game opens the
-		// front end on first, such as EnterName for a new player); null if it never came up.
-		public static string FrontEndScreen { get; private set; }
+		// The screen active when the boot stopped (Home, or the one the frame limit left); null if none.
+		public static string Screen { get; private set; }
 
-		// Runs the game from its first scene in a fresh player until the front end's opening screen is
+		// Runs the game from its first scene in a fresh player until the front end's Home screen is
 		// active or frameLimit frames have run, then leaves it as a player does (paused, then quit),
-		// which lets the game save into dataPath. True if that screen is Home.
+		// which lets the game save into dataPath. True if Home is active.
 		public static bool Run(string dataPath, int frameLimit, TextWriter log)
 		{
-			FrontEndScreen = null;
+			Screen = null;
 			EnginePlayer.Reset();
 			Directory.CreateDirectory(dataPath);
 			EnginePlayer.PersistentDataPath = dataPath;
@@ -44,23 +43,15 @@ namespace Host
 			try
 			{
 				EnginePlayer.LoadSceneNow(Scenes.First, false);
-				string shown = null;
-				for (int frame = 1; frame <= frameLimit && FrontEndScreen == null && !EnginePlayer.QuitRequested; frame++)
+				for (int frame = 1; frame <= frameLimit && Screen != Scenes.HomeScreen && !EnginePlayer.QuitRequested; frame++)
 				{
 					EnginePlayer.RunFrame();
 					string screen = ActiveScreen();
-					if (screen != shown)
+					if (screen != Screen && screen != null)
 					{
-						shown = screen;
-						if (screen != null)
-						{
-							log.WriteLine("frame " + frame + ": screen " + screen + " active");
-						}
+						log.WriteLine("frame " + frame + ": screen " + screen + " active");
 					}
-					if (screen != null && (screen == Scenes.HomeScreen || screen == FrontEndStartScreen()))
-					{
-						FrontEndScreen = screen;
-					}
+					Screen = screen;
 				}
 				if (EnginePlayer.QuitRequested)
 				{
@@ -72,7 +63,7 @@ namespace Host
 					Application.Quit();
 					EnginePlayer.RunFrame();
 				}
-				return FrontEndScreen == Scenes.HomeScreen;
+				return Screen == Scenes.HomeScreen;
 			}
 			finally
 			{
@@ -154,19 +145,6 @@ namespace Host
 				}
 			}
 			return false;
-		}
-
-		// The screen FrontEnd opens on (its m_StartScreen, which its Awake may change), while a FrontEnd
-		// is up.
-		static string FrontEndStartScreen()
-		{
-			Type frontEnd = SceneBuilder.FindType("FrontEnd");
-			UnityEngine.Object instance = frontEnd == null ? null : (UnityEngine.Object)frontEnd.GetField("s_Instance", k_any).GetValue(null);
-			if (instance == null)
-			{
-				return null;
-			}
-			return (string)frontEnd.GetField("m_StartScreen", k_any).GetValue(instance);
 		}
 
 		// The name of the screen manager's current screen once it is Active; null before.

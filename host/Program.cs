@@ -1,6 +1,5 @@
 // The start: `dotnet run --project host [-- --data <folder>] [--frames <n>]`. Runs the boot; the exit
-// code is 0 when the front end came up (on Home, or on the screen the game shows a new player first)
-// with no exception, 1 otherwise.
+// code is 0 when Home came up with no exception, 1 otherwise.
 using System;
 using System.IO;
 using UnityEngine;
@@ -46,16 +45,12 @@ namespace Host
 				Console.Error.WriteLine(EnginePlayer.ExceptionCount + " exception(s) in the game's scripts (logged above)");
 				return 1;
 			}
-			if (Boot.FrontEndScreen == null)
-			{
-				Console.Error.WriteLine("the front end was not up after " + frames + " frames");
-				return 1;
-			}
 			if (!home)
 			{
-				Console.WriteLine("the front end opened on " + Boot.FrontEndScreen + ", which the game shows before Home (a new player names the knight first)");
+				Console.Error.WriteLine("Home was not active after " + frames + " frames; the active screen is " + (Boot.Screen ?? "none") + " (the save is in " + data + ")");
+				return 1;
 			}
-			Console.WriteLine("the front end is up on " + Boot.FrontEndScreen + "; the save is in " + data);
+			Console.WriteLine("Home is active; the save is in " + data);
 			return 0;
 		}
 	}

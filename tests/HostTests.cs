@@ -34,7 +34,7 @@ public class HostTests
 		}
 	}
 
-	// A new player (no save): the front end opens on name entry instead of Home.
+	// A new player (no save): the front end opens on name entry, and stays there without the player.
 	[Fact]
 	public void BootOfANewPlayerOpensTheFrontEndOnNameEntry()
 	{
@@ -47,7 +47,7 @@ public class HostTests
 			bool home = Boot.Run(data, k_frames, log);
 
 			Assert.False(home, log.ToString());
-			Assert.Equal("EnterName", Boot.FrontEndScreen);
+			Assert.Equal("EnterName", Boot.Screen);
 			Assert.Equal(0, EnginePlayer.ExceptionCount);
 		}
 		finally
