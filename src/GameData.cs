@@ -102,6 +102,8 @@ public class GameData
         // scripts can refer back to this class safely.
         s_instance = this;
 
+        GameText.Initialise();
+
         // Level data needed by the quests.
         PTXmlResourceContainer.Load("QuestsData");
         QuestsData.Init();

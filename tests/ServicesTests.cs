@@ -299,6 +299,40 @@ public class ServicesTests : IDisposable
 		Assert.True(reloaded.IsCompleted());
 	}
 
+	// --- Text ---------------------------------------------------------------------------------------
+
+	[Fact]
+	public void CustomLayoutTextNamesThePlayersKnightWhereItsTokenStands()
+	{
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		const string xml =
+			"<PTXmlResourceContainer>" +
+			"<PTTextBlock ResourceName=\"TextBlock_ServicesTest\" Type=\"PTTextBlock\">" +
+			"<TextList Platform=\"all\"><String ID=\"STR_WELL_FOUGHT\">Well fought, $p$.</String></TextList>" +
+			"</PTTextBlock>" +
+			"</PTXmlResourceContainer>";
+		using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new StringReader(xml)))
+		{
+			reader.MoveToContent();
+			new PTXmlResourceContainer().ReadXml(reader);
+		}
+		PTUICustomLayout layout = new UnityEngine.GameObject("layout").AddComponent<PTUICustomLayout>();
+		TMPro.TextMeshProUGUI text = new UnityEngine.GameObject("text").AddComponent<TMPro.TextMeshProUGUI>();
+		System.Reflection.BindingFlags serialized = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		typeof(PTUICustomLayout).GetField("m_images", serialized).SetValue(layout, new UnityEngine.UI.RawImage[0]);
+		typeof(PTUICustomLayout).GetField("m_texts", serialized).SetValue(layout, new[] { text });
+		PTUICustomLayoutScene scene = new PTUICustomLayoutScene();
+		scene.Images = new string[0];
+		scene.StringsBlock = "TextBlock_ServicesTest";
+		scene.Strings = new[] { "STR_WELL_FOUGHT" };
+
+		layout.Open(scene);
+
+		Assert.Equal("Well fought, " + gameData.GetPlayerData().GetKnightName() + ".", text.text);
+		PTText.UnregisterBlockAndUnload("TextBlock_ServicesTest");
+	}
+
 	// --- The back end ---------------------------------------------------------------------------
 
 	[Fact]
