@@ -82,8 +82,8 @@ public class GameDataPatrol : GameDataChallenge
 	}
 
 	/// <summary>
-	/// A completed patrol recharges and is drawn anew; a failed one stays as it is, to be tried
-	/// again.
+	/// A completed patrol earns a patrol medal, recharges and is drawn anew; a failed one stays as
+	/// it is, to be tried again.
 	/// </summary>
 	public void UpdatePatrolResult(bool completed)
 	{
@@ -91,6 +91,7 @@ public class GameDataPatrol : GameDataChallenge
 		{
 			return;
 		}
+		GameData.GetInstance().GetPlayerData().IncPatrolMedals();
 		m_rechargedAt = PTAntiCheatTime.GetDeviceDateTimeUTC().AddMinutes(CoreValues.Get().Patrols.RechargeTime);
 		m_needsRefresh = true;
 		m_isDebugPatrol = false;

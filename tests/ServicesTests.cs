@@ -299,6 +299,24 @@ public class ServicesTests : IDisposable
 		Assert.True(reloaded.IsCompleted());
 	}
 
+	// --- Patrols -------------------------------------------------------------------------------------
+
+	[Fact]
+	public void ACompletedPatrolEarnsAMedalTowardsTheChapterGatesAndAFailedOneDoesNot()
+	{
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		GameDataChapter patrols = gameData.GetPatrols();
+		GameDataPatrol patrol = (GameDataPatrol)gameData.GetLevel(patrols.GetLevelIndex(0)).GetChallenge(0);
+		int medals = GameDataUnlocking.GetPatrolMedalCount();
+
+		patrol.UpdatePatrolResult(false);
+		Assert.Equal(medals, GameDataUnlocking.GetPatrolMedalCount());
+
+		patrol.UpdatePatrolResult(true);
+		Assert.Equal(medals + 1, GameDataUnlocking.GetPatrolMedalCount());
+	}
+
 	// --- Text ---------------------------------------------------------------------------------------
 
 	[Fact]
