@@ -17,6 +17,7 @@ public class ShieldTutorial_BlockShieldXTimes : PTTutorialStage
 	public override void OnEnter()
 	{
 		base.OnEnter();
+		m_shieldBlockedCounter = 0;
 		int v_blockTimes = m_shieldBlockTimes - m_shieldBlockedCounter;
 		// With one block or fewer left, the singular text is used. For example, 3 required and 1
 		// done leaves 2, so the multi-block text is shown.
@@ -24,9 +25,6 @@ public class ShieldTutorial_BlockShieldXTimes : PTTutorialStage
 		Game.GetInstance().GetTutorialHUD().ToggleLargeTopDialog(true, v_DialogStringID,v_blockTimes);
 		Game.GetInstance().GetPlayer().OnTapShieldThreatIndicator 
 			+= OnShieldBlocked;
-		// The counter is reset after the first dialog has been built, so that dialog uses the
-		// value left over from the last run.
-		m_shieldBlockedCounter = 0;
 
 	}
 

@@ -1,10 +1,41 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class HudLevelTests
+public class HudLevelTests : System.IDisposable
 {
+	const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
+
+	public void Dispose()
+	{
+		typeof(Game).GetField("s_Instance", k_fields).SetValue(null, null);
+		EnginePlayer.Reset();
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, k_fields).SetValue(target, value);
+	}
+
+	// A script as a scene holds it before it wakes: on an inactive object.
+	static T Asleep<T>() where T : Component
+	{
+		GameObject obj = new GameObject(typeof(T).Name);
+		obj.SetActive(false);
+		return obj.AddComponent<T>();
+	}
+
+	// The running level as the tutorial stages reach it: its player and tutorial HUD.
+	static void UseLevel(Player player, TutorialHUD tutorialHUD)
+	{
+		Game game = Asleep<Game>();
+		SetField(game, "m_Player", player);
+		SetField(game, "m_TutorialHUD", tutorialHUD);
+		typeof(Game).GetField("s_Instance", k_fields).SetValue(null, game);
+	}
+
 	static LevelAction_Wait TimedWait(float fSeconds)
 	{
 		LevelAction_Wait wait = new LevelAction_Wait();
@@ -88,5 +119,33 @@ public class HudLevelTests
 
 		Assert.Equal(new[] { first, ui, second }, list.GetLevelActions());
 		Assert.Empty(list.m_LevelActions_Wait);
+	}
+
+	[Fact]
+	public void ShieldBlockStageAsksForEveryBlockAgainWhenReentered()
+	{
+		EnginePlayer.Reset();
+		GameObject dialog = new GameObject("top dialog");
+		dialog.AddComponent<PTTextMeshPro>();
+		PTTextStringID dialogText = dialog.AddComponent<PTTextStringID>();
+		TutorialHUD tutorialHUD = Asleep<TutorialHUD>();
+		tutorialHUD.m_LargeTopDialog = dialog;
+		Player player = Asleep<Player>();
+		UseLevel(player, tutorialHUD);
+		ShieldTutorial_BlockShieldXTimes stage = Asleep<ShieldTutorial_BlockShieldXTimes>();
+		SetField(stage, "m_shieldBlockTimes", 2);
+		SetField(stage, "StringIDMultiBlock", "blocks left");
+		SetField(stage, "StringIDSingleBlock", "one block left");
+
+		stage.OnEnter();
+		player.OnTapShieldThreatIndicator();
+		player.OnTapShieldThreatIndicator();
+		Assert.True(stage.Process(0f));
+		stage.OnExit();
+
+		// Entered again (a restart or a failure link back), the stage wants both blocks again.
+		stage.OnEnter();
+		Assert.True(dialog.activeSelf);
+		Assert.Equal("blocks left", dialogText.StringID);
 	}
 }
