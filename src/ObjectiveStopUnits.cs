@@ -154,7 +154,7 @@ public class ObjectiveStopUnits : Objective
 				{
 					UnitHighlightManager.GetInstance().Add(atk.Ref, m_Highlight);
 				}
-				if (evt == EObjectiveAttackableEvent.AttackableDespawned)
+				if (evt == EObjectiveAttackableEvent.AttackableDespawned && !atk.IsDead())
 				{
 					//missed one :(
 					m_iMissCount++;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
 using Xunit;
 
 [Collection("Engine")]
@@ -11,6 +13,7 @@ public class HudLevelTests : System.IDisposable
 	public void Dispose()
 	{
 		typeof(Game).GetField("s_Instance", k_fields).SetValue(null, null);
+		ObjectiveManager.GetInstance().Reset(false);
 		EnginePlayer.Reset();
 	}
 
@@ -147,5 +150,41 @@ public class HudLevelTests : System.IDisposable
 		stage.OnEnter();
 		Assert.True(dialog.activeSelf);
 		Assert.Equal("blocks left", dialogText.StringID);
+	}
+
+	static T Part<T>(Component owner) where T : Component
+	{
+		GameObject part = new GameObject(typeof(T).Name);
+		part.transform.SetParent(owner.transform);
+		return part.AddComponent<T>();
+	}
+
+	[Fact]
+	public void StopUnitsObjectiveCountsAKilledUnitsRemovalAsNoMiss()
+	{
+		EnginePlayer.Reset();
+		ObjectiveManager.GetInstance().Reset(false);
+		ObjectiveStopUnits stop = new GameObject("stop units").AddComponent<ObjectiveStopUnits>();
+		stop.m_NumUnitsToStop = 2;
+		stop.m_MissesAllowed = 0;
+		// Begun, with the HUD widget the HUD would have handed it.
+		HUDObjectivePercentageBar bar = Asleep<HUDObjectivePercentageBar>();
+		bar.CounterLabel = Part<TextMeshProUGUI>(bar);
+		bar.BarFill = Part<Image>(bar);
+		bar.Icon = Part<Image>(bar);
+		typeof(Objective).GetField("m_HUDObjective", k_fields).SetValue(stop, bar);
+		typeof(Objective).GetField("m_eState", k_fields).SetValue(stop, EObjectiveState.Active);
+		stop.enabled = true;
+		// Units with no health left: killed, as the kill reports them.
+		AttackableObject first = Asleep<AttackableObject>();
+		AttackableObject second = Asleep<AttackableObject>();
+
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableKilled, first);
+		// The wreck of the first is cleared away, as every killed unit is once its death is played.
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableDespawned, first);
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableKilled, second);
+		EnginePlayer.RunFrames(1);
+
+		Assert.True(stop.IsSucceeded());
 	}
 }
