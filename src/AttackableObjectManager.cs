@@ -450,7 +450,7 @@ public class AttackableObjectManager
 			Vector3 vPos = s_AllObjects[i].gameObject.transform.position;
 			points.Add( vPos );
 
-			if( vPos.y > fMaxY + obj.ApproxHeight * 1.0f )
+			if( vPos.y + obj.ApproxHeight * 1.0f > fMaxY )
 			{
 				fMaxY = vPos.y + obj.ApproxHeight * 1.0f;
 			}

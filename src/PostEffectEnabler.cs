@@ -54,7 +54,7 @@ public class PostEffectEnabler : MonoBehaviour
 			// Update Bloom
 			if(m_multifx.IsPermitted(PTPostFX.Bloom) != PerformanceManager.BloomEnabled(bMainMenu))
 			{
-				m_multifx.PermitEffect(PTPostFX.Bloom, PerformanceManager.BloomEnabled(false));
+				m_multifx.PermitEffect(PTPostFX.Bloom, PerformanceManager.BloomEnabled(bMainMenu));
 			}
 
 			// Masked blur follows the force-touch state directly and does not depend on quality
@@ -67,7 +67,7 @@ public class PostEffectEnabler : MonoBehaviour
 			// Update Color Grading
 			if(m_multifx.IsPermitted(PTPostFX.LUT) != PerformanceManager.ColorGradingEnabled(bMainMenu))
 			{
-				m_multifx.PermitEffect(PTPostFX.LUT, PerformanceManager.ColorGradingEnabled(false));
+				m_multifx.PermitEffect(PTPostFX.LUT, PerformanceManager.ColorGradingEnabled(bMainMenu));
 			}
 		}
 	}

@@ -364,6 +364,52 @@ public class GameplayTests : System.IDisposable
 	}
 
 	[Fact]
+	public void HostileHeightSpanReachesTheTopOfTheTallestUnitInView()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		AttackableObjectManager.Reset();
+		MakeUnit("low", Vector3.zero, 100f).LookedAt = true;
+		MakeUnit("high", new Vector3(5f, 3f, 0f), 100f).LookedAt = true;
+		MakeUnit("unseen", new Vector3(0f, 20f, 5f), 100f);
+
+		List<Vector3> points = new List<Vector3>();
+		float fMinY, fMaxY;
+		AttackableObjectManager.GetHostileObjectPositions(points, out fMinY, out fMaxY);
+		// Two units 2 high, at 0 and 3: the span runs from the lower's feet to the higher's head.
+		Assert.Equal(2, points.Count);
+		Assert.Equal(0f, fMinY, 3);
+		Assert.Equal(5f, fMaxY, 3);
+	}
+
+	[Fact]
+	public void FrontEndPostEffectsFollowTheFrontEndBloomSetting()
+	{
+		EnginePlayer.Reset();
+		MakeLevelInput();
+		EUserVisualQualityLevels eOldQuality = PerformanceManager.UserQualityLevel;
+		try
+		{
+			// The top quality has bloom in game and in the front end; the developer menu then turns the game's off.
+			PerformanceManager.UserQualityLevel = EUserVisualQualityLevels.SuperHigh;
+			PerformanceManager.ApplyPerformanceSettings();
+			PerformanceManager.SetBloomEnabled(false);
+			Global.SetInGame(false);
+			GameObject camera = new GameObject("camera");
+			PTMultiPostFX postFX = camera.AddComponent<PTMultiPostFX>();
+			camera.AddComponent<PostEffectEnabler>();
+
+			EnginePlayer.RunFrames(2);
+			Assert.True(postFX.IsPermitted(PTPostFX.Bloom));
+		}
+		finally
+		{
+			PerformanceManager.UserQualityLevel = eOldQuality;
+			PerformanceManager.ApplyPerformanceSettings();
+		}
+	}
+
+	[Fact]
 	public void CooldownRefillsOneChargeACycleAndSaysWhenFull()
 	{
 		EnginePlayer.Reset();
