@@ -73,9 +73,7 @@ public class PTKeyframeAnim : MonoBehaviour
 		else 
 		{
 			m_fDirection 	= -1.0f;
-			// Reverse play starts at 1 second, which is the clip end only when the clip duration
-			// is 1.
-			m_fTimer 		= 1.0f;
+			m_fTimer 		= m_CurrentClip.GetDuration();
 		}
 
 		Set(m_CurrentClip, m_fTimer); 

@@ -410,6 +410,38 @@ public class GameplayTests : System.IDisposable
 	}
 
 	[Fact]
+	public void KeyframeClipPlayedBackwardsStartsOnItsLastFrameAndEndsOnItsFirst()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.5f;
+		// A two-second clip of four baked frames, played once.
+		PTKeyframeAnimClip clip = ScriptableObject.CreateInstance<PTKeyframeAnimClip>();
+		Mesh[] frames = new Mesh[4];
+		for (int i = 0; i < frames.Length; i++)
+		{
+			frames[i] = new Mesh();
+			clip.AddKeyframe(frames[i]);
+		}
+		clip.SetDuration(2f);
+		clip.SetLooping(false);
+		GameObject go = new GameObject("unit");
+		MeshFilter filter = go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>();
+		PTKeyframeAnim anim = go.AddComponent<PTKeyframeAnim>();
+		anim.m_AnimSet = ScriptableObject.CreateInstance<PTKeyframeAnimSet>();
+		anim.m_AnimSet.Clips = new PTKeyframeAnimClip[] { clip };
+
+		anim.Play(0, true);
+		Assert.Same(frames[3], filter.sharedMesh);
+		// A second back: half way through, on the third frame.
+		EnginePlayer.RunFrames(2);
+		Assert.Same(frames[2], filter.sharedMesh);
+		EnginePlayer.RunFrames(2);
+		Assert.Same(frames[0], filter.sharedMesh);
+		Assert.False(anim.IsPlaying());
+	}
+
+	[Fact]
 	public void CooldownRefillsOneChargeACycleAndSaysWhenFull()
 	{
 		EnginePlayer.Reset();
