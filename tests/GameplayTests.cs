@@ -388,6 +388,7 @@ public class GameplayTests : System.IDisposable
 		EnginePlayer.Reset();
 		MakeLevelInput();
 		EUserVisualQualityLevels eOldQuality = PerformanceManager.UserQualityLevel;
+		bool bOldInGame = Global.IsInGame();
 		try
 		{
 			// The top quality has bloom in game and in the front end; the developer menu then turns the game's off.
@@ -406,6 +407,7 @@ public class GameplayTests : System.IDisposable
 		{
 			PerformanceManager.UserQualityLevel = eOldQuality;
 			PerformanceManager.ApplyPerformanceSettings();
+			Global.SetInGame(bOldInGame);
 		}
 	}
 
