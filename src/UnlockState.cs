@@ -1,8 +1,8 @@
 public enum UnlockState
 {
 	Locked,
+	ProgressLocked = Locked,
 	Unlocked,
-	ProgressLocked,
 	CurrencyLocked,
 	Locked_Cannot_Afford,
 }

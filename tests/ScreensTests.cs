@@ -20,6 +20,17 @@ public class ScreensTests
 		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
+	static GameData Data()
+	{
+		if (!GameData.IsInitialised())
+		{
+			string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ScreensTests-" + System.Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(folder);
+			EnginePlayer.PersistentDataPath = folder;
+		}
+		return GameData.GetInstance();
+	}
+
 	[Fact]
 	public void PhotoGesturesPinchAndTwist()
 	{
@@ -154,5 +165,19 @@ public class ScreensTests
 
 		// Text passed where a string ID is expected is shown as it is.
 		Assert.Equal("Repair " + hard5, UIActions.GetSpendMessage("Repair", 5, 0, new UIActions.SpendCurrencyOptions()));
+	}
+
+	[Fact]
+	public void CustomisationHoldsAColourAboveThePlayersLevelAsLocked()
+	{
+		// Gold needs level 10: picked by a new player, it is previewed as a locked choice (Unlock
+		// shows the requirements) and cannot be kept with Finished.
+		Data();
+		UIScreen_Customisation screen = new GameObject("Customise").AddComponent<UIScreen_Customisation>();
+		typeof(UIScreen_Customisation).GetMethod("UnlockCheck", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, new object[] { "UL_COL_GOLD", "Gold" });
+
+		CustomisationLockedSelection locked = (CustomisationLockedSelection)typeof(UIScreen_Customisation).GetField("m_LockedSelection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+		Assert.NotNull(locked);
+		Assert.Equal(UnlockState.Locked, locked.m_state);
 	}
 }
