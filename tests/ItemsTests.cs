@@ -163,13 +163,18 @@ public class ItemsTests
 		Assert.Equal(item.GetFullStrNameById(), generator.GenerateItemFromCrate(again, new PTRandom(99)).GetFullStrNameById());
 	}
 
+	// The shop's currency packs are store purchases: with no store here none of them starts.
 	[Fact]
-	public void StorePackIsNotBoughtWithNoConnection()
+	public void ShopCurrencyPackIsNotBoughtWithNoConnection()
 	{
-		PTIAPItem pack = Data().IAPCollection.GetPTIAPItem(0);
-		Assert.False(pack.InGamePurchase);
+		List<FB_IAPItem> packs = Data().IAPCollection.GetCurrentIAPList(FB_IAPItem.IAPType.SoftCurrency);
+		packs.AddRange(Data().IAPCollection.GetCurrentIAPList(FB_IAPItem.IAPType.HardCurrency));
+		Assert.NotEmpty(packs);
 
-		Assert.False(PTIAPs.GetInstance().PurchaseProduct(pack));
+		foreach (FB_IAPItem pack in packs)
+		{
+			Assert.False(PTIAPs.GetInstance().PurchaseProduct(pack), pack.StoreConnectID);
+		}
 		Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
 	}
 
