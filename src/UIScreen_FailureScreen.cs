@@ -119,14 +119,13 @@ public class UIScreen_FailureScreen : UIScreen
             }
 
             reviveMessageRect.sizeDelta = sizingDelta;
-            // Must run after m_hasLostLoot is known to pick the right message, but here it runs
-            // before m_hasLostLoot is set, so it uses the value reset to false above.
-            SetupReviveInfoMessages();
 
             m_reviveInfoTextCycler.gameObject.SetActive( true );
 
             m_lostLoot = rr.m_loot;
             m_hasLostLoot = ( m_lostLoot.Count > 0 );
+            // Runs once m_hasLostLoot is known, which picks the message.
+            SetupReviveInfoMessages();
             m_lostLootDisplay.Show( m_lostLoot );
             // Don't show lost loot stuff if no lost loot.
             m_lostLootPanel.SetActive( m_hasLostLoot );
