@@ -1,10 +1,44 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
 using Xunit;
 
 [Collection("Engine")]
-public class HudLevelTests
+public class HudLevelTests : System.IDisposable
 {
+	const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
+
+	public void Dispose()
+	{
+		typeof(Game).GetField("s_Instance", k_fields).SetValue(null, null);
+		ObjectiveManager.GetInstance().Reset(false);
+		EnginePlayer.Reset();
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, k_fields).SetValue(target, value);
+	}
+
+	// A script as a scene holds it before it wakes: on an inactive object.
+	static T Asleep<T>() where T : Component
+	{
+		GameObject obj = new GameObject(typeof(T).Name);
+		obj.SetActive(false);
+		return obj.AddComponent<T>();
+	}
+
+	// The running level as the tutorial stages reach it: its player and tutorial HUD.
+	static void UseLevel(Player player, TutorialHUD tutorialHUD)
+	{
+		Game game = Asleep<Game>();
+		SetField(game, "m_Player", player);
+		SetField(game, "m_TutorialHUD", tutorialHUD);
+		typeof(Game).GetField("s_Instance", k_fields).SetValue(null, game);
+	}
+
 	static LevelAction_Wait TimedWait(float fSeconds)
 	{
 		LevelAction_Wait wait = new LevelAction_Wait();
@@ -88,5 +122,69 @@ public class HudLevelTests
 
 		Assert.Equal(new[] { first, ui, second }, list.GetLevelActions());
 		Assert.Empty(list.m_LevelActions_Wait);
+	}
+
+	[Fact]
+	public void ShieldBlockStageAsksForEveryBlockAgainWhenReentered()
+	{
+		EnginePlayer.Reset();
+		GameObject dialog = new GameObject("top dialog");
+		dialog.AddComponent<PTTextMeshPro>();
+		PTTextStringID dialogText = dialog.AddComponent<PTTextStringID>();
+		TutorialHUD tutorialHUD = Asleep<TutorialHUD>();
+		tutorialHUD.m_LargeTopDialog = dialog;
+		Player player = Asleep<Player>();
+		UseLevel(player, tutorialHUD);
+		ShieldTutorial_BlockShieldXTimes stage = Asleep<ShieldTutorial_BlockShieldXTimes>();
+		SetField(stage, "m_shieldBlockTimes", 2);
+		SetField(stage, "StringIDMultiBlock", "blocks left");
+		SetField(stage, "StringIDSingleBlock", "one block left");
+
+		stage.OnEnter();
+		player.OnTapShieldThreatIndicator();
+		player.OnTapShieldThreatIndicator();
+		Assert.True(stage.Process(0f));
+		stage.OnExit();
+
+		// Entered again (a restart or a failure link back), the stage wants both blocks again.
+		stage.OnEnter();
+		Assert.True(dialog.activeSelf);
+		Assert.Equal("blocks left", dialogText.StringID);
+	}
+
+	static T Part<T>(Component owner) where T : Component
+	{
+		GameObject part = new GameObject(typeof(T).Name);
+		part.transform.SetParent(owner.transform);
+		return part.AddComponent<T>();
+	}
+
+	[Fact]
+	public void StopUnitsObjectiveCountsAKilledUnitsRemovalAsNoMiss()
+	{
+		EnginePlayer.Reset();
+		ObjectiveManager.GetInstance().Reset(false);
+		ObjectiveStopUnits stop = new GameObject("stop units").AddComponent<ObjectiveStopUnits>();
+		stop.m_NumUnitsToStop = 2;
+		stop.m_MissesAllowed = 0;
+		// Begun, with the HUD widget the HUD would have handed it.
+		HUDObjectivePercentageBar bar = Asleep<HUDObjectivePercentageBar>();
+		bar.CounterLabel = Part<TextMeshProUGUI>(bar);
+		bar.BarFill = Part<Image>(bar);
+		bar.Icon = Part<Image>(bar);
+		typeof(Objective).GetField("m_HUDObjective", k_fields).SetValue(stop, bar);
+		typeof(Objective).GetField("m_eState", k_fields).SetValue(stop, EObjectiveState.Active);
+		stop.enabled = true;
+		// Units with no health left: killed, as the kill reports them.
+		AttackableObject first = Asleep<AttackableObject>();
+		AttackableObject second = Asleep<AttackableObject>();
+
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableKilled, first);
+		// The wreck of the first is cleared away, as every killed unit is once its death is played.
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableDespawned, first);
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableKilled, second);
+		EnginePlayer.RunFrames(1);
+
+		Assert.True(stop.IsSucceeded());
 	}
 }
