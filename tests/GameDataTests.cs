@@ -62,6 +62,20 @@ public class GameDataTests
 		Assert.False(kill.IsQuestValidForSlot(EQuestSlot.Progress));
 	}
 
+	// A kill scored under a unit's score def is kept under that def's stat, which the knight
+	// profile and the kill achievements count by faction.
+	[Fact]
+	public void AScoredOrkKillCountsAsAnOrkKill()
+	{
+		GameDataStatTracker stats = Data().GetStatTracker();
+		double orks = stats.GetTotalCountContaining("Ork", "Kill");
+		ScoreData.GetInstance().OnLevelStarted();
+
+		ScoreData.GetInstance().ScoreEvent(EScoreEvent.Kill, "OrkBoy");
+
+		Assert.Equal(orks + 1, stats.GetTotalCountContaining("Ork", "Kill"));
+	}
+
 	[Fact]
 	public void RewardPickedBySourceMapsBackToItsPlaceInTheSet()
 	{
