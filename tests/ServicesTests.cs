@@ -299,6 +299,26 @@ public class ServicesTests : IDisposable
 		Assert.True(reloaded.IsCompleted());
 	}
 
+	// --- Interventions -------------------------------------------------------------------------
+
+	// The crafting popup is done once the player leaves for another screen after it was shown
+	// (its flag raised on display), and not before it was shown.
+	[Fact]
+	public void CraftingPopupCompletesOnTheNextScreenOnlyOnceShown()
+	{
+		GameData.GetInstance().LoadGame(true);
+		Intervention crafting = (Intervention)PTInterventionSystem.GetInterventionData().GetIntervention(1);
+		Assert.Equal("UJ03Crafting_05", crafting.ActionData);
+
+		PTInterventionSystem.CheckCompletion("Home", PTUIInterventionTriggerPoint.ScreenActivation, "Crafting");
+		Assert.False(crafting.IsCompleted());
+
+		WargearTutorialsChecker.SetTutorialFlag(crafting.SetFlagOnDisplay);
+		PTInterventionSystem.CheckCompletion("Home", PTUIInterventionTriggerPoint.ScreenActivation, "Crafting");
+		Assert.True(crafting.IsCompleted());
+		Assert.False(WargearTutorialsChecker.IsTutorialFlagActive(crafting.SetFlagOnDisplay));
+	}
+
 	// --- Patrols -------------------------------------------------------------------------------------
 
 	[Fact]
