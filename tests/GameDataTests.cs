@@ -109,4 +109,67 @@ public class GameDataTests
 		Assert.Equal(15f, new ItemDatabaseStatModifier("*1.5").Modify(10f), 4);
 		Assert.Equal(7f, new ItemDatabaseStatModifier("7").Modify(10f));
 	}
+
+	// Ends the challenge as the level does, with the few objects of the level that the results reach
+	// for: the game and its knight, the currency bar, the input, the server settings (none here).
+	static ScoreDataResults EndMission(GameDataChallenge challenge, bool completed)
+	{
+		GameData data = Data();
+		GameDataChallenge previous = data.GetSelectedChallenge();
+		System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		GameObject level = new GameObject("Game");
+		level.SetActive(false);
+		Game game = level.AddComponent<Game>();
+		typeof(Game).GetField("m_Player", hidden).SetValue(game, level.AddComponent<Player>());
+		typeof(Game).GetField("s_Instance", hidden).SetValue(null, game);
+		UICurrencyBar currencyBar = level.AddComponent<UICurrencyBar>();
+		currencyBar.m_playerLevelDisplay = level.AddComponent<UIPlayerLevelDisplay>();
+		typeof(UICurrencyBar).GetField("s_Instance", hidden).SetValue(null, currencyBar);
+		new GameObject("input").AddComponent<ForceTouchProcessor>();
+		// GameData's achievements, should another test's reset have taken their holder.
+		if (AchievementManager.GetInstance().GetAchievement("Achievement_Patrol1") == null)
+		{
+			AchievementManager.GetInstance().Init();
+		}
+		System.Type settings = typeof(GameData).Assembly.GetType("ServerSettingsInterface");
+		if (settings.GetMethod("GetInstance").Invoke(null, null) == null)
+		{
+			settings.GetMethod("Init").Invoke(null, new object[] { false, null });
+		}
+		data.SetSelectedChallenge(challenge);
+		try
+		{
+			ScoreData.GetInstance().OnLevelStarted();
+			ScoreData.GetInstance().OnLevelEnded(completed);
+			return ScoreData.GetInstance().GetResults();
+		}
+		finally
+		{
+			data.SetSelectedChallenge(previous);
+			typeof(Game).GetField("s_Instance", hidden).SetValue(null, null);
+			typeof(UICurrencyBar).GetField("s_Instance", hidden).SetValue(null, null);
+		}
+	}
+
+	// A mission's end pays the salvage its challenge type earns, success or not.
+	[Fact]
+	public void AFailedStoryMissionStillPaysItsSalvage()
+	{
+		GameData data = Data();
+		int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+
+		ScoreDataResults results = EndMission(data.GetLevelByID("RS01").GetChallenge("Story"), false);
+
+		Assert.True(results.m_softCurrencySalvaged > 0);
+		Assert.Equal(soft + results.m_softCurrencySalvaged, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+	}
+
+	// A completed patrol pays the soft currency of the patrol reward set.
+	[Fact]
+	public void ACompletedPatrolPaysSoftCurrency()
+	{
+		ScoreDataResults results = EndMission(Data().GetLevelByID("PL01").GetChallenge(0), true);
+
+		Assert.True(results.m_softCurrencyReward > 0);
+	}
 }
