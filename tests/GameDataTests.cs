@@ -110,21 +110,13 @@ public class GameDataTests
 		Assert.Equal(7f, new ItemDatabaseStatModifier("7").Modify(10f));
 	}
 
-	// Ends the challenge as the level does, with the few objects of the level that the results reach
-	// for: the game and its knight, the currency bar, the input, the server settings (none here).
-	static ScoreDataResults EndMission(GameDataChallenge challenge, bool completed)
+	static readonly System.Reflection.BindingFlags s_hidden = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+	// The objects of the game that the screens and results reach for: the currency bar, the input,
+	// the achievements and the server settings (none here). Undone by ClearObjects.
+	static void MakeObjects()
 	{
-		GameData data = Data();
-		GameDataChallenge previous = data.GetSelectedChallenge();
-		System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-		GameObject level = new GameObject("Game");
-		level.SetActive(false);
-		Game game = level.AddComponent<Game>();
-		typeof(Game).GetField("m_Player", hidden).SetValue(game, level.AddComponent<Player>());
-		typeof(Game).GetField("s_Instance", hidden).SetValue(null, game);
-		UICurrencyBar currencyBar = level.AddComponent<UICurrencyBar>();
-		currencyBar.m_playerLevelDisplay = level.AddComponent<UIPlayerLevelDisplay>();
-		typeof(UICurrencyBar).GetField("s_Instance", hidden).SetValue(null, currencyBar);
+		typeof(UICurrencyBar).GetField("s_Instance", s_hidden).SetValue(null, Wired<UICurrencyBar>());
 		new GameObject("input").AddComponent<ForceTouchProcessor>();
 		// GameData's achievements, should another test's reset have taken their holder.
 		if (AchievementManager.GetInstance().GetAchievement("Achievement_Patrol1") == null)
@@ -136,6 +128,22 @@ public class GameDataTests
 		{
 			settings.GetMethod("Init").Invoke(null, new object[] { false, null });
 		}
+	}
+
+	static void ClearObjects()
+	{
+		typeof(Game).GetField("s_Instance", s_hidden).SetValue(null, null);
+		typeof(UICurrencyBar).GetField("s_Instance", s_hidden).SetValue(null, null);
+	}
+
+	// Ends the challenge as the level does, with a game and its knight.
+	static ScoreDataResults EndMission(GameDataChallenge challenge, bool completed)
+	{
+		GameData data = Data();
+		GameDataChallenge previous = data.GetSelectedChallenge();
+		Game game = Wired<Game>();
+		typeof(Game).GetField("s_Instance", s_hidden).SetValue(null, game);
+		MakeObjects();
 		data.SetSelectedChallenge(challenge);
 		try
 		{
@@ -146,8 +154,7 @@ public class GameDataTests
 		finally
 		{
 			data.SetSelectedChallenge(previous);
-			typeof(Game).GetField("s_Instance", hidden).SetValue(null, null);
-			typeof(UICurrencyBar).GetField("s_Instance", hidden).SetValue(null, null);
+			ClearObjects();
 		}
 	}
 
@@ -171,5 +178,74 @@ public class GameDataTests
 		ScoreDataResults results = EndMission(Data().GetLevelByID("PL01").GetChallenge(0), true);
 
 		Assert.True(results.m_softCurrencyReward > 0);
+	}
+
+	// A screen as its prefab would hold it, under a parent that is never active (so nothing
+	// wakes): each empty field of an object or component of the game's or the UI's is filled with
+	// a new one, filled in turn.
+	static T Wired<T>() where T : Component
+	{
+		GameObject root = new GameObject("prefab");
+		root.SetActive(false);
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(root.transform);
+		T screen = go.AddComponent<T>();
+		Wire(screen, root.transform, 3);
+		return screen;
+	}
+
+	static void Wire(Component component, Transform root, int depth)
+	{
+		for (System.Type type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+		{
+			foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+			{
+				System.Type fieldType = field.FieldType;
+				if (fieldType.IsAbstract && typeof(Component).IsAssignableFrom(fieldType))
+				{
+					// A part declared by its base: the first of the game's that can be made.
+					fieldType = System.Array.Find(typeof(GameData).Assembly.GetTypes(), t => fieldType.IsAssignableFrom(t) && !t.IsAbstract) ?? fieldType;
+				}
+				if (field.GetValue(component) as Object != null || fieldType.IsAbstract || typeof(Transform).IsAssignableFrom(fieldType))
+				{
+					continue;
+				}
+				GameObject child = new GameObject(field.Name);
+				child.transform.SetParent(root);
+				if (fieldType == typeof(GameObject))
+				{
+					field.SetValue(component, child);
+				}
+				else if (typeof(Component).IsAssignableFrom(fieldType) && fieldType.Assembly != typeof(Component).Assembly)
+				{
+					Component part = child.AddComponent(fieldType);
+					field.SetValue(component, part);
+					if (depth > 0)
+					{
+						Wire(part, root, depth - 1);
+					}
+				}
+			}
+		}
+	}
+
+	// Every level reached pays the gold of the level-up table, its Default row where the level has none.
+	[Fact]
+	public void LevelUpShowsTheGoldItPays()
+	{
+		Data();
+		UIScreen_LevelUp screen = Wired<UIScreen_LevelUp>();
+		typeof(ScoreData).GetField("m_results", s_hidden).SetValue(ScoreData.GetInstance(), new ScoreDataResults());
+		MakeObjects();
+		try
+		{
+			screen.Enter();
+
+			Assert.True(screen.m_rewardItemGold.gameObject.activeSelf);
+		}
+		finally
+		{
+			ClearObjects();
+		}
 	}
 }
