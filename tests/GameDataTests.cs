@@ -248,4 +248,23 @@ public class GameDataTests
 			ClearObjects();
 		}
 	}
+
+	// The customise screen's pattern tab lists the patterns of the armour's livery, the knight's own
+	// one selected (the first when it has none).
+	[Fact]
+	public void CustomisationPatternTabListsTheArmoursPatterns()
+	{
+		Data();
+		UIScreen_Customisation screen = Wired<UIScreen_Customisation>();
+		typeof(UIScreen_Customisation).GetField("m_wgdb", s_hidden).SetValue(screen, WargearDatabase.GetInstance());
+		typeof(UIScreen_Customisation).GetField("m_customisationKnightState", s_hidden).SetValue(screen, new KnightState());
+		screen.m_detailPatternList.m_scrollRectFocus.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+		UICustomisationTexture row = Wired<UICustomisationTexture>();
+		row.m_thumbSource = UICustomisationTexture.ThumbnailSource.Patterns;
+		screen.m_detailPatternList.m_template = row;
+
+		typeof(UIScreen_Customisation).GetMethod("DetailPatternTab_Begin", s_hidden).Invoke(screen, null);
+
+		Assert.Equal("PAT_STRIPES", screen.m_detailPatternList.GetSelection().m_id);
+	}
 }
