@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -142,6 +143,7 @@ public class GameDataTests
 		GameData data = Data();
 		GameDataChallenge previous = data.GetSelectedChallenge();
 		Game game = Wired<Game>();
+		typeof(Game).GetField("m_Player", s_hidden).SetValue(game, Wired<Player>());
 		typeof(Game).GetField("s_Instance", s_hidden).SetValue(null, game);
 		MakeObjects();
 		data.SetSelectedChallenge(challenge);
@@ -181,8 +183,8 @@ public class GameDataTests
 	}
 
 	// A screen as its prefab would hold it, under a parent that is never active (so nothing
-	// wakes): each empty field of an object or component of the game's or the UI's is filled with
-	// a new one, filled in turn.
+	// wakes): each empty serialized field of an object or component of the game's or the UI's is
+	// filled with a new one, filled in turn.
 	static T Wired<T>() where T : Component
 	{
 		GameObject root = new GameObject("prefab");
@@ -200,6 +202,10 @@ public class GameDataTests
 		{
 			foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
 			{
+				if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false))
+				{
+					continue;
+				}
 				System.Type fieldType = field.FieldType;
 				if (fieldType.IsAbstract && typeof(Component).IsAssignableFrom(fieldType))
 				{
@@ -214,6 +220,8 @@ public class GameDataTests
 				child.transform.SetParent(root);
 				if (fieldType == typeof(GameObject))
 				{
+					// With the animation the older engine's shortcut reaches for.
+					child.AddComponent<Animation>();
 					field.SetValue(component, child);
 				}
 				else if (typeof(Component).IsAssignableFrom(fieldType) && fieldType.Assembly != typeof(Component).Assembly)
@@ -266,5 +274,38 @@ public class GameDataTests
 		typeof(UIScreen_Customisation).GetMethod("DetailPatternTab_Begin", s_hidden).Invoke(screen, null);
 
 		Assert.Equal("PAT_STRIPES", screen.m_detailPatternList.GetSelection().m_id);
+	}
+
+	// Each crate on sale, picked on the supply drop screen, is the one the scene brings forward
+	// (its quality's colour), showing the prices of its single crate and of its three.
+	[Fact]
+	public void EachCrateOnSaleIsBroughtForwardWhenPicked()
+	{
+		Data();
+		FrontEnd frontEnd = Wired<FrontEnd>();
+		FrontEnd.s_Instance = frontEnd;
+		SupplyDrop drop = frontEnd.GetSupplyDrops();
+		SupplyDropCrate[] crates = { Wired<SupplyDropCrate>(), Wired<SupplyDropCrate>(), Wired<SupplyDropCrate>(), Wired<SupplyDropCrate>() };
+		typeof(SupplyDrop).GetField("m_crates", s_hidden).SetValue(drop, crates);
+		UIScreen_SupplyDrop screen = Wired<UIScreen_SupplyDrop>();
+		List<PremiumCrate> onSale = SupplyDropsData.Get().PremiumCrates.FindAll(c => !c.IsFree);
+		typeof(UIScreen_SupplyDrop).GetField("m_availableCrates", s_hidden).SetValue(screen, onSale);
+		typeof(UIScreen_SupplyDrop).GetField("m_supplyDrop", s_hidden).SetValue(screen, drop);
+		PTUIIndexBasedSpriteToggler dots = screen.gameObject.AddComponent<PTUIIndexBasedSpriteToggler>();
+		dots.SetTogglesManually(new GameObject[0]);
+		typeof(UIScreen_SupplyDrop).GetField("m_spriteToggler", s_hidden).SetValue(screen, dots);
+		try
+		{
+			for (int i = 0; i < onSale.Count; i++)
+			{
+				screen.SelectCrate(i);
+
+				Assert.Same(crates[(int)onSale[i].ItemQuality - 1], typeof(SupplyDrop).GetField("m_currentCrate", s_hidden).GetValue(drop));
+			}
+		}
+		finally
+		{
+			FrontEnd.s_Instance = null;
+		}
 	}
 }
