@@ -27,6 +27,13 @@ public class GameDataPatrol : GameDataChallenge
 	{
 		base.Load(kvs, challengeId);
 
+		// A load replaces the patrol drawn before, so the environment it held is free again.
+		GameDataPatrolEnvironment heldEnv = GetPatrolEnvironment();
+		if (heldEnv != null)
+		{
+			heldEnv.SetUsed(false);
+		}
+
 		m_seed = kvs.GetInt(challengeId + ".patrolSeed", 0);
 		m_environmentIndex = kvs.GetInt(challengeId + ".patrolEnv", -1);
 		m_threatBand = kvs.GetInt(challengeId + ".patrolThreat", 0);

@@ -43,12 +43,16 @@ public class GameDataPatrolEnvironment
 
 	public bool GetUsed()
 	{
-		return m_used;
+		return m_numHolders > 0;
 	}
 
+	/// <summary>
+	/// Counts the patrols holding it, so a patrol letting it go frees it only once no other
+	/// patrol (as after a load that swapped them) still holds it.
+	/// </summary>
 	public void SetUsed(bool used)
 	{
-		m_used = used;
+		m_numHolders = used ? m_numHolders + 1 : System.Math.Max(0, m_numHolders - 1);
 	}
 
 	private int m_index;
@@ -56,5 +60,5 @@ public class GameDataPatrolEnvironment
 	private string m_envScene;
 	private string m_loadingImage;
 	private string m_postFXConfigID;
-	private bool m_used;
+	private int m_numHolders;
 }

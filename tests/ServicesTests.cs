@@ -337,6 +337,27 @@ public class ServicesTests : IDisposable
 		Assert.Equal(medals + 1, GameDataUnlocking.GetPatrolMedalCount());
 	}
 
+	[Fact]
+	public void PatrolsLoadedAgainFromTheSaveCanStillBeDrawn()
+	{
+		GameData gameData = GameData.GetInstance();
+		gameData.LoadGame(true);
+		GameDataChapter patrols = gameData.GetPatrols();
+		GameDataPatrol first = (GameDataPatrol)gameData.GetLevel(patrols.GetLevelIndex(0)).GetChallenge(0);
+		GameDataPatrol second = (GameDataPatrol)gameData.GetLevel(patrols.GetLevelIndex(1)).GetChallenge(0);
+		first.Refresh();
+		second.Refresh();
+
+		// Loading the save again (as taking the cloud copy does): there the patrols were never
+		// drawn, so they hold no environment and each must be drawable again.
+		gameData.LoadGame(true);
+		Assert.Null(first.GetPatrolEnvironment());
+		first.Refresh();
+		second.Refresh();
+		Assert.NotEqual(first.GetPatrolEnvironment().GetEnvID(), second.GetPatrolEnvironment().GetEnvID());
+		gameData.LoadGame(true);
+	}
+
 	// --- Text ---------------------------------------------------------------------------------------
 
 	[Fact]
