@@ -149,22 +149,24 @@ public class PTMusic : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Brings the playing track up to volume over fadeTime seconds a full range.
+	/// Brings the playing track up to volume over fadeTime seconds a full range (a fade already
+	/// heading higher is kept).
 	/// </summary>
 	public void IncreaseVolume( float volume, float fadeTime )
 	{
-		if ( volume > m_volume )
+		if ( volume > m_targetVolume )
 		{
 			SetTarget( volume, fadeTime );
 		}
 	}
 
 	/// <summary>
-	/// Brings the playing track down to volume over fadeTime seconds a full range.
+	/// Brings the playing track down to volume over fadeTime seconds a full range, a fade-in still
+	/// rising included.
 	/// </summary>
 	public void DecreaseVolume( float volume, float fadeTime )
 	{
-		if ( volume < m_volume )
+		if ( volume < m_targetVolume )
 		{
 			SetTarget( volume, fadeTime );
 		}

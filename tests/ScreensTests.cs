@@ -180,4 +180,28 @@ public class ScreensTests
 		Assert.NotNull(locked);
 		Assert.Equal(UnlockState.Locked, locked.m_state);
 	}
+	[Fact]
+	public void PrologueMusicDucksUnderTheFirstNarrationWhileItIsStillFadingIn()
+	{
+		// As the pre-prologue does: the track fades in to 0.6 and, the narration having started,
+		// is brought down to 0.2 at once.
+		EnginePlayer.FrameTime = 0.25f;
+		float master = PTMusic.GetMasterVolume();
+		PTMusic.SetMasterVolume(1f);
+		PTMusic music = PTMusic.GetInstance();
+		AudioClip clip = new AudioClip();
+		clip.length = 100f;
+		System.Collections.Generic.List<PTMusicData> list = (System.Collections.Generic.List<PTMusicData>)typeof(PTMusic).GetField("m_musicList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(music);
+		list.Add(new PTMusicData { ID = "DuckTest", MusicClip = clip });
+
+		music.PlayMusic("DuckTest", true, 0.6f, 1f, 0f, true, 1f);
+		music.DecreaseVolume(0.2f, 1f);
+		EnginePlayer.RunFrames(8);
+		AudioSource source = (AudioSource)typeof(PTMusic).GetField("m_current", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(music);
+		Assert.Equal(0.2f, source.volume, 3);
+
+		music.Reset();
+		list.RemoveAt(list.Count - 1);
+		PTMusic.SetMasterVolume(master);
+	}
 }
