@@ -191,9 +191,9 @@ public class GameDataTests
 		root.SetActive(false);
 		GameObject go = new GameObject(typeof(T).Name);
 		go.transform.SetParent(root.transform);
-		T screen = go.AddComponent<T>();
-		Wire(screen, root.transform, 3);
-		return screen;
+		T made = go.AddComponent<T>();
+		Wire(made, root.transform, 3);
+		return made;
 	}
 
 	static void Wire(Component component, Transform root, int depth)
