@@ -308,4 +308,29 @@ public class GameDataTests
 			FrontEnd.s_Instance = null;
 		}
 	}
+
+	// The first story chapter played through with every star opens the next, as patrols (which
+	// open with that chapter) cannot be played before it.
+	[Fact]
+	public void AChapterPlayedThroughOpensTheNext()
+	{
+		GameData data = Data();
+		data.LoadGame(true);
+		for (int c = 0; c < 2; c++)
+		{
+			GameDataChapter chapter = data.GetChapter(c);
+			for (int l = 0; l < chapter.GetNumLevels(); l++)
+			{
+				foreach (GameDataChallenge challenge in data.GetLevel(chapter.GetLevelIndex(l)).GetChallenges())
+				{
+					challenge.UpdateHighScore(20000, 3);
+				}
+				GameDataUnlocking.UpdateChapterAndLevelUnlocking();
+			}
+		}
+
+		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
+
+		Assert.True(GameDataUnlocking.GetLevelUnlocked("HB01"));
+	}
 }
