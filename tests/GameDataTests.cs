@@ -333,4 +333,25 @@ public class GameDataTests
 
 		Assert.True(GameDataUnlocking.GetLevelUnlocked("HB01"));
 	}
+
+	// A supply crate bought opens into its guaranteed item, chosen among the subtypes by the
+	// player's gear, and the rewards its tiers draw.
+	[Fact]
+	public void ABoughtSupplyCrateOpensIntoItsRewards()
+	{
+		GameData data = Data();
+		PremiumCrate crate = SupplyDropsData.Get().PremiumCrates.Find(c => c.ID == 1 && !c.IsFree);
+		int items = data.GetInventory().GetAllItems().Count;
+		MakeObjects();
+		try
+		{
+			new GameObject("drop").AddComponent<SupplyDrop>().AwardRewards(crate, 0);
+		}
+		finally
+		{
+			ClearObjects();
+		}
+
+		Assert.Equal(items + crate.NumberRewards, data.GetInventory().GetAllItems().Count);
+	}
 }
