@@ -354,4 +354,20 @@ public class GameDataTests
 
 		Assert.Equal(items + crate.NumberRewards, data.GetInventory().GetAllItems().Count);
 	}
+
+	// Every subtype the forge offers is forged: each has a template to make it from, as have all
+	// the weapons the loot drops.
+	[Fact]
+	public void EverySubtypeTheForgeOffersCanBeForged()
+	{
+		GameData data = Data();
+		List<InventoryItem> ingredients = data.GetInventory().GetEquippedItems().GetRange(0, 2);
+		CraftingRecipe recipe = CraftingRecipe.FindBest(ingredients);
+		recipe.ParseIngredients(ingredients);
+
+		foreach (ItemSubType subType in WargearDatabase.GetInstance().GetUnlockedForCraftingItemSubTypes())
+		{
+			Assert.Equal(subType, CraftingRecipe.CreateItem(recipe.CalculateParams(subType, 0f)).GetSubType());
+		}
+	}
 }
