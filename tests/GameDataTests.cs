@@ -370,4 +370,15 @@ public class GameDataTests
 			Assert.Equal(subType, CraftingRecipe.CreateItem(recipe.CalculateParams(subType, 0f)).GetSubType());
 		}
 	}
+
+	// The chance and rarity labels (the supply run's rewards, a mission's bonus item) band a
+	// percentage by the supply run thresholds: the last reward left, a sure thing, is the least rare.
+	[Fact]
+	public void ASureRewardIsLabelledTheLeastRare()
+	{
+		Data();
+
+		Assert.Equal(GameText.Get("STR_RARITY_VERY_LOW"), GameText.GetRarityString(100f));
+		Assert.Equal(GameText.Get("STR_RARITY_VERY_HIGH"), GameText.GetRarityString(1f));
+	}
 }
