@@ -381,4 +381,19 @@ public class GameDataTests
 		Assert.Equal(GameText.Get("STR_RARITY_VERY_LOW"), GameText.GetRarityString(100f));
 		Assert.Equal(GameText.Get("STR_RARITY_VERY_HIGH"), GameText.GetRarityString(1f));
 	}
+
+	// The loot pity timer, drawn when a level starts and counted down in seconds of play, owes a
+	// free Masterwork drop only after a long dry spell, not a minute in.
+	[Fact]
+	public void AMinuteOfPlayOwesNoFreeMasterworkDrop()
+	{
+		GameData data = Data();
+		GameDataPlayer player = data.GetPlayerData();
+		player.SetLootDropPityTimer(-1f);
+		LootDrops.GetInstance().OnLevelStart(data.GetLevelByID("RS01").GetChallenge("Story"));
+
+		player.Process(60f);
+
+		Assert.True(player.GetLootDropPityTimer() > 0f);
+	}
 }
