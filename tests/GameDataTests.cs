@@ -396,4 +396,19 @@ public class GameDataTests
 
 		Assert.True(player.GetLootDropPityTimer() > 0f);
 	}
+
+	// A forge order far short of the gear score asked of it falls in a cost band past the one the
+	// forge warns beyond (the threshold is a band, as the forge screen compares it).
+	[Fact]
+	public void AForgeOrderFarShortOfItsGearScoreIsWarnedOfAsCostly()
+	{
+		GameData data = Data();
+		List<InventoryItem> ingredients = data.GetInventory().GetEquippedItems().GetRange(0, 2);
+		CraftingRecipe recipe = CraftingRecipe.FindBest(ingredients);
+		recipe.ParseIngredients(ingredients);
+
+		CraftingRecipe.Parameters order = recipe.CalculateParams(ItemSubType.Helm, 4000f);
+
+		Assert.True(order.m_costRampBand > CoreValues.Get().CrBase.CBT);
+	}
 }
