@@ -411,4 +411,35 @@ public class GameDataTests
 
 		Assert.True(order.m_costRampBand > CoreValues.Get().CrBase.CBT);
 	}
+
+	// A loot roll sure to make its quality drops an item: the VIP loot bonus multiplies the
+	// chance, one (no bonus) for a player with no VIP level.
+	[Fact]
+	public void ALootRollSureToMakeItsQualityDropsAnItem()
+	{
+		GameData data = Data();
+		GameDataChallenge previous = data.GetSelectedChallenge();
+		GameDataChallenge story = data.GetLevelByID("RS01").GetChallenge("Story");
+		data.SetSelectedChallenge(story);
+		data.GetPlayerData().SetLootDropPityTimer(1000f);
+		LootDrops.GetInstance().OnLevelStart(story);
+		ScoreData.GetInstance().OnLevelStarted();
+		ScoreData.GetInstance().OnCheckpointReached("route", 1);
+		LootDef sure = ScriptableObject.CreateInstance<LootDef>();
+		sure.ItemQualityDropRates = new[] { 1000f, 0f, 0f, 0f, 0f };
+		sure.ItemQualityCurves = new AnimationCurve[5];
+		for (int i = 0; i < 5; i++)
+		{
+			sure.ItemQualityCurves[i] = AnimationCurve.Linear(0f, 1f, 100f, 1f);
+		}
+
+		try
+		{
+			Assert.NotNull(LootDrops.GetInstance().DoLootRoll(sure, 5));
+		}
+		finally
+		{
+			data.SetSelectedChallenge(previous);
+		}
+	}
 }
