@@ -469,4 +469,17 @@ public class GameDataTests
 
 		Assert.Equal("Q_PROG_RS01", progress.GetQuest().GetQuestDefID());
 	}
+
+	// A new supply run period starts its bought runs at the first price of the list the supply run
+	// screen charges by; the period's free run is a separate one, so a bought run is never free.
+	[Fact]
+	public void TheFirstBoughtSupplyRunOfAPeriodIsPaidFor()
+	{
+		GameData data = Data();
+		FrontEnd frontEnd = Wired<FrontEnd>();
+
+		frontEnd.GetSupplyRun().Reset();
+
+		Assert.True(CoreValues.Get().SupplyRunCosts[data.GetPlayerData().GetSalvageSpinCostIndex()] > 0);
+	}
 }
