@@ -482,4 +482,14 @@ public class GameDataTests
 
 		Assert.True(CoreValues.Get().SupplyRunCosts[data.GetPlayerData().GetSalvageSpinCostIndex()] > 0);
 	}
+
+	// Each of the forge's six ingredient slots is locked or open by the forge tier (or VIP level)
+	// it opens at, and a recipe's two ingredients fit from the start.
+	[Fact]
+	public void TheForgeTakesARecipesTwoIngredientsFromTheStart()
+	{
+		GameDataCrafting crafting = Data().GetCraftingData();
+
+		Assert.True(crafting.GetNumAvailableCraftingSlots(0) >= 2);
+	}
 }
