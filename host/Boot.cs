@@ -72,7 +72,8 @@ namespace Host
 			}
 		}
 
-		static void LoadScene(string name, TextWriter log)
+		// A scene's objects from the scene table (public: a test that goes on past Home loads as the boot does).
+		public static void LoadScene(string name, TextWriter log)
 		{
 			log.WriteLine("scene " + name);
 			List<Scenes.Root> roots = new List<Scenes.Root>();

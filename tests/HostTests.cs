@@ -56,6 +56,67 @@ public class HostTests
 		}
 	}
 
+	// A returning player goes from Home to a front-end screen and back: the screen's scene holds what
+	// the screen reads, so it enters, runs and leaves with no exception.
+	[Theory]
+	[InlineData("Settings")]
+	[InlineData("ViewKnight")]
+	[InlineData("Profile")]
+	[InlineData("Credits")]
+	[InlineData("Quests")]
+	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
+	{
+		string data = NewDataFolder();
+		StringWriter log = new StringWriter();
+		Action<string> onLoad = name => Boot.LoadScene(name, log);
+		Application.LogCallback onLog = (message, stack, type) =>
+		{
+			if (type == LogType.Exception)
+			{
+				log.WriteLine(message + "\n" + stack);
+			}
+		};
+		EnginePlayer.SceneLoading += onLoad;
+		Application.logMessageReceived += onLog;
+		try
+		{
+			GameData.GetInstance().ResetToDefaults();
+			GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+			GameData.GetInstance().SaveGameNow();
+			GameData.GetInstance().LoadGame();
+			EnginePlayer.LoadSceneNow(Scenes.First, false);
+			RunUntilActive(Scenes.HomeScreen, k_frames);
+
+			UIActions.GetInstance().GoToScreen(screen);
+			Assert.True(RunUntilActive(screen, 300), log.ToString());
+			EnginePlayer.RunFrames(30);
+			UIActions.GetInstance().GoToScreen(Scenes.HomeScreen);
+
+			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		}
+		finally
+		{
+			EnginePlayer.SceneLoading -= onLoad;
+			Application.logMessageReceived -= onLog;
+			End(data);
+		}
+	}
+
+	static bool RunUntilActive(string screen, int frameLimit)
+	{
+		for (int frame = 0; frame < frameLimit; frame++)
+		{
+			EnginePlayer.RunFrame();
+			PTUIScreen current = PTUIScreenManager.GetInstance().GetCurrentScreen();
+			if (current != null && current.GetName() == screen && current.GetState() == PTUIScreenState.Active)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	// The screen manager keeps its groups and screens for the process; a boot after this one starts
 	// with none, as the game leaves them when it unloads every group.
 	static void End(string data)
