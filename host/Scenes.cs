@@ -101,6 +101,9 @@ namespace Host
 			{ "LoadingScreenContent", new[] { "Animation" } },
 			{ "UIScreen_Home", new[] { "FrontEndPopupManager" } },
 			{ "UINotification", new[] { "RectTransform" } },
+			{ "PTUIScreen", new[] { "RectTransform" } },
+			{ "UIScreen_Wargear", new[] { "ItemCompareLayout" } },
+			{ "WargearItemInfoPanel", new[] { "CanvasGroup" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -159,6 +162,11 @@ namespace Host
 			{ "UIScreen_Quests", new[] { "m_questPanelTemplate" } },
 			{ "UIQuestPanel", new[] { "m_inactiveLayout", "m_activeLayout", "m_questCompletedGroup", "m_questProgressGroup", "m_inactiveInfo", "m_questTimer", "m_questProgress", "m_questProgressBar", "m_questDescription", "m_reward", "m_debugSkipButton", "m_collectButton", "m_goToButton", "m_goToLabel", "m_separator" } },
 			{ "QuestsNPC", new[] { "m_model:Animation" } },
+			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton" } },
+			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
+			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout" } },
+			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content" } },
+			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 

@@ -64,6 +64,9 @@ public class HostTests
 	[InlineData("Profile")]
 	[InlineData("Credits")]
 	[InlineData("Quests")]
+	[InlineData("VIP")]
+	[InlineData("Shop")]
+	[InlineData("Wargear")]
 	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
 	{
 		string data = NewDataFolder();
