@@ -67,6 +67,7 @@ public class HostTests
 	[InlineData("VIP")]
 	[InlineData("Shop")]
 	[InlineData("Wargear")]
+	[InlineData("SocialLogin")]
 	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
 	{
 		string data = NewDataFolder();
