@@ -70,6 +70,41 @@ public class HostTests
 	[InlineData("SocialLogin")]
 	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
 	{
+		FromHome(log =>
+		{
+			UIActions.GetInstance().GoToScreen(screen);
+			Assert.True(RunUntilActive(screen, 300), log.ToString());
+			EnginePlayer.RunFrames(30);
+			UIActions.GetInstance().GoToScreen(Scenes.HomeScreen);
+
+			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// On the wargear screen a slot chosen opens its inventory list: the slot's items, each a row.
+	[Fact]
+	public void ASlotChosenOnWargearListsItsItems()
+	{
+		FromHome(log =>
+		{
+			UIActions.GetInstance().GoToScreen("Wargear");
+			RunUntilActive("Wargear", 300);
+
+			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
+			EnginePlayer.RunFrames(30);
+
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			int items = GameData.GetInstance().GetInventory().GetItemListForSlot(ItemSlot.Helm).Count;
+			Assert.True(items > 0);
+			Assert.Equal(items, UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>().Length - 1);
+		});
+	}
+
+	// A returning player's boot to Home, then the test's steps, with the scenes the game loads on the
+	// way made from the scene table and the exceptions logged.
+	static void FromHome(Action<StringWriter> steps)
+	{
 		string data = NewDataFolder();
 		StringWriter log = new StringWriter();
 		Action<string> onLoad = name => Boot.LoadScene(name, log);
@@ -89,15 +124,8 @@ public class HostTests
 			GameData.GetInstance().SaveGameNow();
 			GameData.GetInstance().LoadGame();
 			EnginePlayer.LoadSceneNow(Scenes.First, false);
-			RunUntilActive(Scenes.HomeScreen, k_frames);
-
-			UIActions.GetInstance().GoToScreen(screen);
-			Assert.True(RunUntilActive(screen, 300), log.ToString());
-			EnginePlayer.RunFrames(30);
-			UIActions.GetInstance().GoToScreen(Scenes.HomeScreen);
-
-			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			Assert.True(RunUntilActive(Scenes.HomeScreen, k_frames), log.ToString());
+			steps(log);
 		}
 		finally
 		{
