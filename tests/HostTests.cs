@@ -101,6 +101,24 @@ public class HostTests
 		});
 	}
 
+	// An item scrapped in the front end: the notification of what it paid shows.
+	[Fact]
+	public void ScrappingAnItemShowsWhatItPaid()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem legs = data.GetItemGenerator().GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(legs);
+
+			UIActions.GetInstance().ScrapItem(legs);
+			EnginePlayer.RunFrames(3);
+
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
+		});
+	}
+
 	// A returning player's boot to Home, then the test's steps, with the scenes the game loads on the
 	// way made from the scene table and the exceptions logged.
 	static void FromHome(Action<StringWriter> steps)
