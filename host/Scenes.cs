@@ -118,7 +118,7 @@ namespace Host
 			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
 			{ "Global", new[] { "m_ScreenFades" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
-			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot", "m_KnightReflectionRoot", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC" } },
+			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC" } },
 			{ "SupplyDrop", new[] { "m_cameraAnimObj", "m_cameraFollow" } },
 			{ "UIScreen_Home", new[] { "m_supplyRunButton", "m_supplyRunTimer", "m_supplyRunNotifier", "m_dailyChallengeButton", "m_challengesNotifier", "m_questsButton", "m_multiplayerButton", "m_specialOfferPanel", "m_devMenuButton", "m_facebookButton", "m_facebookButtonTextA", "m_facebookButtonTextB", "m_confirmExitGameDialogDef" } },
 			{ "UINavButtonTimer", new[] { "m_root", "m_label", "m_glow", "m_glow2" } },

@@ -101,6 +101,36 @@ public class HostTests
 		});
 	}
 
+	// On the wargear screen an item chosen from the slot's list and equipped is worn, and the knight
+	// plays its equip animation.
+	[Fact]
+	public void AnItemEquippedOnWargearIsWorn()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			UIActions.GetInstance().GoToScreen("Wargear");
+			RunUntilActive("Wargear", 300);
+			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
+			EnginePlayer.RunFrames(30);
+			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
+			{
+				if (row.GetItem() == helm)
+				{
+					row.OnPressed();
+				}
+			}
+
+			UIScreen_Wargear.GetInstance().UI_EquipButtonPressed();
+			EnginePlayer.RunFrames(60);
+
+			Assert.Same(helm, data.GetInventory().GetEquippedItem(ItemSlot.Helm));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// An item scrapped in the front end: the notification of what it paid shows.
 	[Fact]
 	public void ScrappingAnItemShowsWhatItPaid()
