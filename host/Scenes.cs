@@ -170,12 +170,13 @@ namespace Host
 			{ "QuestsNPC", new[] { "m_model:Animation" } },
 			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton" } },
 			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
-			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout" } },
+			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker" } },
 			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content" } },
 			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
 			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot" } },
 			{ "WargearItemInfoPanel", new[] { "Frame", "BodyText" } },
 			{ "InventoryItemListEntry", new[] { "NameLabel" } },
+			{ "DestroyItemChecker", new[] { "m_lastSlotItemDialogDef", "m_warningLastSubTypeDialogDef" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 

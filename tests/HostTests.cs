@@ -131,6 +131,36 @@ public class HostTests
 		});
 	}
 
+	// On the wargear screen an item scrapped from the slot's list (held to the end) goes, and pays.
+	[Fact]
+	public void AnItemScrappedOnWargearGoesAndPays()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			UIActions.GetInstance().GoToScreen("Wargear");
+			RunUntilActive("Wargear", 300);
+			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
+			EnginePlayer.RunFrames(30);
+			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
+			{
+				if (row.GetItem() == helm)
+				{
+					row.OnScrapStarted();
+					row.OnScrap();
+				}
+			}
+			EnginePlayer.RunFrames(30);
+
+			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
+			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// An item scrapped in the front end: the notification of what it paid shows.
 	[Fact]
 	public void ScrappingAnItemShowsWhatItPaid()
