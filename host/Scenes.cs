@@ -151,7 +151,7 @@ namespace Host
 			{ "UIAchievementNotification", new[] { "m_achievementTitle", "m_achievementDescription" } },
 			{ "UINotificationSimple", new[] { "m_titleText", "m_messageText" } },
 			{ "SupplyRunScaner", new[] { "m_up", "m_down", "m_left", "m_right" } },
-			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename" } },
+			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename", "m_knightNameInput" } },
 			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
 			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -161,6 +162,24 @@ public class HostTests
 		});
 	}
 
+	// A new player's name, typed on the device's keyboard on the name entry screen, is the knight's.
+	[Fact]
+	public void ANameTypedOnNameEntryIsTheKnights()
+	{
+		FromBoot(false, "EnterName", log =>
+		{
+			KnightNameInput input = UnityEngine.Object.FindObjectOfType<KnightNameInput>();
+			input.OpenTextEntry();
+			TouchScreenKeyboard keyboard = (TouchScreenKeyboard)typeof(KnightNameInput).GetField("m_kb", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(input);
+			keyboard.text = "Varro";
+			keyboard.Finish();
+			EnginePlayer.RunFrames(60);
+
+			Assert.Equal("Varro", GameData.GetInstance().GetPlayerData().GetKnightName());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// An item scrapped in the front end: the notification of what it paid shows.
 	[Fact]
 	public void ScrappingAnItemShowsWhatItPaid()
@@ -183,6 +202,12 @@ public class HostTests
 	// way made from the scene table and the exceptions logged.
 	static void FromHome(Action<StringWriter> steps)
 	{
+		FromBoot(true, Scenes.HomeScreen, steps);
+	}
+
+	// The boot of a returning player (name entered) or a new one, until the screen is active.
+	static void FromBoot(bool returning, string screen, Action<StringWriter> steps)
+	{
 		string data = NewDataFolder();
 		StringWriter log = new StringWriter();
 		Action<string> onLoad = name => Boot.LoadScene(name, log);
@@ -198,11 +223,14 @@ public class HostTests
 		try
 		{
 			GameData.GetInstance().ResetToDefaults();
-			GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
-			GameData.GetInstance().SaveGameNow();
-			GameData.GetInstance().LoadGame();
+			if (returning)
+			{
+				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+				GameData.GetInstance().SaveGameNow();
+				GameData.GetInstance().LoadGame();
+			}
 			EnginePlayer.LoadSceneNow(Scenes.First, false);
-			Assert.True(RunUntilActive(Scenes.HomeScreen, k_frames), log.ToString());
+			Assert.True(RunUntilActive(screen, k_frames), log.ToString());
 			steps(log);
 		}
 		finally
