@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,204 @@ public class HostTests
 		{
 			End(data);
 		}
+	}
+
+	// A returning player goes from Home to a front-end screen and back: the screen's scene holds what
+	// the screen reads, so it enters, runs and leaves with no exception.
+	[Theory]
+	[InlineData("Settings")]
+	[InlineData("ViewKnight")]
+	[InlineData("Profile")]
+	[InlineData("Credits")]
+	[InlineData("Quests")]
+	[InlineData("VIP")]
+	[InlineData("Shop")]
+	[InlineData("Wargear")]
+	[InlineData("SocialLogin")]
+	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
+	{
+		FromHome(log =>
+		{
+			UIActions.GetInstance().GoToScreen(screen);
+			Assert.True(RunUntilActive(screen, 300), log.ToString());
+			EnginePlayer.RunFrames(30);
+			UIActions.GetInstance().GoToScreen(Scenes.HomeScreen);
+
+			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// On the wargear screen a slot chosen opens its inventory list: the slot's items, each a row.
+	[Fact]
+	public void ASlotChosenOnWargearListsItsItems()
+	{
+		FromHome(log =>
+		{
+			UIActions.GetInstance().GoToScreen("Wargear");
+			RunUntilActive("Wargear", 300);
+
+			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
+			EnginePlayer.RunFrames(30);
+
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			int items = GameData.GetInstance().GetInventory().GetItemListForSlot(ItemSlot.Helm).Count;
+			Assert.True(items > 0);
+			Assert.Equal(items, UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>().Length - 1);
+		});
+	}
+
+	// On the wargear screen an item chosen from the slot's list and equipped is worn, and the knight
+	// plays its equip animation.
+	[Fact]
+	public void AnItemEquippedOnWargearIsWorn()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			UIActions.GetInstance().GoToScreen("Wargear");
+			RunUntilActive("Wargear", 300);
+			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
+			EnginePlayer.RunFrames(30);
+			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
+			{
+				if (row.GetItem() == helm)
+				{
+					row.OnPressed();
+				}
+			}
+
+			UIScreen_Wargear.GetInstance().UI_EquipButtonPressed();
+			EnginePlayer.RunFrames(60);
+
+			Assert.Same(helm, data.GetInventory().GetEquippedItem(ItemSlot.Helm));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// On the wargear screen an item scrapped from the slot's list (held to the end) goes, and pays.
+	[Fact]
+	public void AnItemScrappedOnWargearGoesAndPays()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			UIActions.GetInstance().GoToScreen("Wargear");
+			RunUntilActive("Wargear", 300);
+			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
+			EnginePlayer.RunFrames(30);
+			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
+			{
+				if (row.GetItem() == helm)
+				{
+					row.OnScrapStarted();
+					row.OnScrap();
+				}
+			}
+			EnginePlayer.RunFrames(30);
+
+			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
+			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A new player's name, typed on the device's keyboard on the name entry screen, is the knight's.
+	[Fact]
+	public void ANameTypedOnNameEntryIsTheKnights()
+	{
+		FromBoot(false, "EnterName", log =>
+		{
+			KnightNameInput input = UnityEngine.Object.FindObjectOfType<KnightNameInput>();
+			input.OpenTextEntry();
+			TouchScreenKeyboard keyboard = (TouchScreenKeyboard)typeof(KnightNameInput).GetField("m_kb", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(input);
+			keyboard.text = "Varro";
+			keyboard.Finish();
+			EnginePlayer.RunFrames(60);
+
+			Assert.Equal("Varro", GameData.GetInstance().GetPlayerData().GetKnightName());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// An item scrapped in the front end: the notification of what it paid shows.
+	[Fact]
+	public void ScrappingAnItemShowsWhatItPaid()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem legs = data.GetItemGenerator().GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(legs);
+
+			UIActions.GetInstance().ScrapItem(legs);
+			EnginePlayer.RunFrames(3);
+
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
+		});
+	}
+
+	// A returning player's boot to Home, then the test's steps, with the scenes the game loads on the
+	// way made from the scene table and the exceptions logged.
+	static void FromHome(Action<StringWriter> steps)
+	{
+		FromBoot(true, Scenes.HomeScreen, steps);
+	}
+
+	// The boot of a returning player (name entered) or a new one, until the screen is active.
+	static void FromBoot(bool returning, string screen, Action<StringWriter> steps)
+	{
+		string data = NewDataFolder();
+		StringWriter log = new StringWriter();
+		Action<string> onLoad = name => Boot.LoadScene(name, log);
+		Application.LogCallback onLog = (message, stack, type) =>
+		{
+			if (type == LogType.Exception)
+			{
+				log.WriteLine(message + "\n" + stack);
+			}
+		};
+		EnginePlayer.SceneLoading += onLoad;
+		Application.logMessageReceived += onLog;
+		try
+		{
+			GameData.GetInstance().ResetToDefaults();
+			if (returning)
+			{
+				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+				GameData.GetInstance().SaveGameNow();
+				GameData.GetInstance().LoadGame();
+			}
+			EnginePlayer.LoadSceneNow(Scenes.First, false);
+			Assert.True(RunUntilActive(screen, k_frames), log.ToString());
+			steps(log);
+		}
+		finally
+		{
+			EnginePlayer.SceneLoading -= onLoad;
+			Application.logMessageReceived -= onLog;
+			End(data);
+		}
+	}
+
+	static bool RunUntilActive(string screen, int frameLimit)
+	{
+		for (int frame = 0; frame < frameLimit; frame++)
+		{
+			EnginePlayer.RunFrame();
+			PTUIScreen current = PTUIScreenManager.GetInstance().GetCurrentScreen();
+			if (current != null && current.GetName() == screen && current.GetState() == PTUIScreenState.Active)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	// The screen manager keeps its groups and screens for the process; a boot after this one starts
