@@ -492,4 +492,26 @@ public class GameDataTests
 
 		Assert.True(crafting.GetNumAvailableCraftingSlots(0) >= 2);
 	}
+
+	// Hurrying a forge order just set to wait costs about what forging it at once would: the
+	// rest of its time at the rate its price makes.
+	[Fact]
+	public void HurryingAForgeOrderJustStartedCostsAboutItsPrice()
+	{
+		GameData data = Data();
+		GameDataCrafting crafting = data.GetCraftingData();
+		InventoryItem helm = data.GetItemGenerator().GenerateNamedItem("ITM_HELM_01", 5);
+		MakeObjects();
+		try
+		{
+			crafting.StartPipeline(3, helm, 120, 7200);
+
+			Assert.InRange(crafting.GetHurryCost(3), 100, 120);
+		}
+		finally
+		{
+			crafting.ClearPipeline(3);
+			ClearObjects();
+		}
+	}
 }
