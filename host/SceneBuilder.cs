@@ -158,6 +158,14 @@ namespace Host
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
+						// "field[N]": an array the code indexes up to N - 1 without a length check.
+						int count = 1;
+						int bracket = parts[0].IndexOf('[');
+						if (bracket > 0)
+						{
+							count = int.Parse(parts[0].Substring(bracket + 1, parts[0].Length - bracket - 2));
+							parts[0] = parts[0].Substring(0, bracket);
+						}
 						FieldInfo f = FindField(c.GetType(), parts[0]);
 						if (f == null)
 						{
@@ -177,7 +185,7 @@ namespace Host
 						}
 						else if (IsNull(value) || (list != null && list.Count == 0))
 						{
-							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth));
+							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth, count));
 						}
 					}
 				}
@@ -192,7 +200,7 @@ namespace Host
 			}
 		}
 
-		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth)
+		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth, int count)
 		{
 			Type type = f.FieldType;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -211,10 +219,26 @@ namespace Host
 			}
 			if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
 			{
-				// An array the code indexes without a length check: one blank element.
-				Array one = Array.CreateInstance(type.GetElementType(), 1);
-				one.SetValue(Activator.CreateInstance(type.GetElementType(), true), 0);
-				return one;
+				// An array the code indexes without a length check: a blank element for each index it
+				// reaches (components each on a blank object of its own, named by the field and index).
+				Type element = type.GetElementType();
+				Array blanks = Array.CreateInstance(element, count);
+				for (int i = 0; i < count; i++)
+				{
+					if (typeof(Component).IsAssignableFrom(element))
+					{
+						GameObject item = Blank(f.Name + i, owner);
+						Component blank = Add(item, element);
+						FillAll(item, scene, depth + 1);
+						SetInitialActive(blank);
+						blanks.SetValue(blank, i);
+					}
+					else
+					{
+						blanks.SetValue(Activator.CreateInstance(element, true), i);
+					}
+				}
+				return blanks;
 			}
 			GameObject go = Blank(f.Name, owner);
 			string[] children;

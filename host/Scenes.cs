@@ -104,12 +104,14 @@ namespace Host
 			{ "PTUIScreen", new[] { "RectTransform" } },
 			{ "UIScreen_Wargear", new[] { "ItemCompareLayout" } },
 			{ "WargearItemInfoPanel", new[] { "CanvasGroup" } },
+			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
 		// gets a blank of the field's type (another object of the scene when it holds one of that type;
-		// an array, one blank element), "field:Type" a blank GameObject holding that component, and for a
-		// list the code searches by name, "field:Type=name" a blank of that name in it.
+		// an array, one blank element, or N for "field[N]" where the code indexes it up to N - 1),
+		// "field:Type" a blank GameObject holding that component, and for a list the code searches by
+		// name, "field:Type=name" a blank of that name in it.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
@@ -177,6 +179,18 @@ namespace Host
 			{ "WargearItemInfoPanel", new[] { "Frame", "BodyText" } },
 			{ "InventoryItemListEntry", new[] { "NameLabel" } },
 			{ "DestroyItemChecker", new[] { "m_lastSlotItemDialogDef", "m_warningLastSubTypeDialogDef" } },
+			{ "UIScreen_Customisation", new[] { "m_tabs", "m_slotBar", "m_selectedSlotLabel", "m_liveriesRoot", "m_customisationRoot", "m_customisationRootSimple", "m_randomizeButton", "m_cancelButton", "m_finishedButton", "m_unlockButton", "m_unlockButtonText", "m_toggleLiveriesButtonText", "m_toggleModeButtonText", "m_bonusStatPanel", "m_bonusStatInfo", "m_liveryList", "m_primaryColorList", "m_simpleColorList", "m_trimColorList", "m_emblemList", "m_detailColorList", "m_detailPatternList", "m_detailLayoutList", "m_buttonThumbnailMainColor", "m_buttonThumbnailDetailColor", "m_buttonThumbnailTrimColor", "m_buttonThumbnailEmblemImage", "m_buttonThumbnailPatternImage", "m_buttonThumbnailLayoutImage", "m_cantUnlockDialogDefinition", "m_fullKnightWarningDialogDefinition", "m_randomiseConfirmDialogDefinition", "m_youMustChangeSomethingDialogDefinition", "m_cancelConfirmDialog", "m_debugTexture" } },
+			// The tab strip's buttons: the customisation screen sets tabs 4 and 5 by index.
+			{ "UITabButtons", new[] { "m_tabs[6]" } },
+			{ "UIPaintColorList", new[] { "m_template:UIPaintColor", "m_scrollRectFocus" } },
+			{ "UICustomisationTextureList", new[] { "m_template:UICustomisationTexture", "m_scrollRectFocus" } },
+			{ "UICustomisationLiveryList", new[] { "m_template:UICustomisationLivery", "m_scrollRectFocus" } },
+			{ "UIPaintColor", new[] { "m_paint", "m_frame", "m_lock", "m_lockDarkeningQuad", "m_none", "m_newUnlock" } },
+			{ "UICustomisationTexture", new[] { "m_thumb", "m_frame", "m_lock", "m_lockDarkeningQuad", "m_newUnlock" } },
+			{ "UICustomisationLivery", new[] { "m_thumb", "m_frame", "m_lock", "m_nameLabel", "m_lockedText", "m_playerNameLabel", "m_GroupStandard", "m_GroupCustomisable", "m_newUnlock" } },
+			{ "ScrollRect", new[] { "m_Content" } },
+			{ "UICustomisationPaintButtonThumbnail", new[] { "m_none" } },
+			{ "UICustomisationImageButtonThumbnail", new[] { "m_thumb", "m_none" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 

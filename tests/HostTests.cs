@@ -69,6 +69,7 @@ public class HostTests
 	[InlineData("Shop")]
 	[InlineData("Wargear")]
 	[InlineData("SocialLogin")]
+	[InlineData("Customise")]
 	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
 	{
 		FromHome(log =>
@@ -158,6 +159,28 @@ public class HostTests
 
 			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
 			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// On the customise screen a primary colour chosen from the list and finished with is the knight's.
+	[Fact]
+	public void AColourChosenOnCustomiseIsKept()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			UIActions.GetInstance().GoToScreen("Customise");
+			RunUntilActive("Customise", 300);
+			System.Collections.Generic.List<WargearColor> palette = WargearDatabase.GetInstance().GetSortedPalette(WargearColorUsage.Primary);
+			WargearColor current = data.GetMainKnightState().GetCurrentPrimaryColor(ItemSlot.None);
+			int chosen = palette.FindIndex(c => c != current && c.m_id != "none" && data.GetUnlockDefs().GetUnlockDef(c.m_unlockId).GetUnlockState() == UnlockState.Unlocked);
+
+			UIScreen_Customisation.GetInstance().m_primaryColorList.OnItemSelected(chosen);
+			UIScreen_Customisation.GetInstance().FinishedButtonPressed();
+
+			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
+			Assert.Same(palette[chosen], data.GetMainKnightState().GetCurrentPrimaryColor(ItemSlot.None));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
