@@ -183,7 +183,7 @@ namespace Host
 							SetInitialActive(item);
 							list.Add(item);
 						}
-						else if (IsNull(value) || (list != null && list.Count == 0))
+						else if (IsNull(value) || (list != null && list.Count == 0) || (bracket > 0 && (list.Count < count || HasNull(list))))
 						{
 							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth, count));
 						}
@@ -225,7 +225,18 @@ namespace Host
 				Array blanks = Array.CreateInstance(element, count);
 				for (int i = 0; i < count; i++)
 				{
-					if (typeof(Component).IsAssignableFrom(element))
+					if (element == typeof(GameObject))
+					{
+						// "field[N]:Type": each a blank object holding that component.
+						GameObject item = Blank(f.Name + i, owner);
+						if (withComponent != null)
+						{
+							Add(item, withComponent);
+							FillAll(item, scene, depth + 1);
+						}
+						blanks.SetValue(item, i);
+					}
+					else if (typeof(Component).IsAssignableFrom(element))
 					{
 						GameObject item = Blank(f.Name + i, owner);
 						Component blank = Add(item, element);
@@ -343,6 +354,18 @@ namespace Host
 				return o;
 			}
 			return null;
+		}
+
+		static bool HasNull(IList list)
+		{
+			foreach (object item in list)
+			{
+				if (IsNull(item))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		static bool IsNull(object value)

@@ -105,6 +105,7 @@ namespace Host
 			{ "UIScreen_Wargear", new[] { "ItemCompareLayout" } },
 			{ "WargearItemInfoPanel", new[] { "CanvasGroup" } },
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
+			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -126,7 +127,8 @@ namespace Host
 			{ "UINavButtonTimer", new[] { "m_root", "m_label", "m_glow", "m_glow2" } },
 			{ "UINavButtonNotifier", new[] { "m_button:UINavButton", "m_root", "m_label", "m_glow", "m_spikes1", "m_spikes2" } },
 			{ "UISpecialOfferPanel", new[] { "m_valuePackPanel", "m_currencyPackPanel", "m_supplyDropsPanel", "m_title", "m_videoAdButton", "m_offerwallAdButton" } },
-			{ "UIShopPackPanel", new[] { "m_itemsCount" } },
+			{ "UIShopPanel", new[] { "m_nameText", "m_priceText", "m_image" } },
+			{ "UIShopPackPanel", new[] { "m_itemsCount", "m_percentagePanel", "m_percentageText" } },
 			{ "UIAdButton", new[] { "m_videoImage", "m_timer", "m_button", "m_textLabel" } },
 			{ "UIPlayerLevelDisplay", new[] { "m_levelText", "m_xpBar" } },
 			{ "UICurrencySpewInstance", new[] { "m_Image" } },
@@ -191,6 +193,23 @@ namespace Host
 			{ "ScrollRect", new[] { "m_Content" } },
 			{ "UICustomisationPaintButtonThumbnail", new[] { "m_none" } },
 			{ "UICustomisationImageButtonThumbnail", new[] { "m_thumb", "m_none" } },
+			{ "UIScreen_Crafting", new[] { "m_messageArea", "m_forgingRightPanel", "m_pipesRoot", "m_castRoot", "m_lockedPipeline", "m_unlockedPipeline", "m_pipelineSelectionArea", "m_sourceItemsArea", "m_upgradesArea", "m_upgradesRoot", "m_upgradesToggleButton", "m_supplyDropButton", "m_doneButton", "m_upgradesToggleButtonText", "m_unlockSlotDialogDef", "m_unlockVIPSlotDialogDef", "m_destroyItemChecker", "m_draggableItem", "m_itemDropArea", "m_itemDropAreaTutorialObject", "m_tutorialDragAnimation", "m_titleText", "m_subtitleText" } },
+			{ "Crafting_MessageArea", new[] { "m_messageText", "m_actionsAreaParent", "m_actionsList", "m_actionsTemplate:Crafting_AdvisorAction" } },
+			{ "Crafting_AdvisorAction", new[] { "m_actionTextTop", "m_actionTextBottom", "m_itemIconBG", "m_itemIcon", "m_otherIcon" } },
+			{ "Crafting_LockedPipeline", new[] { "m_lockedPipelineButtonText", "m_slotsParent", "m_parentScreen" } },
+			{ "Crafting_UnlockedPipeline", new[] { "m_templatesPanel:UIScrollRectFocus", "m_templatesPanelLowestGearScore", "m_templatesButtonPrefab", "m_templatesList", "m_pipelineHeadingText", "m_pipelineSubHeadingText", "m_slotsParent", "m_commonElements", "m_autoFillSlotButton", "m_hardCurrencyButton", "m_hardCurrencyButtonText", "m_softCurrencyButton", "m_softCurrencyButtonText", "m_skipCraftingCurrencyButton", "m_skipCraftingCurrencyButtonText", "m_PreCraftingPanel", "m_InProgressPanel", "m_completedPanel", "m_collectButton", "m_collectAndEquipButton", "m_pipesRoot", "m_castRoot", "m_qualityChance", "m_chanceBars[5]", "m_minGearScore", "m_targetItemIconBG", "m_targetItemIcon", "m_completedItemHolder", "m_parentScreen", "m_cappedItemTooltip" } },
+			{ "CraftingTemplate", new[] { "m_iconImageBG", "m_iconImage", "m_lockedImage", "m_button", "m_typeText", "m_equippedItemIconBG", "m_equippedItemIcon", "m_gearScoreText" } },
+			// The forge's four pipeline buttons: the selection area refreshes buttons 0 to 3.
+			{ "Crafting_PipelineSelectionArea", new[] { "m_pipelineButtons[4]", "m_parentScreen" } },
+			{ "Crafting_PipelineButton", new[] { "m_availableText", "m_lockedText", "m_inProgressText", "m_itemIconBG", "m_itemIcon", "m_timeRemainingText", "m_completedText", "m_selected" } },
+			{ "Crafting_SourceArea", new[] { "m_sourceItemsPanel", "m_noItemsText", "m_parentScreen", "m_inventoryItemList" } },
+			// The six reward slots (the screen's NUMBER_REWARDS; it indexes them by the player's six
+			// collected flags, and slots 2 and 3 by number).
+			{ "UIScreen_SupplyRun", new[] { "m_backButton", "m_freeButton", "m_videoAdButton", "m_buyButton", "m_timer", "m_rewardsPanel", "m_noRewardsText", "m_costText", "m_subtitlePanel", "m_rewards[6]", "m_map:UISupplyRunLocatorManager", "m_devButton" } },
+			{ "UISupplyRunReward", new[] { "m_chanceText" } },
+			// The two tab button sets (Packs, Soft and Hard currency buttons, indexed by the screen's
+			// constants) and the six sparkle prefabs of each currency, one per pack size.
+			{ "UIScreen_ShopPackDetails", new[] { "m_currencyPanel:UIShopCurrencyPanel", "m_packPanel:UIShopPackPanel", "m_limitedPackPanel:UIShopPackPanel", "m_scrollView:ScrollRect", "m_scrollPanel", "m_softCurrencySparkles[6]", "m_hardCurrencySparkles[6]", "m_buttonSet1[3]:PTUIScreenButton", "m_buttonSet2[3]:PTUIScreenButton", "m_supplyDropButton" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 

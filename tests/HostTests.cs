@@ -70,6 +70,9 @@ public class HostTests
 	[InlineData("Wargear")]
 	[InlineData("SocialLogin")]
 	[InlineData("Customise")]
+	[InlineData("Crafting")]
+	[InlineData("SupplyRun")]
+	[InlineData("ShopPackDetails")]
 	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
 	{
 		FromHome(log =>
