@@ -209,6 +209,17 @@ namespace Host
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
+				// The component the owner's class requires on its own object (RequireComponent).
+				foreach (RequireComponent rc in owner.GetType().GetCustomAttributes(typeof(RequireComponent), true))
+				{
+					foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+					{
+						if (required != null && type.IsAssignableFrom(required))
+						{
+							return owner.GetComponent(required);
+						}
+					}
+				}
 				foreach (Component other in scene)
 				{
 					if (type.IsInstanceOfType(other) && other != owner)

@@ -106,6 +106,7 @@ namespace Host
 			{ "WargearItemInfoPanel", new[] { "CanvasGroup" } },
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
+			{ "PTTweenImage", new[] { "Image" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -144,6 +145,7 @@ namespace Host
 				.Concat(Listed(new string[0], "m_externallyReferencedDialogDefs", "PTUIDialogDefinition",
 				"DialogDef_GameCenterDisabled", "DialogDef_NoConnectionGeneric", "DialogDef_NoConnectionToFacebook", "DialogDef_OfferwallWarning")).ToArray() },
 			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle" } },
+			{ "PTTextStringID", new[] { "m_TMProObject" } },
 			{ "PTUIDefaultDialog", new[] { "m_definition", "m_title", "m_message", "m_buttonAText", "m_buttonBText", "m_buttonCText", "m_buttonA", "m_buttonB", "m_buttonC" } },
 			{ "PTUIDialogBoxBackground", new[] { "m_image" } },
 			{ "PTUINotificationManager", Listed(new string[0], "m_externallyReferencedNotifications", "UINotificationSimple", "UISimpleNotification")
@@ -200,6 +202,8 @@ namespace Host
 			{ "Crafting_UnlockedPipeline", new[] { "m_templatesPanel:UIScrollRectFocus", "m_templatesPanelLowestGearScore", "m_templatesButtonPrefab", "m_templatesList", "m_pipelineHeadingText", "m_pipelineSubHeadingText", "m_slotsParent", "m_commonElements", "m_autoFillSlotButton", "m_hardCurrencyButton", "m_hardCurrencyButtonText", "m_softCurrencyButton", "m_softCurrencyButtonText", "m_skipCraftingCurrencyButton", "m_skipCraftingCurrencyButtonText", "m_PreCraftingPanel", "m_InProgressPanel", "m_completedPanel", "m_collectButton", "m_collectAndEquipButton", "m_pipesRoot", "m_castRoot", "m_qualityChance", "m_chanceBars[5]", "m_minGearScore", "m_targetItemIconBG", "m_targetItemIcon", "m_completedItemHolder", "m_parentScreen", "m_cappedItemTooltip" } },
 			{ "CraftingTemplate", new[] { "m_iconImageBG", "m_iconImage", "m_lockedImage", "m_button", "m_typeText", "m_equippedItemIconBG", "m_equippedItemIcon", "m_gearScoreText" } },
 			// The forge's four pipeline buttons: the selection area refreshes buttons 0 to 3.
+			{ "Crafting_UpgradesArea", new[] { "m_leftItemStats", "m_rightItemStats", "m_selectAnItemText", "m_itemName", "m_itemIconBG", "m_itemIconFG", "m_itemTitleElements", "m_arrows", "m_upgradeButton", "m_upgradeButtonText", "m_upgradeButtonProgressBar", "m_doneButtonText", "m_preUpgradeElements", "m_postUpgradeElements", "m_parentScreen", "m_noItemsForUpgradeText", "m_inventoryCanvasGroup", "m_buttonBarCanvasGroup" } },
+			{ "UpgradingItemStats", new[] { "m_titleText", "m_gearScoreText", "m_upgradeDots", "m_statsText", "m_questionMark", "m_missionReqText", "m_obscuringElement", "m_glowTweener:PTTweenAlpha", "m_scaleTweener:PTTweenScale" } },
 			{ "Crafting_PipelineSelectionArea", new[] { "m_pipelineButtons[4]", "m_parentScreen" } },
 			{ "Crafting_PipelineButton", new[] { "m_availableText", "m_lockedText", "m_inProgressText", "m_itemIconBG", "m_itemIcon", "m_timeRemainingText", "m_completedText", "m_selected" } },
 			{ "Crafting_SourceArea", new[] { "m_sourceItemsPanel", "m_noItemsText", "m_parentScreen", "m_inventoryItemList" } },

@@ -188,6 +188,40 @@ public class HostTests
 		});
 	}
 
+	// On the forge in upgrade mode an item chosen from the list and upgraded gains a level, and the
+	// upgrade is paid for.
+	[Fact]
+	public void AnItemUpgradedOnTheForgeGainsALevel()
+	{
+		FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			// A player past the forge's tutorial, which opens full crafting and its upgrades.
+			((Intervention)PTInterventionSystem.GetInterventionData().GetIntervention("UJ03Crafting_05")).Done = true;
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 1, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			data.GetPlayerData().AddCurrency(1000, ECurrencyType.Soft);
+			UIActions.GetInstance().GoToScreen("Crafting");
+			RunUntilActive("Crafting", 300);
+			UIScreen_Crafting.GetInstance().ToggleMode();
+			EnginePlayer.RunFrames(30);
+			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
+			{
+				if (row.GetItem() == helm)
+				{
+					row.OnPressed();
+				}
+			}
+
+			UnityEngine.Object.FindObjectOfType<Crafting_UpgradesArea>().UpgradeItem();
+			EnginePlayer.RunFrames(200);
+
+			Assert.Equal(1, helm.GetNumUpgrades());
+			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) < 1000);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// A new player's name, typed on the device's keyboard on the name entry screen, is the knight's.
 	[Fact]
 	public void ANameTypedOnNameEntryIsTheKnights()
