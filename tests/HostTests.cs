@@ -222,6 +222,27 @@ public class HostTests
 		});
 	}
 
+	// A default dialog opened on a screen shows its message: the forge's dialog for a locked
+	// ingredient slot tells how many ingots open it.
+	[Fact]
+	public void TheForgesLockedSlotDialogSaysWhatOpensIt()
+	{
+		FromHome(log =>
+		{
+			UIActions.GetInstance().GoToScreen("Crafting");
+			RunUntilActive("Crafting", 300);
+			int slot = CoreValues.Get().CrSlots.FindIndex(s => !s.VIP);
+
+			UIScreen_Crafting.GetInstance().ShowSlotUnlockDialog(slot);
+			EnginePlayer.RunFrames(10);
+
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			string ingots = string.Format(GameText.Get("STRDLG_CRAFTING_SLOT_AT_X"), CoreValues.Get().CrSlots[slot].FL);
+			Assert.EndsWith(ingots, dialog.m_message.TMProObject.text);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// A new player's name, typed on the device's keyboard on the name entry screen, is the knight's.
 	[Fact]
 	public void ANameTypedOnNameEntryIsTheKnights()
