@@ -110,10 +110,11 @@ namespace Host
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
-		// gets a blank of the field's type (another object of the scene when it holds one of that type;
-		// an array, one blank element, or N for "field[N]" where the code indexes it up to N - 1),
-		// "field:Type" a blank GameObject holding that component, and for a list the code searches by
-		// name, "field:Type=name" a blank of that name in it.
+		// gets a blank of the field's type (the owner's own component when its class requires one of
+		// that type; else another object of the scene when it holds one of that type; an array, one
+		// blank element, or N for "field[N]" where the code indexes it up to N - 1), "field:Type" a
+		// blank GameObject holding that component (for "field[N]:Type", each of the N), and for a list
+		// the code searches by name, "field:Type=name" a blank of that name in it.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
