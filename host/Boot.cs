@@ -15,23 +15,59 @@ namespace Host
 	{
 		const BindingFlags k_any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
-		// The screen active when the boot stopped (Home, or the one the frame limit left); null if none.
+		// Frames an action may take to settle, and the frames in a row the managers must stay the same.
+		const int k_settleLimit = 900;
+		const int k_settledFrames = 10;
+
+		// The screen active now (the first the boot settled on, then the one the last action left); null
+		// if none.
 		public static string Screen { get; private set; }
 
-		// Runs the game from its first scene in a fresh player until the front end's Home screen is
-		// active or frameLimit frames have run, then leaves it as a player does (paused, then quit),
-		// which lets the game save into dataPath. True if Home is active.
-		public static bool Run(string dataPath, int frameLimit, TextWriter log)
+		static TextWriter s_log;
+		static Action<string> s_onLoad;
+		static Application.LogCallback s_onLog;
+		static int s_frame;
+		static string s_state;
+		static int s_sameFrames;
+
+		// Runs the game from its first scene in a fresh player until its first screen is active and
+		// settled, then the player's actions read from input, one a line, until the input ends; then
+		// leaves it as a player does (paused, then quit), which lets the game save into dataPath. True if
+		// a first screen came up and every action named something it could call.
+		public static bool Run(string dataPath, int frameLimit, TextReader input, TextWriter log)
+		{
+			bool ok = Start(dataPath, frameLimit, log);
+			try
+			{
+				string line;
+				while (ok && !EnginePlayer.QuitRequested && (line = input.ReadLine()) != null)
+				{
+					ok = Act(line);
+				}
+			}
+			finally
+			{
+				Leave();
+			}
+			return ok;
+		}
+
+		// The boot: the first scene, then frames until a screen is active and the screen and dialog
+		// managers are settled, or frameLimit frames have run. True if a screen is active. Leave ends it.
+		public static bool Start(string dataPath, int frameLimit, TextWriter log)
 		{
 			Screen = null;
+			s_log = log;
+			s_frame = 0;
+			s_state = null;
 			EnginePlayer.Reset();
 			Directory.CreateDirectory(dataPath);
 			EnginePlayer.PersistentDataPath = dataPath;
 
-			Action<string> onLoad = name => LoadScene(name, log);
-			EnginePlayer.SceneLoading += onLoad;
+			s_onLoad = name => LoadScene(name, log);
+			EnginePlayer.SceneLoading += s_onLoad;
 			// An exception the game's scripts threw, with its stack.
-			Application.LogCallback onLog = (message, stack, type) =>
+			s_onLog = (message, stack, type) =>
 			{
 				if (type == LogType.Exception)
 				{
@@ -39,37 +75,208 @@ namespace Host
 					log.WriteLine(stack);
 				}
 			};
-			Application.logMessageReceived += onLog;
+			Application.logMessageReceived += s_onLog;
+			EnginePlayer.LoadSceneNow(Scenes.First, false);
+			return RunUntilSettled(frameLimit);
+		}
+
+		// One of the player's actions (the forms are in the README): a tap, the keyboard's text, or frames
+		// with no input; then frames until the managers settle. Prints the action and where it left the
+		// player. False if it named nothing it could call.
+		public static bool Act(string line)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+			{
+				return true;
+			}
+			s_log.WriteLine("> " + line);
+			bool done;
+			if (line.StartsWith("frames "))
+			{
+				int frames;
+				done = int.TryParse(line.Substring(7), out frames);
+				for (int i = 0; done && i < frames && !EnginePlayer.QuitRequested; i++)
+				{
+					RunFrame();
+				}
+			}
+			else if (line.StartsWith("type "))
+			{
+				done = Type(line.Substring(5));
+			}
+			else
+			{
+				done = Tap(line);
+			}
+			if (done)
+			{
+				RunUntilSettled(k_settleLimit);
+			}
+			s_log.WriteLine("  screen " + (Screen ?? "none") + Shown());
+			return done;
+		}
+
+		// Leaves the game as a player does (paused, then quit) unless it quit itself; ends the boot.
+		public static void Leave()
+		{
+			if (EnginePlayer.QuitRequested)
+			{
+				s_log.WriteLine("the game quit");
+			}
+			else
+			{
+				EnginePlayer.SendApplicationPause(true);
+				Application.Quit();
+				EnginePlayer.RunFrame();
+			}
+			EnginePlayer.SceneLoading -= s_onLoad;
+			Application.logMessageReceived -= s_onLog;
+		}
+
+		// "Class.Method [argument]" or "Class#n.Method [argument]": the public method of the n-th (from 1,
+		// in the order made) active object of the class, with the argument as its one parameter takes it.
+		static bool Tap(string line)
+		{
+			int space = line.IndexOf(' ');
+			string call = space < 0 ? line : line.Substring(0, space);
+			string argument = space < 0 ? null : line.Substring(space + 1);
+			int dot = call.LastIndexOf('.');
+			if (dot <= 0)
+			{
+				return Fail("not an action: " + line);
+			}
+			string cls = call.Substring(0, dot);
+			int index = 1;
+			int hash = cls.IndexOf('#');
+			if (hash > 0 && (!int.TryParse(cls.Substring(hash + 1), out index) || index < 1))
+			{
+				return Fail("not an object number: " + cls);
+			}
+			cls = hash > 0 ? cls.Substring(0, hash) : cls;
+			Type type = SceneBuilder.FindType(cls);
+			UnityEngine.Object[] targets = type == null ? new UnityEngine.Object[0] : UnityEngine.Object.FindObjectsOfType(type);
+			if (targets.Length < index)
+			{
+				return Fail("no active " + cls + (index > 1 ? " #" + index : ""));
+			}
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			{
+				ParameterInfo[] parameters = method.GetParameters();
+				object[] args;
+				if (method.Name == call.Substring(dot + 1) && parameters.Length == (argument == null ? 0 : 1) && TryArgument(parameters, argument, out args))
+				{
+					EnginePlayer.CallAsEvent(targets[index - 1], method, args);
+					return true;
+				}
+			}
+			return Fail("no public method " + call.Substring(dot + 1) + " of " + cls + " takes " + (argument == null ? "no argument" : "\"" + argument + "\""));
+		}
+
+		// The argument as the method's one parameter takes it: int, float, bool, string or an enum value.
+		static bool TryArgument(ParameterInfo[] parameters, string argument, out object[] args)
+		{
+			args = new object[parameters.Length];
+			if (parameters.Length == 0)
+			{
+				return true;
+			}
+			Type t = parameters[0].ParameterType;
 			try
 			{
-				EnginePlayer.LoadSceneNow(Scenes.First, false);
-				for (int frame = 1; frame <= frameLimit && Screen != Scenes.HomeScreen && !EnginePlayer.QuitRequested; frame++)
-				{
-					EnginePlayer.RunFrame();
-					string screen = ActiveScreen();
-					if (screen != Screen && screen != null)
-					{
-						log.WriteLine("frame " + frame + ": screen " + screen + " active");
-					}
-					Screen = screen;
-				}
-				if (EnginePlayer.QuitRequested)
-				{
-					log.WriteLine("the game quit");
-				}
-				else
-				{
-					EnginePlayer.SendApplicationPause(true);
-					Application.Quit();
-					EnginePlayer.RunFrame();
-				}
-				return Screen == Scenes.HomeScreen;
+				args[0] = t.IsEnum ? Enum.Parse(t, argument) : Convert.ChangeType(argument, t, System.Globalization.CultureInfo.InvariantCulture);
+				return t.IsEnum || t == typeof(int) || t == typeof(float) || t == typeof(bool) || t == typeof(string);
 			}
-			finally
+			catch (Exception)
 			{
-				EnginePlayer.SceneLoading -= onLoad;
-				Application.logMessageReceived -= onLog;
+				return false;
 			}
+		}
+
+		// The text typed on the keyboard the game opened, then done.
+		static bool Type(string text)
+		{
+			TouchScreenKeyboard keyboard = TouchScreenKeyboard.LastOpened;
+			if (keyboard == null || !keyboard.active)
+			{
+				return Fail("no keyboard is open");
+			}
+			keyboard.text = text;
+			keyboard.Finish();
+			return true;
+		}
+
+		static bool Fail(string why)
+		{
+			s_log.WriteLine("  " + why);
+			return false;
+		}
+
+		// Frames until a screen is active and the screen and dialog managers have stayed the same for
+		// k_settledFrames frames; false if that is not so within frameLimit frames.
+		static bool RunUntilSettled(int frameLimit)
+		{
+			s_sameFrames = 0;
+			for (int i = 0; i < frameLimit && !EnginePlayer.QuitRequested; i++)
+			{
+				RunFrame();
+				if (Screen != null && s_sameFrames >= k_settledFrames)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// A frame, printing each screen that becomes active.
+		static void RunFrame()
+		{
+			EnginePlayer.RunFrame();
+			s_frame++;
+			string screen = ActiveScreen();
+			if (screen != Screen && screen != null)
+			{
+				s_log.WriteLine("frame " + s_frame + ": screen " + screen + " active");
+			}
+			Screen = screen;
+			string state = ManagersState();
+			s_sameFrames = state == s_state ? s_sameFrames + 1 : 0;
+			s_state = state;
+		}
+
+		// What the screen and dialog managers are doing: the screen and its state, the one coming, and the
+		// dialog shown or queued.
+		static string ManagersState()
+		{
+			PTUIScreenManager manager = Manager();
+			if (manager == null)
+			{
+				return "";
+			}
+			PTUIScreen current = manager.GetCurrentScreen();
+			PTUIScreen next = manager.GetNextScreen();
+			string state = (current == null ? "" : current.GetName() + " " + current.GetState()) + " > " + (next == null ? "" : next.GetName());
+			if (PTUIDialogManager.IsReady())
+			{
+				PTUIDialogBase dialog = PTUIDialogManager.GetActiveDialog();
+				state += " dialog " + (dialog == null ? "" : dialog.name + " " + dialog.IsOpen()) + " " + PTUIDialogManager.IsDialogActiveOrQueued();
+			}
+			return state;
+		}
+
+		// "; dialog <name>" and "; notification <name>" for those shown, if any.
+		static string Shown()
+		{
+			string shown = "";
+			if (PTUIDialogManager.IsReady() && PTUIDialogManager.GetActiveDialog() != null)
+			{
+				shown += "; dialog " + PTUIDialogManager.GetActiveDialog().name;
+			}
+			if (PTUINotificationManager.IsInitialised() && PTUINotificationManager.GetActiveNotification() != null)
+			{
+				shown += "; notification " + PTUINotificationManager.GetActiveNotification().name;
+			}
+			return shown;
 		}
 
 		// A scene's objects from the scene table (public: a test that goes on past Home loads as the boot does).
@@ -151,27 +358,15 @@ namespace Host
 		// The name of the screen manager's current screen once it is Active; null before.
 		static string ActiveScreen()
 		{
-			Type manager = SceneBuilder.FindType("PTUIScreenManager");
-			if (manager == null)
-			{
-				return null;
-			}
-			UnityEngine.Object instance = (UnityEngine.Object)manager.GetField("s_Instance", k_any).GetValue(null);
-			if (instance == null)
-			{
-				return null;
-			}
-			object screen = manager.GetMethod("GetCurrentScreen", k_any).Invoke(instance, null);
-			if (screen == null || (UnityEngine.Object)screen == null)
-			{
-				return null;
-			}
-			object state = screen.GetType().GetMethod("GetState", k_any).Invoke(screen, null);
-			if (state.ToString() != "Active")
-			{
-				return null;
-			}
-			return (string)screen.GetType().GetMethod("GetName", k_any).Invoke(screen, null);
+			PTUIScreenManager manager = Manager();
+			PTUIScreen screen = manager == null ? null : manager.GetCurrentScreen();
+			return screen != null && screen.GetState() == PTUIScreenState.Active ? screen.GetName() : null;
+		}
+
+		// The screen manager once the game made it (GetInstance would make it).
+		static PTUIScreenManager Manager()
+		{
+			return (PTUIScreenManager)typeof(PTUIScreenManager).GetField("s_Instance", k_any).GetValue(null);
 		}
 	}
 }

@@ -1,5 +1,6 @@
-// The start: `dotnet run --project host [-- --data <folder>] [--frames <n>]`. Runs the boot; the exit
-// code is 0 when Home came up with no exception, 1 otherwise.
+// The start: `dotnet run --project host [-- --data <folder>] [--frames <n>]`. Runs the boot, then the
+// player's actions from standard input; the exit code is 1 when a script threw, no screen came up or an
+// action named nothing it could call, else 0.
 using System;
 using System.IO;
 using UnityEngine;
@@ -30,10 +31,10 @@ namespace Host
 				}
 			}
 
-			bool home;
+			bool ok;
 			try
 			{
-				home = Boot.Run(data, frames, Console.Out);
+				ok = Boot.Run(data, frames, Console.In, Console.Out);
 			}
 			catch (Exception e)
 			{
@@ -45,12 +46,12 @@ namespace Host
 				Console.Error.WriteLine(EnginePlayer.ExceptionCount + " exception(s) in the game's scripts (logged above)");
 				return 1;
 			}
-			if (!home)
+			if (!ok)
 			{
-				Console.Error.WriteLine("Home was not active after " + frames + " frames; the active screen is " + (Boot.Screen ?? "none") + " (the save is in " + data + ")");
+				Console.Error.WriteLine(Boot.Screen == null ? "no screen was active after " + frames + " frames" : "an action named nothing it could call");
 				return 1;
 			}
-			Console.WriteLine("Home is active; the save is in " + data);
+			Console.WriteLine("the screen is " + Boot.Screen + "; the save is in " + data);
 			return 0;
 		}
 	}

@@ -8,13 +8,11 @@ using Xunit;
 [Collection("Engine")]
 public class HostTests
 {
-	const int k_frames = 3000;
-
 	// A returning player (name entered, saved): the boot from the Preloader ends on Home.
 	[Fact]
 	public void BootOfAReturningPlayerReachesHome()
 	{
-		string data = NewDataFolder();
+		string data = HostRun.NewDataFolder();
 		StringWriter log = new StringWriter();
 		try
 		{
@@ -24,36 +22,37 @@ public class HostTests
 			// As a new start does: the player's data comes from the save.
 			GameData.GetInstance().LoadGame();
 
-			bool home = Boot.Run(data, k_frames, log);
+			bool ok = Boot.Run(data, HostRun.k_frames, new StringReader(""), log);
 
-			Assert.True(home, log.ToString());
+			Assert.True(ok, log.ToString());
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.Equal(0, EnginePlayer.ExceptionCount);
 		}
 		finally
 		{
-			End(data);
+			HostRun.End(data);
 		}
 	}
 
-	// A new player (no save): the front end opens on name entry, and stays there without the player.
+	// A new player (no save): the front end opens on name entry.
 	[Fact]
 	public void BootOfANewPlayerOpensTheFrontEndOnNameEntry()
 	{
-		string data = NewDataFolder();
+		string data = HostRun.NewDataFolder();
 		StringWriter log = new StringWriter();
 		try
 		{
 			GameData.GetInstance().ResetToDefaults();
 
-			bool home = Boot.Run(data, k_frames, log);
+			bool ok = Boot.Run(data, HostRun.k_frames, new StringReader(""), log);
 
-			Assert.False(home, log.ToString());
+			Assert.True(ok, log.ToString());
 			Assert.Equal("EnterName", Boot.Screen);
 			Assert.Equal(0, EnginePlayer.ExceptionCount);
 		}
 		finally
 		{
-			End(data);
+			HostRun.End(data);
 		}
 	}
 
@@ -75,14 +74,14 @@ public class HostTests
 	[InlineData("ShopPackDetails")]
 	public void AScreenGoneToFromHomeRunsAndLeaves(string screen)
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			UIActions.GetInstance().GoToScreen(screen);
-			Assert.True(RunUntilActive(screen, 300), log.ToString());
+			Assert.True(HostRun.RunUntilActive(screen, 300), log.ToString());
 			EnginePlayer.RunFrames(30);
 			UIActions.GetInstance().GoToScreen(Scenes.HomeScreen);
 
-			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
+			Assert.True(HostRun.RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
@@ -91,10 +90,10 @@ public class HostTests
 	[Fact]
 	public void ASlotChosenOnWargearListsItsItems()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			UIActions.GetInstance().GoToScreen("Wargear");
-			RunUntilActive("Wargear", 300);
+			HostRun.RunUntilActive("Wargear", 300);
 
 			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
 			EnginePlayer.RunFrames(30);
@@ -111,13 +110,13 @@ public class HostTests
 	[Fact]
 	public void AnItemEquippedOnWargearIsWorn()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
 			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
 			data.GetInventory().AddItem(helm);
 			UIActions.GetInstance().GoToScreen("Wargear");
-			RunUntilActive("Wargear", 300);
+			HostRun.RunUntilActive("Wargear", 300);
 			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
 			EnginePlayer.RunFrames(30);
 			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
@@ -140,14 +139,14 @@ public class HostTests
 	[Fact]
 	public void AnItemScrappedOnWargearGoesAndPays()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
 			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5));
 			data.GetInventory().AddItem(helm);
 			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 			UIActions.GetInstance().GoToScreen("Wargear");
-			RunUntilActive("Wargear", 300);
+			HostRun.RunUntilActive("Wargear", 300);
 			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
 			EnginePlayer.RunFrames(30);
 			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
@@ -170,11 +169,11 @@ public class HostTests
 	[Fact]
 	public void AColourChosenOnCustomiseIsKept()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
 			UIActions.GetInstance().GoToScreen("Customise");
-			RunUntilActive("Customise", 300);
+			HostRun.RunUntilActive("Customise", 300);
 			System.Collections.Generic.List<WargearColor> palette = WargearDatabase.GetInstance().GetSortedPalette(WargearColorUsage.Primary);
 			WargearColor current = data.GetMainKnightState().GetCurrentPrimaryColor(ItemSlot.None);
 			int chosen = palette.FindIndex(c => c != current && c.m_id != "none" && data.GetUnlockDefs().GetUnlockDef(c.m_unlockId).GetUnlockState() == UnlockState.Unlocked);
@@ -182,7 +181,7 @@ public class HostTests
 			UIScreen_Customisation.GetInstance().m_primaryColorList.OnItemSelected(chosen);
 			UIScreen_Customisation.GetInstance().FinishedButtonPressed();
 
-			Assert.True(RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
+			Assert.True(HostRun.RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
 			Assert.Same(palette[chosen], data.GetMainKnightState().GetCurrentPrimaryColor(ItemSlot.None));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
@@ -193,7 +192,7 @@ public class HostTests
 	[Fact]
 	public void AnItemUpgradedOnTheForgeGainsALevel()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
 			// A player past the forge's tutorial, which opens full crafting and its upgrades.
@@ -202,7 +201,7 @@ public class HostTests
 			data.GetInventory().AddItem(helm);
 			data.GetPlayerData().AddCurrency(1000, ECurrencyType.Soft);
 			UIActions.GetInstance().GoToScreen("Crafting");
-			RunUntilActive("Crafting", 300);
+			HostRun.RunUntilActive("Crafting", 300);
 			UIScreen_Crafting.GetInstance().ToggleMode();
 			EnginePlayer.RunFrames(30);
 			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
@@ -227,10 +226,10 @@ public class HostTests
 	[Fact]
 	public void TheForgesLockedSlotDialogSaysWhatOpensIt()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			UIActions.GetInstance().GoToScreen("Crafting");
-			RunUntilActive("Crafting", 300);
+			HostRun.RunUntilActive("Crafting", 300);
 			int slot = CoreValues.Get().CrSlots.FindIndex(s => !s.VIP);
 
 			UIScreen_Crafting.GetInstance().ShowSlotUnlockDialog(slot);
@@ -247,7 +246,7 @@ public class HostTests
 	[Fact]
 	public void ANameTypedOnNameEntryIsTheKnights()
 	{
-		FromBoot(false, "EnterName", log =>
+		HostRun.FromBoot(false, "EnterName", log =>
 		{
 			KnightNameInput input = UnityEngine.Object.FindObjectOfType<KnightNameInput>();
 			input.OpenTextEntry();
@@ -265,7 +264,7 @@ public class HostTests
 	[Fact]
 	public void ScrappingAnItemShowsWhatItPaid()
 	{
-		FromHome(log =>
+		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
 			InventoryItem legs = data.GetItemGenerator().GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
@@ -277,79 +276,5 @@ public class HostTests
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
 		});
-	}
-
-	// A returning player's boot to Home, then the test's steps, with the scenes the game loads on the
-	// way made from the scene table and the exceptions logged.
-	static void FromHome(Action<StringWriter> steps)
-	{
-		FromBoot(true, Scenes.HomeScreen, steps);
-	}
-
-	// The boot of a returning player (name entered) or a new one, until the screen is active.
-	static void FromBoot(bool returning, string screen, Action<StringWriter> steps)
-	{
-		string data = NewDataFolder();
-		StringWriter log = new StringWriter();
-		Action<string> onLoad = name => Boot.LoadScene(name, log);
-		Application.LogCallback onLog = (message, stack, type) =>
-		{
-			if (type == LogType.Exception)
-			{
-				log.WriteLine(message + "\n" + stack);
-			}
-		};
-		EnginePlayer.SceneLoading += onLoad;
-		Application.logMessageReceived += onLog;
-		try
-		{
-			GameData.GetInstance().ResetToDefaults();
-			if (returning)
-			{
-				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
-				GameData.GetInstance().SaveGameNow();
-				GameData.GetInstance().LoadGame();
-			}
-			EnginePlayer.LoadSceneNow(Scenes.First, false);
-			Assert.True(RunUntilActive(screen, k_frames), log.ToString());
-			steps(log);
-		}
-		finally
-		{
-			EnginePlayer.SceneLoading -= onLoad;
-			Application.logMessageReceived -= onLog;
-			End(data);
-		}
-	}
-
-	static bool RunUntilActive(string screen, int frameLimit)
-	{
-		for (int frame = 0; frame < frameLimit; frame++)
-		{
-			EnginePlayer.RunFrame();
-			PTUIScreen current = PTUIScreenManager.GetInstance().GetCurrentScreen();
-			if (current != null && current.GetName() == screen && current.GetState() == PTUIScreenState.Active)
-			{
-				return true;
-			}
-		}
-		return false;
-	}
-
-	// The screen manager keeps its groups and screens for the process; a boot after this one starts
-	// with none, as the game leaves them when it unloads every group.
-	static void End(string data)
-	{
-		PTUIScreenManager.UnloadScreenGroups(0);
-		EnginePlayer.Reset();
-		Directory.Delete(data, true);
-	}
-
-	static string NewDataFolder()
-	{
-		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(data);
-		EnginePlayer.PersistentDataPath = data;
-		return data;
 	}
 }

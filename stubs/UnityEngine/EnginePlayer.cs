@@ -186,6 +186,13 @@ namespace UnityEngine
 			}
 		}
 
+		// A call the host makes as the engine would make a UnityEvent's persistent call (a tap on a wired
+		// button): what the method throws is logged and counted, as from any script.
+		public static object CallAsEvent(Object target, MethodInfo method, object[] args)
+		{
+			return CallGuarded(target, method, args);
+		}
+
 		// Unity logs an exception thrown by a script and carries on; so does this loop, counting them.
 		internal static void ReportException(Exception e, Object context)
 		{
@@ -352,6 +359,7 @@ namespace UnityEngine
 			s_quitSent = false;
 			QuitRequested = false;
 			ExceptionCount = 0;
+			TouchScreenKeyboard.LastOpened = null;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's TouchScreenKeyboard: plain, an on-screen keyboard nobody types on;
-// it keeps its text and is done when a host's own call (Finish) says so.
+// it keeps its text and is done when a host's own call (Finish) says so; the last one opened is kept for
+// the host to type on (LastOpened, the stand-in's own).
 namespace UnityEngine
 {
 	public partial class TouchScreenKeyboard
@@ -18,8 +19,12 @@ namespace UnityEngine
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
 		{
-			return new TouchScreenKeyboard(text, keyboardType);
+			LastOpened = new TouchScreenKeyboard(text, keyboardType);
+			return LastOpened;
 		}
+
+		// The stand-in's own: the keyboard the game opened last.
+		public static TouchScreenKeyboard LastOpened { get; internal set; }
 
 		// The stand-in's own: ends the typing, as the user's confirm would.
 		public void Finish()

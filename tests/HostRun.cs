@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// Runs the start as the host does, for the tests that go on from its first screen: the boot, the
+// player's actions, then the player leaves.
+public static class HostRun
+{
+	public const int k_frames = 3000;
+
+	// A returning player's boot to Home, then the test's steps.
+	public static void FromHome(Action<StringWriter> steps)
+	{
+		FromBoot(true, Scenes.HomeScreen, steps);
+	}
+
+	// The boot of a returning player (name entered, saved) or a new one, until the screen is active and
+	// settled; the test's steps; then the player leaves (paused, quit).
+	public static void FromBoot(bool returning, string screen, Action<StringWriter> steps)
+	{
+		string data = NewDataFolder();
+		StringWriter log = new StringWriter();
+		try
+		{
+			GameData.GetInstance().ResetToDefaults();
+			if (returning)
+			{
+				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+				GameData.GetInstance().SaveGameNow();
+				GameData.GetInstance().LoadGame();
+			}
+			Assert.True(Boot.Start(data, k_frames, log), log.ToString());
+			Assert.True(screen == Boot.Screen, log.ToString());
+			steps(log);
+			Boot.Leave();
+		}
+		finally
+		{
+			End(data);
+		}
+	}
+
+	// The player's actions, as the start reads them; each must name something it can call.
+	public static void Act(StringWriter log, params string[] actions)
+	{
+		foreach (string action in actions)
+		{
+			Assert.True(Boot.Act(action), log.ToString());
+		}
+	}
+
+	public static bool RunUntilActive(string screen, int frameLimit)
+	{
+		for (int frame = 0; frame < frameLimit; frame++)
+		{
+			EnginePlayer.RunFrame();
+			PTUIScreen current = PTUIScreenManager.GetInstance().GetCurrentScreen();
+			if (current != null && current.GetName() == screen && current.GetState() == PTUIScreenState.Active)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// The screen manager keeps its groups and screens for the process; a boot after this one starts
+	// with none, as the game leaves them when it unloads every group.
+	public static void End(string data)
+	{
+		PTUIScreenManager.UnloadScreenGroups(0);
+		EnginePlayer.Reset();
+		Directory.Delete(data, true);
+	}
+
+	public static string NewDataFolder()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		EnginePlayer.PersistentDataPath = data;
+		return data;
+	}
+}
