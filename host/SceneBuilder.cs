@@ -145,26 +145,31 @@ namespace Host
 						}
 					}
 				}
+				AddChildren(t.Name, c.transform, scene, depth);
 				string[] names;
-				if (Scenes.Children.TryGetValue(t.Name, out names))
-				{
-					foreach (string name in names)
-					{
-						new GameObject(name).transform.SetParent(c.transform, false);
-					}
-				}
 				if (Scenes.Blanks.TryGetValue(t.Name, out names) && depth < k_maxBlankDepth)
 				{
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
-						// "field[N]": an array the code indexes up to N - 1 without a length check.
+						// "field[N]": an array the code indexes up to N - 1 without a length check; "field[N]/row"
+						// puts each element in a row object of its own (the code reaches it as the parent).
+						bool rows = parts[0].EndsWith("/row");
+						parts[0] = rows ? parts[0].Substring(0, parts[0].Length - 4) : parts[0];
 						int count = 1;
 						int bracket = parts[0].IndexOf('[');
 						if (bracket > 0)
 						{
 							count = int.Parse(parts[0].Substring(bracket + 1, parts[0].Length - bracket - 2));
 							parts[0] = parts[0].Substring(0, bracket);
+						}
+						// "field:Type@other": the blank is made under the object of the owner's field other.
+						string under = null;
+						int at = spec.IndexOf('@');
+						if (at > 0)
+						{
+							under = spec.Substring(at + 1);
+							parts[parts.Length - 1] = parts[parts.Length - 1].Substring(0, parts[parts.Length - 1].IndexOf('@'));
 						}
 						FieldInfo f = FindField(c.GetType(), parts[0]);
 						if (f == null)
@@ -185,7 +190,12 @@ namespace Host
 						}
 						else if (IsNull(value) || (list != null && list.Count == 0) || (bracket > 0 && (list.Count < count || HasNull(list))))
 						{
-							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth, count));
+							object blank = Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth, count, rows);
+							if (under != null)
+							{
+								TransformOf(blank).SetParent(TransformOf(FindField(c.GetType(), under).GetValue(c)), false);
+							}
+							f.SetValue(c, blank);
 						}
 					}
 				}
@@ -200,12 +210,16 @@ namespace Host
 			}
 		}
 
-		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth, int count)
+		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth, int count, bool rows)
 		{
 			Type type = f.FieldType;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				return ScriptableObject.CreateInstance(type);
+			}
+			if (type == typeof(Material))
+			{
+				return new Material((Shader)null);
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -240,6 +254,7 @@ namespace Host
 					{
 						// "field[N]:Type": each a blank object holding that component.
 						GameObject item = Blank(f.Name + i, owner);
+						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						if (withComponent != null)
 						{
 							Add(item, withComponent);
@@ -249,7 +264,7 @@ namespace Host
 					}
 					else if (typeof(Component).IsAssignableFrom(element))
 					{
-						GameObject item = Blank(f.Name + i, owner);
+						GameObject item = Blank(f.Name + i, rows ? (Component)Blank(f.Name + "Row" + i, owner).transform : owner);
 						Component blank = Add(item, element);
 						FillAll(item, scene, depth + 1);
 						SetInitialActive(blank);
@@ -263,14 +278,7 @@ namespace Host
 				return blanks;
 			}
 			GameObject go = Blank(f.Name, owner);
-			string[] children;
-			if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out children))
-			{
-				foreach (string name in children)
-				{
-					new GameObject(name).transform.SetParent(go.transform, false);
-				}
-			}
+			AddChildren(f.DeclaringType.Name + "." + f.Name, go.transform, scene, depth);
 			if (withComponent != null)
 			{
 				Renderer renderer = Add(go, withComponent) as Renderer;
@@ -301,6 +309,42 @@ namespace Host
 				SetInitialActive(c);
 			}
 			return c;
+		}
+
+		// The children the scene table gives a component type or a blank ("Type.field"): "name", a
+		// plain object the code finds by name, or "name:Type" holding that component (filled), with
+		// "name:Type.field=value" a scene value set on it.
+		static void AddChildren(string key, Transform parent, List<Component> scene, int depth)
+		{
+			string[] specs;
+			if (!Scenes.Children.TryGetValue(key, out specs))
+			{
+				return;
+			}
+			foreach (string spec in specs)
+			{
+				string[] parts = spec.Split(new[] { ':' }, 2);
+				if (parts.Length == 1)
+				{
+					new GameObject(spec).transform.SetParent(parent, false);
+					continue;
+				}
+				GameObject child = new GameObject(parts[0], typeof(RectTransform));
+				child.transform.SetParent(parent, false);
+				int dot = parts[1].IndexOf('.');
+				Add(child, dot < 0 ? parts[1] : parts[1].Substring(0, dot));
+				if (dot > 0)
+				{
+					SetValues(child, new[] { parts[1] });
+				}
+				FillAll(child, scene, depth + 1);
+			}
+		}
+
+		static Transform TransformOf(object o)
+		{
+			GameObject go = o as GameObject;
+			return go != null ? go.transform : ((Component)o).transform;
 		}
 
 		static void SetInitialActive(Component c)

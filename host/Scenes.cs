@@ -75,7 +75,7 @@ namespace Host
 			{ "BootScene", LoadingScreenRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards"), ForceTouch() } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards"), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -107,14 +107,20 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			// The forge's ingredient slots are buttons; the photo capture and its overlay are cameras.
+			{ "CraftingSlot", new[] { "PTUIScreenButton" } },
+			{ "PTPhotoCapture", new[] { "Camera" } },
+			{ "PTPhotoOverlayCapture", new[] { "Camera" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
 		// gets a blank of the field's type (the owner's own component when its class requires one of
 		// that type; else another object of the scene when it holds one of that type; an array, one
-		// blank element, or N for "field[N]" where the code indexes it up to N - 1), "field:Type" a
-		// blank GameObject holding that component (for "field[N]:Type", each of the N), and for a list
-		// the code searches by name, "field:Type=name" a blank of that name in it.
+		// blank element, or N for "field[N]" where the code indexes it up to N - 1, each in a row object
+		// of its own for "field[N]/row"), "field:Type" a blank GameObject holding that component (for
+		// "field[N]:Type", each of the N), and for a list the code searches by name, "field:Type=name" a
+		// blank of that name in it; "...@other" makes the blank under the object of the owner's field
+		// other (a template kept among its clones).
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
@@ -123,7 +129,7 @@ namespace Host
 			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
 			{ "Global", new[] { "m_ScreenFades" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
-			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC" } },
+			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC", "m_photoCapture" } },
 			{ "SupplyDrop", new[] { "m_cameraAnimObj", "m_cameraFollow" } },
 			{ "UIScreen_Home", new[] { "m_supplyRunButton", "m_supplyRunTimer", "m_supplyRunNotifier", "m_dailyChallengeButton", "m_challengesNotifier", "m_questsButton", "m_multiplayerButton", "m_specialOfferPanel", "m_devMenuButton", "m_facebookButton", "m_facebookButtonTextA", "m_facebookButtonTextB", "m_confirmExitGameDialogDef" } },
 			{ "UINavButtonTimer", new[] { "m_root", "m_label", "m_glow", "m_glow2" } },
@@ -162,7 +168,7 @@ namespace Host
 			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
 			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
-			{ "UIScreen_Settings", new[] { "m_musicSpriteToggle", "m_SFXSpriteToggle", "m_VOSpriteToggle", "m_DamageTextSpriteToggle", "m_playerIDText", "m_gameVersionText", "m_restorePurchaseBtn", "m_debugInfoText" } },
+			{ "UIScreen_Settings", new[] { "m_musicSpriteToggle", "m_SFXSpriteToggle", "m_VOSpriteToggle", "m_DamageTextSpriteToggle", "m_playerIDText", "m_gameVersionText", "m_restorePurchaseBtn", "m_debugInfoText", "m_ReviewSystemNotAvailableDialogDef", "m_helpSatisfactionDialog" } },
 			{ "PTSpriteToggle", new[] { "m_imageToToggle" } },
 			{ "UIScreen_ViewKnight", new[] { "m_yourKnightRoot", "m_yourFriendsRoot", "m_socialInfo", "m_antisocialInfo", "m_statsPanel", "m_friendsListPanel", "m_inviteButton", "m_wargearButton", "m_craftingButton", "m_shareSnapshotButton", "m_craftingNotification", "m_customisingNotification", "m_fbButtonLoginBtn" } },
 			{ "KnightProfileBasicInfo", new[] { "m_levelText", "m_gearScoreText" } },
@@ -174,15 +180,39 @@ namespace Host
 			{ "PTUICreditsScroll", new[] { "m_scrollArea" } },
 			{ "UIScreen_Quests", new[] { "m_questPanelTemplate" } },
 			{ "UIQuestPanel", new[] { "m_inactiveLayout", "m_activeLayout", "m_questCompletedGroup", "m_questProgressGroup", "m_inactiveInfo", "m_questTimer", "m_questProgress", "m_questProgressBar", "m_questDescription", "m_reward", "m_debugSkipButton", "m_collectButton", "m_goToButton", "m_goToLabel", "m_separator" } },
+			// Issue 20: the quests' rewards, the forge's slots, drag and completed item, friends, the knight photo, the review dialog, the codex and the dev menus.
+			{ "UIRewardView", new[] { "m_currencyGroup", "m_consumableGroup", "m_itemGroup", "m_customisationGroup", "m_vipTokenGroup", "m_currencyIcon", "m_consumableIcon", "m_itemIconPlain", "m_itemIconMain", "m_itemIconGlow", "m_custThumbnail", "m_custColor" } },
+			{ "CraftingSlot", new[] { "m_lockIcon", "m_lid", "m_leftLid", "m_rightLid", "m_lidLock", "m_valve", "m_arrowIcon", "m_inProgressIcon", "m_removeButton", "m_iconBG", "m_icon", "m_gearScore", "m_parentScreen" } },
+			{ "PTUIDraggable", new[] { "m_screenGroup", "m_canvasGroup" } },
+			{ "DraggableInventoryItem", new[] { "m_gearScoreLabel", "m_iconBackground", "m_icon" } },
+			{ "Crafting_CompletedItem", new[] { "m_itemInfo" } },
+			{ "ItemInfoPanel", new[] { "Frame", "BodyText" } },
+			{ "FriendsListPanel", new[] { "m_listEntryTemplate:FriendsListEntry", "m_youHaveNoFriends", "m_tapFriendToolTip", "m_profileErrorDialogDef" } },
+			{ "UIScreen_KnightPhoto", new[] { "m_photoFlash", "m_photoFlashObject", "m_takePhotoRoots", "m_sharingPanelRoots", "m_captureDisplay", "m_zoomSlider", "m_rollSlider", "m_cameraPanWidget", "m_poseLabel", "m_sharingPanelNormal", "m_sharingPanelPleaseWait", "m_saveSuccessDialog", "m_postToFBConfirmDialog", "m_postToFBSuccessDialog", "m_postFailDialog" } },
+			{ "PTPhotoCapture", new[] { "m_mtlSetAlpha", "m_overlayCapture", "m_knightPhotoOverlay" } },
+			{ "PTPhotoOverlayCapture", new[] { "m_overlayRoot" } },
+			{ "KnightPhotoOverlay", new[] { "m_knightName", "m_knightLevel", "m_knightGearRating" } },
+			// A stance for each of the photo screen's six poses.
+			{ "KnightPhotoStanceCameraManager", new[] { "m_nearPosObj", "m_farPosObj", "m_pivotPosObj", "m_stances[6]" } },
+			{ "UIDialog_ReviewGame", new[] { "m_leftKnightImg", "m_middleKnightImg", "m_righttKnightImg", "m_rateNeverButton" } },
+			// The codex's entry template is the first child of the entries' parent (the screen skips it).
+			{ "UIScreen_Codex", new[] { "m_progressText", "m_progressBar", "m_contentText", "m_contentImage", "m_scrollRect", "m_codexEntryParent:GridLayoutGroup", "m_codexEntryTemplate:UICodexEntry@m_codexEntryParent" } },
+			{ "UICodexEntry", new[] { "m_text", "m_backgroundRect", "m_newMarker" } },
+			{ "UIScreen_DevMenu", new[] { "m_lockToggleText", "m_autoLoadoutButtonText", "m_wargearCheatsButtonText", "m_interventionsButtonText", "m_qualityButton", "m_resolutionButton", "m_bloomButton", "m_lutButton", "m_fakeMissionsButtonText", "m_languageText", "m_hideHUDButtonText", "m_showFPSButtonText", "m_unlockXMissionsText", "m_showTouchesButtonText", "m_showGameplaySafezoneText", "m_meleeDebugButtonText", "m_togglePatrolUnitDespawnDebugButtonText", "m_toggleAdDebugText", "m_debugAdvertsDialogDef", "m_localNotificationDialogDef", "m_abTestOutput", "m_incrFakeCampaignMedalBtn", "m_incrFakePatrolMedalBtn" } },
+			{ "UIScreen_DevMissions", new[] { "m_LevelListEntryTemplate" } },
+			// A level row's three stars.
+			{ "LevelListEntry", new[] { "m_IDLabel", "m_NameLabel", "m_ChalIDLabel", "m_ChalNameLabel", "m_ChalDescLabel", "m_ChalButtonLabel", "m_EnemyLevelLabel", "m_totalScoreLabel", "m_stars[3]" } },
+			{ "UIScreen_DevLoot", new[] { "m_ListEntryTemplate" } },
+			{ "DevLootItemListEntry", new[] { "m_NameLabel", "m_SlotLabel", "m_TemplateLabel" } },
 			{ "QuestsNPC", new[] { "m_model:Animation" } },
 			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton" } },
 			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
-			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker" } },
+			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker", "m_warnAlreadyEquippedDialog" } },
 			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content" } },
 			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
 			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot" } },
 			{ "WargearItemInfoPanel", new[] { "Frame", "BodyText" } },
-			{ "InventoryItemListEntry", new[] { "NameLabel" } },
+			{ "InventoryItemListEntry", new[] { "NameLabel", "MainButton:Image" } },
 			{ "DestroyItemChecker", new[] { "m_lastSlotItemDialogDef", "m_warningLastSubTypeDialogDef" } },
 			{ "UIScreen_Customisation", new[] { "m_tabs", "m_slotBar", "m_selectedSlotLabel", "m_liveriesRoot", "m_customisationRoot", "m_customisationRootSimple", "m_randomizeButton", "m_cancelButton", "m_finishedButton", "m_unlockButton", "m_unlockButtonText", "m_toggleLiveriesButtonText", "m_toggleModeButtonText", "m_bonusStatPanel", "m_bonusStatInfo", "m_liveryList", "m_primaryColorList", "m_simpleColorList", "m_trimColorList", "m_emblemList", "m_detailColorList", "m_detailPatternList", "m_detailLayoutList", "m_buttonThumbnailMainColor", "m_buttonThumbnailDetailColor", "m_buttonThumbnailTrimColor", "m_buttonThumbnailEmblemImage", "m_buttonThumbnailPatternImage", "m_buttonThumbnailLayoutImage", "m_cantUnlockDialogDefinition", "m_fullKnightWarningDialogDefinition", "m_randomiseConfirmDialogDefinition", "m_youMustChangeSomethingDialogDefinition", "m_cancelConfirmDialog", "m_debugTexture" } },
 			// The tab strip's buttons: the customisation screen sets tabs 4 and 5 by index.
@@ -200,7 +230,7 @@ namespace Host
 			{ "Crafting_MessageArea", new[] { "m_messageText", "m_actionsAreaParent", "m_actionsList", "m_actionsTemplate:Crafting_AdvisorAction" } },
 			{ "Crafting_AdvisorAction", new[] { "m_actionTextTop", "m_actionTextBottom", "m_itemIconBG", "m_itemIcon", "m_otherIcon" } },
 			{ "Crafting_LockedPipeline", new[] { "m_lockedPipelineButtonText", "m_slotsParent", "m_parentScreen" } },
-			{ "Crafting_UnlockedPipeline", new[] { "m_templatesPanel:UIScrollRectFocus", "m_templatesPanelLowestGearScore", "m_templatesButtonPrefab", "m_templatesList", "m_pipelineHeadingText", "m_pipelineSubHeadingText", "m_slotsParent", "m_commonElements", "m_autoFillSlotButton", "m_hardCurrencyButton", "m_hardCurrencyButtonText", "m_softCurrencyButton", "m_softCurrencyButtonText", "m_skipCraftingCurrencyButton", "m_skipCraftingCurrencyButtonText", "m_PreCraftingPanel", "m_InProgressPanel", "m_completedPanel", "m_collectButton", "m_collectAndEquipButton", "m_pipesRoot", "m_castRoot", "m_qualityChance", "m_chanceBars[5]", "m_minGearScore", "m_targetItemIconBG", "m_targetItemIcon", "m_completedItemHolder", "m_parentScreen", "m_cappedItemTooltip" } },
+			{ "Crafting_UnlockedPipeline", new[] { "m_templatesPanel:UIScrollRectFocus", "m_templatesPanelLowestGearScore", "m_templatesButtonPrefab", "m_templatesList", "m_pipelineHeadingText", "m_pipelineSubHeadingText", "m_slotsParent", "m_commonElements", "m_autoFillSlotButton", "m_hardCurrencyButton", "m_hardCurrencyButtonText", "m_softCurrencyButton", "m_softCurrencyButtonText", "m_skipCraftingCurrencyButton", "m_skipCraftingCurrencyButtonText", "m_PreCraftingPanel", "m_InProgressPanel", "m_completedPanel", "m_collectButton", "m_collectAndEquipButton", "m_pipesRoot", "m_castRoot", "m_qualityChance", "m_chanceBars[5]/row", "m_minGearScore", "m_targetItemIconBG", "m_targetItemIcon", "m_completedItemHolder", "m_parentScreen", "m_cappedItemTooltip" } },
 			{ "CraftingTemplate", new[] { "m_iconImageBG", "m_iconImage", "m_lockedImage", "m_button", "m_typeText", "m_equippedItemIconBG", "m_equippedItemIcon", "m_gearScoreText" } },
 			// The forge's four pipeline buttons: the selection area refreshes buttons 0 to 3.
 			{ "Crafting_UpgradesArea", new[] { "m_leftItemStats", "m_rightItemStats", "m_selectAnItemText", "m_itemName", "m_itemIconBG", "m_itemIconFG", "m_itemTitleElements", "m_arrows", "m_upgradeButton", "m_upgradeButtonText", "m_upgradeButtonProgressBar", "m_doneButtonText", "m_preUpgradeElements", "m_postUpgradeElements", "m_parentScreen", "m_noItemsForUpgradeText", "m_inventoryCanvasGroup", "m_buttonBarCanvasGroup" } },
@@ -234,13 +264,18 @@ namespace Host
 		// SetActive(true) (dialogs when opened, notifications when shown).
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
 
-		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
+		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name, or
+		// "name:Type.field=value", a child holding that component (filled) with that scene value.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
 			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
 			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
-			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
+			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield", "FEScreen_KnightPhoto_Zoomed", "FEScreen_KnightPhoto_ZoomedPivot" } },
+			// The forge's ingredient slots, one for each of the core values' six crafting slots.
+			{ "Crafting_UnlockedPipeline.m_slotsParent", new[] { "Slot0:CraftingSlot.m_slotIndex=0", "Slot1:CraftingSlot.m_slotIndex=1", "Slot2:CraftingSlot.m_slotIndex=2", "Slot3:CraftingSlot.m_slotIndex=3", "Slot4:CraftingSlot.m_slotIndex=4", "Slot5:CraftingSlot.m_slotIndex=5" } },
+			// The anchors each photo stance holds.
+			{ "KnightPhotoStanceCameraManager.m_stances", new[] { "NearPos", "FarPos", "Pivot" } },
 		};
 	}
 }

@@ -31,6 +31,7 @@ public class ScreenGroups
         PTUISM.RegisterScreenGroup("UIScreenGroup_DevMissions", 0, new string[] { "DevMissions" }, false);
         PTUISM.RegisterScreenGroup("UIScreenGroup_DevLoot", 0, new string[] { "DevLoot" }, false);
         PTUISM.RegisterScreenGroup("UIScreenGroup_Credits", 0, new string[] { "Credits" }, false);
+        PTUISM.RegisterScreenGroup("UIScreenGroup_Codex", 0, new string[] { "Codex" }, false);
         // Group and screen names differ here; the screen name is the one the screen manager looks
         // up.
         PTUISM.RegisterScreenGroup("UIScreenGroup_Loyalty", 0, new string[] { "LoyaltyReward" }, false);

@@ -27,7 +27,7 @@ public class UIScreen_DevMissions : UIScreen
 
     public void EquipmentButtonPressed()
     {
-        PTUIScreenManager.ActivateScreen("Equipment", PTUIScreenActivate.Normal,false,false);
+        PTUIScreenManager.ActivateScreen("DevLoot", PTUIScreenActivate.Normal,false,false);
     }
 
     /// <summary>

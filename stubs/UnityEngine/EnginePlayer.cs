@@ -1,9 +1,11 @@
 // Stand-in helper, not a Unity name: the engine player's loop. The start (the console host) and tests call
-// it to run frames: Start, FixedUpdate, Update, coroutines, Invokes, LateUpdate, end-of-frame coroutines,
-// then what Destroy marked goes, then the scene loads asked for in the frame happen.
+// it to run frames: Start, FixedUpdate, Update, coroutines, Invokes, LateUpdate, the cameras' render
+// messages, end-of-frame coroutines, then what Destroy marked goes, then the scene loads asked for in the
+// frame happen.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -118,6 +120,7 @@ namespace UnityEngine
 			CoroutineScheduler.Run(false);
 			RunInvokes();
 			SendToReady("LateUpdate");
+			RenderCameras();
 			CoroutineScheduler.Run(true);
 			DestroyMarked();
 			RunLoads();
@@ -127,6 +130,31 @@ namespace UnityEngine
 				s_quitSent = true;
 				SendToAll("OnApplicationQuit", null);
 			}
+		}
+
+		// Each enabled camera of an active object renders, lowest depth first: the scripts on its object
+		// get OnPreRender and OnPostRender, its target texture the active one. Nothing is drawn.
+		static void RenderCameras()
+		{
+			foreach (Camera camera in Camera.allCameras.OrderBy(c => c.depth).ToArray())
+			{
+				if (!camera.enabled || !camera.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				RenderTexture.active = camera.targetTexture;
+				foreach (string message in new[] { "OnPreRender", "OnPostRender" })
+				{
+					foreach (MonoBehaviour mb in camera.GetComponents<MonoBehaviour>())
+					{
+						if (mb.m_started && mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
+						{
+							mb.CallMessage(message);
+						}
+					}
+				}
+			}
+			RenderTexture.active = null;
 		}
 
 		static MonoBehaviour[] Behaviours()
