@@ -76,6 +76,7 @@ namespace Host
 				}
 			};
 			Application.logMessageReceived += s_onLog;
+			Resources.PrefabMaker = MakePrefab;
 			EnginePlayer.LoadSceneNow(Scenes.First, false);
 			return RunUntilSettled(frameLimit);
 		}
@@ -300,6 +301,13 @@ namespace Host
 				log.WriteLine("scene " + name + " is not in the scene table: nothing made");
 			}
 			SceneBuilder.Build(roots);
+		}
+
+		// A prefab the game loads by name, from the scene table's prefabs; null for one it doesn't hold.
+		static GameObject MakePrefab(string path)
+		{
+			Scenes.Root root;
+			return Scenes.Prefabs.TryGetValue(path, out root) ? SceneBuilder.Build(new[] { root }, Resources.PrefabRoot)[0] : null;
 		}
 
 		// A screen group scene: its PTUIScreenGroup with the scene's name and no parent scene (as a

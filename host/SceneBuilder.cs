@@ -49,12 +49,20 @@ namespace Host
 		// Builds one scene: each root (its component types), then wakes the roots in order.
 		public static List<GameObject> Build(IList<Scenes.Root> roots)
 		{
+			return Build(roots, null);
+		}
+
+		// The roots built under parent (a prefab's under the engine's inactive prefab holder, where they
+		// don't wake).
+		public static List<GameObject> Build(IList<Scenes.Root> roots, Transform parent)
+		{
 			List<Component> made = new List<Component>();
 			List<GameObject> objects = new List<GameObject>();
 			foreach (Scenes.Root root in roots)
 			{
 				GameObject go = new GameObject(root.m_name);
 				go.SetActive(false);
+				go.transform.SetParent(parent, false);
 				foreach (string typeName in root.m_components)
 				{
 					Add(go, typeName);
@@ -113,7 +121,8 @@ namespace Host
 			return c;
 		}
 
-		// Scene values: "Type.field=value" set on the object's component of that type.
+		// Scene values: "Type.field=value" set on the object's component of that type (value a plain
+		// value, or a {JSON} object).
 		static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
@@ -122,7 +131,9 @@ namespace Host
 				int eq = v.IndexOf('=');
 				Component c = go.GetComponent(FindType(v.Substring(0, dot)));
 				FieldInfo f = FindField(c.GetType(), v.Substring(dot + 1, eq - dot - 1));
-				f.SetValue(c, Convert.ChangeType(v.Substring(eq + 1), f.FieldType));
+				string value = v.Substring(eq + 1);
+				// A serializable class or list as the scene's JSON of its fields.
+				f.SetValue(c, value.StartsWith("{") ? JsonUtility.FromJson(value, f.FieldType) : Convert.ChangeType(value, f.FieldType));
 			}
 		}
 

@@ -66,6 +66,13 @@ namespace Host
 			return R("ForceTouchProcessor", "ForceTouchProcessor");
 		}
 
+		// DailyRewards' starter week: a day for each of its m_starterWeekDuration (7), the last a milestone
+		// (IsSpecial), each naming the reward sets (Resources/RewardSystem.xml) of its reward and of its VIP
+		// reward.
+		const string k_starterDay = "{\"RewardID\":\"DailyReward\",\"VIPRewardID\":\"DailyReward_VIP\"},";
+		const string k_starterWeek = "{\"RewardsList\":[" + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay
+			+ "{\"IsSpecial\":true,\"RewardID\":\"DailyReward_Milestone\",\"VIPRewardID\":\"DailyReward_VIP\"}]}";
+
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
 		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
 		// for them go under that root too, as the manager keeps a group alive by keeping its root.
@@ -75,7 +82,7 @@ namespace Host
 			{ "BootScene", LoadingScreenRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards"), ForceTouch() } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -85,6 +92,12 @@ namespace Host
 					R("UISharedButtonBar", "UISharedButtonBar"),
 				}
 			},
+		};
+
+		// The prefabs the game loads by name (Resources.Load), by path: made as a scene's objects are.
+		public static readonly Dictionary<string, Root> Prefabs = new Dictionary<string, Root>
+		{
+			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
@@ -107,6 +120,8 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			{ "PTTweenLayout", new[] { "LayoutElement" } },
+			{ "PTImageSheen", new[] { "Image" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -145,7 +160,11 @@ namespace Host
 				"UIDialog_StoryPopup", "UIDialog_VIPBenefit")
 				.Concat(Listed(new string[0], "m_externallyReferencedDialogDefs", "PTUIDialogDefinition",
 				"DialogDef_GameCenterDisabled", "DialogDef_NoConnectionGeneric", "DialogDef_NoConnectionToFacebook", "DialogDef_OfferwallWarning")).ToArray() },
-			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle" } },
+			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle", "m_rewardDotPrefab", "m_claimErrorDialogDef" } },
+			{ "DailyRewardTile", new[] { "DayTextParent", "RewardView" } },
+			{ "DailyRewardVIPBanner", new[] { "m_text_1", "m_text_2", "m_rewardViewer", "m_rewardParticles", "m_vipTooltip:PTUIToolTipNew_Simple", "m_sheener", "m_loyaltyIcon", "m_padlock", "m_blackBar" } },
+			{ "PTUIToolTipLayout", new[] { "m_text" } },
+			{ "UIRewardView", new[] { "m_currencyGroup", "m_consumableGroup", "m_itemGroup", "m_customisationGroup", "m_vipTokenGroup", "m_currencyIcon", "m_consumableIcon", "m_itemIconPlain", "m_itemIconMain", "m_itemIconGlow", "m_custThumbnail", "m_custColor" } },
 			{ "PTTextStringID", new[] { "m_TMProObject" } },
 			{ "PTUIDefaultDialog", new[] { "m_definition", "m_title", "m_message", "m_buttonAText", "m_buttonBText", "m_buttonCText", "m_buttonA", "m_buttonB", "m_buttonC" } },
 			{ "PTUIDialogBoxBackground", new[] { "m_image" } },

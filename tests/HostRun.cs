@@ -10,15 +10,15 @@ public static class HostRun
 {
 	public const int k_frames = 3000;
 
-	// A returning player's boot to Home, then the test's steps.
+	// The boot to Home of a returning player who has claimed today's daily reward, then the test's steps.
 	public static void FromHome(Action<StringWriter> steps)
 	{
-		FromBoot(true, Scenes.HomeScreen, steps);
+		FromBoot(true, Scenes.HomeScreen, steps, true);
 	}
 
 	// The boot of a returning player (name entered, saved) or a new one, until the screen is active and
 	// settled; the test's steps; then the player leaves (paused, quit).
-	public static void FromBoot(bool returning, string screen, Action<StringWriter> steps)
+	public static void FromBoot(bool returning, string screen, Action<StringWriter> steps, bool claimedToday = false)
 	{
 		string data = NewDataFolder();
 		StringWriter log = new StringWriter();
@@ -28,6 +28,11 @@ public static class HostRun
 			if (returning)
 			{
 				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+				if (claimedToday)
+				{
+					GameData.GetInstance().GetPlayerData().DR_SetLastRewardIndex_Reg(1);
+					GameData.GetInstance().GetPlayerData().DR_SetNextQueryTimeInSeconds(int.MaxValue);
+				}
 				GameData.GetInstance().SaveGameNow();
 				GameData.GetInstance().LoadGame();
 			}

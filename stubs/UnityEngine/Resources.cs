@@ -6,7 +6,9 @@
 //   then Awake and OnEnable called. Its class is the asked type; if the ask is Object or
 //   ScriptableObject, the class the JSON names in "m_Script" (as the engine's asset files do), else
 //   the ScriptableObject class named like the file.
-// - GameObject prefabs and components: none here, so null, as the engine answers a missing asset.
+// - GameObject prefabs and components: none on disk; PrefabMaker (the stand-in's own, set by a host) makes
+//   the prefab a path names, else null, as the engine answers a missing asset. An untyped load asks it
+//   first.
 // - Art (textures, sprites, audio, fonts, materials, meshes and other engine objects): no art ships
 //   with the stand-in, so a blank placeholder of the asked type named after the path's last part
 //   (an untyped load gives a blank Texture2D).
@@ -169,12 +171,44 @@ namespace UnityEngine
 			return slash < 0 ? path : path.Substring(slash + 1);
 		}
 
+		// The stand-in's own: makes the prefab that a path names (a host's prefab table), its objects under
+		// PrefabRoot; null for a path that names none.
+		public static Func<string, GameObject> PrefabMaker;
+
+		// The stand-in's own: an inactive object kept across loads that holds the prefabs. A prefab is active
+		// itself, as an asset is, but out of the scene: nothing of it runs or is found, and Instantiate's copy
+		// of it is active.
+		public static Transform PrefabRoot
+		{
+			get
+			{
+				if (s_PrefabRoot == null)
+				{
+					GameObject holder = new GameObject("Prefabs");
+					holder.SetActive(false);
+					Object.DontDestroyOnLoad(holder);
+					s_PrefabRoot = holder.transform;
+				}
+				return s_PrefabRoot;
+			}
+		}
+
+		static Transform s_PrefabRoot;
+
 		static Object LoadFromDisk(string path, Type type)
 		{
 			string name = LastPart(path);
-			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
 			{
-				return null;
+				GameObject prefab = PrefabMaker == null ? null : PrefabMaker(path);
+				if (prefab != null && type != typeof(GameObject) && type != typeof(Object))
+				{
+					return prefab.GetComponent(type);
+				}
+				if (prefab != null || type != typeof(Object))
+				{
+					return prefab;
+				}
 			}
 
 			string json = FindFile(path, new[] { ".json" });
