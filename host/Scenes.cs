@@ -66,6 +66,13 @@ namespace Host
 			return R("ForceTouchProcessor", "ForceTouchProcessor");
 		}
 
+		// DailyRewards' starter week: a day for each of its m_starterWeekDuration (7), the last a milestone
+		// (IsSpecial), each naming the reward sets (Resources/RewardSystem.xml) of its reward and of its VIP
+		// reward.
+		const string k_starterDay = "{\"RewardID\":\"DailyReward\",\"VIPRewardID\":\"DailyReward_VIP\"},";
+		const string k_starterWeek = "{\"RewardsList\":[" + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay
+			+ "{\"IsSpecial\":true,\"RewardID\":\"DailyReward_Milestone\",\"VIPRewardID\":\"DailyReward_VIP\"}]}";
+
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
 		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
 		// for them go under that root too, as the manager keeps a group alive by keeping its root.
@@ -75,7 +82,7 @@ namespace Host
 			{ "BootScene", LoadingScreenRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards"), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -83,8 +90,15 @@ namespace Host
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),
 					R("UISharedButtonBar", "UISharedButtonBar"),
+					R("UIPurchaseHelper", "UIPurchaseHelper"),
 				}
 			},
+		};
+
+		// The prefabs the game loads by name (Resources.Load), by path: made as a scene's objects are.
+		public static readonly Dictionary<string, Root> Prefabs = new Dictionary<string, Root>
+		{
+			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
@@ -107,6 +121,8 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			{ "PTTweenLayout", new[] { "LayoutElement" } },
+			{ "PTImageSheen", new[] { "Image" } },
 			// The forge's ingredient slots are buttons; the photo capture and its overlay are cameras.
 			{ "CraftingSlot", new[] { "PTUIScreenButton" } },
 			{ "PTPhotoCapture", new[] { "Camera" } },
@@ -151,7 +167,11 @@ namespace Host
 				"UIDialog_StoryPopup", "UIDialog_VIPBenefit")
 				.Concat(Listed(new string[0], "m_externallyReferencedDialogDefs", "PTUIDialogDefinition",
 				"DialogDef_GameCenterDisabled", "DialogDef_NoConnectionGeneric", "DialogDef_NoConnectionToFacebook", "DialogDef_OfferwallWarning")).ToArray() },
-			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle" } },
+			{ "UIDialog_DailyRewards", new[] { "m_rewardTile_Today", "m_rewardTile_Tomorrow", "m_rewardTile_Milestone", "m_vipBanner", "m_rewardDotContainer", "m_leftDotBookend", "m_connectHintText", "m_devCancelButton", "m_claimButton", "m_claimWaitSpinner", "m_improveButton", "m_notNowButton", "m_neverButton", "m_connectButton", "m_connectTooltipObject", "m_subtitle", "m_rewardDotPrefab", "m_claimErrorDialogDef" } },
+			{ "DailyRewardTile", new[] { "DayTextParent", "RewardView" } },
+			{ "DailyRewardVIPBanner", new[] { "m_text_1", "m_text_2", "m_rewardViewer", "m_rewardParticles", "m_vipTooltip:PTUIToolTipNew_Simple", "m_sheener", "m_loyaltyIcon", "m_padlock", "m_blackBar" } },
+			{ "PTUIToolTipLayout", new[] { "m_text" } },
+			{ "UIRewardView", new[] { "m_currencyGroup", "m_consumableGroup", "m_itemGroup", "m_customisationGroup", "m_vipTokenGroup", "m_currencyIcon", "m_consumableIcon", "m_itemIconPlain", "m_itemIconMain", "m_itemIconGlow", "m_custThumbnail", "m_custColor" } },
 			{ "PTTextStringID", new[] { "m_TMProObject" } },
 			{ "PTUIDefaultDialog", new[] { "m_definition", "m_title", "m_message", "m_buttonAText", "m_buttonBText", "m_buttonCText", "m_buttonA", "m_buttonB", "m_buttonC" } },
 			{ "PTUIDialogBoxBackground", new[] { "m_image" } },
@@ -180,8 +200,7 @@ namespace Host
 			{ "PTUICreditsScroll", new[] { "m_scrollArea" } },
 			{ "UIScreen_Quests", new[] { "m_questPanelTemplate" } },
 			{ "UIQuestPanel", new[] { "m_inactiveLayout", "m_activeLayout", "m_questCompletedGroup", "m_questProgressGroup", "m_inactiveInfo", "m_questTimer", "m_questProgress", "m_questProgressBar", "m_questDescription", "m_reward", "m_debugSkipButton", "m_collectButton", "m_goToButton", "m_goToLabel", "m_separator" } },
-			// Issue 20: the quests' rewards, the forge's slots, drag and completed item, friends, the knight photo, the review dialog, the codex and the dev menus.
-			{ "UIRewardView", new[] { "m_currencyGroup", "m_consumableGroup", "m_itemGroup", "m_customisationGroup", "m_vipTokenGroup", "m_currencyIcon", "m_consumableIcon", "m_itemIconPlain", "m_itemIconMain", "m_itemIconGlow", "m_custThumbnail", "m_custColor" } },
+			// Issue 20: the forge's slots, drag and completed item, friends, the knight photo, the review dialog, the codex and the dev menus.
 			{ "CraftingSlot", new[] { "m_lockIcon", "m_lid", "m_leftLid", "m_rightLid", "m_lidLock", "m_valve", "m_arrowIcon", "m_inProgressIcon", "m_removeButton", "m_iconBG", "m_icon", "m_gearScore", "m_parentScreen" } },
 			{ "PTUIDraggable", new[] { "m_screenGroup", "m_canvasGroup" } },
 			{ "DraggableInventoryItem", new[] { "m_gearScoreLabel", "m_iconBackground", "m_icon" } },
@@ -245,6 +264,8 @@ namespace Host
 			// The two tab button sets (Packs, Soft and Hard currency buttons, indexed by the screen's
 			// constants) and the six sparkle prefabs of each currency, one per pack size.
 			{ "UIScreen_ShopPackDetails", new[] { "m_currencyPanel:UIShopCurrencyPanel", "m_packPanel:UIShopPackPanel", "m_limitedPackPanel:UIShopPackPanel", "m_scrollView:ScrollRect", "m_scrollPanel", "m_softCurrencySparkles[6]", "m_hardCurrencySparkles[6]", "m_buttonSet1[3]:PTUIScreenButton", "m_buttonSet2[3]:PTUIScreenButton", "m_supplyDropButton" } },
+			// The game's services: the purchase helper's dialogs.
+			{ "UIPurchaseHelper", new[] { "m_Purchasing", "m_CouldntStartPurchase", "m_CouldntConnectToStore", "m_NoInternet", "m_RestoreItemFail", "m_RestoreProcessFail", "m_Restoring" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 
