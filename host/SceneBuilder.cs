@@ -196,6 +196,7 @@ namespace Host
 							GameObject go = Blank(typeAndName[1], c);
 							Component item = Add(go, typeAndName[0]);
 							FillAll(go, scene, depth + 1);
+							SetSerialized(item, typeAndName[1]);
 							SetInitialActive(item);
 							list.Add(item);
 						}
@@ -317,6 +318,7 @@ namespace Host
 				}
 				c = Add(go, type);
 				FillAll(go, scene, depth + 1);
+				SetSerialized(c, f.DeclaringType.Name + "." + f.Name);
 				SetInitialActive(c);
 			}
 			return c;
@@ -349,6 +351,18 @@ namespace Host
 					SetValues(child, new[] { parts[1] });
 				}
 				FillAll(child, scene, depth + 1);
+			}
+		}
+
+		// The values a scene serializes on a blank (a dialog definition's text ids): data, so from
+		// Resources/SceneObjects/<name>.json when there is one, name being "Type.field" for a field's
+		// blank and the object's name for a list's, read as JsonUtility.FromJsonOverwrite does.
+		static void SetSerialized(Component c, string name)
+		{
+			TextAsset values = Resources.Load<TextAsset>("SceneObjects/" + name);
+			if (values != null)
+			{
+				JsonUtility.FromJsonOverwrite(values.text, c);
 			}
 		}
 

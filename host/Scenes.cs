@@ -1,7 +1,8 @@
 // The scene table: what each scene the game loads by name holds, read from the code. A scene's roots are
 // the game's own classes that live there (the singletons whose Awake sets the instance others reach by
 // GetInstance, and the scene's controller); Blanks are the serialized references the code reads without
-// a null check, filled with a blank object of their type. No data: that comes from Resources/.
+// a null check, filled with a blank object of their type. No data: that comes from Resources/ (a
+// blank's serialized values, such as a dialog definition's text ids, from Resources/SceneObjects).
 using System.Collections.Generic;
 using System.Linq;
 
