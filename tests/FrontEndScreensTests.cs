@@ -1,0 +1,215 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The front end's other screens and dialogs, through the player's actions from Home: quests, the
+// forge, wargear's auto-equip, friends, the knight photo, settings and the review dialog, the codex
+// and the dev menus.
+[Collection("Engine")]
+public class FrontEndScreensTests
+{
+	static GameData Data
+	{
+		get { return GameData.GetInstance(); }
+	}
+
+	// On the dev menu: the first missions unlocked in order, all but the last cleared; interventions
+	// toggled off (their tutorial popups are not what these tests run); the actions given; then Home.
+	static void UnlockMissions(StringWriter log, int missions, params string[] actions)
+	{
+		HostRun.Act(log, "UIActions.GoToScreen DevMenu");
+		for (int i = 1; i < missions; i++)
+		{
+			HostRun.Act(log, "UIScreen_DevMenu.IncreaseUnlockMissionCount");
+		}
+		HostRun.Act(log, "UIScreen_DevMenu.UnlockXAmountMissions", "UIScreen_DevMenu.ToggleInterventions");
+		HostRun.Act(log, actions);
+		HostRun.Act(log, "UIScreen_DevMenu.RealFEButtonPressed");
+	}
+
+	static void NoException(StringWriter log)
+	{
+		Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+	}
+
+	// The dev menu's currency buttons pay; its missions screen lists a row for each enabled level,
+	// its equipment button goes to the loot screen, which lists a row for each item of the
+	// database, and both lead back.
+	[Fact]
+	public void TheDevMenusPayListMissionsAndLoot()
+	{
+		HostRun.FromHome(log =>
+		{
+			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			int hard = Data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.DevFEButtonPressed");
+			Assert.Equal(soft + 500, Data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+			Assert.Equal(hard + 50, Data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+			Assert.Equal("DevMissions", Host.Boot.Screen);
+			int levels = 0;
+			for (int i = 0; i < Data.GetNumLevels(); i++)
+			{
+				levels += Data.GetLevel(i).GetEnabled() ? 1 : 0;
+			}
+			Assert.Equal(levels, Object.FindObjectsOfType<LevelListEntry>().Length);
+
+			HostRun.Act(log, "LevelListEntry#1.CycleChallenges", "UIScreen_DevMissions.EquipmentButtonPressed");
+			Assert.Equal("DevLoot", Host.Boot.Screen);
+			Assert.Equal(Data.GetItemGenerator().GetItemDatabase().GetItems().Count, Object.FindObjectsOfType<DevLootItemListEntry>().Length);
+
+			HostRun.Act(log, "UIScreen_DevLoot.DevMenuButtonPressed", "UIScreen_DevMenu.RealFEButtonPressed");
+			Assert.Equal(Host.Scenes.HomeScreen, Host.Boot.Screen);
+			NoException(log);
+		});
+	}
+
+	// A quest given once FD01 is cleared shows on its panel; done and collected, its reward is the
+	// player's. The next progress quest sends the player to the codex, where it is done.
+	[Fact]
+	public void AQuestGivenAfterFD01IsCollectedAndTheNextOpensTheCodex()
+	{
+		HostRun.FromHome(log =>
+		{
+			UnlockMissions(log, 2);
+			HostRun.Act(log, "UIActions.GoToScreen Quests");
+			QuestSlot progress = Data.GetQuestSystem().GetQuestSlots()[0];
+			UIQuestPanel panel = Object.FindObjectOfType<UIQuestPanel>();
+			Assert.Equal("Q_PROG_RS01", progress.GetQuest().GetQuestDefID());
+			Assert.True(panel.isActiveAndEnabled);
+			int items = Data.GetInventory().GetAllItems().Count;
+			bool itemReward = progress.GetReward().GetInstanceData() is RewardInstanceDataItem;
+
+			HostRun.Act(log, "UIQuestPanel.CheatSkip", "UIQuestPanel.CollectReward");
+			Assert.Equal(items + (itemReward ? 1 : 0), Data.GetInventory().GetAllItems().Count);
+
+			HostRun.Act(log, "UIActions.GoToScreen Quests");
+			Assert.Equal("Q_LEARN_CODEX", progress.GetQuest().GetQuestDefID());
+			HostRun.Act(log, "UIQuestPanel.GoToScreen");
+			Assert.Equal("Codex", Host.Boot.Screen);
+			Assert.True(progress.IsCompleted());
+			HostRun.Act(log, "UIActions.GoToScreen Home");
+			NoException(log);
+		});
+	}
+
+	// An item forged from two ingredients dragged into the forge's slots, hurried and collected.
+	[Fact]
+	public void AnItemForgedFromTwoIngredientsIsHurriedAndCollected()
+	{
+		HostRun.FromHome(log =>
+		{
+			Inventory inventory = Data.GetInventory();
+			for (uint seed = 1; seed <= 2; seed++)
+			{
+				inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(seed)));
+			}
+			UnlockMissions(log, 4, "UIScreen_DevMenu.AddSoftCurrency 50000", "UIScreen_DevMenu.AddHardCurrency 5000");
+			// The boot resets the engine after the test's GameData made its achievement manager, whose
+			// object goes with the reset; the game makes both once.
+			if (AchievementManager.GetInstance().Achievements.Count == 0)
+			{
+				AchievementManager.GetInstance().Init();
+			}
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.GoToCrafting", "CraftingTemplate#2.OnPressed");
+			GameDataCrafting crafting = Data.GetCraftingData();
+			int pipeline = crafting.GetCurrentlySelectedPipelineIndex();
+			// The first row is the list's row prefab; the spare helms come first in the list.
+			HostRun.Act(log, "InventoryItemListEntry#2.OnDragStart", "InventoryItemListEntry#2.OnDragEquip", "InventoryItemListEntry#2.OnDragEnd");
+			HostRun.Act(log, "InventoryItemListEntry#2.OnDragStart", "InventoryItemListEntry#2.OnDragEquip", "InventoryItemListEntry#2.OnDragEnd");
+			Assert.Equal(2, crafting.GetNumFilledCraftingSlots(pipeline));
+
+			int items = inventory.GetAllItems().Count;
+
+			HostRun.Act(log, "Crafting_UnlockedPipeline.BeginCrafting false", "Crafting_UnlockedPipeline.SkipSelectedCrafting");
+			InventoryItem forged = crafting.GetPipelineItem(pipeline);
+			Assert.True(crafting.GetPipelineCompleted(pipeline));
+			Assert.Equal(items - 2, inventory.GetAllItems().Count);
+
+			HostRun.Act(log, "Crafting_UnlockedPipeline.CollectItem false");
+			Assert.Contains(forged, inventory.GetAllItems());
+			NoException(log);
+		});
+	}
+
+	// Auto-equip on wargear with the best already worn says so in its warning dialog, whose button
+	// closes it.
+	[Fact]
+	public void AutoEquipWithTheBestWornWarns()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions_Missions.SetCurrentMission 1", "UIActions_Missions.SetSelectedChallengeIndex 0", "UIActions.GoToScreen Wargear", "UIScreen_Wargear.AutoEquipButtonPressed");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.EndsWith(GameText.Get("STRDLG_MISSION_WARNING_BEST_EQUIPPED"), dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonA.activeSelf);
+
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			NoException(log);
+		});
+	}
+
+	// A photo of the knight, posed and taken, shows on the sharing panel and is saved; the player
+	// goes back to posing, then leaves.
+	[Fact]
+	public void AKnightPhotoIsTakenAndSaved()
+	{
+		HostRun.FromHome(log =>
+		{
+			string photo = PTPhotoCapture.ScreenShotName();
+			HostRun.Act(log, "UIActions.GoToScreen KnightPhoto", "UIScreen_KnightPhoto.IncPose", "UIScreen_KnightPhoto.DecPose", "UIScreen_KnightPhoto.TakePhoto", "frames 30");
+			UIScreen_KnightPhoto screen = Object.FindObjectOfType<UIScreen_KnightPhoto>();
+			Assert.NotNull(screen.GetCapture().GetCapturedTexture());
+			Assert.Same(screen.GetCapture().GetCapturedTexture(), screen.m_captureDisplay.texture);
+
+			HostRun.Act(log, "UIScreen_KnightPhoto.SavePhoto", "UIScreen_KnightPhoto.NotNowButton", "UIActions.GoToScreen Home");
+			Assert.True(File.Exists(photo));
+			Assert.Equal(1f, Time.timeScale);
+			NoException(log);
+		});
+	}
+
+	// Settings: the review-not-available dialog shows its message and a button that closes it; back
+	// from the help page the satisfaction dialog asks, and an answer closes it.
+	[Fact]
+	public void SettingsDialogsShowTheirTextAndClose()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIScreen_Settings.ShowReviewSystemNotAvailableDialog");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(GameText.Get("STRDLG_REVIEW_NOT_AVAILABLE"), dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonA.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+
+			HostRun.Act(log, "UIScreen_Settings.OpenFaqPageAndSetupSatisfactionDialog");
+			EnginePlayer.SendApplicationPause(true);
+			EnginePlayer.SendApplicationPause(false);
+			HostRun.Act(log, "frames 10");
+			Assert.True(PTUIDialogManager.GetActiveDialog() is PTUIDefaultDialog);
+			HostRun.Act(log, "UIScreen_Settings.OnHelpSatisfactionYes", "PTUIDefaultDialog.PushButtonA", "UIActions.GoToScreen Home");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			NoException(log);
+		});
+	}
+
+	// The rating prompt, queued as the results screen queues it, shows the knights; "no" counts a
+	// decline and closes it.
+	[Fact]
+	public void TheReviewDialogOpensAndCloses()
+	{
+		HostRun.FromHome(log =>
+		{
+			int declined = Data.GetSettings().PlayerDeclinedToRateGameCount;
+			PTUIDialogManager.QueueDialog(PTUIDialogManager.GetListedDialog("UIDialog_ReviewGame"), PTUIDialogManager.BackgroundMode.Blur, 0f);
+			HostRun.Act(log, "frames 10");
+			Assert.IsType<UIDialog_ReviewGame>(PTUIDialogManager.GetActiveDialog());
+
+			HostRun.Act(log, "UIDialog_ReviewGame.OnPressedNo");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(declined + 1, Data.GetSettings().PlayerDeclinedToRateGameCount);
+			NoException(log);
+		});
+	}
+}
