@@ -149,6 +149,20 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// Friends on ViewKnight: with nobody signed in the list has no friend's row; back to the knight.
+	[Fact]
+	public void FriendsOnViewKnightListNoneOffline()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.ShowYourFriendsPressed", "frames 40");
+			Assert.Empty(Object.FindObjectsOfType<FriendsListEntry>());
+
+			HostRun.Act(log, "UIScreen_ViewKnight.ShowYourKnightPressed", "UIActions.GoToScreen Home");
+			NoException(log);
+		});
+	}
+
 	// A photo of the knight, posed and taken, shows on the sharing panel and is saved; the player
 	// goes back to posing, then leaves.
 	[Fact]
