@@ -85,6 +85,8 @@ namespace Host
 					R("UISharedButtonBar", "UISharedButtonBar"),
 				}
 			},
+			// The tutorial call-out an intervention popup opens and closes, over every screen.
+			{ "UIScreenGroup_Dialogs", new[] { R("TutorialCallOut", "TutorialCallOut") } },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
@@ -159,6 +161,12 @@ namespace Host
 			{ "UINotificationSimple", new[] { "m_titleText", "m_messageText" } },
 			{ "SupplyRunScaner", new[] { "m_up", "m_down", "m_left", "m_right" } },
 			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename", "m_knightNameInput" } },
+			// The first-time popup (the story popup dialog, its two character popups as its two-character layout reaches) and the tutorial call-out it closes.
+			{ "UIDialog_StoryPopup", new[] { "m_dialogPopup[2]", "m_dialogPopupAdjuster[2]", "m_characterSprites[1]" } },
+			{ "HUDMissionDialogPopup", new[] { "m_image", "m_text", "m_anim" } },
+			{ "HUDMissionDialogPopupAdjuster", new[] { "m_line1", "m_line2", "m_dialogueBox" } },
+			{ "TutorialCallOut", new[] { "m_arrow" } },
+			{ "InterventionArrow", new[] { "m_spikes", "m_mask", "m_pointer" } },
 			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
 			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },

@@ -7,6 +7,7 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		protected static Texture2D s_WhiteTexture = null;
+		static Material s_DefaultUI;
 
 		[SerializeField] protected Material m_Material;
 		[SerializeField] private Color m_Color = new Color(1f, 1f, 1f, 1f);
@@ -46,9 +47,28 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// The UI's default material, which a graphic with none set answers (as uGUI does).
+		public static Material defaultGraphicMaterial
+		{
+			get
+			{
+				if (s_DefaultUI == null)
+				{
+					s_DefaultUI = new Material((Shader)null);
+					s_DefaultUI.name = "Default UI Material";
+				}
+				return s_DefaultUI;
+			}
+		}
+
+		public virtual Material defaultMaterial
+		{
+			get { return defaultGraphicMaterial; }
+		}
+
 		public virtual Material material
 		{
-			get { return m_Material; }
+			get { return m_Material != null ? m_Material : defaultMaterial; }
 			set
 			{
 				if (m_Material == value)
