@@ -158,6 +158,13 @@ namespace Host
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
+						// "field=parent": the object the owner sits under (a row template's list).
+						if (parts[0].EndsWith("=parent"))
+						{
+							FieldInfo up = FindField(c.GetType(), parts[0].Substring(0, parts[0].Length - 7));
+							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)c.transform.parent.gameObject : c.transform.parent.GetComponent(up.FieldType));
+							continue;
+						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check.
 						int count = 1;
 						int bracket = parts[0].IndexOf('[');
@@ -298,8 +305,8 @@ namespace Host
 				}
 				c = Add(go, type);
 				FillAll(go, scene, depth + 1);
-				SetInitialActive(c);
 			}
+			SetInitialActive(c);
 			return c;
 		}
 

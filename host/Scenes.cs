@@ -115,8 +115,9 @@ namespace Host
 		// gets a blank of the field's type (the owner's own component when its class requires one of
 		// that type; else another object of the scene when it holds one of that type; an array, one
 		// blank element, or N for "field[N]" where the code indexes it up to N - 1), "field:Type" a
-		// blank GameObject holding that component (for "field[N]:Type", each of the N), and for a list
-		// the code searches by name, "field:Type=name" a blank of that name in it.
+		// blank GameObject holding that component (for "field[N]:Type", each of the N), for a list
+		// the code searches by name, "field:Type=name" a blank of that name in it, and "field=parent"
+		// the object the owner sits under.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
@@ -167,6 +168,8 @@ namespace Host
 			{ "HUDMissionDialogPopupAdjuster", new[] { "m_line1", "m_line2", "m_dialogueBox" } },
 			{ "TutorialCallOut", new[] { "m_arrow" } },
 			{ "InterventionArrow", new[] { "m_spikes", "m_mask", "m_pointer" } },
+			// A customisation list's rows tell the list they sit under of a tap (the first visit must change something).
+			{ "UICustomisationListEntry", new[] { "m_parentList=parent" } },
 			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
 			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
@@ -239,8 +242,9 @@ namespace Host
 		}
 
 		// Component types whose objects the scene holds inactive: the code shows them with
-		// SetActive(true) (dialogs when opened, notifications when shown).
-		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
+		// SetActive(true) (dialogs when opened, notifications when shown, a list's rows made from its
+		// template when the list is filled).
+		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry" };
 
 		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
