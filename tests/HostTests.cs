@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -34,25 +33,61 @@ public class HostTests
 		}
 	}
 
-	// A new player (no save): the front end opens on name entry.
+	// A new player's first start fed the README's example (host/new-player.txt), from an empty data
+	// folder: the first-time popup closed, the name typed, the customise screen, then Home. The typed
+	// name is the knight's, and the save the player left holds it.
 	[Fact]
-	public void BootOfANewPlayerOpensTheFrontEndOnNameEntry()
+	public void TheNewPlayerExampleEndsOnHomeWithTheTypedName()
 	{
 		string data = HostRun.NewDataFolder();
 		StringWriter log = new StringWriter();
 		try
 		{
 			GameData.GetInstance().ResetToDefaults();
+			NewSession();
+			string example = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "new-player.txt"));
+			string name = Array.Find(example.Split('\n'), line => line.StartsWith("type ")).Substring(5).Trim();
 
-			bool ok = Boot.Run(data, HostRun.k_frames, new StringReader(""), log);
+			bool ok = Boot.Run(data, HostRun.k_frames, new StringReader(example), log);
 
 			Assert.True(ok, log.ToString());
-			Assert.Equal("EnterName", Boot.Screen);
-			Assert.Equal(0, EnginePlayer.ExceptionCount);
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.Equal(name, GameData.GetInstance().GetPlayerData().GetKnightName());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			GameData.GetInstance().LoadGame();
+			Assert.Equal(name, GameData.GetInstance().GetPlayerData().GetKnightName());
+			Assert.True(GameData.GetInstance().GetPlayerData().GetDoneNameEntry());
 		}
 		finally
 		{
 			HostRun.End(data);
+		}
+	}
+
+	// A name under three letters typed on name entry gives the default name, not the one typed before.
+	[Fact]
+	public void AShortNameTypedOnNameEntryKeepsTheDefault()
+	{
+		NewSession();
+		HostRun.FromBoot(false, "EnterName", log =>
+		{
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "KnightNameInput.OpenTextEntry", "type Varro", "KnightNameInput.OpenTextEntry", "type Jo");
+
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			Assert.Equal(player.GetDefaultKnightName(), player.GetKnightName());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A start is a new session: what the process the tests share showed in an earlier one (the first-time
+	// popup, once a session) is not yet shown in it.
+	static void NewSession()
+	{
+		GameData.GetInstance();
+		PTUIIInterventionData interventions = PTInterventionSystem.GetInterventionData();
+		for (int i = 0; i < interventions.GetInterventionCount(); i++)
+		{
+			((Intervention)interventions.GetIntervention(i)).PreviouslyShownThisSession = false;
 		}
 	}
 
@@ -165,21 +200,19 @@ public class HostTests
 		});
 	}
 
-	// On the customise screen a primary colour chosen from the list and finished with is the knight's.
+	// On the customise screen a primary colour tapped in the list (its rows, in the palette's order)
+	// and finished with is the knight's.
 	[Fact]
 	public void AColourChosenOnCustomiseIsKept()
 	{
 		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
-			UIActions.GetInstance().GoToScreen("Customise");
-			HostRun.RunUntilActive("Customise", 300);
 			System.Collections.Generic.List<WargearColor> palette = WargearDatabase.GetInstance().GetSortedPalette(WargearColorUsage.Primary);
 			WargearColor current = data.GetMainKnightState().GetCurrentPrimaryColor(ItemSlot.None);
 			int chosen = palette.FindIndex(c => c != current && c.m_id != "none" && data.GetUnlockDefs().GetUnlockDef(c.m_unlockId).GetUnlockState() == UnlockState.Unlocked);
 
-			UIScreen_Customisation.GetInstance().m_primaryColorList.OnItemSelected(chosen);
-			UIScreen_Customisation.GetInstance().FinishedButtonPressed();
+			HostRun.Act(log, "UIActions.GoToScreen Customise", "UIPaintColor#" + (chosen + 1) + ".OnClicked", "UIScreen_Customisation.FinishedButtonPressed");
 
 			Assert.True(HostRun.RunUntilActive(Scenes.HomeScreen, 300), log.ToString());
 			Assert.Same(palette[chosen], data.GetMainKnightState().GetCurrentPrimaryColor(ItemSlot.None));
@@ -238,24 +271,6 @@ public class HostTests
 			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 			string ingots = string.Format(GameText.Get("STRDLG_CRAFTING_SLOT_AT_X"), CoreValues.Get().CrSlots[slot].FL);
 			Assert.EndsWith(ingots, dialog.m_message.TMProObject.text);
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
-	}
-
-	// A new player's name, typed on the device's keyboard on the name entry screen, is the knight's.
-	[Fact]
-	public void ANameTypedOnNameEntryIsTheKnights()
-	{
-		HostRun.FromBoot(false, "EnterName", log =>
-		{
-			KnightNameInput input = UnityEngine.Object.FindObjectOfType<KnightNameInput>();
-			input.OpenTextEntry();
-			TouchScreenKeyboard keyboard = (TouchScreenKeyboard)typeof(KnightNameInput).GetField("m_kb", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(input);
-			keyboard.text = "Varro";
-			keyboard.Finish();
-			EnginePlayer.RunFrames(60);
-
-			Assert.Equal("Varro", GameData.GetInstance().GetPlayerData().GetKnightName());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
