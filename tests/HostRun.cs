@@ -39,10 +39,11 @@ public static class HostRun
 			Assert.True(Boot.Start(data, k_frames, log), log.ToString());
 			Assert.True(screen == Boot.Screen, log.ToString());
 			steps(log);
-			Boot.Leave();
 		}
 		finally
 		{
+			// The player leaves even after a failed step, so the next test's boot starts clean.
+			Boot.Leave();
 			End(data);
 		}
 	}
