@@ -163,6 +163,13 @@ namespace Host
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
+						// "field=parent": the object the owner sits under (a row template's list).
+						if (parts[0].EndsWith("=parent"))
+						{
+							FieldInfo up = FindField(c.GetType(), parts[0].Substring(0, parts[0].Length - 7));
+							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)c.transform.parent.gameObject : c.transform.parent.GetComponent(up.FieldType));
+							continue;
+						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check; "field[N]/row"
 						// puts each element in a row object of its own (the code reaches it as the parent).
 						bool rows = parts[0].EndsWith("/row");
@@ -319,8 +326,8 @@ namespace Host
 				c = Add(go, type);
 				FillAll(go, scene, depth + 1);
 				SetSerialized(c, f.DeclaringType.Name + "." + f.Name);
-				SetInitialActive(c);
 			}
+			SetInitialActive(c);
 			return c;
 		}
 
