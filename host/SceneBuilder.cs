@@ -11,7 +11,7 @@ namespace Host
 {
 	public static class SceneBuilder
 	{
-		const int k_maxBlankDepth = 4;
+		const int k_maxBlankDepth = 5;
 		const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		static Dictionary<string, Type> s_types;
@@ -114,7 +114,7 @@ namespace Host
 		}
 
 		// Scene values: "Type.field=value" set on the object's component of that type.
-		static void SetValues(GameObject go, string[] values)
+		public static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
 			{
@@ -148,10 +148,12 @@ namespace Host
 				string[] names;
 				if (Scenes.Children.TryGetValue(t.Name, out names))
 				{
-					foreach (string name in names)
-					{
-						new GameObject(name).transform.SetParent(c.transform, false);
-					}
+					AddChildren(c.transform, names);
+				}
+				Action<Component> fromData;
+				if (Scenes.FromData.TryGetValue(t.Name, out fromData))
+				{
+					fromData(c);
 				}
 				if (Scenes.Blanks.TryGetValue(t.Name, out names) && depth < k_maxBlankDepth)
 				{
@@ -250,6 +252,11 @@ namespace Host
 					else if (typeof(Component).IsAssignableFrom(element))
 					{
 						GameObject item = Blank(f.Name + i, owner);
+						string[] named;
+						if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out named))
+						{
+							AddChildren(item.transform, named);
+						}
 						Component blank = Add(item, element);
 						FillAll(item, scene, depth + 1);
 						SetInitialActive(blank);
@@ -266,10 +273,7 @@ namespace Host
 			string[] children;
 			if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out children))
 			{
-				foreach (string name in children)
-				{
-					new GameObject(name).transform.SetParent(go.transform, false);
-				}
+				AddChildren(go.transform, children);
 			}
 			if (withComponent != null)
 			{
@@ -301,6 +305,26 @@ namespace Host
 				SetInitialActive(c);
 			}
 			return c;
+		}
+
+		// Named children: "name", or a path "name/name" down to the last, "name:Type" holding that component.
+		static void AddChildren(Transform parent, string[] specs)
+		{
+			foreach (string spec in specs)
+			{
+				Transform at = parent;
+				foreach (string part in spec.Split('/'))
+				{
+					string[] nameAndType = part.Split(':');
+					GameObject child = new GameObject(nameAndType[0]);
+					child.transform.SetParent(at, false);
+					if (nameAndType.Length > 1)
+					{
+						Add(child, nameAndType[1]);
+					}
+					at = child.transform;
+				}
+			}
 		}
 
 		static void SetInitialActive(Component c)

@@ -2,8 +2,10 @@
 // the game's own classes that live there (the singletons whose Awake sets the instance others reach by
 // GetInstance, and the scene's controller); Blanks are the serialized references the code reads without
 // a null check, filled with a blank object of their type. No data: that comes from Resources/.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 namespace Host
 {
@@ -107,6 +109,9 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			{ "UIScreen_CampaignMap", new[] { "PTUIIndexBasedSpriteToggler" } },
+			// A mission button's title is its object's child: the button fades the title's parent in.
+			{ "UICampaignMissionButton", new[] { "CanvasGroup", "PTTweenAlpha" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -135,6 +140,20 @@ namespace Host
 			{ "UIPlayerLevelDisplay", new[] { "m_levelText", "m_xpBar" } },
 			{ "UICurrencySpewInstance", new[] { "m_Image" } },
 			{ "MapElements", new[] { "m_grid", "m_mapCameraPositionObj" } },
+			// The campaign map (its templates, chapter panels, mission buttons) and mission details screens.
+			{ "UIScreen_CampaignMap", new[] { "m_screenGroup", "m_campaignPanel", "m_campaignButtonBar", "m_prevChapterButton", "m_nextChapterButton", "m_togglePatrolsButton", "m_missionButtonTemplate", "m_chapterPanelTemplate:UICampaignChapterPanel", "m_navigationDotTemplate:PTSpriteToggle", "m_togglePatrolsText", "m_patrolsNotifier", "m_patrolsTimer" } },
+			{ "UICampaignMissionButton", new[] { "m_standardMissionRoot", "m_patrolMissionRoot", "m_patrolLockedGroup", "m_patrolUnlockedGroup", "m_patrolTitle", "m_patrolSubtitle", "m_patrolLockedMsg", "m_patrolTimer", "m_patrolScanNow", "m_button", "m_missionTitle", "m_newIndicatorPatrol", "m_newIndicatorCampaign", "m_primaryTweener:PTTweenAlpha", "m_rewardCountLabel", "m_crateIcon", "m_starsIcon", "m_lockedIcon", "m_challengeIconRoot", "m_startDot", "m_lineRoots[2]", "m_lineScaleables[2]", "m_attachPoints[2]" } },
+			{ "UICampaignChapterPanel", new[] { "m_lockedDisplay:CanvasGroup", "m_stars", "m_patrols", "m_titlesContainer", "m_chapterNameText", "m_chapterTitleText", "m_unlockInstructionsText", "m_chapterDescriptionText", "m_unlockNowButtonText", "m_chapterLockedKeyArt", "m_chapterUnlockedBanner:PTTweenAlpha", "m_lockedStuff", "m_almostUnlockedStuff", "m_campaignStarsElements", "m_patrolMedalElements", "m_andObject", "m_campaignStarMeter", "m_patrolStarMeter", "m_campaignMedalCounterText", "m_patrolMedalCounterText", "m_campaignMedalCogRotTweener", "m_patrolMedalCogRotTweener", "m_campaignMedalCompletedSheen", "m_patrolMedalCompletedSheen" } },
+			{ "UIScreen_MissionDetails", new[] { "m_missionDetailsPanel" } },
+			// A holder for each challenge a mission has in the game's data (two at most).
+			{ "UIMissionDetails", new[] { "m_mainDetailsPanel", "m_title", "m_challengeHolders[2]", "m_scorePanels", "m_leaderBoardPanel:LeaderboardPanel", "m_leaderBoardsButtonText", "m_leaderBoardsButton:UINavButton", "m_leaderBoardRoot", "m_missionDetailsRoot", "m_ObjectiveHeader", "m_ObjectiveInfo", "m_missionDescriptionScrollRect", "m_missionDescription", "m_missionImage", "m_missionRewardIdentifiedText", "m_starRewardRoot", "m_rewardDisplay", "m_bonusItemPanel", "m_bonusItemDisplay", "m_bonusItemChanceText", "m_readyButton", "m_deploymentButton", "m_backButton", "m_rescanPatrolButton:UINavButton" } },
+			{ "UIMissionChallengeHolder", new[] { "m_challenge" } },
+			// A challenge row's three medals.
+			{ "UIMissionChallenge", new[] { "m_challengeName", "m_challengeIcon", "m_medalIcons[3]", "m_patrolIcon", "m_missionIcons", "m_button", "m_newIndicator", "m_selectedTweener:PTTweenSequencer", "m_mapLineRenderer", "m_mapLineEnd" } },
+			// A sprite for each of the icons' ids (MissionIcons.SpriteID).
+			{ "MissionIcons", new[] { "m_sprites[12]" } },
+			{ "LeaderboardPanel", new[] { "m_leaderboardEntry", "m_leaderboardEntryParent", "m_viewTabButtons[3]", "m_NoDataMessage", "m_ScrollRect", "m_Grid", "m_CanvasGroup" } },
+			{ "UIRewardView", new[] { "m_currencyGroup", "m_consumableGroup", "m_itemGroup", "m_customisationGroup", "m_vipTokenGroup", "m_currencyIcon", "m_consumableIcon", "m_itemIconPlain", "m_itemIconMain", "m_itemIconGlow", "m_custThumbnail", "m_custColor" } },
 			{ "SupplyRun", new[] { "m_scaner" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
@@ -234,13 +253,56 @@ namespace Host
 		// SetActive(true) (dialogs when opened, notifications when shown).
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
 
-		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
+		// Component type -> the values a scene sets on it that follow the game's data (Resources/), set as
+		// the scene is made.
+		public static readonly Dictionary<string, Action<Component>> FromData = new Dictionary<string, Action<Component>>
+		{
+			{ "MapElements", MapChapters },
+			// The template of the map's mission buttons is laid out on a mission (it reads it as it
+			// wakes): the campaign's first.
+			{ "UICampaignMissionButton", c => SceneBuilder.SetValues(c.gameObject, new[] { "UICampaignMissionButton.m_missionID=" + GameData.GetInstance().GetChapter(1).GetLevelID(0) }) },
+		};
+
+		// The front end's map: a root for each chapter after the prologue, then the patrols' root (the
+		// last), each holding a MissionModel for each of the chapter's missions, named by its ID (the
+		// model takes its mission index from it as it wakes).
+		static void MapChapters(Component map)
+		{
+			GameData data = GameData.GetInstance();
+			List<GameObject> chapters = new List<GameObject>();
+			for (int i = 1; i < data.GetNumChapters(); i++)
+			{
+				chapters.Add(MapChapter(data.GetChapter(i), map.transform));
+			}
+			chapters.Add(MapChapter(data.GetPatrols(), map.transform));
+			((MapElements)map).m_chapters = chapters.ToArray();
+		}
+
+		static GameObject MapChapter(GameDataChapter chapter, Transform map)
+		{
+			GameObject root = new GameObject(chapter.GetID());
+			root.transform.SetParent(map, false);
+			for (int i = 0; i < chapter.GetNumLevels(); i++)
+			{
+				string id = chapter.GetLevelID(i);
+				GameObject model = new GameObject(id);
+				model.transform.SetParent(root.transform, false);
+				model.AddComponent<MissionModel>();
+				SceneBuilder.SetValues(model, new[] { "MissionModel.m_missionID=" + id });
+			}
+			return root;
+		}
+
+		// Component type, or "Type.field" for a blank (each element's, for an array), -> children the code
+		// finds by name or by index: "name", a path "name/name", "name:Type" holding that component.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
 			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
 			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
-			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
+			// A challenge row's medal: its lit star over the unlit one.
+			{ "UIMissionChallenge.m_medalIcons", new[] { "Lit/Star:Image" } },
+			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_MissionDetails", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
 		};
 	}
 }
