@@ -126,6 +126,8 @@ namespace Host
 			{ "PTTweenLayout", new[] { "LayoutElement" } },
 			{ "PTImageSheen", new[] { "Image" } },
 			{ "UIScreen_CampaignMap", new[] { "PTUIIndexBasedSpriteToggler" } },
+			// A chapter panel plays its unlock animation.
+			{ "UICampaignChapterPanel", new[] { "Animation" } },
 			// A mission button's title is its object's child: the button fades the title's parent in.
 			{ "UICampaignMissionButton", new[] { "CanvasGroup", "PTTweenAlpha" } },
 		};
@@ -169,7 +171,6 @@ namespace Host
 			// A sprite for each of the icons' ids (MissionIcons.SpriteID).
 			{ "MissionIcons", new[] { "m_sprites[12]" } },
 			{ "LeaderboardPanel", new[] { "m_leaderboardEntry", "m_leaderboardEntryParent", "m_viewTabButtons[3]", "m_NoDataMessage", "m_ScrollRect", "m_Grid", "m_CanvasGroup" } },
-			{ "UIRewardView", new[] { "m_currencyGroup", "m_consumableGroup", "m_itemGroup", "m_customisationGroup", "m_vipTokenGroup", "m_currencyIcon", "m_consumableIcon", "m_itemIconPlain", "m_itemIconMain", "m_itemIconGlow", "m_custThumbnail", "m_custColor" } },
 			{ "SupplyRun", new[] { "m_scaner" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },

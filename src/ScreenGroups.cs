@@ -56,7 +56,7 @@ public class ScreenGroups
         PTUISM.RegisterScreenGroup("UIScreenGroup_FE_SectionC", 1, new string[] { "Deal", "SupplyDrops" }, false);
 
         // In game UI screens
-        PTUISM.RegisterScreenGroup("UIScreenGroup_InGameUI", 2, new string[] { "PauseMenu", "ResultsScreen", "PatrolResultsScreen", "FailureScreen" }, false);
+        PTUISM.RegisterScreenGroup("UIScreenGroup_InGameUI", 2, new string[] { "PreMission", "PauseMenu", "ResultsScreen", "PatrolResultsScreen", "FailureScreen", "LevelUp" }, false);
 
         // Dialogs
         PTUISM.RegisterScreenGroup("UIScreenGroup_Dialogs", 3, null, false);
