@@ -1,0 +1,96 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The campaign from Home: the map, a mission's details, entering the mission; a chapter's skip;
+// Wargear's deploy mode from a mission's details.
+[Collection("Engine")]
+public class CampaignTests
+{
+	// A player past the prologue (as the loading screen's skip leaves it) who has played the missions
+	// given.
+	static void Played(params string[] missions)
+	{
+		GameDataUnlocking.ApplyFakeMissionResults(0, 0);
+		GameDataUnlocking.UnlockChapter(1);
+		foreach (string id in missions)
+		{
+			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+		}
+	}
+
+	// From Home the map opens, the first mission's button opens RS01's details, and Ready enters it:
+	// the loading screen, the level's screen groups, then its environment scene.
+	[Fact]
+	public void FromHomeRS01sDetailsOpenAndReadyEntersIt()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission");
+			Assert.Equal("MissionDetails", Boot.Screen);
+			Assert.Equal("RS01", GameData.GetInstance().GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
+
+			try
+			{
+				HostRun.Act(log, "UIActions_Missions.EnterMission");
+
+				Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
+				Assert.Contains("scene UIScreenGroup_InGameUI\n", log.ToString().Replace("\r", ""));
+				Assert.Equal("RS", Global.GetCurrentScene());
+				Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			}
+			finally
+			{
+				// The next boot in this process loads the front end, as a new process's does.
+				Global.SetNextScene(Global.SCENE_FRONT_END);
+			}
+		});
+	}
+
+	// With chapter 1's missions played but too few stars for chapter 2, its panel's skip pays the
+	// chapter's price in ingots and unlocks it.
+	[Fact]
+	public void AChapterSkippedIsPaidForAndUnlocked()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played("RS01", "RS02", "RS03");
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.AddCurrency(1000, ECurrencyType.Hard);
+			int ingots = player.GetCurrency(ECurrencyType.Hard);
+			int price = GameDataUnlocking.GetCurrencyRequiredForChapter(2);
+			bool animate = false;
+			Assert.False(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
+
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UIScreen_CampaignMap.GoToNextChapter", "UICampaignChapterPanel.OnPressedSkipButton", "frames 300");
+
+			Assert.True(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
+			Assert.Equal(ingots - price, player.GetCurrency(ECurrencyType.Hard));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A mission's deployment button takes the player to Wargear in deploy mode, where auto-equip
+	// equips the best items for the mission chosen.
+	[Fact]
+	public void AutoEquipInDeployModeEquipsTheBestForTheMission()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played("RS01");
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoToScreen Wargear");
+			Assert.Equal("Wargear", Boot.Screen);
+			Assert.Equal(WargearScreenMode.Deploy, UIActions.GetInstance().GetWargearScreenMode());
+
+			HostRun.Act(log, "UIScreen_Wargear.AutoEquipButtonPressed");
+
+			Assert.True(helm.IsEquipped());
+			Assert.Equal("RS02", data.GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+}
