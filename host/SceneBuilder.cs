@@ -161,6 +161,17 @@ namespace Host
 				{
 					AddChildren(c.transform, names);
 				}
+				if (Scenes.Clips.TryGetValue(t.Name, out names))
+				{
+					// Blank clips (art) of those names on the object's Animation.
+					Animation animation = c.GetComponent<Animation>();
+					foreach (string name in names)
+					{
+						AnimationClip clip = new AnimationClip();
+						clip.name = name;
+						animation.AddClip(clip, name);
+					}
+				}
 				Action<Component> fromData;
 				if (Scenes.FromData.TryGetValue(t.Name, out fromData))
 				{

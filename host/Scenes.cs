@@ -126,7 +126,7 @@ namespace Host
 			{ "PTTweenLayout", new[] { "LayoutElement" } },
 			{ "PTImageSheen", new[] { "Image" } },
 			{ "UIScreen_CampaignMap", new[] { "PTUIIndexBasedSpriteToggler" } },
-			// A chapter panel plays its unlock animation.
+			// A chapter panel plays its unlock animation (Clips).
 			{ "UICampaignChapterPanel", new[] { "Animation" } },
 			// A mission button's title is its object's child: the button fades the title's parent in.
 			{ "UICampaignMissionButton", new[] { "CanvasGroup", "PTTweenAlpha" } },
@@ -275,6 +275,12 @@ namespace Host
 		// Component types whose objects the scene holds inactive: the code shows them with
 		// SetActive(true) (dialogs when opened, notifications when shown).
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
+
+		// Component type -> the clips its object's Animation holds, which the code plays by name.
+		public static readonly Dictionary<string, string[]> Clips = new Dictionary<string, string[]>
+		{
+			{ "UICampaignChapterPanel", new[] { "ChapterUnlock" } },
+		};
 
 		// Component type -> the values a scene sets on it that follow the game's data (Resources/), set as
 		// the scene is made.

@@ -48,8 +48,8 @@ public class CampaignTests
 		});
 	}
 
-	// With chapter 1's missions played but too few stars for chapter 2, its panel's skip pays the
-	// chapter's price in ingots and unlocks it.
+	// With chapter 1's missions played but too few stars for chapter 2, the map scrolls on to chapter
+	// 2 as it opens; the chapter's skip pays the chapter's price in ingots and unlocks it; its unlock animation plays.
 	[Fact]
 	public void AChapterSkippedIsPaidForAndUnlocked()
 	{
@@ -63,10 +63,11 @@ public class CampaignTests
 			bool animate = false;
 			Assert.False(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
 
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UIScreen_CampaignMap.GoToNextChapter", "UICampaignChapterPanel.OnPressedSkipButton", "frames 300");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "frames 60", "UICampaignChapterPanel.OnPressedSkipButton", "frames 300");
 
 			Assert.True(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
 			Assert.Equal(ingots - price, player.GetCurrency(ECurrencyType.Hard));
+			Assert.False(GameData.GetInstance().GetChapter(2).GetNeedToPlayUnlockAnim());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
