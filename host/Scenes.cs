@@ -84,7 +84,7 @@ namespace Host
 			{ "BootScene", LoadingScreenRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), R("BackEnd", "BackEnd"), ForceTouch() } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -95,6 +95,8 @@ namespace Host
 					R("UIPurchaseHelper", "UIPurchaseHelper"),
 				}
 			},
+			// The tutorial call-out an intervention popup opens and closes, over every screen.
+			{ "UIScreenGroup_Dialogs", new[] { R("TutorialCallOut", "TutorialCallOut") } },
 		};
 
 		// The prefabs the game loads by name (Resources.Load), by path: made as a scene's objects are.
@@ -136,8 +138,9 @@ namespace Host
 		// gets a blank of the field's type (the owner's own component when its class requires one of
 		// that type; else another object of the scene when it holds one of that type; an array, one
 		// blank element, or N for "field[N]" where the code indexes it up to N - 1), "field:Type" a
-		// blank GameObject holding that component (for "field[N]:Type", each of the N), and for a list
-		// the code searches by name, "field:Type=name" a blank of that name in it.
+		// blank GameObject holding that component (for "field[N]:Type", each of the N), for a list
+		// the code searches by name, "field:Type=name" a blank of that name in it, and "field=parent"
+		// the object the owner sits under.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
@@ -199,6 +202,14 @@ namespace Host
 			{ "UINotificationSimple", new[] { "m_titleText", "m_messageText" } },
 			{ "SupplyRunScaner", new[] { "m_up", "m_down", "m_left", "m_right" } },
 			{ "UIScreen_EnterName", new[] { "m_hiddenElements", "m_buttonsFirstTime", "m_buttonsRename", "m_knightNameInput" } },
+			// The first-time popup (the story popup dialog, its two character popups as its two-character layout reaches) and the tutorial call-out it closes.
+			{ "UIDialog_StoryPopup", new[] { "m_dialogPopup[2]", "m_dialogPopupAdjuster[2]", "m_characterSprites[1]" } },
+			{ "HUDMissionDialogPopup", new[] { "m_image", "m_text", "m_anim" } },
+			{ "HUDMissionDialogPopupAdjuster", new[] { "m_line1", "m_line2", "m_dialogueBox" } },
+			{ "TutorialCallOut", new[] { "m_arrow" } },
+			{ "InterventionArrow", new[] { "m_spikes", "m_mask", "m_pointer" } },
+			// A customisation list's rows tell the list they sit under of a tap (the first visit must change something).
+			{ "UICustomisationListEntry", new[] { "m_parentList=parent" } },
 			{ "KnightNameInput", new[] { "m_nameDisplayText" } },
 			{ "PTAnimatingSprite", new[] { "m_sprites" } },
 			{ "PTUIScreenGroup", new[] { "UICommon" } },
@@ -273,8 +284,9 @@ namespace Host
 		}
 
 		// Component types whose objects the scene holds inactive: the code shows them with
-		// SetActive(true) (dialogs when opened, notifications when shown).
-		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
+		// SetActive(true) (dialogs when opened, notifications when shown, a list's rows made from its
+		// template when the list is filled).
+		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry" };
 
 		// Component type -> the clips its object's Animation holds, which the code plays by name.
 		public static readonly Dictionary<string, string[]> Clips = new Dictionary<string, string[]>
