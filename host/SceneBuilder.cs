@@ -182,11 +182,17 @@ namespace Host
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
-						// "field=parent": the object the owner sits under (a row template's list).
+						// "field=parent": the object the owner sits under (a row template's list), or for a
+						// component the nearest above it holding one (a challenge row's details panel).
 						if (parts[0].EndsWith("=parent"))
 						{
 							FieldInfo up = FindField(c.GetType(), parts[0].Substring(0, parts[0].Length - 7));
-							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)c.transform.parent.gameObject : c.transform.parent.GetComponent(up.FieldType));
+							Transform above = c.transform.parent;
+							while (up.FieldType != typeof(GameObject) && above.GetComponent(up.FieldType) == null)
+							{
+								above = above.parent;
+							}
+							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)above.gameObject : above.GetComponent(up.FieldType));
 							continue;
 						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check.

@@ -170,7 +170,7 @@ namespace Host
 			{ "UIMissionDetails", new[] { "m_mainDetailsPanel", "m_title", "m_challengeHolders[2]", "m_scorePanels", "m_leaderBoardPanel:LeaderboardPanel", "m_leaderBoardsButtonText", "m_leaderBoardsButton:UINavButton", "m_leaderBoardRoot", "m_missionDetailsRoot", "m_ObjectiveHeader", "m_ObjectiveInfo", "m_missionDescriptionScrollRect", "m_missionDescription", "m_missionImage", "m_missionRewardIdentifiedText", "m_starRewardRoot", "m_rewardDisplay", "m_bonusItemPanel", "m_bonusItemDisplay", "m_bonusItemChanceText", "m_readyButton", "m_deploymentButton", "m_backButton", "m_rescanPatrolButton:UINavButton" } },
 			{ "UIMissionChallengeHolder", new[] { "m_challenge" } },
 			// A challenge row's three medals.
-			{ "UIMissionChallenge", new[] { "m_challengeName", "m_challengeIcon", "m_medalIcons[3]", "m_patrolIcon", "m_missionIcons", "m_button", "m_newIndicator", "m_selectedTweener:PTTweenSequencer", "m_mapLineRenderer", "m_mapLineEnd" } },
+			{ "UIMissionChallenge", new[] { "m_challengeName", "m_challengeIcon", "m_medalIcons[3]", "m_patrolIcon", "m_missionIcons", "m_button", "m_newIndicator", "m_selectedTweener:PTTweenSequencer", "m_mapLineRenderer", "m_mapLineEnd", "m_parentMissionDetails=parent" } },
 			// A sprite for each of the icons' ids (MissionIcons.SpriteID).
 			{ "MissionIcons", new[] { "m_sprites[12]" } },
 			{ "LeaderboardPanel", new[] { "m_leaderboardEntry", "m_leaderboardEntryParent", "m_viewTabButtons[3]", "m_NoDataMessage", "m_ScrollRect", "m_Grid", "m_CanvasGroup" } },

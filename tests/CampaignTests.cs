@@ -48,6 +48,25 @@ public class CampaignTests
 		});
 	}
 
+	// A played mission's details open on its first challenge without stars (RS01's second); the
+	// first row chosen makes the first the mission's challenge.
+	[Fact]
+	public void AChallengeRowChosenIsTheMissionsChallenge()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played("RS01");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission");
+			Assert.Equal(1, UIActions_Missions.GetInstance().GetSelectedChallengeIndex());
+
+			HostRun.Act(log, "UIMissionChallenge#1.Select");
+
+			Assert.Equal(0, UIActions_Missions.GetInstance().GetSelectedChallengeIndex());
+			Assert.Equal(0, GameData.GetInstance().GetLevelByID("RS01").GetSelectedChallenge());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// With chapter 1's missions played but too few stars for chapter 2, the map scrolls on to chapter
 	// 2 as it opens; the chapter's skip pays the chapter's price in ingots and unlocks it; its unlock animation plays.
 	[Fact]
