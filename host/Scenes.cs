@@ -83,6 +83,7 @@ namespace Host
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),
 					R("UISharedButtonBar", "UISharedButtonBar"),
+					R("UIPurchaseHelper", "UIPurchaseHelper"),
 				}
 			},
 		};
@@ -215,6 +216,8 @@ namespace Host
 			// The two tab button sets (Packs, Soft and Hard currency buttons, indexed by the screen's
 			// constants) and the six sparkle prefabs of each currency, one per pack size.
 			{ "UIScreen_ShopPackDetails", new[] { "m_currencyPanel:UIShopCurrencyPanel", "m_packPanel:UIShopPackPanel", "m_limitedPackPanel:UIShopPackPanel", "m_scrollView:ScrollRect", "m_scrollPanel", "m_softCurrencySparkles[6]", "m_hardCurrencySparkles[6]", "m_buttonSet1[3]:PTUIScreenButton", "m_buttonSet2[3]:PTUIScreenButton", "m_supplyDropButton" } },
+			// The game's services: the purchase helper's dialogs.
+			{ "UIPurchaseHelper", new[] { "m_Purchasing", "m_CouldntStartPurchase", "m_CouldntConnectToStore", "m_NoInternet", "m_RestoreItemFail", "m_RestoreProcessFail", "m_Restoring" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 
