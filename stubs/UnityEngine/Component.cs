@@ -18,6 +18,11 @@ namespace UnityEngine
 			get { return ReferenceEquals(m_gameObject, null) ? null : m_gameObject.m_transform; }
 		}
 
+		internal override bool IsDetached()
+		{
+			return ReferenceEquals(m_gameObject, null);
+		}
+
 		internal override string GetNameInternal()
 		{
 			return ReferenceEquals(m_gameObject, null) ? base.GetNameInternal() : m_gameObject.name;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Object: the base of every engine object. Plain C#, no engine behind it.
-// Every live object sits in a registry (for FindObjectOfType and the player loop); a destroyed object
-// compares equal to null, as in Unity.
+// Every live object sits in a registry (for FindObjectOfType and the player loop); a destroyed object,
+// and a component made with new (not AddComponent: it has no object behind it), compares equal to null,
+// as in Unity.
 using System;
 using System.Collections.Generic;
 
@@ -46,7 +47,7 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			return ReferenceEquals(this, other) || (other == null && m_destroyed);
+			return ReferenceEquals(this, other) || (other == null && IsNull(this));
 		}
 
 		public override int GetHashCode()
@@ -56,7 +57,13 @@ namespace UnityEngine
 
 		static bool IsNull(Object o)
 		{
-			return ReferenceEquals(o, null) || o.m_destroyed;
+			return ReferenceEquals(o, null) || o.m_destroyed || o.IsDetached();
+		}
+
+		// A component not on a GameObject (made with new).
+		internal virtual bool IsDetached()
+		{
+			return false;
 		}
 
 		public static bool operator ==(Object a, Object b)
