@@ -58,6 +58,16 @@ namespace Host
 			};
 		}
 
+		// The boot scene, loaded once after the preloader: the loading screen, and the services the game
+		// keeps from its start. BackEnd's Start takes the instance and keeps it before the front end
+		// starts (whose Start inits the server settings itself only when nothing has, as on a start
+		// straight into the front end; Init_NoFE serves one straight into a level). NotificationsManager
+		// keeps itself in its Start with no check for a copy, so it lives in a scene loaded once.
+		static Root[] BootRoots()
+		{
+			return LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd"), R("NotificationsManager", "NotificationsManager") }).ToArray();
+		}
+
 		// ForceTouchProcessor's Awake makes it the instance, it does not keep itself across loads, and
 		// the kept UI (PTUICommon.Update) and Analytics reach it every frame: every scene loaded
 		// single holds one.
@@ -79,7 +89,7 @@ namespace Host
 		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
 		{
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
-			{ "BootScene", LoadingScreenRoots() },
+			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
 			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },

@@ -154,6 +154,8 @@ public class BackEnd : MonoBehaviour, PTIBackEnd
 
         PTFacebook.Init(OnFBLogin, OnFBLogout, OnFriendsInvited);
 
+        Analytics.GetCastedInstance().Init();
+
         ServerSettingsInterface.Init(GameSparksSettings.PreviewBuild, OnSettingsDownloaded);
 
         m_serverSettings = ServerSettingsInterface.GetInstance();
