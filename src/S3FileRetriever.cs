@@ -28,7 +28,7 @@ public class PTS3FileRetriever : MonoBehaviour
 		m_accessKeyID = PTServerSettings.AWSAccessKeyID;
 		m_secretAccessKey = PTServerSettings.AWSSecretAccessKey;
 		// Path-style address: the bucket goes in the path, not in the host name.
-		m_s3URLBasePathHosted = "https://s3.amazonaws.com/" + m_awsBucket + "/";
+		m_s3URLBasePathHosted = PTServerSettings.S3URL + m_awsBucket + "/";
 		m_s3URL = m_s3URLBasePathHosted;
 		m_region = PTServerSettings.AWSRegion;
 	}
@@ -68,7 +68,7 @@ public class PTS3FileRetriever : MonoBehaviour
 		// check for null.
 		if (PTInternet.IsConnected_ ()) {
 
-			string url = "https://s3.amazonaws.com/" + m_awsBucket + "/" + itemName;
+			string url = m_s3URLBasePathHosted + itemName;
 			var request = new WWW (url);
 			yield return request;
 			PassResponseToObject (request, responseHandlerFunction, TargetObject);
@@ -86,7 +86,7 @@ public class PTS3FileRetriever : MonoBehaviour
 			if (useServerDate) {
 				// A device clock that is far off makes the signed date get rejected, so the retry
 				// takes the time from a server.
-				var requestDate = new WWW ("http://bravadex.com/time.php");
+				var requestDate = new WWW (PTServerSettings.TimeURL);
 				yield return requestDate;
 				dateString = GetServerTime (requestDate.text);
 				// A bad response or unparsable time reports null rather than sending an unsigned

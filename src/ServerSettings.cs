@@ -26,6 +26,11 @@ public class PTServerSettings : ScriptableObject
 	[SerializeField] 
 	private string m_S3LocalFileNameDev = string.Empty;
 
+	[SerializeField] 
+	private string m_S3URL              = string.Empty; // the S3 service's address, which the bucket's path follows
+	[SerializeField] 
+	private string m_TimeURL            = string.Empty; // the time server's address, for a signed request's retry
+
 	[SerializeField]    
 	private bool m_DebugBuildUsesPreviewGamesparks = true;
 	[SerializeField]    
@@ -63,6 +68,8 @@ public class PTServerSettings : ScriptableObject
 	public string GetS3FileNameDev()      { return m_S3FileNameDev; }
 	public string GetS3LocalFileName()    { return m_S3LocalFileName; }
 	public string GetS3LocalFileNameDev() { return m_S3LocalFileNameDev; }
+	public string GetS3URL()              { return m_S3URL; }
+	public string GetTimeURL()            { return m_TimeURL; }
 
 	// Static accessors
 	public static String  AWSBucketName      { get { return PTServerSettings.Instance.GetAWSBucketName();      } }
@@ -73,6 +80,8 @@ public class PTServerSettings : ScriptableObject
 	public static String  S3FileNameDev      { get { return PTServerSettings.Instance.GetS3FileNameDev();      } }
 	public static String  S3LocalFileName    { get { return PTServerSettings.Instance.GetS3LocalFileName();    } }
 	public static String  S3LocalFileNameDev { get { return PTServerSettings.Instance.GetS3LocalFileNameDev(); } }
+	public static String  S3URL              { get { return PTServerSettings.Instance.GetS3URL();              } }
+	public static String  TimeURL            { get { return PTServerSettings.Instance.GetTimeURL();            } }
 	public static bool DebugGameSparksUsePreview { get { return PTServerSettings.Instance.m_DebugBuildUsesPreviewGamesparks; } }
 	public static bool MasterGameSparksUsePreview { get { return PTServerSettings.Instance.m_MasterBuildUsesPreviewGamesparks; } }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Application: scene loads by name (done by the player loop at the end of
-// the frame), Quit (ends the loop), folders on this machine, no network, and the log callbacks.
+// the frame), Quit (ends the loop), folders on this machine, the network reachable (the SDK stand-ins stand
+// for the servers, and the game's addresses point at this machine), and the log callbacks.
 using System;
 using System.IO;
 
@@ -129,9 +130,10 @@ namespace UnityEngine
 			get { return SystemLanguage.English; }
 		}
 
+		// Reachable: the services the game reaches are the SDK stand-ins and this machine's files.
 		public static NetworkReachability internetReachability
 		{
-			get { return NetworkReachability.NotReachable; }
+			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
 		}
 
 		public static int targetFrameRate { get; set; }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's WWW: a real request through .NET's HttpClient (a file:// address is
-// read from disk), started when the WWW is made and finished on a worker thread; a coroutine that
-// yields it waits until isDone. A POST when there is data to send, else a GET; the headers given are sent.
+// read from disk, and a file: address with a relative path, as "file:S3/x", from beside the program, where
+// Resources/ is), started when the WWW is made and finished on a worker thread; a coroutine that yields it
+// waits until isDone. A POST when there is data to send, else a GET; the headers given are sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,6 +68,12 @@ namespace UnityEngine
 		{
 			try
 			{
+				if (address.StartsWith("file:") && !address.StartsWith("file:/"))
+				{
+					string path = address.Substring(5).Split('?')[0];
+					m_Bytes = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, path));
+					return;
+				}
 				Uri uri = new Uri(address);
 				if (uri.IsFile)
 				{
