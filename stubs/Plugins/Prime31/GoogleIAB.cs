@@ -1,6 +1,7 @@
 // Stand-in for Prime31's GoogleIAB (Google Play billing): unpaid. Billing is reported supported after init;
-// the inventory holds nothing bought and no product details (there is no store to ask); a purchase fails
-// through GoogleIABManager.purchaseFailedEvent, and nothing is ever consumed.
+// an inventory query is answered as the store does, with the details (title, price) of each product asked
+// for that the stand-in's own small catalogue sells, and nothing bought; a purchase fails through
+// GoogleIABManager.purchaseFailedEvent, and nothing is ever consumed.
 using System.Collections.Generic;
 using PluginStandIns;
 
@@ -18,11 +19,31 @@ public static class GoogleIAB
 	{
 	}
 
-	/// <summary>Answers with an empty inventory and no product details.</summary>
+	/// <summary>The products the store sells: id, title, price in micros of US dollars.</summary>
+	private static readonly GoogleSkuInfo[] s_catalogue =
+	{
+		new GoogleSkuInfo("w40kgold_small", "Small Gold Pack", 990000),
+		new GoogleSkuInfo("w40kgold_large", "Large Gold Pack", 4990000),
+		new GoogleSkuInfo("w40kscrap_small", "Small Scrap Pack", 990000),
+		new GoogleSkuInfo("w40kdeal_starter", "Starter Deal", 1990000),
+		new GoogleSkuInfo("w40kdeal_starter_full", "Starter Deal", 3990000),
+	};
+
+	/// <summary>Answers with nothing bought and the details of each product asked for that the store sells.</summary>
 	public static void queryInventory(string[] skus)
 	{
 		List<GooglePurchase> purchases = new List<GooglePurchase>();
 		List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
+		foreach (string sku in skus)
+		{
+			foreach (GoogleSkuInfo product in s_catalogue)
+			{
+				if (product.productId == sku)
+				{
+					skuInfos.Add(product);
+				}
+			}
+		}
 		PluginsRunner.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));
 	}
 
@@ -101,9 +122,18 @@ public class GooglePurchase
 	}
 }
 
-/// <summary>A product's store details. The stand-in has no store to ask, so it never makes one.</summary>
+/// <summary>A product's store details: its price as the store shows it, and in micros of its currency.</summary>
 public class GoogleSkuInfo
 {
+	internal GoogleSkuInfo(string id, string productTitle, long micros)
+	{
+		productId = id;
+		title = productTitle;
+		priceAmountMicros = micros;
+		priceCurrencyCode = "USD";
+		price = "$" + (micros / 1000000m).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+	}
+
 	public string productId { get; private set; }
 	public string title { get; private set; }
 	public string price { get; private set; }
