@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DeltaDNA;
+using UnityEngine;
+using UTNotifications;
+using Xunit;
+
+// The game's services run from the start: the back end and its server settings, analytics, sign-in,
+// the reminders and store purchases, each through the player's actions from Home.
+[Collection("Engine")]
+public class ServicesHostTests
+{
+	// The boot scene's back end inits its services and reads the server settings from the settings
+	// server's files; they turn GameSparks on, so it makes its GameSparks. A friend tapped on the knight
+	// screen asks it for the profile, which nobody signed in to GameSparks gets none of.
+	[Fact]
+	public void TheBackEndReadsTheServerSettingsAndMakesItsGameSparks()
+	{
+		GSManager.ActivationStatus = GameSparksActivationStatus.Unset;
+		HostRun.FromHome(log =>
+		{
+			Assert.Equal(GameSparksActivationStatus.Active, GSManager.ActivationStatus);
+			Assert.True(GSManager.IsInstantiated());
+			Assert.True(PTGPGServicesManager.GetInstance().IsInitialized() && FB.IsInitialized);
+
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "FriendsListPanel.OnEntryTapped player-2");
+
+			Assert.Equal(KnightProfileState.Idle, BackEnd.GetInstance().GetDownloadedKnightProfileState());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The analytics the back end starts keep a session's events: its start in the front end, an item
+	// scrapped on the wargear screen, and the pause when the player leaves the game.
+	[Fact]
+	public void ASessionsAnalyticsEventsAreKept()
+	{
+		DDNA.Instance.StopSDK();
+		int before = DDNA.Instance.RecordedEvents.Count;
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			HostRun.Act(log, "UIActions.GoToScreen Wargear", "UIScreen_Wargear.OnSlotButtonPressed Helm",
+				"InventoryItemListEntry#3.OnScrapStarted", "InventoryItemListEntry#3.OnScrap");
+			EnginePlayer.SendApplicationPause(true);
+
+			List<KeyValuePair<string, Dictionary<string, object>>> events = DDNA.Instance.RecordedEvents.Skip(before).ToList();
+			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
+			Assert.Contains(events, e => e.Key == "frontEnd");
+			Assert.Contains(events, e => e.Key == "transaction" && (string)e.Value["transactionName"] == "Scrap");
+			Assert.Equal("gamePaused", events.Last().Key);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A Facebook connect on the social login screen reaches Facebook, where nobody logs in: the game
+	// hears the login failed, and the screen still offers the connect with GameSparks not signed in.
+	[Fact]
+	public void AFacebookConnectOnSocialLoginEndsFailed()
+	{
+		HostRun.FromHome(log =>
+		{
+			PTFacebookInterface facebook = PTFacebookInterface.GetInstance();
+			PTFacebookInterface.LoggedInDelegate gameCallback = facebook.LoginCallback;
+			List<bool> reports = new List<bool>();
+			facebook.LoginCallback = (success, isFirstLogin) => { reports.Add(success); gameCallback(success, isFirstLogin); };
+			try
+			{
+				HostRun.Act(log, "UIActions.GoToScreen SocialLogin", "UIScreen_SocialLogin.FBConnectPressed");
+			}
+			finally
+			{
+				facebook.LoginCallback = gameCallback;
+			}
+
+			UIScreen_SocialLogin screen = UnityEngine.Object.FindObjectOfType<UIScreen_SocialLogin>();
+			Assert.Equal(new[] { false }, reports.ToArray());
+			Assert.True(screen.m_FBConnectRoot.activeSelf && !screen.m_FBConnectedRoot.activeSelf);
+			Assert.False(BackEnd.GetInstance().IsGameSparksLoggedIn);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The player leaving the game (a pause) schedules the 48-hour and one-week reminders.
+	[Fact]
+	public void PausingSchedulesTheReminders()
+	{
+		HostRun.FromHome(log =>
+		{
+			foreach (ScheduledNotification left in Manager.Instance.ScheduledNotifications.ToList())
+			{
+				Manager.Instance.CancelNotification(left.id);
+			}
+			DateTime now = DateTime.UtcNow;
+
+			EnginePlayer.SendApplicationPause(true);
+
+			List<ScheduledNotification> reminders = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
+			Assert.Equal(new[] { "hour48", "oneweek" }, reminders.Select(n => n.notificationProfile).ToArray());
+			Assert.InRange((reminders[0].fireTimeUtc - now).TotalHours, 47.9, 48.1);
+			Assert.InRange((reminders[1].fireTimeUtc - now).TotalDays, 6.99, 7.01);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The shop's gold packs are listed with the store's details; buying one fails at the store, unpaid:
+	// the purchase dialog says so, and the player has no more gold than before.
+	[Fact]
+	public void TheShopListsItsStorePacksAndABuyFailsUnpaid()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			int gold = player.GetCurrency(ECurrencyType.Hard);
+			HostRun.Act(log, "UIActions.GoToScreen Shop", "UIScreen_Shop.GoToShopPackDetails", "UIScreen_ShopPackDetails.SetFilter_HardCurrency",
+				"UIActions.ReEnterScreen");
+
+			string[] listed = UnityEngine.Object.FindObjectsOfType<UIShopCurrencyPanel>().Where(p => p.GetIAPItem() != null).Select(p => p.GetIAPItem().GetProductTitle()).ToArray();
+			Assert.Equal(new[] { "Small Gold Pack", "Large Gold Pack" }, listed);
+
+			HostRun.Act(log, "UIShopCurrencyPanel#2.Purchase");
+
+			PTUIDefaultDialog dialog = PTUIDialogManager.GetActiveDialog() as PTUIDefaultDialog;
+			Assert.NotNull(dialog);
+			Assert.Equal("STRIAP_PURCHASE_FAILED", dialog.m_message.StringID);
+			Assert.EndsWith(GameText.Get("STRIAP_STOREERROR"), dialog.m_message.TMProObject.text);
+			Assert.Equal(gold, player.GetCurrency(ECurrencyType.Hard));
+			Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+}
