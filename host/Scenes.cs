@@ -59,10 +59,10 @@ namespace Host
 		}
 
 		// The boot scene, loaded once after the preloader: the loading screen, and the services the game
-		// keeps from its start. BackEnd's Start takes the instance and keeps it before the front end
-		// starts (whose Start inits the server settings itself only when nothing has, as on a start
-		// straight into the front end; Init_NoFE serves one straight into a level). NotificationsManager
-		// keeps itself in its Start with no check for a copy, so it lives in a scene loaded once.
+		// keeps from its start. BackEnd's Start takes the instance and keeps it across loads (Init_NoFE
+		// makes one only on a start straight into a level); a copy in a scene loaded again, as the front
+		// end is after each mission, would stay uninitialised and throw on the player's pause.
+		// NotificationsManager keeps itself in its Start with no check for a copy either.
 		static Root[] BootRoots()
 		{
 			return LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd"), R("NotificationsManager", "NotificationsManager") }).ToArray();
@@ -92,7 +92,7 @@ namespace Host
 			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), R("BackEnd", "BackEnd"), ForceTouch() } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
