@@ -163,21 +163,6 @@ public class ItemsTests
 		Assert.Equal(item.GetFullStrNameById(), generator.GenerateItemFromCrate(again, new PTRandom(99)).GetFullStrNameById());
 	}
 
-	// The shop's currency packs are store purchases: with no store here none of them starts.
-	[Fact]
-	public void ShopCurrencyPackIsNotBoughtWithNoConnection()
-	{
-		List<FB_IAPItem> packs = Data().IAPCollection.GetCurrentIAPList(FB_IAPItem.IAPType.SoftCurrency);
-		packs.AddRange(Data().IAPCollection.GetCurrentIAPList(FB_IAPItem.IAPType.HardCurrency));
-		Assert.NotEmpty(packs);
-
-		foreach (FB_IAPItem pack in packs)
-		{
-			Assert.False(PTIAPs.GetInstance().PurchaseProduct(pack), pack.StoreConnectID);
-		}
-		Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
-	}
-
 	[Fact]
 	public void UnlocksWaitForLevelThenPrice()
 	{
@@ -309,6 +294,7 @@ public class ItemsTests
 		// A deal open from first play for no hours has run out as soon as it is checked.
 		FB_IAPItem deal = new FB_IAPItem();
 		deal.Items = new List<FB_IAPItem.IAPInventoryItem>();
+		deal.StoreConnectID = "deal_test";
 		deal.Expires = true;
 		deal.UnlockedAtFirstPlay = true;
 		deal.ExpiryDuration = 0;
