@@ -60,6 +60,16 @@ namespace Host
 			};
 		}
 
+		// The boot scene, loaded once after the preloader: the loading screen, and the services the game
+		// keeps from its start. BackEnd's Start takes the instance and keeps it across loads (Init_NoFE
+		// makes one only on a start straight into a level); a copy in a scene loaded again, as the front
+		// end is after each mission, would stay uninitialised and throw on the player's pause.
+		// NotificationsManager keeps itself in its Start with no check for a copy either.
+		static Root[] BootRoots()
+		{
+			return LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd"), R("NotificationsManager", "NotificationsManager") }).ToArray();
+		}
+
 		// ForceTouchProcessor's Awake makes it the instance, it does not keep itself across loads, and
 		// the kept UI (PTUICommon.Update) and Analytics reach it every frame: every scene loaded
 		// single holds one.
@@ -81,10 +91,10 @@ namespace Host
 		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
 		{
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
-			{ "BootScene", LoadingScreenRoots() },
+			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), R("BackEnd", "BackEnd"), ForceTouch() } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -231,7 +241,7 @@ namespace Host
 			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker", "m_warnLoadoutDialog", "m_warnLoadoutWithAutoEquipDialog", "m_warnLoadoutManualEquipDialog", "m_warnAlreadyEquippedDialog" } },
 			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content" } },
 			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
-			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot" } },
+			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot", "m_goToGCDialogDef", "m_failedToConnectDialogDef" } },
 			{ "WargearItemInfoPanel", new[] { "Frame", "BodyText" } },
 			{ "InventoryItemListEntry", new[] { "NameLabel" } },
 			{ "DestroyItemChecker", new[] { "m_lastSlotItemDialogDef", "m_warningLastSubTypeDialogDef" } },
