@@ -105,6 +105,7 @@ public class CampaignTests
 			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoToScreen Wargear");
 			Assert.Equal("Wargear", Boot.Screen);
 			Assert.Equal(WargearScreenMode.Deploy, UIActions.GetInstance().GetWargearScreenMode());
+			Assert.NotNull(GameObject.Find("m_autoEquipButton"));
 
 			HostRun.Act(log, "UIScreen_Wargear.AutoEquipButtonPressed");
 
