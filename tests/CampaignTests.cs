@@ -68,7 +68,8 @@ public class CampaignTests
 	}
 
 	// With chapter 1's missions played but too few stars for chapter 2, the map scrolls on to chapter
-	// 2 as it opens; the chapter's skip pays the chapter's price in ingots and unlocks it; its unlock animation plays.
+	// 2 as it opens; its skip pays the chapter's price in ingots and unlocks it, and its unlock
+	// animation plays.
 	[Fact]
 	public void AChapterSkippedIsPaidForAndUnlocked()
 	{
