@@ -349,10 +349,10 @@ namespace Host
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
-			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
-			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
 			// A challenge row's medal: its lit star over the unlit one.
 			{ "UIMissionChallenge.m_medalIcons", new[] { "Lit/Star:Image" } },
+			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
+			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
 			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_MissionDetails", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
 		};
 	}
