@@ -11,7 +11,7 @@ namespace Host
 {
 	public static class SceneBuilder
 	{
-		const int k_maxBlankDepth = 4;
+		const int k_maxBlankDepth = 5;
 		const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		static Dictionary<string, Type> s_types;
@@ -123,7 +123,7 @@ namespace Host
 
 		// Scene values: "Type.field=value" set on the object's component of that type (value a plain
 		// value, or a {JSON} object).
-		static void SetValues(GameObject go, string[] values)
+		public static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
 			{
@@ -158,16 +158,38 @@ namespace Host
 				}
 				AddChildren(t.Name, c.transform, scene, depth);
 				string[] names;
+				if (Scenes.Clips.TryGetValue(t.Name, out names))
+				{
+					// Blank clips (art) of those names on the object's Animation.
+					Animation animation = c.GetComponent<Animation>();
+					foreach (string name in names)
+					{
+						AnimationClip clip = new AnimationClip();
+						clip.name = name;
+						animation.AddClip(clip, name);
+					}
+				}
+				Action<Component> fromData;
+				if (Scenes.FromData.TryGetValue(t.Name, out fromData))
+				{
+					fromData(c);
+				}
 				if (Scenes.Blanks.TryGetValue(t.Name, out names) && depth < k_maxBlankDepth)
 				{
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
-						// "field=parent": the object the owner sits under (a row template's list).
+						// "field=parent": the object the owner sits under (a row template's list), or for a
+						// component the nearest above it holding one (a challenge row's details panel).
 						if (parts[0].EndsWith("=parent"))
 						{
 							FieldInfo up = FindField(c.GetType(), parts[0].Substring(0, parts[0].Length - 7));
-							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)c.transform.parent.gameObject : c.transform.parent.GetComponent(up.FieldType));
+							Transform above = c.transform.parent;
+							while (up.FieldType != typeof(GameObject) && above.GetComponent(up.FieldType) == null)
+							{
+								above = above.parent;
+							}
+							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)above.gameObject : above.GetComponent(up.FieldType));
 							continue;
 						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check; "field[N]/row"
@@ -284,6 +306,7 @@ namespace Host
 					else if (typeof(Component).IsAssignableFrom(element))
 					{
 						GameObject item = Blank(f.Name + i, rows ? (Component)Blank(f.Name + "Row" + i, owner).transform : owner);
+						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						Component blank = Add(item, element);
 						FillAll(item, scene, depth + 1);
 						SetInitialActive(blank);
@@ -331,8 +354,8 @@ namespace Host
 			return c;
 		}
 
-		// The children the scene table gives a component type or a blank ("Type.field"): "name", a
-		// plain object the code finds by name, or "name:Type" holding that component (filled), with
+		// The children the scene table gives a component type or a blank ("Type.field"): "name", or a
+		// path "name/name" down to the last; "name:Type" holding that component (its blanks filled), with
 		// "name:Type.field=value" a scene value set on it.
 		static void AddChildren(string key, Transform parent, List<Component> scene, int depth)
 		{
@@ -343,21 +366,24 @@ namespace Host
 			}
 			foreach (string spec in specs)
 			{
-				string[] parts = spec.Split(new[] { ':' }, 2);
-				if (parts.Length == 1)
+				Transform at = parent;
+				foreach (string part in spec.Split('/'))
 				{
-					new GameObject(spec).transform.SetParent(parent, false);
-					continue;
+					string[] nameAndType = part.Split(new[] { ':' }, 2);
+					GameObject child = new GameObject(nameAndType[0]);
+					child.transform.SetParent(at, false);
+					if (nameAndType.Length > 1)
+					{
+						int dot = nameAndType[1].IndexOf('.');
+						Add(child, dot < 0 ? nameAndType[1] : nameAndType[1].Substring(0, dot));
+						if (dot > 0)
+						{
+							SetValues(child, new[] { nameAndType[1] });
+						}
+						FillAll(child, scene, depth + 1);
+					}
+					at = child.transform;
 				}
-				GameObject child = new GameObject(parts[0], typeof(RectTransform));
-				child.transform.SetParent(parent, false);
-				int dot = parts[1].IndexOf('.');
-				Add(child, dot < 0 ? parts[1] : parts[1].Substring(0, dot));
-				if (dot > 0)
-				{
-					SetValues(child, new[] { parts[1] });
-				}
-				FillAll(child, scene, depth + 1);
 			}
 		}
 
