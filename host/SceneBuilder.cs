@@ -134,6 +134,16 @@ namespace Host
 		{
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
+				string[] values;
+				if (Scenes.Values.TryGetValue(t.Name, out values))
+				{
+					foreach (string v in values)
+					{
+						int eq = v.IndexOf('=');
+						FieldInfo f = FindField(t, v.Substring(0, eq));
+						f.SetValue(c, Convert.ChangeType(v.Substring(eq + 1), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+					}
+				}
 				foreach (FieldInfo f in t.GetFields(k_fields))
 				{
 					if (t.Assembly == s_game && IsSerialized(f) && f.GetValue(c) == null)
@@ -150,7 +160,7 @@ namespace Host
 				{
 					foreach (string name in names)
 					{
-						new GameObject(name).transform.SetParent(c.transform, false);
+						AddChild(c.transform, name);
 					}
 				}
 				if (Scenes.Blanks.TryGetValue(t.Name, out names) && depth < k_maxBlankDepth)
@@ -207,6 +217,10 @@ namespace Host
 			{
 				return ScriptableObject.CreateInstance(type);
 			}
+			if (type == typeof(Material))
+			{
+				return new Material((Shader)null);
+			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				// The component the owner's class requires on its own object (RequireComponent).
@@ -228,7 +242,7 @@ namespace Host
 					}
 				}
 			}
-			if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
+			if (type.IsArray)
 			{
 				// An array the code indexes without a length check: a blank element for each index it
 				// reaches (components each on a blank object of its own, named by the field and index).
@@ -242,7 +256,7 @@ namespace Host
 						GameObject item = Blank(f.Name + i, owner);
 						if (withComponent != null)
 						{
-							Add(item, withComponent);
+							AddAll(item, withComponent);
 							FillAll(item, scene, depth + 1);
 						}
 						blanks.SetValue(item, i);
@@ -257,7 +271,8 @@ namespace Host
 					}
 					else
 					{
-						blanks.SetValue(Activator.CreateInstance(element, true), i);
+						// A value, or a plain serializable class with its serialized fields filled.
+						blanks.SetValue(PlainDefault(element, 0) ?? Activator.CreateInstance(element, true), i);
 					}
 				}
 				return blanks;
@@ -268,12 +283,12 @@ namespace Host
 			{
 				foreach (string name in children)
 				{
-					new GameObject(name).transform.SetParent(go.transform, false);
+					AddChild(go.transform, name);
 				}
 			}
 			if (withComponent != null)
 			{
-				Renderer renderer = Add(go, withComponent) as Renderer;
+				Renderer renderer = AddAll(go, withComponent) as Renderer;
 				if (renderer != null)
 				{
 					// Its material, which the code reads (renderer.material) without a null check.
@@ -301,6 +316,39 @@ namespace Host
 				SetInitialActive(c);
 			}
 			return c;
+		}
+
+		// The components of "Type" or "Type+Other" (an object holding both); the first is returned.
+		static Component AddAll(GameObject go, string types)
+		{
+			Component first = null;
+			foreach (string typeName in types.Split('+'))
+			{
+				Component c = Add(go, typeName);
+				first = first ?? c;
+			}
+			return first;
+		}
+
+		// A named child, or for "a/b" a child a holding a child b (the path transform.Find takes); with
+		// ":Type", the last holds that component.
+		static void AddChild(Transform parent, string spec)
+		{
+			string[] parts = spec.Split(':');
+			foreach (string name in parts[0].Split('/'))
+			{
+				Transform child = parent.Find(name);
+				if (child == null)
+				{
+					child = new GameObject(name).transform;
+					child.SetParent(parent, false);
+				}
+				parent = child;
+			}
+			if (parts.Length > 1)
+			{
+				Add(parent.gameObject, parts[1]);
+			}
 		}
 
 		static void SetInitialActive(Component c)

@@ -91,6 +91,8 @@ namespace Host
 		public static readonly Dictionary<string, string> ScreenClasses = new Dictionary<string, string>
 		{
 			{ "Customise", "UIScreen_Customisation" },
+			// The supply drops screen: UIScreen_SupplyDrops is an empty class; UIScreen_SupplyDrop has its job.
+			{ "SupplyDrops", "UIScreen_SupplyDrop" },
 		};
 
 		// Component type -> the components its object holds besides (read with GetComponent and used
@@ -107,13 +109,18 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			{ "UIScreen_SupplyDrop", new[] { "PTUIIndexBasedSpriteToggler" } },
+			{ "AnimatedCrate", new[] { "Animator" } },
+			{ "OffCenterProjection", new[] { "Camera" } },
+			// The repair dialog's integrity meter ("used from the repair knight dialog").
+			{ "UIDialog_RepairKnight", new[] { "UIKnightIntegrityMeter" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
 		// gets a blank of the field's type (the owner's own component when its class requires one of
 		// that type; else another object of the scene when it holds one of that type; an array, one
 		// blank element, or N for "field[N]" where the code indexes it up to N - 1), "field:Type" a
-		// blank GameObject holding that component (for "field[N]:Type", each of the N), and for a list
+		// blank GameObject holding that component ("Type+Other" for both; for "field[N]:Type", each of the N), and for a list
 		// the code searches by name, "field:Type=name" a blank of that name in it.
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
@@ -124,7 +131,7 @@ namespace Host
 			{ "Global", new[] { "m_ScreenFades" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
 			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC" } },
-			{ "SupplyDrop", new[] { "m_cameraAnimObj", "m_cameraFollow" } },
+			{ "SupplyDrop", new[] { "m_cameraAnimObj:Animation", "m_cameraFollow", "m_crates[4]:SupplyDropCrate", "m_cameraGreenCrate", "m_cameraBlueCrate", "m_cameraPurpleCrate", "m_cameraVIPCrate" } },
 			{ "UIScreen_Home", new[] { "m_supplyRunButton", "m_supplyRunTimer", "m_supplyRunNotifier", "m_dailyChallengeButton", "m_challengesNotifier", "m_questsButton", "m_multiplayerButton", "m_specialOfferPanel", "m_devMenuButton", "m_facebookButton", "m_facebookButtonTextA", "m_facebookButtonTextB", "m_confirmExitGameDialogDef" } },
 			{ "UINavButtonTimer", new[] { "m_root", "m_label", "m_glow", "m_glow2" } },
 			{ "UINavButtonNotifier", new[] { "m_button:UINavButton", "m_root", "m_label", "m_glow", "m_spikes1", "m_spikes2" } },
@@ -135,8 +142,8 @@ namespace Host
 			{ "UIPlayerLevelDisplay", new[] { "m_levelText", "m_xpBar" } },
 			{ "UICurrencySpewInstance", new[] { "m_Image" } },
 			{ "MapElements", new[] { "m_grid", "m_mapCameraPositionObj" } },
-			{ "SupplyRun", new[] { "m_scaner" } },
-			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
+			{ "SupplyRun", new[] { "m_scaner", "m_dropsites[1]:SupplyRunDropsite" } },
+			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton:KnightRepairButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform", "m_currencyAlignXFromNumOreDigits[1]" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
 			{ "PTUIDialogManager", Listed(new[] { "m_backgroundBlur", "m_backgroundSolid", "m_defaultDialog" }, "m_externallyReferencedDialogs", null,
 				"UIDialog_AdReward", "UIDialog_CurrencyMessage", "UIDialog_DailyRewards", "UIDialog_DEVSeededPatrolTest", "UIDialog_InsufficientConsumables",
@@ -212,6 +219,25 @@ namespace Host
 			// collected flags, and slots 2 and 3 by number).
 			{ "UIScreen_SupplyRun", new[] { "m_backButton", "m_freeButton", "m_videoAdButton", "m_buyButton", "m_timer", "m_rewardsPanel", "m_noRewardsText", "m_costText", "m_subtitlePanel", "m_rewards[6]", "m_map:UISupplyRunLocatorManager", "m_devButton" } },
 			{ "UISupplyRunReward", new[] { "m_chanceText" } },
+			// Salvage crates, deals, supply drops, the supply run's sites, VIP, repair and the shortfall dialogs.
+			{ "UIScreen_OpenSalvage", new[] { "m_titleText", "m_continueButton", "m_itemListEntryTemplate", "m_rewardListEntryTemplate", "m_openingCratePanel", "m_listParent", "m_crateSceneRoot", "m_crateSpawningParent", "m_crateCamera", "m_crateCameraOffsetProjection", "m_cratePrefab:AnimatedCrate", "m_scrollRectFocus", "m_selectedItemInfo", "m_lootBoosterPanel", "m_lootBoosterTweener", "m_fastForwardIcon" } },
+			{ "OpeningCratePanel", new[] { "m_barFill" } },
+			{ "ResultsBoosterTweener", new[] { "m_image" } },
+			{ "AnimatedCrate", new[] { "m_crateBase", "m_crateShadow:MeshRenderer", "m_crateSetups[1]", "m_sharedTintableMtl", "m_sharedGlowMtl", "m_iconWargearBase", "m_iconWargearCutout", "m_iconOre", "m_iconGold", "m_iconConsumable", "m_iconCustomisation" } },
+			{ "UIScreen_Deal", new[] { "m_title", "m_bannerImage", "m_revives", "m_vipTokens", "m_vipTokensImages[6]", "m_reviveImages[2]", "m_currency", "m_softCurrencyIcon", "m_hardCurrencyIcon", "m_pricePanel", "m_percentageText", "m_newPriceText", "m_oldPriceText", "m_itemsCount", "m_itemsCountAndLivery", "m_itemTemplate", "m_timer" } },
+			{ "UIScreen_SupplyDrop", new[] { "m_titleLabel", "m_subtitleLabel", "m_randomCratesLabel", "m_cratesX1Cost", "m_cratesX1Button", "m_cratesX3Cost", "m_cratesX3Button", "m_crateImage", "m_nextButton", "m_previousButton", "m_backButton", "m_navigationDotTemplate:PTSpriteToggle+Image", "m_buttonBar", "m_cratePanel", "m_customisationIcon", "m_swipeArea" } },
+			{ "SupplyDropCrate", new[] { "m_doorUpper:Animation", "m_doorLower:Animation", "m_crate:Animation", "m_glow:Animation" } },
+			{ "SupplyRunDropsite", new[] { "m_locaterInner", "m_locaterOutter", "m_launchPod" } },
+			{ "UISupplyRunLocatorManager", new[] { "m_locators[1]:UISupplyRunLocator" } },
+			{ "UISupplyRunLocator", new[] { "m_titleText" } },
+			// A sprite for each of the six benefits a VIP level lists.
+			{ "UIDialog_VIPBenefit", new[] { "m_titleText", "m_descriptionText", "m_sprites[6]", "m_icon" } },
+			{ "UIDialog_RepairKnight", new[] { "m_repairEnabled", "m_repairDisabled", "m_videoAdButton", "m_title", "m_integrityPercentage", "m_combatEffectiveness", "m_repairTime", "m_repairCost" } },
+			{ "UIKnightIntegrityMeter", new[] { "m_outerImage", "m_innerImage", "m_glowImage", "m_integrityColors[4]" } },
+			{ "KnightRepairButton", new[] { "m_borderBG", "m_border", "m_fill", "m_invertedFill", "m_divisions[2]", "m_colours[2]" } },
+			{ "UIDialog_InsufficientCurrency", new[] { "m_panel01", "m_panel02", "m_warningText", "m_shopButton" } },
+			{ "UIDialog_InsufficientConsumables", new[] { "m_panel01", "m_panel02", "m_panel03", "m_InfoLabel" } },
+			{ "UIDialog_PatrolRescan", new[] { "m_currencyLabel", "m_videoAdButton" } },
 			// The two tab button sets (Packs, Soft and Hard currency buttons, indexed by the screen's
 			// constants) and the six sparkle prefabs of each currency, one per pack size.
 			{ "UIScreen_ShopPackDetails", new[] { "m_currencyPanel:UIShopCurrencyPanel", "m_packPanel:UIShopPackPanel", "m_limitedPackPanel:UIShopPackPanel", "m_scrollView:ScrollRect", "m_scrollPanel", "m_softCurrencySparkles[6]", "m_hardCurrencySparkles[6]", "m_buttonSet1[3]:PTUIScreenButton", "m_buttonSet2[3]:PTUIScreenButton", "m_supplyDropButton" } },
@@ -234,10 +260,25 @@ namespace Host
 		// SetActive(true) (dialogs when opened, notifications when shown).
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification" };
 
-		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
+		// Component type -> the values the scene sets on each of its objects that the code needs ("field=value"):
+		// Home shows the currency bar (whose integrity button opens the repair dialog); the scanner's turn
+		// (degrees a second) that ends its scan; the one drop site's ID and its locator's.
+		public static readonly Dictionary<string, string[]> Values = new Dictionary<string, string[]>
+		{
+			{ "UIScreen_Home", new[] { "UsesCurrencyBar=true" } },
+			{ "SupplyRunScaner", new[] { "m_rotSpeed=180" } },
+			{ "SupplyRunDropsite", new[] { "m_ID=1" } },
+			{ "UISupplyRunLocator", new[] { "m_ID=1" } },
+		};
+
+		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name
+		// ("a/b" for a path, "name:Type" for a child holding that component).
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
+			// The drop pod the supply run's sounds play from; an icon of each item a deal lists.
+			{ "SupplyRunDropsite", new[] { "Launch_POD/DA_Droppod_Decorative" } },
+			{ "UIScreen_Deal.m_itemTemplate", new[] { "Icon:RawImage" } },
 			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
 			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
 			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },

@@ -140,12 +140,13 @@ public class UIActions : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called as a shop screen enters: back from it goes to the screen the shop was entered from.
+	/// Called as a shop screen enters: back from it goes to the screen the shop was entered from (not
+	/// the salvage screen that a supply drop bought there opened, which comes back to it).
 	/// </summary>
 	public void StoreScreenPriorToShop()
 	{
 		string previous = PTUIScreenManager.GetInstance().GetPreviousScreenName();
-		if ( !string.IsNullOrEmpty( previous ) && !IsShopScreen( previous ) )
+		if ( !string.IsNullOrEmpty( previous ) && !IsShopScreen( previous ) && previous != PTUIScreenManager.OPEN_SALVAGE_SCREEN_ID )
 		{
 			m_screenPriorToShop = previous;
 		}

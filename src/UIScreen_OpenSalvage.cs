@@ -193,7 +193,7 @@ public class UIScreen_OpenSalvage : UIScreen
 
 		m_fFade = 1f;
 
-		if( FrontEnd.GetInstance( ) != null)
+		if( FrontEnd.GetInstance( ) == null)
 		{
 			Time.timeScale = 0f;
 			InGameUIBanners.GetInstance().SetBannerMode(InGameUIBanners.BannerMode.Off);
@@ -204,7 +204,7 @@ public class UIScreen_OpenSalvage : UIScreen
 
     public override void Exit()
     {
-		if( FrontEnd.GetInstance( ) != null)
+		if( FrontEnd.GetInstance( ) == null)
 		{
 			Time.timeScale = 1f;
 			InGameUIBackground.GetInstance().FadeOut();

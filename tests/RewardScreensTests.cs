@@ -1,0 +1,75 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The reward screens and the shortfall dialogs, run from Home through the player's taps: salvage
+// crates, supply drops, the supply run, deals, VIP, repair.
+[Collection("Engine")]
+public class RewardScreensTests
+{
+	// A player who has reached the supply drops (their crates unlock at RS02 and RS03).
+	static void UnlockSupplyDrops(GameData data)
+	{
+		for (int level = 0; level <= data.GetLevelIndexByID("RS03"); level++)
+		{
+			data.GetLevel(level).UnlockChallenge(0);
+		}
+	}
+
+	// A supply drop bought with scrap on the supply drops screen: paid for, its crates open on the
+	// salvage screen into the inventory's items, which a reload of the save keeps.
+	[Fact]
+	public void ASupplyDropBoughtWithScrapOpensIntoTheInventory()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			UnlockSupplyDrops(data);
+			data.GetPlayerData().AddCurrency(500, ECurrencyType.Soft);
+			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			int items = data.GetInventory().GetNonCrates(false).Count;
+
+			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "UIScreen_SupplyDrop.SelectPreviousCrate", "UIScreen_SupplyDrop.BuyPackX1", "frames 300");
+			Assert.Equal("OpenSalvage", Boot.Screen);
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed", "UIActions.GoToPreviousScreen");
+
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.Equal(soft - 500, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+			Assert.Empty(data.GetInventory().GetAllCrates());
+			int opened = data.GetInventory().GetNonCrates(false).Count;
+			Assert.True(opened > items, log.ToString());
+			data.LoadGame();
+			Assert.Equal(opened, data.GetInventory().GetNonCrates(false).Count);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The currency bar's integrity button opens the repair dialog: with too little gold the repair
+	// offers gold (the insufficient-currency dialog) and leaves the knight as it was; with enough it
+	// pays and restores integrity.
+	[Fact]
+	public void RepairingFromTheCurrencyBarPaysOrOffersGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.SetStructuralIntegrity(0.3f);
+			int cost = player.GetStructuralIntegrityRepairCost();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+
+			// The offer is queued behind the repair dialog, and shows once that is closed.
+			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			Assert.Equal(0.3f, player.GetStructuralIntegrity(), 3);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.Close");
+
+			player.AddCurrency(cost + 5, ECurrencyType.Hard);
+			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
+			Assert.Equal(1f, player.GetStructuralIntegrity());
+			Assert.Equal(5, player.GetCurrency(ECurrencyType.Hard));
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+}
