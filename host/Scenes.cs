@@ -240,7 +240,7 @@ namespace Host
 			{ "UIScreen_SupplyRun", new[] { "m_backButton", "m_freeButton", "m_videoAdButton", "m_buyButton", "m_timer", "m_rewardsPanel", "m_noRewardsText", "m_costText", "m_subtitlePanel", "m_rewards[6]", "m_map:UISupplyRunLocatorManager", "m_devButton" } },
 			{ "UISupplyRunReward", new[] { "m_chanceText" } },
 			// Salvage crates, deals, supply drops, the supply run's sites, VIP, repair and the shortfall dialogs.
-			{ "UIScreen_OpenSalvage", new[] { "m_titleText", "m_continueButton", "m_itemListEntryTemplate", "m_rewardListEntryTemplate", "m_openingCratePanel", "m_listParent", "m_crateSceneRoot", "m_crateSpawningParent", "m_crateCamera", "m_crateCameraOffsetProjection", "m_cratePrefab:AnimatedCrate", "m_scrollRectFocus", "m_selectedItemInfo", "m_lootBoosterPanel", "m_lootBoosterTweener", "m_fastForwardIcon" } },
+			{ "UIScreen_OpenSalvage", new[] { "m_titleText", "m_continueButton", "m_itemListEntryTemplate:WargearItemListEntry+LootItemListEntry", "m_rewardListEntryTemplate:RewardItemListEntry+LootItemListEntry", "m_openingCratePanel", "m_listParent", "m_crateSceneRoot", "m_crateSpawningParent", "m_crateCamera", "m_crateCameraOffsetProjection", "m_cratePrefab:AnimatedCrate", "m_scrollRectFocus", "m_selectedItemInfo", "m_lootBoosterPanel", "m_lootBoosterTweener", "m_fastForwardIcon" } },
 			{ "OpeningCratePanel", new[] { "m_barFill" } },
 			{ "ResultsBoosterTweener", new[] { "m_image" } },
 			{ "AnimatedCrate", new[] { "m_crateBase", "m_crateShadow:MeshRenderer", "m_crateSetups[1]", "m_sharedTintableMtl", "m_sharedGlowMtl", "m_iconWargearBase", "m_iconWargearCutout", "m_iconOre", "m_iconGold", "m_iconConsumable", "m_iconCustomisation" } },

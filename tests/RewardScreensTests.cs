@@ -1,38 +1,33 @@
-using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
 
 // The reward screens and the shortfall dialogs, run from Home through the player's taps: salvage
-// crates, supply drops, the supply run, deals, VIP, repair.
+// crates, supply drops, the supply run, VIP, repair, deals.
 [Collection("Engine")]
 public class RewardScreensTests
 {
-	// A player who has reached the supply drops (their crates unlock at RS02 and RS03).
-	static void UnlockSupplyDrops(GameData data)
-	{
-		for (int level = 0; level <= data.GetLevelIndexByID("RS03"); level++)
-		{
-			data.GetLevel(level).UnlockChallenge(0);
-		}
-	}
-
 	// A supply drop bought with scrap on the supply drops screen: paid for, its crates open on the
-	// salvage screen into the inventory's items, which a reload of the save keeps.
+	// salvage screen (each opened row shows its item) into the inventory's items, which a reload of
+	// the save keeps.
 	[Fact]
 	public void ASupplyDropBoughtWithScrapOpensIntoTheInventory()
 	{
 		HostRun.FromHome(log =>
 		{
 			GameData data = GameData.GetInstance();
-			UnlockSupplyDrops(data);
+			// A player who has reached the supply drops (their crates unlock at RS02 and RS03).
+			for (int level = 0; level <= data.GetLevelIndexByID("RS03"); level++)
+			{
+				data.GetLevel(level).UnlockChallenge(0);
+			}
 			data.GetPlayerData().AddCurrency(500, ECurrencyType.Soft);
 			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 			int items = data.GetInventory().GetNonCrates(false).Count;
 
 			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "UIScreen_SupplyDrop.SelectPreviousCrate", "UIScreen_SupplyDrop.BuyPackX1", "frames 300");
 			Assert.Equal("OpenSalvage", Boot.Screen);
-			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed", "UIActions.GoToPreviousScreen");
+			HostRun.Act(log, "LootItemListEntry#1.OnPressed", "LootItemListEntry#2.OnPressed", "UIScreen_OpenSalvage.ContinueButtonPressed", "UIActions.GoToPreviousScreen");
 
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.Equal(soft - 500, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
@@ -41,6 +36,36 @@ public class RewardScreensTests
 			Assert.True(opened > items, log.ToString());
 			data.LoadGame();
 			Assert.Equal(opened, data.GetInventory().GetNonCrates(false).Count);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The supply run's free run scans, drops at its site and hands its reward (the configured free
+	// slot) to the salvage screen, which pays it; a paid run with too little gold offers gold instead
+	// and runs nothing.
+	[Fact]
+	public void TheFreeSupplyRunIsCollectedAndAPaidOneShortOfGoldOffersGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+			int soft = player.GetCurrency(ECurrencyType.Soft);
+
+			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "frames 300");
+			Assert.Equal("OpenSalvage", Boot.Screen);
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+
+			Assert.Equal("SupplyRun", Boot.Screen);
+			Assert.True(player.GetSupplyRunRewardCollected()[CoreValues.Get().SupplyRunFreeRewardIndex]);
+			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
+			Assert.True(player.GetCurrency(ECurrencyType.Soft) > soft, log.ToString());
+
+			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UIActions.GoToPreviousScreen");
+			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
@@ -62,13 +87,28 @@ public class RewardScreensTests
 			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
 			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
 			Assert.Equal(0.3f, player.GetStructuralIntegrity(), 3);
-			HostRun.Act(log, "UIDialog_InsufficientCurrency.Close");
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase");
 
 			player.AddCurrency(cost + 5, ECurrencyType.Hard);
 			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
 			Assert.Equal(1f, player.GetStructuralIntegrity());
 			Assert.Equal(5, player.GetCurrency(ECurrencyType.Hard));
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The VIP screen opens from Home, a benefit's details open from it and close, and the screen's
+	// back leaves it.
+	[Fact]
+	public void AVIPBenefitsDetailsOpenAndClose()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen VIP", "UIScreen_VIP.ShowBenefitDetailsDialog 1");
+			Assert.Equal("UIDialog_VIPBenefit", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_VIPBenefit.Close", "UIScreen_VIP.UI_PlayerHitsBackOrOK");
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
