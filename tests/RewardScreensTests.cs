@@ -112,4 +112,35 @@ public class RewardScreensTests
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
+
+	// The insufficient-consumables dialog, opened as the failure screen opens it for revives (its
+	// callers are in game), offers the two packs holding revives, the smaller first; the smaller,
+	// bought with gold, is paid for and gives its revives.
+	[Fact]
+	public void TheInsufficientConsumablesDialogSellsItsSmallerPackForGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			data.GetPlayerData().AddCurrency(100, ECurrencyType.Hard);
+			int hard = data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
+			int revives = data.GetConsumables().Get(EConsumable.Revive).GetCount();
+			UIDialog_InsufficientConsumables dialog = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetListedDialog("UIDialog_InsufficientConsumables");
+			PTUIDialogManager.QueueDialog(dialog, PTUIDialogManager.BackgroundMode.Blur, 0f);
+			dialog.PopulatePanels(EConsumable.Revive, null, null);
+			HostRun.Act(log, "frames 5");
+
+			UIShopPanel smaller = dialog.transform.Find("m_panel01").GetComponent<UIShopPanel>();
+			Assert.True(smaller.GetIAPItem().Revives < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().Revives);
+			// The panel's buy button passes the panel (an object argument, which the start's input has no form for).
+			dialog.Purchase(smaller);
+			// The purchase's result shows once the dialog is closed, and is dismissed.
+			HostRun.Act(log, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonA");
+
+			Assert.Equal(hard - smaller.GetIAPItem().InGameCurrencyCost, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+			Assert.Equal(revives + smaller.GetIAPItem().Revives, data.GetConsumables().Get(EConsumable.Revive).GetCount());
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
 }
