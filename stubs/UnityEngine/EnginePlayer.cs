@@ -332,8 +332,8 @@ namespace UnityEngine
 
 		// --- Reset (for tests) -----------------------------------------------------------------------
 
-		// Destroys every object and clears the pending loads, Invokes and coroutines; Time, QuitRequested,
-		// ExceptionCount and the loaded level name start again.
+		// Destroys every object and clears the pending loads, Invokes and coroutines; Time (its frame time
+		// 1/30 s again), QuitRequested, ExceptionCount and the loaded level name start again.
 		public static void Reset()
 		{
 			foreach (GameObject root in GameObject.Roots())
@@ -354,6 +354,7 @@ namespace UnityEngine
 			CoroutineScheduler.Clear();
 			Application.ResetCallbacks();
 			Application.s_loadedLevelName = "";
+			s_frameTime = 1f / 30f;
 			Time.Reset(s_frameTime);
 			s_fixedAccumulator = 0f;
 			s_quitSent = false;
