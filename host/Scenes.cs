@@ -286,6 +286,7 @@ namespace Host
 			{ "ResultsBoosterTweener", new[] { "m_image" } },
 			{ "AnimatedCrate", new[] { "m_crateBase", "m_crateShadow:MeshRenderer", "m_crateSetups[1]", "m_sharedTintableMtl", "m_sharedGlowMtl", "m_iconWargearBase", "m_iconWargearCutout", "m_iconOre", "m_iconGold", "m_iconConsumable", "m_iconCustomisation" } },
 			{ "UIScreen_Deal", new[] { "m_title", "m_bannerImage", "m_revives", "m_vipTokens", "m_vipTokensImages[6]", "m_reviveImages[2]", "m_currency", "m_softCurrencyIcon", "m_hardCurrencyIcon", "m_pricePanel", "m_percentageText", "m_newPriceText", "m_oldPriceText", "m_itemsCount", "m_itemsCountAndLivery", "m_itemTemplate", "m_timer" } },
+			{ "UIDialog_ShopPackDetails", new[] { "m_packPanel", "m_limitedPackPanel", "m_descriptionText", "m_testInterstitialButton" } },
 			{ "UIScreen_SupplyDrop", new[] { "m_titleLabel", "m_subtitleLabel", "m_randomCratesLabel", "m_cratesX1Cost", "m_cratesX1Button", "m_cratesX3Cost", "m_cratesX3Button", "m_crateImage", "m_nextButton", "m_previousButton", "m_backButton", "m_navigationDotTemplate:PTSpriteToggle+Image", "m_buttonBar", "m_cratePanel", "m_customisationIcon", "m_swipeArea" } },
 			{ "SupplyDropCrate", new[] { "m_doorUpper:Animation", "m_doorLower:Animation", "m_crate:Animation", "m_glow:Animation" } },
 			{ "SupplyRunDropsite", new[] { "m_locaterInner", "m_locaterOutter", "m_launchPod" } },

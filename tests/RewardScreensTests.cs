@@ -98,6 +98,26 @@ public class RewardScreensTests
 		});
 	}
 
+	// The deal screen opens on the current deal (the starter deal the store lists), its details open
+	// and close, buying it fails at the store unpaid, and its exit goes back to Home.
+	[Fact]
+	public void TheDealScreenShowsItsDealAndLeavesUnpaid()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Deal", "UIScreen_Deal.ViewDetails");
+			Assert.Equal("UIDialog_ShopPackDetails", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_ShopPackDetails.Close", "UIScreen_Deal.Purchase");
+
+			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+			Assert.Equal("STRIAP_PURCHASE_FAILED", dialog.m_message.StringID);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "UIScreen_Deal.ExitDealScreen");
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// The VIP screen opens from Home, a benefit's details open from it and close, and the screen's
 	// back leaves it.
 	[Fact]
@@ -114,7 +134,8 @@ public class RewardScreensTests
 	}
 
 	// The insufficient-consumables dialog, opened as the failure screen opens it for revives (its
-	// callers are in game), offers the two packs holding revives, the smaller first; the smaller,
+	// callers are in game), offers the two packs holding revives, the smaller first, and the boost
+	// deal; the smaller,
 	// bought with gold, is paid for and gives its revives.
 	[Fact]
 	public void TheInsufficientConsumablesDialogSellsItsSmallerPackForGold()
@@ -132,6 +153,7 @@ public class RewardScreensTests
 
 			UIShopPanel smaller = dialog.transform.Find("m_panel01").GetComponent<UIShopPanel>();
 			Assert.True(smaller.GetIAPItem().Revives < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().Revives);
+			Assert.Equal(FB_IAPItem.IAPType.BoostDeal, dialog.transform.Find("m_panel03").GetComponent<UIShopPanel>().GetIAPItem().Type);
 			// The panel's buy button passes the panel (an object argument, which the start's input has no form for).
 			dialog.Purchase(smaller);
 			// The purchase's result shows once the dialog is closed, and is dismissed.
