@@ -165,4 +165,40 @@ public class RewardScreensTests
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
+
+	// A patrol still recharging on the map's patrols page offers a rescan: short of gold, the rescan
+	// offers gold and the patrol stays recharging; with enough it pays and the patrol is recharged.
+	[Fact]
+	public void ARechargingPatrolsRescanPaysOrOffersGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			// A player past HB01, which opens the patrols, whose first patrol was just completed.
+			GameDataUnlocking.ApplyFakeMissionResults(0, 0);
+			GameDataUnlocking.UnlockChapter(1);
+			GameDataUnlocking.UnlockChapter(2);
+			foreach (string id in new[] { "RS01", "RS02", "RS03", "HB01" })
+			{
+				GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+			}
+			GameDataPatrol patrol = (GameDataPatrol)GameData.GetInstance().GetLevelByID("PL01").GetChallenge(0);
+			patrol.UpdatePatrolResult(true);
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+
+			// The patrols' two first popups (the map's, the patrols page's) close with a tap; button 1 is PL01's.
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UIDialog_StoryPopup.TouchedScreen", "UIScreen_CampaignMap.TogglePatrols",
+				"UIDialog_StoryPopup.TouchedScreen", "UICampaignMissionButton#1.SelectThisMission");
+			Assert.Equal("UIDialog_PatrolRescan", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_PatrolRescan.OnPurchasePressed");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			Assert.False(patrol.HasRecharged());
+
+			player.AddCurrency(CoreValues.Get().Patrols.RechargeCost, ECurrencyType.Hard);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed");
+			Assert.True(patrol.HasRecharged());
+			Assert.Equal(0, player.GetCurrency(ECurrencyType.Hard));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
 }
