@@ -61,8 +61,12 @@ public class RewardScreensTests
 			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
 			Assert.True(player.GetCurrency(ECurrencyType.Soft) > soft, log.ToString());
 
+			// The offer: the store's first gold pack that covers the run's price.
 			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
 			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			UIShopPanel offer = PTUIDialogManager.GetActiveDialog().transform.Find("m_panel01").GetComponent<UIShopPanel>();
+			Assert.True(offer.gameObject.activeSelf);
+			Assert.True(offer.GetIAPItem().HardCurrency >= CoreValues.Get().SupplyRunCosts[0]);
 			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UIActions.GoToPreviousScreen");
 			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
