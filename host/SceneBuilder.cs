@@ -150,9 +150,7 @@ namespace Host
 				{
 					foreach (string v in values)
 					{
-						int eq = v.IndexOf('=');
-						FieldInfo f = FindField(t, v.Substring(0, eq));
-						f.SetValue(c, Convert.ChangeType(v.Substring(eq + 1), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+						SetValues(c.gameObject, new[] { t.Name + "." + v });
 					}
 				}
 				foreach (FieldInfo f in t.GetFields(k_fields))
