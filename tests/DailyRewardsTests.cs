@@ -1,24 +1,43 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class DailyRewardsTests
 {
-	// A returning player's first day: Home shows the daily-rewards dialog, and claiming today's reward
-	// pays it into the save.
+	// A returning player's start fed the README's example (host/returning-player.txt): Home shows the
+	// daily-rewards dialog, today's reward (a helm) claimed lands in the inventory through the salvage
+	// screen, and on Wargear it is equipped; the save keeps the claim.
 	[Fact]
-	public void TodaysRewardShownAtHomeIsPaidWhenClaimed()
+	public void TheReturningPlayerExampleClaimsTodaysRewardAndEquipsIt()
 	{
-		HostRun.FromBoot(true, Host.Scenes.HomeScreen, log =>
+		string data = HostRun.NewDataFolder();
+		StringWriter log = new StringWriter();
+		try
 		{
-			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
-			int soft = player.GetCurrency(ECurrencyType.Soft);
-			Assert.IsType<UIDialog_DailyRewards>(PTUIDialogManager.GetActiveDialog());
+			GameData game = GameData.GetInstance();
+			game.ResetToDefaults();
+			game.GetPlayerData().SetDoneNameEntry();
+			game.SaveGameNow();
+			game.LoadGame();
+			InventoryItem worn = game.GetInventory().GetEquippedItem(ItemSlot.Helm);
+			int helms = game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count;
+			string example = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "returning-player.txt"));
 
-			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed");
+			bool ok = Boot.Run(data, HostRun.k_frames, new StringReader(example), log);
 
-			Assert.Equal(1, player.DR_GetLastRewardIndex_Reg());
-			Assert.True(player.GetCurrency(ECurrencyType.Soft) > soft, log.ToString());
-			Assert.True(UnityEngine.EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
+			Assert.True(ok, log.ToString());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			Assert.Equal(helms + 1, game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count);
+			Assert.True(!ReferenceEquals(worn, game.GetInventory().GetEquippedItem(ItemSlot.Helm)), log.ToString());
+			game.LoadGame();
+			Assert.Equal(1, game.GetPlayerData().DR_GetLastRewardIndex_Reg());
+		}
+		finally
+		{
+			HostRun.End(data);
+		}
 	}
 }
