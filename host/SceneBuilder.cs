@@ -145,6 +145,14 @@ namespace Host
 		{
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
+				string[] values;
+				if (Scenes.Values.TryGetValue(t.Name, out values))
+				{
+					foreach (string v in values)
+					{
+						SetValues(c.gameObject, new[] { t.Name + "." + v });
+					}
+				}
 				foreach (FieldInfo f in t.GetFields(k_fields))
 				{
 					if (t.Assembly == s_game && IsSerialized(f) && f.GetValue(c) == null)
@@ -283,7 +291,7 @@ namespace Host
 					}
 				}
 			}
-			if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
+			if (type.IsArray)
 			{
 				// An array the code indexes without a length check: a blank element for each index it
 				// reaches (components each on a blank object of its own, named by the field and index).
@@ -298,7 +306,7 @@ namespace Host
 						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						if (withComponent != null)
 						{
-							Add(item, withComponent);
+							AddAll(item, withComponent);
 							FillAll(item, scene, depth + 1);
 						}
 						blanks.SetValue(item, i);
@@ -314,7 +322,8 @@ namespace Host
 					}
 					else
 					{
-						blanks.SetValue(Activator.CreateInstance(element, true), i);
+						// A value, or a plain serializable class with its serialized fields filled.
+						blanks.SetValue(PlainDefault(element, 0) ?? Activator.CreateInstance(element, true), i);
 					}
 				}
 				return blanks;
@@ -323,7 +332,7 @@ namespace Host
 			AddChildren(f.DeclaringType.Name + "." + f.Name, go.transform, scene, depth);
 			if (withComponent != null)
 			{
-				Renderer renderer = Add(go, withComponent) as Renderer;
+				Renderer renderer = AddAll(go, withComponent) as Renderer;
 				if (renderer != null)
 				{
 					// Its material, which the code reads (renderer.material) without a null check.
@@ -352,6 +361,18 @@ namespace Host
 			}
 			SetInitialActive(c);
 			return c;
+		}
+
+		// The components of "Type" or "Type+Other" (an object holding both); the first is returned.
+		static Component AddAll(GameObject go, string types)
+		{
+			Component first = null;
+			foreach (string typeName in types.Split('+'))
+			{
+				Component c = Add(go, typeName);
+				first = first ?? c;
+			}
+			return first;
 		}
 
 		// The children the scene table gives a component type or a blank ("Type.field"): "name", or a

@@ -1,0 +1,208 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The reward screens and the shortfall dialogs, run from Home through the player's taps: salvage
+// crates, supply drops, the supply run, VIP, repair, deals.
+[Collection("Engine")]
+public class RewardScreensTests
+{
+	// A supply drop bought with scrap on the supply drops screen: paid for, its crates open on the
+	// salvage screen (each opened row shows its item) into the inventory's items, which a reload of
+	// the save keeps.
+	[Fact]
+	public void ASupplyDropBoughtWithScrapOpensIntoTheInventory()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			// A player who has reached the supply drops (their crates unlock at RS02 and RS03).
+			for (int level = 0; level <= data.GetLevelIndexByID("RS03"); level++)
+			{
+				data.GetLevel(level).UnlockChallenge(0);
+			}
+			data.GetPlayerData().AddCurrency(500, ECurrencyType.Soft);
+			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			int items = data.GetInventory().GetNonCrates(false).Count;
+
+			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "UIScreen_SupplyDrop.SelectPreviousCrate", "UIScreen_SupplyDrop.BuyPackX1", "frames 300");
+			Assert.Equal("OpenSalvage", Boot.Screen);
+			HostRun.Act(log, "LootItemListEntry#1.OnPressed", "LootItemListEntry#2.OnPressed", "UIScreen_OpenSalvage.ContinueButtonPressed", "UIActions.GoToPreviousScreen");
+
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.Equal(soft - 500, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+			Assert.Empty(data.GetInventory().GetAllCrates());
+			int opened = data.GetInventory().GetNonCrates(false).Count;
+			Assert.True(opened > items, log.ToString());
+			data.LoadGame();
+			Assert.Equal(opened, data.GetInventory().GetNonCrates(false).Count);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The supply run's free run scans, drops at its site and hands its reward (the configured free
+	// slot) to the salvage screen, which pays it; a paid run with too little gold offers gold instead
+	// and runs nothing.
+	[Fact]
+	public void TheFreeSupplyRunIsCollectedAndAPaidOneShortOfGoldOffersGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+			int soft = player.GetCurrency(ECurrencyType.Soft);
+
+			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "frames 300");
+			Assert.Equal("OpenSalvage", Boot.Screen);
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+
+			Assert.Equal("SupplyRun", Boot.Screen);
+			Assert.True(player.GetSupplyRunRewardCollected()[CoreValues.Get().SupplyRunFreeRewardIndex]);
+			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
+			Assert.True(player.GetCurrency(ECurrencyType.Soft) > soft, log.ToString());
+
+			// The offer: the store's first gold pack that covers the run's price.
+			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			UIShopPanel offer = PTUIDialogManager.GetActiveDialog().transform.Find("m_panel01").GetComponent<UIShopPanel>();
+			Assert.True(offer.gameObject.activeSelf);
+			Assert.True(offer.GetIAPItem().HardCurrency >= CoreValues.Get().SupplyRunCosts[0]);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UIActions.GoToPreviousScreen");
+			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The currency bar's integrity button opens the repair dialog: with too little gold the repair
+	// offers gold (the insufficient-currency dialog) and leaves the knight as it was; with enough it
+	// pays and restores integrity.
+	[Fact]
+	public void RepairingFromTheCurrencyBarPaysOrOffersGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.SetStructuralIntegrity(0.3f);
+			int cost = player.GetStructuralIntegrityRepairCost();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+
+			// The offer is queued behind the repair dialog, and shows once that is closed.
+			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			Assert.Equal(0.3f, player.GetStructuralIntegrity(), 3);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase");
+
+			player.AddCurrency(cost + 5, ECurrencyType.Hard);
+			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
+			Assert.Equal(1f, player.GetStructuralIntegrity());
+			Assert.Equal(5, player.GetCurrency(ECurrencyType.Hard));
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The deal screen opens on the current deal (the starter deal the store lists), its details open
+	// and close, buying it fails at the store unpaid, and its exit goes back to Home.
+	[Fact]
+	public void TheDealScreenShowsItsDealAndLeavesUnpaid()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Deal", "UIScreen_Deal.ViewDetails");
+			Assert.Equal("UIDialog_ShopPackDetails", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_ShopPackDetails.Close", "UIScreen_Deal.Purchase");
+
+			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+			Assert.Equal("STRIAP_PURCHASE_FAILED", dialog.m_message.StringID);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "UIScreen_Deal.ExitDealScreen");
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The VIP screen opens from Home, a benefit's details open from it and close, and the screen's
+	// back leaves it.
+	[Fact]
+	public void AVIPBenefitsDetailsOpenAndClose()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen VIP", "UIScreen_VIP.ShowBenefitDetailsDialog 1");
+			Assert.Equal("UIDialog_VIPBenefit", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_VIPBenefit.Close", "UIScreen_VIP.UI_PlayerHitsBackOrOK");
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// The insufficient-consumables dialog, opened as the failure screen opens it for revives (its
+	// callers are in game), offers the two packs holding revives, the smaller first, and the boost
+	// deal; the smaller,
+	// bought with gold, is paid for and gives its revives.
+	[Fact]
+	public void TheInsufficientConsumablesDialogSellsItsSmallerPackForGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			data.GetPlayerData().AddCurrency(100, ECurrencyType.Hard);
+			int hard = data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
+			int revives = data.GetConsumables().Get(EConsumable.Revive).GetCount();
+			UIDialog_InsufficientConsumables dialog = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetListedDialog("UIDialog_InsufficientConsumables");
+			PTUIDialogManager.QueueDialog(dialog, PTUIDialogManager.BackgroundMode.Blur, 0f);
+			dialog.PopulatePanels(EConsumable.Revive, null, null);
+			HostRun.Act(log, "frames 5");
+
+			UIShopPanel smaller = dialog.transform.Find("m_panel01").GetComponent<UIShopPanel>();
+			Assert.True(smaller.GetIAPItem().Revives < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().Revives);
+			Assert.Equal(FB_IAPItem.IAPType.BoostDeal, dialog.transform.Find("m_panel03").GetComponent<UIShopPanel>().GetIAPItem().Type);
+			// The panel's buy button passes the panel (an object argument, which the start's input has no form for).
+			dialog.Purchase(smaller);
+			// The purchase's result shows once the dialog is closed, and is dismissed.
+			HostRun.Act(log, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonA");
+
+			Assert.Equal(hard - smaller.GetIAPItem().InGameCurrencyCost, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+			Assert.Equal(revives + smaller.GetIAPItem().Revives, data.GetConsumables().Get(EConsumable.Revive).GetCount());
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A patrol still recharging on the map's patrols page offers a rescan: short of gold, the rescan
+	// offers gold and the patrol stays recharging; with enough it pays and the patrol is recharged.
+	[Fact]
+	public void ARechargingPatrolsRescanPaysOrOffersGold()
+	{
+		HostRun.FromHome(log =>
+		{
+			// A player past HB01, which opens the patrols, whose first patrol was just completed.
+			GameDataUnlocking.ApplyFakeMissionResults(0, 0);
+			GameDataUnlocking.UnlockChapter(1);
+			GameDataUnlocking.UnlockChapter(2);
+			foreach (string id in new[] { "RS01", "RS02", "RS03", "HB01" })
+			{
+				GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+			}
+			GameDataPatrol patrol = (GameDataPatrol)GameData.GetInstance().GetLevelByID("PL01").GetChallenge(0);
+			patrol.UpdatePatrolResult(true);
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+
+			// The patrols' two first popups (the map's, the patrols page's) close with a tap; button 1 is PL01's.
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UIDialog_StoryPopup.TouchedScreen", "UIScreen_CampaignMap.TogglePatrols",
+				"UIDialog_StoryPopup.TouchedScreen", "UICampaignMissionButton#1.SelectThisMission");
+			Assert.Equal("UIDialog_PatrolRescan", PTUIDialogManager.GetActiveDialog().name);
+			HostRun.Act(log, "UIDialog_PatrolRescan.OnPurchasePressed");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			Assert.False(patrol.HasRecharged());
+
+			player.AddCurrency(CoreValues.Get().Patrols.RechargeCost, ECurrencyType.Hard);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed");
+			Assert.True(patrol.HasRecharged());
+			Assert.Equal(0, player.GetCurrency(ECurrencyType.Hard));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+}
