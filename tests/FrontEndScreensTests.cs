@@ -27,14 +27,24 @@ public class FrontEndScreensTests
 		HostRun.Act(log, "UIScreen_DevMenu.RealFEButtonPressed");
 	}
 
+	// GameData's achievements (a quest done or an item forged counts towards them), should the boot's
+	// reset have taken the holder that GameData made before it.
+	static void KeepAchievements()
+	{
+		if (AchievementManager.GetInstance().GetAchievement("Achievement_Crafting2") == null)
+		{
+			AchievementManager.GetInstance().Init();
+		}
+	}
+
 	static void NoException(StringWriter log)
 	{
 		Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 	}
 
 	// The dev menu's currency buttons pay; its missions screen lists a row for each enabled level,
-	// its equipment button goes to the loot screen, which lists a row for each item of the
-	// database, and both lead back.
+	// its equipment button goes to the loot screen, which lists a row for each item of the database
+	// and gives the item a row is pressed for; both lead back.
 	[Fact]
 	public void TheDevMenusPayListMissionsAndLoot()
 	{
@@ -56,33 +66,44 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "LevelListEntry#1.CycleChallenges", "UIScreen_DevMissions.EquipmentButtonPressed");
 			Assert.Equal("DevLoot", Host.Boot.Screen);
 			Assert.Equal(Data.GetItemGenerator().GetItemDatabase().GetItems().Count, Object.FindObjectsOfType<DevLootItemListEntry>().Length);
+			int items = Data.GetInventory().GetNonCrates(false).Count;
 
+			HostRun.Act(log, "DevLootItemListEntry#1.Pressed", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			Assert.Equal("DevLoot", Host.Boot.Screen);
+			Assert.Equal(items + 1, Data.GetInventory().GetNonCrates(false).Count);
 			HostRun.Act(log, "UIScreen_DevLoot.DevMenuButtonPressed", "UIScreen_DevMenu.RealFEButtonPressed");
 			Assert.Equal(Host.Scenes.HomeScreen, Host.Boot.Screen);
 			NoException(log);
 		});
 	}
 
-	// A quest given once FD01 is cleared shows on its panel; done and collected, its reward is the
-	// player's. The next progress quest sends the player to the codex, where it is done.
+	// A quest given once FD01 is cleared shows on its panel with its reward; done and collected, the
+	// reward opens on the salvage screen into the player's hands (an item or gold, as the reward set
+	// drew). The next progress quest sends the player to the codex, where it is done.
 	[Fact]
 	public void AQuestGivenAfterFD01IsCollectedAndTheNextOpensTheCodex()
 	{
 		HostRun.FromHome(log =>
 		{
+			KeepAchievements();
 			UnlockMissions(log, 2);
 			HostRun.Act(log, "UIActions.GoToScreen Quests");
 			QuestSlot progress = Data.GetQuestSystem().GetQuestSlots()[0];
-			UIQuestPanel panel = Object.FindObjectOfType<UIQuestPanel>();
 			Assert.Equal("Q_PROG_RS01", progress.GetQuest().GetQuestDefID());
-			Assert.True(panel.isActiveAndEnabled);
-			int items = Data.GetInventory().GetAllItems().Count;
-			bool itemReward = progress.GetReward().GetInstanceData() is RewardInstanceDataItem;
+			bool item = progress.GetReward().GetInstanceData() is RewardInstanceDataItem;
+			UIRewardView shown = Object.FindObjectOfType<UIQuestPanel>().GetComponentInChildren<UIRewardView>();
+			Assert.True(item ? shown.m_itemGroup.activeSelf : shown.m_currencyGroup.activeSelf);
+			int items = Data.GetInventory().GetNonCrates(false).Count;
+			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 
 			HostRun.Act(log, "UIQuestPanel.CheatSkip", "UIQuestPanel.CollectReward");
-			Assert.Equal(items + (itemReward ? 1 : 0), Data.GetInventory().GetAllItems().Count);
+			Assert.Equal("OpenSalvage", Host.Boot.Screen);
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+			Assert.Equal("Quests", Host.Boot.Screen);
+			Assert.Empty(Data.GetInventory().GetAllCrates());
+			Assert.Equal(items + (item ? 1 : 0), Data.GetInventory().GetNonCrates(false).Count);
+			Assert.Equal(item, Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) == soft);
 
-			HostRun.Act(log, "UIActions.GoToScreen Quests");
 			Assert.Equal("Q_LEARN_CODEX", progress.GetQuest().GetQuestDefID());
 			HostRun.Act(log, "UIQuestPanel.GoToScreen");
 			Assert.Equal("Codex", Host.Boot.Screen);
@@ -92,9 +113,10 @@ public class FrontEndScreensTests
 		});
 	}
 
-	// An item forged from two ingredients dragged into the forge's slots, hurried and collected.
+	// An item forged from two ingredients dragged into the forge's slots, hurried, collected and
+	// opened on the salvage screen into the inventory.
 	[Fact]
-	public void AnItemForgedFromTwoIngredientsIsHurriedAndCollected()
+	public void AnItemForgedFromTwoIngredientsIsHurriedCollectedAndOpened()
 	{
 		HostRun.FromHome(log =>
 		{
@@ -104,12 +126,7 @@ public class FrontEndScreensTests
 				inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(seed)));
 			}
 			UnlockMissions(log, 4, "UIScreen_DevMenu.AddSoftCurrency 50000", "UIScreen_DevMenu.AddHardCurrency 5000");
-			// The boot resets the engine after the test's GameData made its achievement manager, whose
-			// object goes with the reset; the game makes both once.
-			if (AchievementManager.GetInstance().Achievements.Count == 0)
-			{
-				AchievementManager.GetInstance().Init();
-			}
+			KeepAchievements();
 			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.GoToCrafting", "CraftingTemplate#2.OnPressed");
 			GameDataCrafting crafting = Data.GetCraftingData();
 			int pipeline = crafting.GetCurrentlySelectedPipelineIndex();
@@ -126,7 +143,10 @@ public class FrontEndScreensTests
 			Assert.Equal(items - 2, inventory.GetAllItems().Count);
 
 			HostRun.Act(log, "Crafting_UnlockedPipeline.CollectItem false");
-			Assert.Contains(forged, inventory.GetAllItems());
+			Assert.Equal("OpenSalvage", Host.Boot.Screen);
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+			Assert.Equal("Crafting", Host.Boot.Screen);
+			Assert.Contains(forged, inventory.GetNonCrates(false));
 			NoException(log);
 		});
 	}
