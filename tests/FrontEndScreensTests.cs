@@ -228,6 +228,23 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// A new player's first visit to customise, finished unchanged, is told to change something.
+	[Fact]
+	public void CustomiseFinishedUnchangedSaysToChangeSomething()
+	{
+		HostRun.FromBoot(false, "EnterName", log =>
+		{
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Customise", "UIScreen_Customisation.FinishedButtonPressed");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(GameText.Get("STRDLG_YOU_MUST_CHANGE_SOMETHING"), dialog.m_message.TMProObject.text);
+
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+			Assert.Equal("Customise", Host.Boot.Screen);
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			NoException(log);
+		});
+	}
+
 	// The rating prompt, queued as the results screen queues it, shows the knights; "no" counts a
 	// decline and closes it.
 	[Fact]
