@@ -232,6 +232,13 @@ public class FrontEndScreensTests
 	[Fact]
 	public void CustomiseFinishedUnchangedSaysToChangeSomething()
 	{
+		// A new session, as a start is: the first-time popup, shown once a session, not yet shown.
+		GameData.GetInstance();
+		PTUIIInterventionData interventions = PTInterventionSystem.GetInterventionData();
+		for (int i = 0; i < interventions.GetInterventionCount(); i++)
+		{
+			((Intervention)interventions.GetIntervention(i)).PreviouslyShownThisSession = false;
+		}
 		HostRun.FromBoot(false, "EnterName", log =>
 		{
 			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Customise", "UIScreen_Customisation.FinishedButtonPressed");
