@@ -94,7 +94,7 @@ namespace Host
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
 			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
-			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
+			{ "Global", new[] { R("[Global]", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
 			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
@@ -249,7 +249,8 @@ namespace Host
 			{ "PTUICreditsScroll", new[] { "m_scrollArea" } },
 			{ "UIScreen_Quests", new[] { "m_questPanelTemplate" } },
 			{ "UIQuestPanel", new[] { "m_inactiveLayout", "m_activeLayout", "m_questCompletedGroup", "m_questProgressGroup", "m_inactiveInfo", "m_questTimer", "m_questProgress", "m_questProgressBar", "m_questDescription", "m_reward", "m_debugSkipButton", "m_collectButton", "m_goToButton", "m_goToLabel", "m_separator" } },
-			// Issue 20: the forge's slots, drag and completed item, friends, the knight photo, the review dialog, the codex and the dev menus.
+			// The forge's slots, drag and completed item; friends; the knight photo; the review dialog;
+			// the codex; the dev menus and their patrol seed dialog.
 			{ "CraftingSlot", new[] { "m_lockIcon", "m_lid", "m_leftLid", "m_rightLid", "m_lidLock", "m_valve", "m_arrowIcon", "m_inProgressIcon", "m_removeButton", "m_iconBG", "m_icon", "m_gearScore", "m_parentScreen" } },
 			{ "PTUIDraggable", new[] { "m_screenGroup", "m_canvasGroup" } },
 			{ "DraggableInventoryItem", new[] { "m_gearScoreLabel", "m_iconBackground", "m_icon" } },
@@ -272,6 +273,7 @@ namespace Host
 			{ "LevelListEntry", new[] { "m_IDLabel", "m_NameLabel", "m_ChalIDLabel", "m_ChalNameLabel", "m_ChalDescLabel", "m_ChalButtonLabel", "m_EnemyLevelLabel", "m_totalScoreLabel", "m_stars[3]" } },
 			{ "UIScreen_DevLoot", new[] { "m_ListEntryTemplate" } },
 			{ "DevLootItemListEntry", new[] { "m_NameLabel", "m_SlotLabel", "m_TemplateLabel" } },
+			{ "UIDialog_DEVSeededPatrolTest", new[] { "m_patrolEnvText", "m_SeedDisplayText", "m_PeriodicChallengeIDDisplayText", "m_ProgressionLevelText", "m_patrolModeBtnText" } },
 			{ "QuestsNPC", new[] { "m_model:Animation" } },
 			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton" } },
 			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
@@ -428,6 +430,8 @@ namespace Host
 			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_MissionDetails", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield", "FEScreen_KnightPhoto_Zoomed", "FEScreen_KnightPhoto_ZoomedPivot" } },
 			// The forge's ingredient slots, one for each of the core values' six crafting slots.
 			{ "Crafting_UnlockedPipeline.m_slotsParent", new[] { "Slot0:CraftingSlot.m_slotIndex=0", "Slot1:CraftingSlot.m_slotIndex=1", "Slot2:CraftingSlot.m_slotIndex=2", "Slot3:CraftingSlot.m_slotIndex=3", "Slot4:CraftingSlot.m_slotIndex=4", "Slot5:CraftingSlot.m_slotIndex=5" } },
+			// The dev menu's FPS and touch displays, which it finds under the global object by name.
+			{ "Global", new[] { "Debug_PerformanceCanvas", "Debug_MultiTouchDisplay" } },
 			// The anchors each photo stance holds.
 			{ "KnightPhotoStanceCameraManager.m_stances", new[] { "NearPos", "FarPos", "Pivot" } },
 		};

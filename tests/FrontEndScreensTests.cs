@@ -42,9 +42,9 @@ public class FrontEndScreensTests
 		Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 	}
 
-	// The dev menu's currency buttons pay; its missions screen lists a row for each enabled level,
-	// its equipment button goes to the loot screen, which lists a row for each item of the database
-	// and gives the item a row is pressed for; both lead back.
+	// The dev menu's currency buttons pay, its displays and patrol seed dialog run; its missions screen
+	// lists a row for each enabled level, its equipment button goes to the loot screen, which lists a
+	// row for each item of the database and gives the item a row is pressed for; both lead back.
 	[Fact]
 	public void TheDevMenusPayListMissionsAndLoot()
 	{
@@ -52,7 +52,9 @@ public class FrontEndScreensTests
 		{
 			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 			int hard = Data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
-			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.DevFEButtonPressed");
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.ToggleShowFPS", "UIScreen_DevMenu.ShowTouchesToggle");
+			Assert.True(Data.ShowFPS == GameObject.Find("[Global]").transform.Find("Debug_PerformanceCanvas").gameObject.activeSelf);
+			HostRun.Act(log, "UIScreen_DevMenu.OpenPatrolSeedTestDialogBtnPressed", "UIDialog_DEVSeededPatrolTest.SwitchPatrolEnv", "PTUIDialogManager.CloseCurrentDialog", "UIScreen_DevMenu.DevFEButtonPressed");
 			Assert.Equal(soft + 500, Data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 			Assert.Equal(hard + 50, Data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
 			Assert.Equal("DevMissions", Host.Boot.Screen);
