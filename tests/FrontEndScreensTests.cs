@@ -27,16 +27,6 @@ public class FrontEndScreensTests
 		HostRun.Act(log, "UIScreen_DevMenu.RealFEButtonPressed");
 	}
 
-	// GameData's achievements (a quest done or an item forged counts towards them), should the boot's
-	// reset have taken the holder that GameData made before it.
-	static void KeepAchievements()
-	{
-		if (AchievementManager.GetInstance().GetAchievement("Achievement_Crafting2") == null)
-		{
-			AchievementManager.GetInstance().Init();
-		}
-	}
-
 	static void NoException(StringWriter log)
 	{
 		Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
@@ -87,7 +77,6 @@ public class FrontEndScreensTests
 	{
 		HostRun.FromHome(log =>
 		{
-			KeepAchievements();
 			UnlockMissions(log, 2);
 			HostRun.Act(log, "UIActions.GoToScreen Quests");
 			QuestSlot progress = Data.GetQuestSystem().GetQuestSlots()[0];
@@ -128,7 +117,6 @@ public class FrontEndScreensTests
 				inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(seed)));
 			}
 			UnlockMissions(log, 4, "UIScreen_DevMenu.AddSoftCurrency 50000", "UIScreen_DevMenu.AddHardCurrency 5000");
-			KeepAchievements();
 			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.GoToCrafting", "CraftingTemplate#2.OnPressed");
 			GameDataCrafting crafting = Data.GetCraftingData();
 			int pipeline = crafting.GetCurrentlySelectedPipelineIndex();

@@ -37,6 +37,12 @@ public static class HostRun
 				GameData.GetInstance().LoadGame();
 			}
 			Assert.True(Boot.Start(data, k_frames, log), log.ToString());
+			// The test's GameData came before the player's reset, which took its achievement manager's
+			// object; the game's own, made during a boot, has its achievements.
+			if (AchievementManager.GetInstance().GetAchievement("Achievement_Crafting2") == null)
+			{
+				AchievementManager.GetInstance().Init();
+			}
 			Assert.True(screen == Boot.Screen, log.ToString());
 			steps(log);
 		}
