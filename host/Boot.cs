@@ -213,15 +213,17 @@ namespace Host
 			return false;
 		}
 
-		// Frames until a screen is active and the screen and dialog managers have stayed the same for
-		// k_settledFrames frames; false if that is not so within frameLimit frames.
+		// Frames until a screen is active, or a level is being played (no screen over it), and the screen
+		// and dialog managers have stayed the same for k_settledFrames frames; false if that is not so
+		// within frameLimit frames.
 		static bool RunUntilSettled(int frameLimit)
 		{
 			s_sameFrames = 0;
 			for (int i = 0; i < frameLimit && !EnginePlayer.QuitRequested; i++)
 			{
 				RunFrame();
-				if (Screen != null && s_sameFrames >= k_settledFrames)
+				bool playing = Game.GetInstance() != null && Game.GetInstance().IsInActiveState();
+				if ((Screen != null || playing) && s_sameFrames >= k_settledFrames)
 				{
 					return true;
 				}

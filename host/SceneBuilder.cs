@@ -72,6 +72,7 @@ namespace Host
 				{
 					GameObject childGo = new GameObject(child.m_name);
 					childGo.transform.SetParent(go.transform, false);
+					childGo.SetActive(child.m_active);
 					foreach (string typeName in child.m_components)
 					{
 						Add(childGo, typeName);
@@ -86,9 +87,9 @@ namespace Host
 			{
 				Fill(c, made, 0);
 			}
-			foreach (GameObject go in objects)
+			for (int i = 0; i < objects.Count; i++)
 			{
-				go.SetActive(true);
+				objects[i].SetActive(roots[i].m_active);
 			}
 			return objects;
 		}
@@ -122,13 +123,19 @@ namespace Host
 		}
 
 		// Scene values: "Type.field=value" set on the object's component of that type (value a plain
-		// value, or a {JSON} object).
+		// value, or a {JSON} object); "Type={JSON}" the component's serialized fields that the JSON names
+		// (read as JsonUtility.FromJsonOverwrite reads them).
 		static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
 			{
 				int dot = v.IndexOf('.');
 				int eq = v.IndexOf('=');
+				if (dot < 0 || eq < dot)
+				{
+					JsonUtility.FromJsonOverwrite(v.Substring(eq + 1), go.GetComponent(FindType(v.Substring(0, eq))));
+					continue;
+				}
 				Component c = go.GetComponent(FindType(v.Substring(0, dot)));
 				FieldInfo f = FindField(c.GetType(), v.Substring(dot + 1, eq - dot - 1));
 				string value = v.Substring(eq + 1);
@@ -179,17 +186,24 @@ namespace Host
 						// "field[N]": an array the code indexes up to N - 1 without a length check.
 						int count = 1;
 						int bracket = parts[0].IndexOf('[');
-						if (bracket > 0)
+						bool all = parts[0].EndsWith("[*]");
+						if (bracket > 0 && !all)
 						{
 							count = int.Parse(parts[0].Substring(bracket + 1, parts[0].Length - bracket - 2));
-							parts[0] = parts[0].Substring(0, bracket);
 						}
+						parts[0] = bracket > 0 ? parts[0].Substring(0, bracket) : parts[0];
 						FieldInfo f = FindField(c.GetType(), parts[0]);
 						if (f == null)
 						{
 							throw new InvalidOperationException("The scene table names " + t.Name + "." + parts[0] + ", which is not a field of it");
 						}
 						object value = f.GetValue(c);
+						if (all)
+						{
+							// "field[*]": every component of the array's element type that the scene holds.
+							f.SetValue(c, OfType(scene, f.FieldType.GetElementType()));
+							continue;
+						}
 						IList list = value as IList;
 						if (list != null && !f.FieldType.IsArray && parts.Length > 1)
 						{
@@ -208,6 +222,17 @@ namespace Host
 					}
 				}
 			}
+		}
+
+		static Array OfType(List<Component> scene, Type element)
+		{
+			List<Component> found = scene.FindAll(element.IsInstanceOfType);
+			Array array = Array.CreateInstance(element, found.Count);
+			for (int i = 0; i < found.Count; i++)
+			{
+				array.SetValue(found[i], i);
+			}
+			return array;
 		}
 
 		static void FillAll(GameObject go, List<Component> scene, int depth)

@@ -15,6 +15,7 @@ namespace Host
 			public string[] m_components;
 			public string[] m_values = new string[0];
 			public Root[] m_children = new Root[0];
+			public bool m_active = true;
 		}
 
 		// The scene a phone build starts with: Preloader and its OBBManager.
@@ -33,6 +34,13 @@ namespace Host
 		static Root With(this Root r, params string[] values)
 		{
 			r.m_values = values;
+			return r;
+		}
+
+		// An object the scene holds inactive (the code shows it with SetActive(true)).
+		static Root HeldInactive(this Root r)
+		{
+			r.m_active = false;
 			return r;
 		}
 
@@ -73,6 +81,40 @@ namespace Host
 		const string k_starterWeek = "{\"RewardsList\":[" + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay
 			+ "{\"IsSpecial\":true,\"RewardID\":\"DailyReward_Milestone\",\"VIPRewardID\":\"DailyReward_VIP\"}]}";
 
+		// A level's environment scene: Game, its camera manager with the two cameras it finds by name
+		// (the default and the gun camera) and the main camera they drive.
+		static Root[] LevelEnvironment()
+		{
+			return new[]
+			{
+				R("Game", "Game"),
+				R("Cameras", "CameraManager").Holding(
+					R("DefaultCamera", "CameraDefault").With("CameraBase.m_CameraName=DefaultCamera"),
+					R("GunCamera", "CameraGun").With("CameraBase.m_CameraName=GunCamera")),
+				ForceTouch(),
+			};
+		}
+
+		// A level's gameplay scene: its root and start spline. The level's authored layout (the spline's
+		// shape, its waves and cutscenes) is not here: the start spline is a start point and an end point
+		// whose action ends the level. The player walks by its animation's root motion, which blank art
+		// lacks, so the end point lies a unit behind the start, where the player has passed it on arrival;
+		// the action's delay (the level manager's own end delay, 3 seconds) runs once the mission starts.
+		static Root[] LevelGameplay()
+		{
+			return new[]
+			{
+				R("Gameplay", "GameplayRoot").Holding(R("StartSpline", "GameSpline").With("GameSpline=" + k_startSpline)),
+			};
+		}
+
+		const string k_startSpline = "{ \"m_fLength\": 1, \"m_iSubdivSteps\": 1, \"m_sSplineID\": \"Main\", "
+			+ "\"m_ControlPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
+			+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1, "
+			+ "\"m_LevelActionList\": { \"m_LevelActions_EndLevel\": [ { \"Delay\": 3 } ], \"m_Types\": [ \"LevelAction_EndLevel\" ] } } ], "
+			+ "\"m_aPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
+			+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1 } ] }";
+
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
 		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
 		// for them go under that root too, as the manager keeps a group alive by keeping its root.
@@ -83,6 +125,22 @@ namespace Host
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
 			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), R("BackEnd", "BackEnd"), ForceTouch() } },
+			// The levels: each environment scene holds Game and its cameras; Game.Awake loads the level's
+			// gameplay scene ("<Env> - <Gameplay>", from the missions' data) beside it.
+			{ "RS", LevelEnvironment() },
+			{ "HB", LevelEnvironment() },
+			{ "FD", LevelEnvironment() },
+			{ "RS - RS01_Story", LevelGameplay() },
+			{ "RS - RS01_Kill", LevelGameplay() },
+			{ "RS - RS02_Story", LevelGameplay() },
+			{ "RS - RS02_Time", LevelGameplay() },
+			{ "RS - RS03_Story", LevelGameplay() },
+			{ "HB - HB01_Story", LevelGameplay() },
+			{ "HB - HB01_Kill", LevelGameplay() },
+			{ "HB - HB02_Story", LevelGameplay() },
+			{ "FD - FD01_Story", LevelGameplay() },
+			// The in-game screens' blurred background and their success or failure banners.
+			{ "UIScreenGroup_InGameUI", new[] { R("InGameUIBackground", "InGameUIBackground").HeldInactive(), R("InGameUIBanners", "InGameUIBanners") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
 					R("PTAudio", "PTAudio"),
@@ -101,12 +159,15 @@ namespace Host
 		public static readonly Dictionary<string, Root> Prefabs = new Dictionary<string, Root>
 		{
 			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
+			{ "Player/Player", R("Player", "Player", "Rigidbody", "Animator", "MeleePlayer") },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
 		public static readonly Dictionary<string, string> ScreenClasses = new Dictionary<string, string>
 		{
 			{ "Customise", "UIScreen_Customisation" },
+			{ "HUD", "HUD" },
+			{ "TutorialHUD", "TutorialHUD" },
 		};
 
 		// Component type -> the components its object holds besides (read with GetComponent and used
@@ -123,6 +184,7 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			{ "PlayerGun", new[] { "AudioSource" } },
 			{ "PTTweenLayout", new[] { "LayoutElement" } },
 			{ "PTImageSheen", new[] { "Image" } },
 		};
@@ -132,15 +194,16 @@ namespace Host
 		// that type; else another object of the scene when it holds one of that type; an array, one
 		// blank element, or N for "field[N]" where the code indexes it up to N - 1), "field:Type" a
 		// blank GameObject holding that component (for "field[N]:Type", each of the N), for a list
-		// the code searches by name, "field:Type=name" a blank of that name in it, and "field=parent"
-		// the object the owner sits under.
+		// the code searches by name, "field:Type=name" a blank of that name in it, "field=parent"
+		// the object the owner sits under, and "field[*]" every component of the array's element type
+		// that the scene holds (the scene's list of them).
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
 			{ "OBBManager", new[] { "m_LoadingOBBScreen" } },
 			{ "LoadingScreen", new[] { "m_loadingCamera", "m_loadingScreenContent", "m_audioListener", "m_canvas", "m_skipToFEButton", "m_lowPerformanceWarningDialogDef" } },
 			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
-			{ "Global", new[] { "m_ScreenFades" } },
+			{ "Global", new[] { "m_ScreenFades", "m_gameScreenBlur", "m_uiScreenBlur" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
 			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC" } },
 			{ "SupplyDrop", new[] { "m_cameraAnimObj", "m_cameraFollow" } },
@@ -157,6 +220,22 @@ namespace Host
 			{ "SupplyRun", new[] { "m_scaner" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
+			// The levels: Game's camera manager, its cameras and main camera; the player prefab's parts.
+			{ "Game", new[] { "m_CamMgr" } },
+			{ "CameraManager", new[] { "m_MainCamera:OffCenterProjection", "m_Cameras[*]" } },
+			{ "InGameUIBackground", new[] { "m_image" } },
+			{ "InGameUIBanners", new[] { "m_root" } },
+			{ "GameplayRoot", new[] { "StartGameSpline" } },
+			{ "PlayerGun", new[] { "m_MuzzleFlashLight" } },
+			{ "HUD", new[] { "m_HUDRoot_Gameplay:CanvasGroup", "m_HUDRoot_Letterboxed:CanvasGroup", "m_HUDRoot_Dialogue:CanvasGroup", "m_CannonCooldowns", "m_CarapaceCooldowns", "m_StubberCooldowns", "m_ScoreboxRoot", "m_TimerRoot", "m_ShieldChargesRoot", "m_PlayerHealthRoot", "m_ShieldCooldown", "m_HealthBar", "m_EnemyHealthBar", "m_BuffBar", "m_FloatingHealthBars", "m_DialogPopups", "m_ThreatIndicatorParent", "m_CrosshairParent", "m_CombatTextParent", "m_ObjectivesRoot", "m_PauseBtn", "m_meleeWeaponsDisabled", "m_cutsceneWeaponsDisabled", "m_MeleeIndicatorsRoot", "m_WeaponButtonsRoot" } },
+			{ "HUDEnemyHealthBar", new[] { "m_barRoot", "m_iconOrk", "m_iconChaos", "m_iconNeutral", "m_barFill" } },
+			{ "HUDFloatingHealthBars", new[] { "m_barTemplate", "m_activeBarParent" } },
+			{ "HUDMissionDialog", new[] { "m_LeftMissionDialog", "m_RightMissionDialog", "m_BottomMissionDialog" } },
+			{ "HUDPause", new[] { "m_button", "m_ButtonImage" } },
+			{ "TutorialHUD", new[] { "m_MeleeBarInteraction", "m_fullscreenVignette" } },
+			{ "HUDHealthBar", new[] { "m_healthBarShakeRoot", "m_barFill", "m_healthLossParticles" } },
+			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
+			{ "Player", new[] { "m_SmallGun", "m_PrimaryCannon", "m_Shield", "m_MeleeWeapon", "m_CarapaceWeapon", "m_CameraAnimator", "m_GunCameraAttachPoint", "m_UpperBody" } },
 			{ "PTUIDialogManager", Listed(new[] { "m_backgroundBlur", "m_backgroundSolid", "m_defaultDialog" }, "m_externallyReferencedDialogs", null,
 				"UIDialog_AdReward", "UIDialog_CurrencyMessage", "UIDialog_DailyRewards", "UIDialog_DEVSeededPatrolTest", "UIDialog_InsufficientConsumables",
 				"UIDialog_InsufficientCurrency", "UIDialog_LastChanceDeal", "UIDialog_LootReviveNag", "UIDialog_PatrolRescan", "UIDialog_RepairKnight",
