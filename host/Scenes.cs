@@ -121,10 +121,10 @@ namespace Host
 		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
 		{
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
-			{ "BootScene", LoadingScreenRoots() },
+			{ "BootScene", LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd") }).ToArray() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), R("BackEnd", "BackEnd"), ForceTouch() } },
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },
 			// The levels: each environment scene holds Game and its cameras; Game.Awake loads the level's
 			// gameplay scene ("<Env> - <Gameplay>", from the missions' data) beside it.
 			{ "RS", LevelEnvironment() },
@@ -232,7 +232,8 @@ namespace Host
 			{ "HUDFloatingHealthBars", new[] { "m_barTemplate", "m_activeBarParent" } },
 			{ "HUDMissionDialog", new[] { "m_LeftMissionDialog", "m_RightMissionDialog", "m_BottomMissionDialog" } },
 			{ "HUDPause", new[] { "m_button", "m_ButtonImage" } },
-			{ "TutorialHUD", new[] { "m_MeleeBarInteraction", "m_fullscreenVignette" } },
+			{ "TutorialHUD", new[] { "m_MeleeBarInteraction", "m_fullscreenVignette:PTTweenAlpha" } },
+			{ "UIScreen_PauseMenu", new[] { "m_cheatButtons", "m_missionName", "m_missionObjective", "m_SFXButtonText", "m_musicButtonText", "m_VOButtonText", "m_SFXButton", "m_MusicButton", "m_VOButton", "m_lootReviveNag" } },
 			{ "HUDHealthBar", new[] { "m_healthBarShakeRoot", "m_barFill", "m_healthLossParticles" } },
 			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
 			{ "Player", new[] { "m_SmallGun", "m_PrimaryCannon", "m_Shield", "m_MeleeWeapon", "m_CarapaceWeapon", "m_CameraAnimator", "m_GunCameraAttachPoint", "m_UpperBody" } },
