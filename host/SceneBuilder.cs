@@ -63,24 +63,7 @@ namespace Host
 				GameObject go = new GameObject(root.m_name);
 				go.SetActive(false);
 				go.transform.SetParent(parent, false);
-				foreach (string typeName in root.m_components)
-				{
-					Add(go, typeName);
-				}
-				made.AddRange(go.GetComponents<MonoBehaviour>());
-				foreach (Scenes.Root child in root.m_children)
-				{
-					GameObject childGo = new GameObject(child.m_name);
-					childGo.transform.SetParent(go.transform, false);
-					childGo.SetActive(child.m_active);
-					foreach (string typeName in child.m_components)
-					{
-						Add(childGo, typeName);
-					}
-					made.AddRange(childGo.GetComponents<MonoBehaviour>());
-					SetValues(childGo, child.m_values);
-				}
-				SetValues(go, root.m_values);
+				MakeTree(go, root, made);
 				objects.Add(go);
 			}
 			foreach (Component c in made.ToArray())
@@ -92,6 +75,29 @@ namespace Host
 				objects[i].SetActive(roots[i].m_active);
 			}
 			return objects;
+		}
+
+		// An object's components, its children (each with theirs, inactive where the scene holds them
+		// so), its tag and its scene values.
+		static void MakeTree(GameObject go, Scenes.Root root, List<Component> made)
+		{
+			foreach (string typeName in root.m_components)
+			{
+				Add(go, typeName);
+			}
+			made.AddRange(go.GetComponents<MonoBehaviour>());
+			foreach (Scenes.Root child in root.m_children)
+			{
+				GameObject childGo = new GameObject(child.m_name);
+				childGo.transform.SetParent(go.transform, false);
+				childGo.SetActive(child.m_active);
+				MakeTree(childGo, child, made);
+			}
+			if (root.m_tag != null)
+			{
+				go.tag = root.m_tag;
+			}
+			SetValues(go, root.m_values);
 		}
 
 		static Component Add(GameObject go, string typeName)
@@ -183,6 +189,14 @@ namespace Host
 							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)c.transform.parent.gameObject : c.transform.parent.GetComponent(up.FieldType));
 							continue;
 						}
+						// "field=@prefab" (or "field[i].member=@prefab" in a list of plain classes): a
+						// prefab of the scene table's prefabs, set, or added to a list of them.
+						int at = parts[0].IndexOf("=@");
+						if (at > 0)
+						{
+							SetPrefab(c, parts[0].Substring(0, at), parts[0].Substring(at + 2));
+							continue;
+						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check.
 						int count = 1;
 						int bracket = parts[0].IndexOf('[');
@@ -200,8 +214,9 @@ namespace Host
 						object value = f.GetValue(c);
 						if (all)
 						{
-							// "field[*]": every component of the array's element type that the scene holds.
-							f.SetValue(c, OfType(scene, f.FieldType.GetElementType()));
+							// "field[*]": every component of the array's or list's element type that the
+							// scene holds.
+							f.SetValue(c, OfType(scene, f.FieldType));
 							continue;
 						}
 						IList list = value as IList;
@@ -224,15 +239,56 @@ namespace Host
 			}
 		}
 
-		static Array OfType(List<Component> scene, Type element)
+		static IList OfType(List<Component> scene, Type collection)
 		{
+			Type element = collection.IsArray ? collection.GetElementType() : collection.GetGenericArguments()[0];
 			List<Component> found = scene.FindAll(element.IsInstanceOfType);
-			Array array = Array.CreateInstance(element, found.Count);
+			IList items = collection.IsArray ? Array.CreateInstance(element, found.Count) : (IList)Activator.CreateInstance(collection);
 			for (int i = 0; i < found.Count; i++)
 			{
-				array.SetValue(found[i], i);
+				if (collection.IsArray)
+				{
+					items[i] = found[i];
+				}
+				else
+				{
+					items.Add(found[i]);
+				}
 			}
-			return array;
+			return items;
+		}
+
+		// The prefab at path (made by the host's prefab maker, as Resources answers it) in the owner's
+		// field: "field" set (a GameObject, or the prefab's component of the field's type) or, for a
+		// list, added; "field[i].member" the member of the list's i-th plain element, made if missing.
+		static void SetPrefab(object owner, string field, string path)
+		{
+			GameObject prefab = Resources.PrefabMaker(path);
+			int dot = field.IndexOf('.');
+			string name = dot < 0 ? field : field.Substring(0, dot);
+			int bracket = name.IndexOf('[');
+			FieldInfo f = FindField(owner.GetType(), bracket < 0 ? name : name.Substring(0, bracket));
+			if (dot > 0)
+			{
+				IList list = (IList)f.GetValue(owner);
+				int index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
+				while (list.Count <= index)
+				{
+					list.Add(PlainDefault(f.FieldType.GetGenericArguments()[0], 0));
+				}
+				SetPrefab(list[index], field.Substring(dot + 1), path);
+				return;
+			}
+			Type type = f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			object value = type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type);
+			if (f.FieldType.IsGenericType)
+			{
+				((IList)f.GetValue(owner)).Add(value);
+			}
+			else
+			{
+				f.SetValue(owner, value);
+			}
 		}
 
 		static void FillAll(GameObject go, List<Component> scene, int depth)
@@ -248,7 +304,10 @@ namespace Host
 			Type type = f.FieldType;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
-				return ScriptableObject.CreateInstance(type);
+				// A blank asset as deserializing gives it: no null among its plain classes.
+				ScriptableObject asset = ScriptableObject.CreateInstance(type);
+				Deserialized(asset, type, 0);
+				return asset;
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -271,7 +330,7 @@ namespace Host
 					}
 				}
 			}
-			if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
+			if (type.IsArray)
 			{
 				// An array the code indexes without a length check: a blank element for each index it
 				// reaches (components each on a blank object of its own, named by the field and index).
@@ -408,6 +467,35 @@ namespace Host
 				return o;
 			}
 			return null;
+		}
+
+		// What deserializing gives an object's serialized fields of the game's own types: strings, lists,
+		// arrays and plain classes never null, nor the plain class elements of an array.
+		static void Deserialized(object o, Type type, int depth)
+		{
+			for (Type t = type; t != null && t.Assembly == s_game; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(k_fields))
+				{
+					if (!IsSerialized(f))
+					{
+						continue;
+					}
+					object value = f.GetValue(o) ?? PlainDefault(f.FieldType, 0);
+					f.SetValue(o, value);
+					Array array = value as Array;
+					Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : null;
+					if (array != null && depth < 3 && element.IsClass && element.Assembly == s_game && !typeof(UnityEngine.Object).IsAssignableFrom(element))
+					{
+						for (int i = 0; i < array.Length; i++)
+						{
+							object item = array.GetValue(i) ?? PlainDefault(element, 0);
+							array.SetValue(item, i);
+							Deserialized(item, element, depth + 1);
+						}
+					}
+				}
+			}
 		}
 
 		static bool HasNull(IList list)

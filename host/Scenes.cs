@@ -16,6 +16,7 @@ namespace Host
 			public string[] m_values = new string[0];
 			public Root[] m_children = new Root[0];
 			public bool m_active = true;
+			public string m_tag;
 		}
 
 		// The scene a phone build starts with: Preloader and its OBBManager.
@@ -41,6 +42,13 @@ namespace Host
 		static Root HeldInactive(this Root r)
 		{
 			r.m_active = false;
+			return r;
+		}
+
+		// An object the code finds by its tag.
+		static Root Tagged(this Root r, string tag)
+		{
+			r.m_tag = tag;
 			return r;
 		}
 
@@ -104,16 +112,46 @@ namespace Host
 		{
 			return new[]
 			{
-				R("Gameplay", "GameplayRoot").Holding(R("StartSpline", "GameSpline").With("GameSpline=" + k_startSpline)),
+				R("Gameplay", "GameplayRoot").Holding(R("StartSpline", "GameSpline").With("GameSpline=" + Spline(k_endLevel))),
 			};
 		}
 
-		const string k_startSpline = "{ \"m_fLength\": 1, \"m_iSubdivSteps\": 1, \"m_sSplineID\": \"Main\", "
-			+ "\"m_ControlPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
-			+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1, "
-			+ "\"m_LevelActionList\": { \"m_LevelActions_EndLevel\": [ { \"Delay\": 3 } ], \"m_Types\": [ \"LevelAction_EndLevel\" ] } } ], "
-			+ "\"m_aPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
-			+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1 } ] }";
+		// A patrol's environment scene: Game and its cameras, and the patrol manager with its sections (a
+		// start, two middles, as a patrol may take two, and an end), which it strings together from the
+		// patrol's seed, each section loading its own environment scene beside it. The manager comes
+		// first: Game's Awake finds it.
+		static Root[] PatrolEnvironment()
+		{
+			return new[] { R("Patrol", "PatrolManager") }.Concat(LevelEnvironment()).ToArray();
+		}
+
+		// A patrol section prefab: its gameplay variant (held inactive until chosen) with its start
+		// spline, and the name of the environment scene it loads.
+		static Root PatrolSection(string environment, string spline)
+		{
+			return R(environment, "PatrolSection").With("PatrolSection.m_environmentScene=" + environment).Holding(
+				R("Gameplay", "PatrolGamePlay").HeldInactive().Holding(R("Spline", "GameSpline").With("GameSpline=" + spline)));
+		}
+
+		// A patrol section's environment scene: the root the section takes over, found by its tag.
+		static Root[] PatrolSectionEnvironment()
+		{
+			return new[] { R("Tile").Tagged("PatrolModule") };
+		}
+
+		// A start point and an end point (a unit behind it, as the start spline's), the end point
+		// holding the given actions.
+		static string Spline(string endActions)
+		{
+			return "{ \"m_fLength\": 1, \"m_iSubdivSteps\": 1, \"m_sSplineID\": \"Main\", "
+				+ "\"m_ControlPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
+				+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1, \"m_LevelActionList\": " + endActions + " } ], "
+				+ "\"m_aPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
+				+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1 } ] }";
+		}
+
+		const string k_noActions = "{ }";
+		const string k_endLevel = "{ \"m_LevelActions_EndLevel\": [ { \"Delay\": 3 } ], \"m_Types\": [ \"LevelAction_EndLevel\" ] }";
 
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
 		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
@@ -139,6 +177,12 @@ namespace Host
 			{ "HB - HB01_Kill", LevelGameplay() },
 			{ "HB - HB02_Story", LevelGameplay() },
 			{ "FD - FD01_Story", LevelGameplay() },
+			{ "RS_Patrol", PatrolEnvironment() },
+			{ "HB_Patrol", PatrolEnvironment() },
+			{ "Patrol_Start", PatrolSectionEnvironment() },
+			{ "Patrol_Middle1", PatrolSectionEnvironment() },
+			{ "Patrol_Middle2", PatrolSectionEnvironment() },
+			{ "Patrol_End", PatrolSectionEnvironment() },
 			// The in-game screens' blurred background and their success or failure banners.
 			{ "UIScreenGroup_InGameUI", new[] { R("InGameUIBackground", "InGameUIBackground").HeldInactive(), R("InGameUIBanners", "InGameUIBanners") } },
 			{ "UIScreenGroup_SharedElements", new[]
@@ -160,6 +204,10 @@ namespace Host
 		{
 			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
 			{ "Player/Player", R("Player", "Player", "Rigidbody", "Animator", "MeleePlayer") },
+			{ "Patrol/Start", PatrolSection("Patrol_Start", Spline(k_noActions)) },
+			{ "Patrol/Middle1", PatrolSection("Patrol_Middle1", Spline(k_noActions)) },
+			{ "Patrol/Middle2", PatrolSection("Patrol_Middle2", Spline(k_noActions)) },
+			{ "Patrol/End", PatrolSection("Patrol_End", Spline(k_endLevel)) },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
@@ -226,6 +274,9 @@ namespace Host
 			{ "InGameUIBackground", new[] { "m_image" } },
 			{ "InGameUIBanners", new[] { "m_root" } },
 			{ "GameplayRoot", new[] { "StartGameSpline" } },
+			{ "PatrolManager", new[] { "m_startSectionPrefabs=@Patrol/Start", "m_sectionPrefabs=@Patrol/Middle1", "m_sectionPrefabs=@Patrol/Middle2", "m_endSectionPrefabs2[0].m_moduleObject=@Patrol/End", "m_orkEnemyDef", "m_chaosEnemyDef" } },
+			{ "PatrolSection", new[] { "m_gameplayVariants[*]" } },
+			{ "PatrolGamePlay", new[] { "m_startSpline", "m_exitMarker", "m_entranceMarker" } },
 			{ "PlayerGun", new[] { "m_MuzzleFlashLight" } },
 			{ "HUD", new[] { "m_HUDRoot_Gameplay:CanvasGroup", "m_HUDRoot_Letterboxed:CanvasGroup", "m_HUDRoot_Dialogue:CanvasGroup", "m_CannonCooldowns", "m_CarapaceCooldowns", "m_StubberCooldowns", "m_ScoreboxRoot", "m_TimerRoot", "m_ShieldChargesRoot", "m_PlayerHealthRoot", "m_ShieldCooldown", "m_HealthBar", "m_EnemyHealthBar", "m_BuffBar", "m_FloatingHealthBars", "m_DialogPopups", "m_ThreatIndicatorParent", "m_CrosshairParent", "m_CombatTextParent", "m_ObjectivesRoot", "m_PauseBtn", "m_meleeWeaponsDisabled", "m_cutsceneWeaponsDisabled", "m_MeleeIndicatorsRoot", "m_WeaponButtonsRoot" } },
 			{ "HUDEnemyHealthBar", new[] { "m_barRoot", "m_iconOrk", "m_iconChaos", "m_iconNeutral", "m_barFill" } },
@@ -235,6 +286,14 @@ namespace Host
 			{ "TutorialHUD", new[] { "m_MeleeBarInteraction", "m_fullscreenVignette:PTTweenAlpha" } },
 			{ "UIScreen_PauseMenu", new[] { "m_cheatButtons", "m_missionName", "m_missionObjective", "m_SFXButtonText", "m_musicButtonText", "m_VOButtonText", "m_SFXButton", "m_MusicButton", "m_VOButton", "m_lootReviveNag" } },
 			{ "HUDHealthBar", new[] { "m_healthBarShakeRoot", "m_barFill", "m_healthLossParticles" } },
+			// The results screen: its three panel layouts and tally sequencers, each tally line, the five
+			// patrol rank images and three time bonus colours it indexes, the three medals of a mission's stars.
+			{ "UIScreen_ResultsScreen", new[] { "m_MissionTweenSequencer", "m_PatrolTweenSequencer", "m_SpecialTweenSequencer", "m_patrolMedalPanel", "m_missionMedalPanel", "m_specialMedalPanel", "m_title", "m_missionXPlabel", "m_specialMissionPic", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_rankImage", "m_rankImageList[5]", "m_rankBuddyMessage", "m_timeBonus", "m_timeBonusColors[3]", "m_patrolRankTweener", "m_patrolMedalTweener", "m_medalTweener", "m_medalInfoTextCycler", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener", "m_restartButton", "m_continueButton", "m_boostSalvagedOre", "m_boostTotalXP" } },
+			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
+			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
+			{ "ResultsBoosterTweener", new[] { "m_image" } },
+			{ "ResultsScreenMedalTweener", new[] { "m_medals[3]" } },
+			{ "ResultsScreenMedal", new[] { "m_filledImage", "m_skull" } },
 			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
 			{ "Player", new[] { "m_SmallGun", "m_PrimaryCannon", "m_Shield", "m_MeleeWeapon", "m_CarapaceWeapon", "m_CameraAnimator", "m_GunCameraAttachPoint", "m_UpperBody" } },
 			{ "PTUIDialogManager", Listed(new[] { "m_backgroundBlur", "m_backgroundSolid", "m_defaultDialog" }, "m_externallyReferencedDialogs", null,
