@@ -11,7 +11,7 @@ namespace Host
 {
 	public static class SceneBuilder
 	{
-		const int k_maxBlankDepth = 4;
+		const int k_maxBlankDepth = 5;
 		const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		static Dictionary<string, Type> s_types;
@@ -131,7 +131,7 @@ namespace Host
 		// Scene values: "Type.field=value" set on the object's component of that type (value a plain
 		// value, or a {JSON} object); "Type={JSON}" the component's serialized fields that the JSON names
 		// (read as JsonUtility.FromJsonOverwrite reads them).
-		static void SetValues(GameObject go, string[] values)
+		public static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
 			{
@@ -172,21 +172,40 @@ namespace Host
 				string[] names;
 				if (Scenes.Children.TryGetValue(t.Name, out names))
 				{
+					AddChildren(c.transform, names);
+				}
+				if (Scenes.Clips.TryGetValue(t.Name, out names))
+				{
+					// Blank clips (art) of those names on the object's Animation.
+					Animation animation = c.GetComponent<Animation>();
 					foreach (string name in names)
 					{
-						new GameObject(name).transform.SetParent(c.transform, false);
+						AnimationClip clip = new AnimationClip();
+						clip.name = name;
+						animation.AddClip(clip, name);
 					}
+				}
+				Action<Component> fromData;
+				if (Scenes.FromData.TryGetValue(t.Name, out fromData))
+				{
+					fromData(c);
 				}
 				if (Scenes.Blanks.TryGetValue(t.Name, out names) && depth < k_maxBlankDepth)
 				{
 					foreach (string spec in names)
 					{
 						string[] parts = spec.Split(':');
-						// "field=parent": the object the owner sits under (a row template's list).
+						// "field=parent": the object the owner sits under (a row template's list), or for a
+						// component the nearest above it holding one (a challenge row's details panel).
 						if (parts[0].EndsWith("=parent"))
 						{
 							FieldInfo up = FindField(c.GetType(), parts[0].Substring(0, parts[0].Length - 7));
-							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)c.transform.parent.gameObject : c.transform.parent.GetComponent(up.FieldType));
+							Transform above = c.transform.parent;
+							while (up.FieldType != typeof(GameObject) && above.GetComponent(up.FieldType) == null)
+							{
+								above = above.parent;
+							}
+							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)above.gameObject : above.GetComponent(up.FieldType));
 							continue;
 						}
 						// "field=@prefab" (or "field[i].member=@prefab" in a list of plain classes): a
@@ -352,6 +371,11 @@ namespace Host
 					else if (typeof(Component).IsAssignableFrom(element))
 					{
 						GameObject item = Blank(f.Name + i, owner);
+						string[] named;
+						if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out named))
+						{
+							AddChildren(item.transform, named);
+						}
 						Component blank = Add(item, element);
 						FillAll(item, scene, depth + 1);
 						SetInitialActive(blank);
@@ -368,10 +392,7 @@ namespace Host
 			string[] children;
 			if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out children))
 			{
-				foreach (string name in children)
-				{
-					new GameObject(name).transform.SetParent(go.transform, false);
-				}
+				AddChildren(go.transform, children);
 			}
 			if (withComponent != null)
 			{
@@ -403,6 +424,26 @@ namespace Host
 			}
 			SetInitialActive(c);
 			return c;
+		}
+
+		// Named children: "name", or a path "name/name" down to the last, "name:Type" holding that component.
+		static void AddChildren(Transform parent, string[] specs)
+		{
+			foreach (string spec in specs)
+			{
+				Transform at = parent;
+				foreach (string part in spec.Split('/'))
+				{
+					string[] nameAndType = part.Split(':');
+					GameObject child = new GameObject(nameAndType[0]);
+					child.transform.SetParent(at, false);
+					if (nameAndType.Length > 1)
+					{
+						Add(child, nameAndType[1]);
+					}
+					at = child.transform;
+				}
+			}
 		}
 
 		static void SetInitialActive(Component c)

@@ -2,8 +2,10 @@
 // the game's own classes that live there (the singletons whose Awake sets the instance others reach by
 // GetInstance, and the scene's controller); Blanks are the serialized references the code reads without
 // a null check, filled with a blank object of their type. No data: that comes from Resources/.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 namespace Host
 {
@@ -72,6 +74,16 @@ namespace Host
 				R("PTUINotificationManager", "PTUINotificationManager"),
 				ForceTouch(),
 			};
+		}
+
+		// The boot scene, loaded once after the preloader: the loading screen, and the services the game
+		// keeps from its start. BackEnd's Start takes the instance and keeps it across loads (Init_NoFE
+		// makes one only on a start straight into a level); a copy in a scene loaded again, as the front
+		// end is after each mission, would stay uninitialised and throw on the player's pause.
+		// NotificationsManager keeps itself in its Start with no check for a copy either.
+		static Root[] BootRoots()
+		{
+			return LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd"), R("NotificationsManager", "NotificationsManager") }).ToArray();
 		}
 
 		// ForceTouchProcessor's Awake makes it the instance, it does not keep itself across loads, and
@@ -159,7 +171,7 @@ namespace Host
 		public static readonly Dictionary<string, Root[]> Roots = new Dictionary<string, Root[]>
 		{
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
-			{ "BootScene", LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd") }).ToArray() },
+			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("Global", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
 			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch() } },
@@ -235,6 +247,11 @@ namespace Host
 			{ "PlayerGun", new[] { "AudioSource" } },
 			{ "PTTweenLayout", new[] { "LayoutElement" } },
 			{ "PTImageSheen", new[] { "Image" } },
+			{ "UIScreen_CampaignMap", new[] { "PTUIIndexBasedSpriteToggler" } },
+			// A chapter panel plays its unlock animation (Clips).
+			{ "UICampaignChapterPanel", new[] { "Animation" } },
+			// A mission button's title is its object's child: the button fades the title's parent in.
+			{ "UICampaignMissionButton", new[] { "CanvasGroup", "PTTweenAlpha" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -265,6 +282,19 @@ namespace Host
 			{ "UIPlayerLevelDisplay", new[] { "m_levelText", "m_xpBar" } },
 			{ "UICurrencySpewInstance", new[] { "m_Image" } },
 			{ "MapElements", new[] { "m_grid", "m_mapCameraPositionObj" } },
+			// The campaign map (its templates, chapter panels, mission buttons) and mission details screens.
+			{ "UIScreen_CampaignMap", new[] { "m_screenGroup", "m_campaignPanel", "m_campaignButtonBar", "m_prevChapterButton", "m_nextChapterButton", "m_togglePatrolsButton", "m_missionButtonTemplate", "m_chapterPanelTemplate:UICampaignChapterPanel", "m_navigationDotTemplate:PTSpriteToggle", "m_togglePatrolsText", "m_patrolsNotifier", "m_patrolsTimer" } },
+			{ "UICampaignMissionButton", new[] { "m_standardMissionRoot:CanvasRenderer", "m_patrolMissionRoot:CanvasRenderer", "m_patrolLockedGroup", "m_patrolUnlockedGroup", "m_patrolTitle", "m_patrolSubtitle", "m_patrolLockedMsg", "m_patrolTimer", "m_patrolScanNow", "m_button", "m_missionTitle", "m_newIndicatorPatrol", "m_newIndicatorCampaign", "m_primaryTweener:PTTweenAlpha", "m_rewardCountLabel", "m_crateIcon", "m_starsIcon", "m_lockedIcon", "m_challengeIconRoot", "m_startDot", "m_lineRoots[2]", "m_lineScaleables[2]", "m_attachPoints[2]" } },
+			{ "UICampaignChapterPanel", new[] { "m_lockedDisplay:CanvasGroup", "m_stars", "m_patrols", "m_titlesContainer", "m_chapterNameText", "m_chapterTitleText", "m_unlockInstructionsText", "m_chapterDescriptionText", "m_unlockNowButtonText", "m_chapterLockedKeyArt", "m_chapterUnlockedBanner:PTTweenAlpha", "m_lockedStuff", "m_almostUnlockedStuff", "m_campaignStarsElements", "m_patrolMedalElements", "m_andObject", "m_campaignStarMeter", "m_patrolStarMeter", "m_campaignMedalCounterText", "m_patrolMedalCounterText", "m_campaignMedalCogRotTweener", "m_patrolMedalCogRotTweener", "m_campaignMedalCompletedSheen", "m_patrolMedalCompletedSheen" } },
+			{ "UIScreen_MissionDetails", new[] { "m_missionDetailsPanel" } },
+			// A holder for each challenge a mission has in the game's data (two at most).
+			{ "UIMissionDetails", new[] { "m_mainDetailsPanel", "m_title", "m_challengeHolders[2]", "m_scorePanels", "m_leaderBoardPanel:LeaderboardPanel", "m_leaderBoardsButtonText", "m_leaderBoardsButton:UINavButton", "m_leaderBoardRoot", "m_missionDetailsRoot", "m_ObjectiveHeader", "m_ObjectiveInfo", "m_missionDescriptionScrollRect", "m_missionDescription", "m_missionImage", "m_missionRewardIdentifiedText", "m_starRewardRoot", "m_rewardDisplay", "m_bonusItemPanel", "m_bonusItemDisplay", "m_bonusItemChanceText", "m_readyButton", "m_deploymentButton", "m_backButton", "m_rescanPatrolButton:UINavButton" } },
+			{ "UIMissionChallengeHolder", new[] { "m_challenge" } },
+			// A challenge row's three medals.
+			{ "UIMissionChallenge", new[] { "m_challengeName", "m_challengeIcon", "m_medalIcons[3]", "m_patrolIcon", "m_missionIcons", "m_button", "m_newIndicator", "m_selectedTweener:PTTweenSequencer", "m_mapLineRenderer", "m_mapLineEnd", "m_parentMissionDetails=parent" } },
+			// A sprite for each of the icons' ids (MissionIcons.SpriteID).
+			{ "MissionIcons", new[] { "m_sprites[12]" } },
+			{ "LeaderboardPanel", new[] { "m_leaderboardEntry", "m_leaderboardEntryParent", "m_viewTabButtons[3]", "m_NoDataMessage", "m_ScrollRect", "m_Grid", "m_CanvasGroup" } },
 			{ "SupplyRun", new[] { "m_scaner" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
@@ -347,10 +377,10 @@ namespace Host
 			{ "QuestsNPC", new[] { "m_model:Animation" } },
 			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton" } },
 			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
-			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker" } },
+			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker", "m_warnLoadoutDialog", "m_warnLoadoutWithAutoEquipDialog", "m_warnLoadoutManualEquipDialog", "m_warnAlreadyEquippedDialog" } },
 			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content" } },
 			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
-			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot" } },
+			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot", "m_goToGCDialogDef", "m_failedToConnectDialogDef" } },
 			{ "WargearItemInfoPanel", new[] { "Frame", "BodyText" } },
 			{ "InventoryItemListEntry", new[] { "NameLabel" } },
 			{ "DestroyItemChecker", new[] { "m_lastSlotItemDialogDef", "m_warningLastSubTypeDialogDef" } },
@@ -407,13 +437,62 @@ namespace Host
 		// template when the list is filled).
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry" };
 
-		// Component type, or "Type.field" for a blank GameObject, -> children the code finds by name.
+		// Component type -> the clips its object's Animation holds, which the code plays by name.
+		public static readonly Dictionary<string, string[]> Clips = new Dictionary<string, string[]>
+		{
+			{ "UICampaignChapterPanel", new[] { "ChapterUnlock" } },
+		};
+
+		// Component type -> the values a scene sets on it that follow the game's data (Resources/), set as
+		// the scene is made.
+		public static readonly Dictionary<string, Action<Component>> FromData = new Dictionary<string, Action<Component>>
+		{
+			{ "MapElements", MapChapters },
+			// The template of the map's mission buttons is laid out on a mission (it reads it as it
+			// wakes): the campaign's first.
+			{ "UICampaignMissionButton", c => SceneBuilder.SetValues(c.gameObject, new[] { "UICampaignMissionButton.m_missionID=" + GameData.GetInstance().GetChapter(1).GetLevelID(0) }) },
+		};
+
+		// The front end's map: a root for each chapter after the prologue, then the patrols' root (the
+		// last), each holding a MissionModel for each of the chapter's missions, named by its ID (the
+		// model takes its mission index from it as it wakes).
+		static void MapChapters(Component map)
+		{
+			GameData data = GameData.GetInstance();
+			List<GameObject> chapters = new List<GameObject>();
+			for (int i = 1; i < data.GetNumChapters(); i++)
+			{
+				chapters.Add(MapChapter(data.GetChapter(i), map.transform));
+			}
+			chapters.Add(MapChapter(data.GetPatrols(), map.transform));
+			((MapElements)map).m_chapters = chapters.ToArray();
+		}
+
+		static GameObject MapChapter(GameDataChapter chapter, Transform map)
+		{
+			GameObject root = new GameObject(chapter.GetID());
+			root.transform.SetParent(map, false);
+			for (int i = 0; i < chapter.GetNumLevels(); i++)
+			{
+				string id = chapter.GetLevelID(i);
+				GameObject model = new GameObject(id);
+				model.transform.SetParent(root.transform, false);
+				model.AddComponent<MissionModel>();
+				SceneBuilder.SetValues(model, new[] { "MissionModel.m_missionID=" + id });
+			}
+			return root;
+		}
+
+		// Component type, or "Type.field" for a blank (each element's, for an array), -> children the code
+		// finds by name or by index: "name", a path "name/name", "name:Type" holding that component.
 		public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "LoadingScreenContent", new[] { "ContinueButtonGroup" } },
+			// A challenge row's medal: its lit star over the unlit one.
+			{ "UIMissionChallenge.m_medalIcons", new[] { "Lit/Star:Image" } },
 			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
 			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
-			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
+			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_MissionDetails", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield" } },
 		};
 	}
 }
