@@ -296,7 +296,7 @@ namespace Host
 			{ "MissionIcons", new[] { "m_sprites[12]" } },
 			{ "LeaderboardPanel", new[] { "m_leaderboardEntry", "m_leaderboardEntryParent", "m_viewTabButtons[3]", "m_NoDataMessage", "m_ScrollRect", "m_Grid", "m_CanvasGroup" } },
 			{ "SupplyRun", new[] { "m_scaner" } },
-			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform" } },
+			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform", "m_currencyAlignXFromNumOreDigits[1]" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
 			// The levels: Game's camera manager, its cameras and main camera; the player prefab's parts.
 			{ "Game", new[] { "m_CamMgr" } },

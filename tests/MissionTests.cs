@@ -1,18 +1,28 @@
+using System;
 using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
 
-// A mission played on the host, from Home: the level, the player and the HUD; its end and results;
-// the pause menu's quit; a patrol.
+// A mission played on the host, from Home through the map and the mission's details: the level, the
+// player and the HUD; its end, results and what they grant; the pause menu's quit; a failed mission;
+// a patrol.
 [Collection("Engine")]
 public class MissionTests
 {
-	const int k_RS01 = 1;
-	const int k_PL01 = 6;
+	// A player past the prologue who has played the missions given.
+	static void Played(params string[] missions)
+	{
+		GameDataUnlocking.ApplyFakeMissionResults(0, 0);
+		GameDataUnlocking.UnlockChapter(1);
+		foreach (string id in missions)
+		{
+			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+		}
+	}
 
 	// The test process keeps GameData across the engine's resets, which destroy the kept object its
-	// achievement manager lives on; a start makes both afresh (ends of missions count achievements).
+	// achievement manager lives on; a start makes both afresh (a mission's end counts achievements).
 	static void KeepAchievements()
 	{
 		if (AchievementManager.GetInstance().Achievements.Count == 0)
@@ -21,50 +31,107 @@ public class MissionTests
 		}
 	}
 
-	// The taps that enter a mission from Home (the mission details' Ready ends in them) and the
-	// loading screen's continue that starts it.
-	static void EnterMission(StringWriter log, int mission)
+	// From Home, the steps given (the map's taps to a mission's details), Ready, and the loading
+	// screen's continue, which starts the mission. The next boot in this process loads the front end,
+	// as a new process's does, wherever the steps end.
+	static void Play(StringWriter log, string[] toDetails, Action<StringWriter> steps)
 	{
 		KeepAchievements();
-		HostRun.Act(log, "UIActions_Missions.SetCurrentMission " + mission, "UIActions_Missions.SetSelectedChallengeIndex 0", "UIActions_Missions.EnterMission",
-			"LoadingScreenContent.ContinueButtonPressed");
+		try
+		{
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
+			HostRun.Act(log, toDetails);
+			HostRun.Act(log, "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
+			steps(log);
+		}
+		finally
+		{
+			Global.SetNextScene(Global.SCENE_FRONT_END);
+		}
 	}
 
-	// RS01 entered from Home: its level loads, the player is made, and the HUD is up over the level
-	// being played.
+	static readonly string[] k_RS01 = { "UICampaignMissionButton.SelectThisMission" };
+
+	// RS01 entered from its details: its level loads, the player is made, and the HUD is up over the
+	// level being played; the pause menu's quit leaves it for Home.
 	[Fact]
 	public void AMissionEnteredLoadsItsLevelWithThePlayerAndHud()
 	{
 		HostRun.FromHome(log =>
 		{
-			EnterMission(log, k_RS01);
+			Played();
+			Play(log, k_RS01, l =>
+			{
+				Game game = Game.GetInstance();
+				Assert.True(game != null && game.IsInActiveState(), log.ToString());
+				Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
+				Assert.Equal("[Player]", game.GetPlayer().name);
+				Assert.True(game.GetHUD().gameObject.activeInHierarchy);
 
-			Game game = Game.GetInstance();
-			Assert.True(game != null && game.IsInActiveState(), log.ToString());
-			Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
-			Assert.Equal("[Player]", game.GetPlayer().name);
-			Assert.True(game.GetHUD().gameObject.activeInHierarchy);
+				HostRun.Act(log, "HUD.PauseButtonPressed");
+				Assert.Equal("PauseMenu", Boot.Screen);
+				HostRun.Act(log, "UIScreen_PauseMenu.ExitButtonPressed");
+				Assert.Equal("Home", Boot.Screen);
+			});
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
 
-	// A patrol drawn and entered from Home, played to its end: it earns its patrol medal, and the
-	// results screen shows the patrol's rank.
+	// RS01 played to its end: the results screen shows its score, stars, xp and loot, the save a new
+	// start loads keeps them, and RS02 is open on the map.
+	[Fact]
+	public void AMissionPlayedToItsEndShowsItsResultsAndUnlocksTheNext()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			int xp = player.GetCurrentXP();
+			int level = player.GetCurrentLevel();
+			Assert.False(GameDataUnlocking.GetLevelUnlocked("RS02"));
+			Play(log, k_RS01, l =>
+			{
+				HostRun.Act(log, "frames 150");
+				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				ScoreDataResults results = ScoreData.GetInstance().GetResults();
+				UIScreen_ResultsScreen screen = UnityEngine.Object.FindObjectOfType<UIScreen_ResultsScreen>();
+				Assert.True(results.m_stars >= 1 && results.m_xpEarned > 0);
+				Assert.Equal(string.Format("{0:n0}", results.m_baseScore), screen.m_baseScoreTweener.m_ScoreValue.text);
+
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+				Assert.Equal("Home", Boot.Screen);
+			});
+
+			GameData.GetInstance().LoadGame();
+			player = GameData.GetInstance().GetPlayerData();
+			Assert.True(GameData.GetInstance().GetLevelByID("RS01").GetChallenge(0).GetBestStars() >= 1);
+			Assert.True(player.GetCurrentLevel() > level || player.GetCurrentXP() > xp);
+			Assert.True(GameDataUnlocking.GetLevelUnlocked("RS02"));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A patrol (drawn on the map's patrols page, open with chapter 2) entered from its details and
+	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank.
 	[Fact]
 	public void APatrolPlayedToItsEndEarnsItsMedal()
 	{
 		HostRun.FromHome(log =>
 		{
-			GameDataPatrol patrol = (GameDataPatrol)GameData.GetInstance().GetLevel(k_PL01).GetChallenge(0);
-			patrol.Refresh();
+			Played("RS01", "RS02", "RS03");
+			GameDataUnlocking.UnlockChapter(2);
 			int medals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
+			// The map's two patrol popups close at a touch; the patrols page's first button is PL01's.
+			Play(log, new[] { "UIDialog_StoryPopup.TouchedScreen", "UIScreen_CampaignMap.TogglePatrols", "UIDialog_StoryPopup.TouchedScreen", "UICampaignMissionButton#1.SelectThisMission" }, l =>
+			{
+				Assert.True(GameData.GetInstance().GetSelectedChallenge().IsPatrol(), log.ToString());
+				HostRun.Act(log, "frames 150");
+				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				Assert.Equal(medals + 1, GameData.GetInstance().GetPlayerData().GetNumPatrolMedals());
+				Assert.True(UnityEngine.Object.FindObjectOfType<UIScreen_ResultsScreen>().m_patrolMedalPanel.activeSelf);
 
-			EnterMission(log, k_PL01);
-			HostRun.Act(log, "frames 150");
-
-			Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
-			Assert.Equal(medals + 1, GameData.GetInstance().GetPlayerData().GetNumPatrolMedals());
-			Assert.True(Object.FindObjectOfType<UIScreen_ResultsScreen>().m_patrolMedalPanel.activeSelf);
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+			});
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
