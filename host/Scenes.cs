@@ -101,13 +101,15 @@ namespace Host
 		const string k_starterWeek = "{\"RewardsList\":[" + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay
 			+ "{\"IsSpecial\":true,\"RewardID\":\"DailyReward_Milestone\",\"VIPRewardID\":\"DailyReward_VIP\"}]}";
 
-		// A level's environment scene: Game, its camera manager with the two cameras it finds by name
-		// (the default and the gun camera) and the main camera they drive.
+		// A level's environment scene: Game, the unit highlights a killed unit leaves, the camera manager
+		// with the two cameras it finds by name (the default and the gun camera) and the main camera they
+		// drive.
 		static Root[] LevelEnvironment()
 		{
 			return new[]
 			{
 				R("Game", "Game"),
+				R("UnitHighlightManager", "UnitHighlightManager"),
 				R("Cameras", "CameraManager").Holding(
 					R("DefaultCamera", "CameraDefault").With("CameraBase.m_CameraName=DefaultCamera"),
 					R("GunCamera", "CameraGun").With("CameraBase.m_CameraName=GunCamera")),
@@ -117,9 +119,10 @@ namespace Host
 
 		// A level's gameplay scene: its root and start spline. The level's authored layout (the spline's
 		// shape, its waves and cutscenes) is not here: the start spline is a start point and an end point
-		// whose action ends the level. The player walks by its animation's root motion, which blank art
-		// lacks, so the end point lies a unit behind the start, where the player has passed it on arrival;
-		// the action's delay (the level manager's own end delay, 3 seconds) runs once the mission starts.
+		// whose actions end the level. The player walks by its animation's root motion, which blank art
+		// lacks, so the end point lies a unit behind the start, where the player has passed it on arrival,
+		// and its first action, a wait of 3 seconds, stands for the walk (the level is played, paused or
+		// lost meanwhile); then its end-of-level action ends the mission.
 		static Root[] LevelGameplay()
 		{
 			return new[]
@@ -138,7 +141,8 @@ namespace Host
 		}
 
 		// A patrol section prefab: its gameplay variant (held inactive until chosen) with its start
-		// spline, and the name of the environment scene it loads.
+		// spline (as a level's, its end point's wait standing for the walk through the section; the end
+		// section's then ends the patrol), and the name of the environment scene it loads.
 		static Root PatrolSection(string environment, string spline)
 		{
 			return R(environment, "PatrolSection").With("PatrolSection.m_environmentScene=" + environment).Holding(
@@ -151,8 +155,7 @@ namespace Host
 			return new[] { R("Tile").Tagged("PatrolModule") };
 		}
 
-		// A start point and an end point (a unit behind it, as the start spline's), the end point
-		// holding the given actions.
+		// A start point and an end point a unit behind it, the end point holding the given actions.
 		static string Spline(string endActions)
 		{
 			return "{ \"m_fLength\": 1, \"m_iSubdivSteps\": 1, \"m_sSplineID\": \"Main\", "
@@ -162,8 +165,9 @@ namespace Host
 				+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1 } ] }";
 		}
 
-		const string k_noActions = "{ }";
-		const string k_endLevel = "{ \"m_LevelActions_EndLevel\": [ { \"Delay\": 3 } ], \"m_Types\": [ \"LevelAction_EndLevel\" ] }";
+		const string k_walk = "{ \"m_LevelActions_Wait\": [ { \"Duration\": 3 } ], \"m_Types\": [ \"LevelAction_Wait\" ] }";
+		const string k_endLevel = "{ \"m_LevelActions_Wait\": [ { \"Duration\": 3 } ], \"m_LevelActions_EndLevel\": [ { \"Delay\": 0 } ], "
+			+ "\"m_Types\": [ \"LevelAction_Wait\", \"LevelAction_EndLevel\" ] }";
 
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
 		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
@@ -216,9 +220,9 @@ namespace Host
 		{
 			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
 			{ "Player/Player", R("Player", "Player", "Rigidbody", "Animator", "MeleePlayer") },
-			{ "Patrol/Start", PatrolSection("Patrol_Start", Spline(k_noActions)) },
-			{ "Patrol/Middle1", PatrolSection("Patrol_Middle1", Spline(k_noActions)) },
-			{ "Patrol/Middle2", PatrolSection("Patrol_Middle2", Spline(k_noActions)) },
+			{ "Patrol/Start", PatrolSection("Patrol_Start", Spline(k_walk)) },
+			{ "Patrol/Middle1", PatrolSection("Patrol_Middle1", Spline(k_walk)) },
+			{ "Patrol/Middle2", PatrolSection("Patrol_Middle2", Spline(k_walk)) },
 			{ "Patrol/End", PatrolSection("Patrol_End", Spline(k_endLevel)) },
 		};
 
@@ -319,6 +323,7 @@ namespace Host
 			// The results screen: its three panel layouts and tally sequencers, each tally line, the five
 			// patrol rank images and three time bonus colours it indexes, the three medals of a mission's stars.
 			{ "UIScreen_ResultsScreen", new[] { "m_MissionTweenSequencer", "m_PatrolTweenSequencer", "m_SpecialTweenSequencer", "m_patrolMedalPanel", "m_missionMedalPanel", "m_specialMedalPanel", "m_title", "m_missionXPlabel", "m_specialMissionPic", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_rankImage", "m_rankImageList[5]", "m_rankBuddyMessage", "m_timeBonus", "m_timeBonusColors[3]", "m_patrolRankTweener", "m_patrolMedalTweener", "m_medalTweener", "m_medalInfoTextCycler", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener", "m_restartButton", "m_continueButton", "m_boostSalvagedOre", "m_boostTotalXP" } },
+			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton" } },
 			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
 			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
 			{ "ResultsBoosterTweener", new[] { "m_image" } },

@@ -111,6 +111,34 @@ public class MissionTests
 		});
 	}
 
+	// RS01 lost (its player killed, as an enemy's shot would kill it: the plain level holds none): the
+	// failure screen shows why, the mission's salvage is paid, and its abort leaves for Home.
+	[Fact]
+	public void AMissionLostShowsTheFailureScreenAndPaysItsSalvage()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			int ore = player.GetCurrency(ECurrencyType.Soft);
+			Play(log, k_RS01, l =>
+			{
+				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
+				HostRun.Act(log, "frames 150");
+
+				Assert.True(Boot.Screen == "FailureScreen", log.ToString());
+				int salvaged = ScoreData.GetInstance().GetResults().m_softCurrencySalvaged;
+				Assert.True(salvaged > 0);
+				Assert.Equal(ore + salvaged, player.GetCurrency(ECurrencyType.Soft));
+				Assert.Equal(GameText.Get("STR_FAILURE_DEATH"), UnityEngine.Object.FindObjectOfType<UIScreen_FailureScreen>().m_reasonLabel.text);
+
+				HostRun.Act(log, "UIScreen_FailureScreen.ContinueButtonPressed");
+				Assert.Equal("Home", Boot.Screen);
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// A patrol (drawn on the map's patrols page, open with chapter 2) entered from its details and
 	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank.
 	[Fact]
