@@ -158,6 +158,14 @@ namespace Host
 		{
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
+				string[] values;
+				if (Scenes.Values.TryGetValue(t.Name, out values))
+				{
+					foreach (string v in values)
+					{
+						SetValues(c.gameObject, new[] { t.Name + "." + v });
+					}
+				}
 				foreach (FieldInfo f in t.GetFields(k_fields))
 				{
 					if (t.Assembly == s_game && IsSerialized(f) && f.GetValue(c) == null)
@@ -328,6 +336,10 @@ namespace Host
 				Deserialized(asset, type, 0);
 				return asset;
 			}
+			if (type == typeof(Material))
+			{
+				return new Material((Shader)null);
+			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				// The component the owner's class requires on its own object (RequireComponent).
@@ -363,7 +375,7 @@ namespace Host
 						GameObject item = Blank(f.Name + i, owner);
 						if (withComponent != null)
 						{
-							Add(item, withComponent);
+							AddAll(item, withComponent);
 							FillAll(item, scene, depth + 1);
 						}
 						blanks.SetValue(item, i);
@@ -383,7 +395,8 @@ namespace Host
 					}
 					else
 					{
-						blanks.SetValue(Activator.CreateInstance(element, true), i);
+						// A value, or a plain serializable class with its serialized fields filled.
+						blanks.SetValue(PlainDefault(element, 0) ?? Activator.CreateInstance(element, true), i);
 					}
 				}
 				return blanks;
@@ -396,7 +409,7 @@ namespace Host
 			}
 			if (withComponent != null)
 			{
-				Renderer renderer = Add(go, withComponent) as Renderer;
+				Renderer renderer = AddAll(go, withComponent) as Renderer;
 				if (renderer != null)
 				{
 					// Its material, which the code reads (renderer.material) without a null check.
@@ -424,6 +437,18 @@ namespace Host
 			}
 			SetInitialActive(c);
 			return c;
+		}
+
+		// The components of "Type" or "Type+Other" (an object holding both); the first is returned.
+		static Component AddAll(GameObject go, string types)
+		{
+			Component first = null;
+			foreach (string typeName in types.Split('+'))
+			{
+				Component c = Add(go, typeName);
+				first = first ?? c;
+			}
+			return first;
 		}
 
 		// Named children: "name", or a path "name/name" down to the last, "name:Type" holding that component.
