@@ -335,7 +335,6 @@ namespace Host
 			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton" } },
 			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
 			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
-			{ "ResultsBoosterTweener", new[] { "m_image" } },
 			{ "ResultsScreenMedalTweener", new[] { "m_medals[3]" } },
 			{ "ResultsScreenMedal", new[] { "m_filledImage", "m_skull" } },
 			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
