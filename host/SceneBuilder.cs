@@ -216,12 +216,18 @@ namespace Host
 							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)above.gameObject : above.GetComponent(up.FieldType));
 							continue;
 						}
-						// "field=@prefab" (or "field[i].member=@prefab" in a list of plain classes): a
-						// prefab of the scene table's prefabs, set, or added to a list of them.
+						// "path=@prefab": a prefab of the scene table's prefabs; "path=&field": the
+						// object another of the owner's fields holds (a reference within the scene).
 						int at = parts[0].IndexOf("=@");
 						if (at > 0)
 						{
-							SetPrefab(c, parts[0].Substring(0, at), parts[0].Substring(at + 2));
+							SetReference(c, parts[0].Substring(0, at), Resources.PrefabMaker(parts[0].Substring(at + 2)));
+							continue;
+						}
+						at = parts[0].IndexOf("=&");
+						if (at > 0)
+						{
+							SetReference(c, parts[0].Substring(0, at), (UnityEngine.Object)FindField(c.GetType(), parts[0].Substring(at + 2)).GetValue(c));
 							continue;
 						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check.
@@ -285,30 +291,49 @@ namespace Host
 			return items;
 		}
 
-		// The prefab at path (made by the host's prefab maker, as Resources answers it) in the owner's
-		// field: "field" set (a GameObject, or the prefab's component of the field's type) or, for a
-		// list, added; "field[i].member" the member of the list's i-th plain element, made if missing.
-		static void SetPrefab(object owner, string field, string path)
+		// A reference set in the owner along a path of fields: "field" (set, or added to a list),
+		// "field.member" (a member of the object the field holds), "field[i].member" (a member of an
+		// array's or list's i-th plain element, made if missing). A GameObject stands for its
+		// component of the field's type, and a component for its GameObject.
+		static void SetReference(object owner, string path, UnityEngine.Object target)
 		{
-			GameObject prefab = Resources.PrefabMaker(path);
-			int dot = field.IndexOf('.');
-			string name = dot < 0 ? field : field.Substring(0, dot);
+			int dot = path.IndexOf('.');
+			string name = dot < 0 ? path : path.Substring(0, dot);
 			int bracket = name.IndexOf('[');
 			FieldInfo f = FindField(owner.GetType(), bracket < 0 ? name : name.Substring(0, bracket));
-			if (dot > 0)
+			if (dot > 0 && bracket < 0)
 			{
-				IList list = (IList)f.GetValue(owner);
-				int index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
-				while (list.Count <= index)
-				{
-					list.Add(PlainDefault(f.FieldType.GetGenericArguments()[0], 0));
-				}
-				SetPrefab(list[index], field.Substring(dot + 1), path);
+				SetReference(f.GetValue(owner), path.Substring(dot + 1), target);
 				return;
 			}
-			Type type = f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
-			object value = type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type);
-			if (f.FieldType.IsGenericType)
+			if (dot > 0)
+			{
+				int index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
+				IList items = (IList)f.GetValue(owner);
+				Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+				if (f.FieldType.IsArray && items.Count <= index)
+				{
+					Array grown = Array.CreateInstance(element, index + 1);
+					items.CopyTo(grown, 0);
+					f.SetValue(owner, grown);
+					items = grown;
+				}
+				for (int i = 0; i < items.Count || (!f.FieldType.IsArray && i <= index); i++)
+				{
+					if (i == items.Count)
+					{
+						items.Add(null);
+					}
+					items[i] = items[i] ?? PlainDefault(element, 0);
+				}
+				SetReference(items[index], path.Substring(dot + 1), target);
+				return;
+			}
+			bool isList = f.FieldType.IsGenericType;
+			Type type = isList ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			GameObject go = target as GameObject ?? ((Component)target).gameObject;
+			object value = type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+			if (isList)
 			{
 				((IList)f.GetValue(owner)).Add(value);
 			}
@@ -317,6 +342,7 @@ namespace Host
 				f.SetValue(owner, value);
 			}
 		}
+
 
 		static void FillAll(GameObject go, List<Component> scene, int depth)
 		{

@@ -203,7 +203,9 @@ namespace Host
 			{ "UIScreenGroup_InGameUI", new[] { R("InGameUIBackground", "InGameUIBackground").HeldInactive(), R("InGameUIBanners", "InGameUIBanners") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
-					R("PTAudio", "PTAudio"),
+					// Its sounds by ID, each with its clips (blank art): the one a results total's tally
+					// plays and drives without a check (a sound it does not hold plays nowhere).
+					R("PTAudio", "PTAudio").With("PTAudio={ \"m_Sounds\": [ { \"ID\": \"InGameUI_Popup_Total_Loop\", \"Sounds\": [ null ] } ] }"),
 					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions"),
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),
@@ -329,9 +331,14 @@ namespace Host
 			{ "TutorialHUD", new[] { "m_MeleeBarInteraction", "m_fullscreenVignette:PTTweenAlpha" } },
 			{ "UIScreen_PauseMenu", new[] { "m_cheatButtons", "m_missionName", "m_missionObjective", "m_SFXButtonText", "m_musicButtonText", "m_VOButtonText", "m_SFXButton", "m_MusicButton", "m_VOButton", "m_lootReviveNag" } },
 			{ "HUDHealthBar", new[] { "m_healthBarShakeRoot", "m_barFill", "m_healthLossParticles" } },
-			// The results screen: its three panel layouts and tally sequencers, each tally line, the five
-			// patrol rank images and three time bonus colours it indexes, the three medals of a mission's stars.
-			{ "UIScreen_ResultsScreen", new[] { "m_MissionTweenSequencer", "m_PatrolTweenSequencer", "m_SpecialTweenSequencer", "m_patrolMedalPanel", "m_missionMedalPanel", "m_specialMedalPanel", "m_title", "m_missionXPlabel", "m_specialMissionPic", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_rankImage", "m_rankImageList[5]", "m_rankBuddyMessage", "m_timeBonus", "m_timeBonusColors[3]", "m_patrolRankTweener", "m_patrolMedalTweener", "m_medalTweener", "m_medalInfoTextCycler", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener", "m_restartButton", "m_continueButton", "m_boostSalvagedOre", "m_boostTotalXP" } },
+			// The results screen: its three panel layouts and tally sequencers (each playing the tally's
+			// lines of its layout in turn), each tally line, the five patrol rank images and three time
+			// bonus colours it indexes, the three medals of a mission's stars.
+			{ "UIScreen_ResultsScreen", new[] { "m_MissionTweenSequencer", "m_PatrolTweenSequencer", "m_SpecialTweenSequencer", "m_patrolMedalPanel", "m_missionMedalPanel", "m_specialMedalPanel", "m_title", "m_missionXPlabel", "m_specialMissionPic", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_rankImage", "m_rankImageList[5]", "m_rankBuddyMessage", "m_timeBonus", "m_timeBonusColors[3]", "m_patrolRankTweener", "m_patrolMedalTweener", "m_medalTweener", "m_medalInfoTextCycler", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener", "m_restartButton", "m_continueButton", "m_boostSalvagedOre", "m_boostTotalXP" }
+				.Concat(Sequence("m_MissionTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_medalTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener"))
+				.Concat(Sequence("m_PatrolTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_patrolRankTweener", "m_patrolMedalTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener"))
+				.Concat(Sequence("m_SpecialTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_salvagedOreTweener", "m_totalOreTweener")).ToArray() },
+			{ "ScoreLineTweener", new[] { "m_ScoreValue", "m_ScoreStat" } },
 			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton" } },
 			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
 			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
@@ -461,6 +468,17 @@ namespace Host
 			foreach (string name in names)
 			{
 				specs.Add(field + ":" + (type ?? name) + "=" + name);
+			}
+			return specs.ToArray();
+		}
+
+		// A tally sequencer's entries, the owner's tweeners given, in turn.
+		static string[] Sequence(string sequencer, params string[] tweeners)
+		{
+			List<string> specs = new List<string>();
+			for (int i = 0; i < tweeners.Length; i++)
+			{
+				specs.Add(sequencer + ".m_tweenerSequence[" + i + "].tweener=&" + tweeners[i]);
 			}
 			return specs.ToArray();
 		}

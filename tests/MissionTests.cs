@@ -77,8 +77,8 @@ public class MissionTests
 		});
 	}
 
-	// RS01 played to its end: the results screen shows its score, stars, xp and loot, the save a new
-	// start loads keeps them, and RS02 is open on the map.
+	// RS01 played to its end: its loot crate opens on the salvage screen, then the results screen
+	// shows its score, stars, xp and loot; the save a new start loads keeps them, and RS02 is open.
 	[Fact]
 	public void AMissionPlayedToItsEndShowsItsResultsAndUnlocksTheNext()
 	{
@@ -88,15 +88,23 @@ public class MissionTests
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			int xp = player.GetCurrentXP();
 			int level = player.GetCurrentLevel();
+			int items = GameData.GetInstance().GetInventory().GetNonCrates(false).Count;
 			Assert.False(GameDataUnlocking.GetLevelUnlocked("RS02"));
 			Play(log, k_RS01, l =>
 			{
 				HostRun.Act(log, "frames 150");
+				Assert.True(Boot.Screen == "OpenSalvage", log.ToString());
+				HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+
 				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				// The tally plays its lines in turn.
+				HostRun.Act(log, "frames 150");
 				ScoreDataResults results = ScoreData.GetInstance().GetResults();
 				UIScreen_ResultsScreen screen = UnityEngine.Object.FindObjectOfType<UIScreen_ResultsScreen>();
-				Assert.True(results.m_stars >= 1 && results.m_xpEarned > 0);
-				Assert.Equal(string.Format("{0:n0}", results.m_baseScore), screen.m_baseScoreTweener.m_ScoreValue.text);
+				Assert.True(results.m_stars >= 1 && results.m_xpEarned > 0 && results.m_bonusItemEarned);
+				Assert.Equal(string.Format("{0:n0}", results.m_totalScore), screen.m_totalScoreTweener.m_ScoreValue.text);
+				Assert.Equal(results.m_stars, Array.FindAll(screen.m_medalTweener.m_medals, m => m.m_skull.gameObject.activeSelf).Length);
+				Assert.Equal(string.Format(GameText.Get("STR_XPVALUE"), results.m_xpFromMission), screen.m_missionXPTweener.m_ScoreValue.text);
 
 				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
 				Assert.Equal("Home", Boot.Screen);
@@ -106,6 +114,7 @@ public class MissionTests
 			player = GameData.GetInstance().GetPlayerData();
 			Assert.True(GameData.GetInstance().GetLevelByID("RS01").GetChallenge(0).GetBestStars() >= 1);
 			Assert.True(player.GetCurrentLevel() > level || player.GetCurrentXP() > xp);
+			Assert.Equal(items + 1, GameData.GetInstance().GetInventory().GetNonCrates(false).Count);
 			Assert.True(GameDataUnlocking.GetLevelUnlocked("RS02"));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
