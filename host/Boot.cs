@@ -213,16 +213,16 @@ namespace Host
 			return false;
 		}
 
-		// Frames until a screen is active, or a level is being played (no screen over it), and the screen
-		// and dialog managers have stayed the same for k_settledFrames frames; false if that is not so
-		// within frameLimit frames.
+		// Frames until a screen is active, or a level is being played (no screen or loading screen over
+		// it), and the screen and dialog managers and the level have stayed the same for k_settledFrames
+		// frames; false if that is not so within frameLimit frames.
 		static bool RunUntilSettled(int frameLimit)
 		{
 			s_sameFrames = 0;
 			for (int i = 0; i < frameLimit && !EnginePlayer.QuitRequested; i++)
 			{
 				RunFrame();
-				bool playing = Game.GetInstance() != null && Game.GetInstance().IsInActiveState();
+				bool playing = Game.GetInstance() != null && Game.GetInstance().IsInActiveState() && LoadingScreen.GetInstance() == null;
 				if ((Screen != null || playing) && s_sameFrames >= k_settledFrames)
 				{
 					return true;
@@ -247,8 +247,8 @@ namespace Host
 			s_state = state;
 		}
 
-		// What the screen and dialog managers are doing: the screen and its state, the one coming, and the
-		// dialog shown or queued.
+		// What the screen and dialog managers are doing: the screen and its state, the one coming, the
+		// dialog shown or queued, and the level's state while one is loaded.
 		static string ManagersState()
 		{
 			PTUIScreenManager manager = Manager();
@@ -263,6 +263,10 @@ namespace Host
 			{
 				PTUIDialogBase dialog = PTUIDialogManager.GetActiveDialog();
 				state += " dialog " + (dialog == null ? "" : dialog.name + " " + dialog.IsOpen()) + " " + PTUIDialogManager.IsDialogActiveOrQueued();
+			}
+			if (Game.GetInstance() != null)
+			{
+				state += " level " + Game.GetInstance().GetState();
 			}
 			return state;
 		}
