@@ -34,13 +34,13 @@ public class MissionTests
 	// From Home, the steps given (the map's taps to a mission's details), Ready, and the loading
 	// screen's continue, which starts the mission. The next boot in this process loads the front end,
 	// as a new process's does, wherever the steps end.
-	static void Play(StringWriter log, string[] toDetails, Action<StringWriter> steps)
+	static void Play(StringWriter log, Action toDetails, Action<StringWriter> steps)
 	{
 		KeepAchievements();
 		try
 		{
 			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
-			HostRun.Act(log, toDetails);
+			toDetails();
 			HostRun.Act(log, "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
 			steps(log);
 		}
@@ -50,7 +50,14 @@ public class MissionTests
 		}
 	}
 
-	static readonly string[] k_RS01 = { "UICampaignMissionButton.SelectThisMission" };
+	// The map's popup (an intervention's, shown once) closed at a touch, if it is up.
+	static void ClosePopup(StringWriter log)
+	{
+		if (PTUIDialogManager.GetActiveDialog() is UIDialog_StoryPopup)
+		{
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen");
+		}
+	}
 
 	// RS01 entered from its details: its level loads, the player is made, and the HUD is up over the
 	// level being played; the pause menu's quit leaves it for Home.
@@ -60,7 +67,7 @@ public class MissionTests
 		HostRun.FromHome(log =>
 		{
 			Played();
-			Play(log, k_RS01, l =>
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
 			{
 				Game game = Game.GetInstance();
 				Assert.True(game != null && game.IsInActiveState(), log.ToString());
@@ -90,7 +97,7 @@ public class MissionTests
 			int level = player.GetCurrentLevel();
 			int items = GameData.GetInstance().GetInventory().GetNonCrates(false).Count;
 			Assert.False(GameDataUnlocking.GetLevelUnlocked("RS02"));
-			Play(log, k_RS01, l =>
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
 			{
 				HostRun.Act(log, "frames 150");
 				Assert.True(Boot.Screen == "OpenSalvage", log.ToString());
@@ -130,7 +137,7 @@ public class MissionTests
 			Played();
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			int ore = player.GetCurrency(ECurrencyType.Soft);
-			Play(log, k_RS01, l =>
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
 			{
 				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
 				HostRun.Act(log, "frames 150");
@@ -158,8 +165,14 @@ public class MissionTests
 			Played("RS01", "RS02", "RS03");
 			GameDataUnlocking.UnlockChapter(2);
 			int medals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
-			// The map's two patrol popups close at a touch; the patrols page's first button is PL01's.
-			Play(log, new[] { "UIDialog_StoryPopup.TouchedScreen", "UIScreen_CampaignMap.TogglePatrols", "UIDialog_StoryPopup.TouchedScreen", "UICampaignMissionButton#1.SelectThisMission" }, l =>
+			// The patrols page's first button is PL01's.
+			Play(log, () =>
+			{
+				ClosePopup(log);
+				HostRun.Act(log, "UIScreen_CampaignMap.TogglePatrols");
+				ClosePopup(log);
+				HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission");
+			}, l =>
 			{
 				Assert.True(GameData.GetInstance().GetSelectedChallenge().IsPatrol(), log.ToString());
 				HostRun.Act(log, "frames 150");
