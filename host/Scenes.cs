@@ -339,6 +339,10 @@ namespace Host
 				.Concat(Sequence("m_PatrolTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_patrolRankTweener", "m_patrolMedalTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener"))
 				.Concat(Sequence("m_SpecialTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_salvagedOreTweener", "m_totalOreTweener")).ToArray() },
 			{ "ScoreLineTweener", new[] { "m_ScoreValue", "m_ScoreStat" } },
+			// The level-up screen: the xp bar it animates, its two groups' tween sequences and its five rewards.
+			{ "UIScreen_LevelUp", new[] { "m_playerLevelDisplay", "m_sparkles", "m_continueButton", "m_barGroupTweener:PTTweenSequencer", "m_rewardsGroupTweener:PTTweenSequencer", "m_rewardItemForge", "m_rewardItemHP", "m_rewardItemCustomisation", "m_rewardItemQuest", "m_rewardItemGold" } },
+			{ "LevelUpRewardItem", new[] { "m_root", "m_tweener:LevelUpRewardTweener", "m_nameLabel" } },
+			{ "LevelUpRewardTweener", new[] { "m_image", "m_text" } },
 			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton" } },
 			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
 			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },

@@ -127,6 +127,31 @@ public class MissionTests
 		});
 	}
 
+	// RS01 played to its end by a player its xp takes to the next level: after the salvage the
+	// level-up screen shows the level's rewards, and its continue goes on to the results.
+	[Fact]
+	public void AMissionThatLevelsThePlayerUpShowsTheLevelUpScreenFirst()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.AddXPAndCheckForLevelUp(player.GetXPInLevel(player.GetCurrentLevel()) - player.GetCurrentXP() - 1);
+			int level = player.GetCurrentLevel();
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				HostRun.Act(log, "frames 150", "UIScreen_OpenSalvage.ContinueButtonPressed");
+				Assert.True(Boot.Screen == "LevelUp", log.ToString());
+				Assert.Equal(level + 1, player.GetCurrentLevel());
+
+				HostRun.Act(log, "frames 150", "UIScreen_LevelUp.ContinueButtonPressed");
+				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// RS01 lost (its player killed, as an enemy's shot would kill it: the plain level holds none): the
 	// failure screen shows why, the mission's salvage is paid, and its abort leaves for Home.
 	[Fact]
