@@ -190,12 +190,15 @@ public class MissionTests
 			Played("RS01", "RS02", "RS03");
 			GameDataUnlocking.UnlockChapter(2);
 			int medals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
-			// The patrols page's first button is PL01's.
+			// The map scrolls on to chapter 2, just open, then to the patrols page, whose first button
+			// is PL01's.
 			Play(log, () =>
 			{
 				ClosePopup(log);
-				HostRun.Act(log, "UIScreen_CampaignMap.TogglePatrols");
+				HostRun.Act(log, "frames 150", "UIScreen_CampaignMap.TogglePatrols");
 				ClosePopup(log);
+				HostRun.Act(log, "frames 150");
+				Assert.True(UIScreen_CampaignMap.GetInstance().DisplayedChapterIsPatrols, log.ToString());
 				HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission");
 			}, l =>
 			{
