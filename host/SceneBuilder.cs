@@ -177,11 +177,8 @@ namespace Host
 						}
 					}
 				}
+				AddChildren(t.Name, c.transform, scene, depth);
 				string[] names;
-				if (Scenes.Children.TryGetValue(t.Name, out names))
-				{
-					AddChildren(c.transform, names);
-				}
 				if (Scenes.Clips.TryGetValue(t.Name, out names))
 				{
 					// Blank clips (art) of those names on the object's Animation.
@@ -218,19 +215,22 @@ namespace Host
 						}
 						// "path=@prefab": a prefab of the scene table's prefabs; "path=&field": the
 						// object another of the owner's fields holds (a reference within the scene).
-						int at = parts[0].IndexOf("=@");
-						if (at > 0)
+						int assign = parts[0].IndexOf("=@");
+						if (assign > 0)
 						{
-							SetReference(c, parts[0].Substring(0, at), Resources.PrefabMaker(parts[0].Substring(at + 2)));
+							SetReference(c, parts[0].Substring(0, assign), Resources.PrefabMaker(parts[0].Substring(assign + 2)));
 							continue;
 						}
-						at = parts[0].IndexOf("=&");
-						if (at > 0)
+						assign = parts[0].IndexOf("=&");
+						if (assign > 0)
 						{
-							SetReference(c, parts[0].Substring(0, at), (UnityEngine.Object)FindField(c.GetType(), parts[0].Substring(at + 2)).GetValue(c));
+							SetReference(c, parts[0].Substring(0, assign), (UnityEngine.Object)FindField(c.GetType(), parts[0].Substring(assign + 2)).GetValue(c));
 							continue;
 						}
-						// "field[N]": an array the code indexes up to N - 1 without a length check.
+						// "field[N]": an array the code indexes up to N - 1 without a length check; "field[N]/row"
+						// puts each element in a row object of its own (the code reaches it as the parent).
+						bool rows = parts[0].EndsWith("/row");
+						parts[0] = rows ? parts[0].Substring(0, parts[0].Length - 4) : parts[0];
 						int count = 1;
 						int bracket = parts[0].IndexOf('[');
 						bool all = parts[0].EndsWith("[*]");
@@ -239,6 +239,14 @@ namespace Host
 							count = int.Parse(parts[0].Substring(bracket + 1, parts[0].Length - bracket - 2));
 						}
 						parts[0] = bracket > 0 ? parts[0].Substring(0, bracket) : parts[0];
+						// "field:Type@other": the blank is made under the object of the owner's field other.
+						string under = null;
+						int at = spec.IndexOf('@');
+						if (at > 0)
+						{
+							under = spec.Substring(at + 1);
+							parts[parts.Length - 1] = parts[parts.Length - 1].Substring(0, parts[parts.Length - 1].IndexOf('@'));
+						}
 						FieldInfo f = FindField(c.GetType(), parts[0]);
 						if (f == null)
 						{
@@ -260,12 +268,18 @@ namespace Host
 							GameObject go = Blank(typeAndName[1], c);
 							Component item = Add(go, typeAndName[0]);
 							FillAll(go, scene, depth + 1);
+							SetSerialized(item, typeAndName[1]);
 							SetInitialActive(item);
 							list.Add(item);
 						}
 						else if (IsNull(value) || (list != null && list.Count == 0) || (bracket > 0 && (list.Count < count || HasNull(list))))
 						{
-							f.SetValue(c, Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth, count));
+							object blank = Blank(c, f, parts.Length > 1 ? parts[1] : null, scene, depth, count, rows);
+							if (under != null)
+							{
+								TransformOf(blank).SetParent(TransformOf(FindField(c.GetType(), under).GetValue(c)), false);
+							}
+							f.SetValue(c, blank);
 						}
 					}
 				}
@@ -352,7 +366,7 @@ namespace Host
 			}
 		}
 
-		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth, int count)
+		static object Blank(Component owner, FieldInfo f, string withComponent, List<Component> scene, int depth, int count, bool rows)
 		{
 			Type type = f.FieldType;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -399,6 +413,7 @@ namespace Host
 					{
 						// "field[N]:Type": each a blank object holding that component.
 						GameObject item = Blank(f.Name + i, owner);
+						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						if (withComponent != null)
 						{
 							AddAll(item, withComponent);
@@ -408,12 +423,8 @@ namespace Host
 					}
 					else if (typeof(Component).IsAssignableFrom(element))
 					{
-						GameObject item = Blank(f.Name + i, owner);
-						string[] named;
-						if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out named))
-						{
-							AddChildren(item.transform, named);
-						}
+						GameObject item = Blank(f.Name + i, rows ? (Component)Blank(f.Name + "Row" + i, owner).transform : owner);
+						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						Component blank = Add(item, element);
 						FillAll(item, scene, depth + 1);
 						SetInitialActive(blank);
@@ -428,11 +439,7 @@ namespace Host
 				return blanks;
 			}
 			GameObject go = Blank(f.Name, owner);
-			string[] children;
-			if (Scenes.Children.TryGetValue(f.DeclaringType.Name + "." + f.Name, out children))
-			{
-				AddChildren(go.transform, children);
-			}
+			AddChildren(f.DeclaringType.Name + "." + f.Name, go.transform, scene, depth);
 			if (withComponent != null)
 			{
 				Renderer renderer = AddAll(go, withComponent) as Renderer;
@@ -460,6 +467,7 @@ namespace Host
 				}
 				c = Add(go, type);
 				FillAll(go, scene, depth + 1);
+				SetSerialized(c, f.DeclaringType.Name + "." + f.Name);
 			}
 			SetInitialActive(c);
 			return c;
@@ -477,24 +485,55 @@ namespace Host
 			return first;
 		}
 
-		// Named children: "name", or a path "name/name" down to the last, "name:Type" holding that component.
-		static void AddChildren(Transform parent, string[] specs)
+		// The children the scene table gives a component type or a blank ("Type.field"): "name", or a
+		// path "name/name" down to the last; "name:Type" holding that component (its blanks filled), with
+		// "name:Type.field=value" a scene value set on it.
+		static void AddChildren(string key, Transform parent, List<Component> scene, int depth)
 		{
+			string[] specs;
+			if (!Scenes.Children.TryGetValue(key, out specs))
+			{
+				return;
+			}
 			foreach (string spec in specs)
 			{
 				Transform at = parent;
 				foreach (string part in spec.Split('/'))
 				{
-					string[] nameAndType = part.Split(':');
+					string[] nameAndType = part.Split(new[] { ':' }, 2);
 					GameObject child = new GameObject(nameAndType[0]);
 					child.transform.SetParent(at, false);
 					if (nameAndType.Length > 1)
 					{
-						Add(child, nameAndType[1]);
+						int dot = nameAndType[1].IndexOf('.');
+						Add(child, dot < 0 ? nameAndType[1] : nameAndType[1].Substring(0, dot));
+						if (dot > 0)
+						{
+							SetValues(child, new[] { nameAndType[1] });
+						}
+						FillAll(child, scene, depth + 1);
 					}
 					at = child.transform;
 				}
 			}
+		}
+
+		// The values a scene serializes on a blank (a dialog definition's text ids): data, so from
+		// Resources/SceneObjects/<name>.json when there is one, name being "Type.field" for a field's
+		// blank and the object's name for a list's, read as JsonUtility.FromJsonOverwrite does.
+		static void SetSerialized(Component c, string name)
+		{
+			TextAsset values = Resources.Load<TextAsset>("SceneObjects/" + name);
+			if (values != null)
+			{
+				JsonUtility.FromJsonOverwrite(values.text, c);
+			}
+		}
+
+		static Transform TransformOf(object o)
+		{
+			GameObject go = o as GameObject;
+			return go != null ? go.transform : ((Component)o).transform;
 		}
 
 		static void SetInitialActive(Component c)
