@@ -63,34 +63,41 @@ namespace Host
 				GameObject go = new GameObject(root.m_name);
 				go.SetActive(false);
 				go.transform.SetParent(parent, false);
-				foreach (string typeName in root.m_components)
-				{
-					Add(go, typeName);
-				}
-				made.AddRange(go.GetComponents<MonoBehaviour>());
-				foreach (Scenes.Root child in root.m_children)
-				{
-					GameObject childGo = new GameObject(child.m_name);
-					childGo.transform.SetParent(go.transform, false);
-					foreach (string typeName in child.m_components)
-					{
-						Add(childGo, typeName);
-					}
-					made.AddRange(childGo.GetComponents<MonoBehaviour>());
-					SetValues(childGo, child.m_values);
-				}
-				SetValues(go, root.m_values);
+				MakeTree(go, root, made);
 				objects.Add(go);
 			}
 			foreach (Component c in made.ToArray())
 			{
 				Fill(c, made, 0);
 			}
-			foreach (GameObject go in objects)
+			for (int i = 0; i < objects.Count; i++)
 			{
-				go.SetActive(true);
+				objects[i].SetActive(roots[i].m_active);
 			}
 			return objects;
+		}
+
+		// An object's components, its children (each with theirs, inactive where the scene holds them
+		// so), its tag and its scene values.
+		static void MakeTree(GameObject go, Scenes.Root root, List<Component> made)
+		{
+			foreach (string typeName in root.m_components)
+			{
+				Add(go, typeName);
+			}
+			made.AddRange(go.GetComponents<MonoBehaviour>());
+			foreach (Scenes.Root child in root.m_children)
+			{
+				GameObject childGo = new GameObject(child.m_name);
+				childGo.transform.SetParent(go.transform, false);
+				childGo.SetActive(child.m_active);
+				MakeTree(childGo, child, made);
+			}
+			if (root.m_tag != null)
+			{
+				go.tag = root.m_tag;
+			}
+			SetValues(go, root.m_values);
 		}
 
 		static Component Add(GameObject go, string typeName)
@@ -122,13 +129,19 @@ namespace Host
 		}
 
 		// Scene values: "Type.field=value" set on the object's component of that type (value a plain
-		// value, or a {JSON} object).
+		// value, or a {JSON} object); "Type={JSON}" the component's serialized fields that the JSON names
+		// (read as JsonUtility.FromJsonOverwrite reads them).
 		public static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
 			{
 				int dot = v.IndexOf('.');
 				int eq = v.IndexOf('=');
+				if (dot < 0 || eq < dot)
+				{
+					JsonUtility.FromJsonOverwrite(v.Substring(eq + 1), go.GetComponent(FindType(v.Substring(0, eq))));
+					continue;
+				}
 				Component c = go.GetComponent(FindType(v.Substring(0, dot)));
 				FieldInfo f = FindField(c.GetType(), v.Substring(dot + 1, eq - dot - 1));
 				string value = v.Substring(eq + 1);
@@ -200,17 +213,32 @@ namespace Host
 							up.SetValue(c, up.FieldType == typeof(GameObject) ? (object)above.gameObject : above.GetComponent(up.FieldType));
 							continue;
 						}
+						// "path=@prefab": a prefab of the scene table's prefabs; "path=&field": the
+						// object another of the owner's fields holds (a reference within the scene).
+						int assign = parts[0].IndexOf("=@");
+						if (assign > 0)
+						{
+							SetReference(c, parts[0].Substring(0, assign), Resources.PrefabMaker(parts[0].Substring(assign + 2)));
+							continue;
+						}
+						assign = parts[0].IndexOf("=&");
+						if (assign > 0)
+						{
+							SetReference(c, parts[0].Substring(0, assign), (UnityEngine.Object)FindField(c.GetType(), parts[0].Substring(assign + 2)).GetValue(c));
+							continue;
+						}
 						// "field[N]": an array the code indexes up to N - 1 without a length check; "field[N]/row"
 						// puts each element in a row object of its own (the code reaches it as the parent).
 						bool rows = parts[0].EndsWith("/row");
 						parts[0] = rows ? parts[0].Substring(0, parts[0].Length - 4) : parts[0];
 						int count = 1;
 						int bracket = parts[0].IndexOf('[');
-						if (bracket > 0)
+						bool all = parts[0].EndsWith("[*]");
+						if (bracket > 0 && !all)
 						{
 							count = int.Parse(parts[0].Substring(bracket + 1, parts[0].Length - bracket - 2));
-							parts[0] = parts[0].Substring(0, bracket);
 						}
+						parts[0] = bracket > 0 ? parts[0].Substring(0, bracket) : parts[0];
 						// "field:Type@other": the blank is made under the object of the owner's field other.
 						string under = null;
 						int at = spec.IndexOf('@');
@@ -225,6 +253,13 @@ namespace Host
 							throw new InvalidOperationException("The scene table names " + t.Name + "." + parts[0] + ", which is not a field of it");
 						}
 						object value = f.GetValue(c);
+						if (all)
+						{
+							// "field[*]": every component of the array's or list's element type that the
+							// scene holds.
+							f.SetValue(c, OfType(scene, f.FieldType));
+							continue;
+						}
 						IList list = value as IList;
 						if (list != null && !f.FieldType.IsArray && parts.Length > 1)
 						{
@@ -251,6 +286,78 @@ namespace Host
 			}
 		}
 
+		static IList OfType(List<Component> scene, Type collection)
+		{
+			Type element = collection.IsArray ? collection.GetElementType() : collection.GetGenericArguments()[0];
+			List<Component> found = scene.FindAll(element.IsInstanceOfType);
+			IList items = collection.IsArray ? Array.CreateInstance(element, found.Count) : (IList)Activator.CreateInstance(collection);
+			for (int i = 0; i < found.Count; i++)
+			{
+				if (collection.IsArray)
+				{
+					items[i] = found[i];
+				}
+				else
+				{
+					items.Add(found[i]);
+				}
+			}
+			return items;
+		}
+
+		// A reference set in the owner along a path of fields: "field" (set, or added to a list),
+		// "field.member" (a member of the object the field holds), "field[i].member" (a member of an
+		// array's or list's i-th plain element, made if missing). A GameObject stands for its
+		// component of the field's type, and a component for its GameObject.
+		static void SetReference(object owner, string path, UnityEngine.Object target)
+		{
+			int dot = path.IndexOf('.');
+			string name = dot < 0 ? path : path.Substring(0, dot);
+			int bracket = name.IndexOf('[');
+			FieldInfo f = FindField(owner.GetType(), bracket < 0 ? name : name.Substring(0, bracket));
+			if (dot > 0 && bracket < 0)
+			{
+				SetReference(f.GetValue(owner), path.Substring(dot + 1), target);
+				return;
+			}
+			if (dot > 0)
+			{
+				int index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
+				IList items = (IList)f.GetValue(owner);
+				Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+				if (f.FieldType.IsArray && items.Count <= index)
+				{
+					Array grown = Array.CreateInstance(element, index + 1);
+					items.CopyTo(grown, 0);
+					f.SetValue(owner, grown);
+					items = grown;
+				}
+				for (int i = 0; i < items.Count || (!f.FieldType.IsArray && i <= index); i++)
+				{
+					if (i == items.Count)
+					{
+						items.Add(null);
+					}
+					items[i] = items[i] ?? PlainDefault(element, 0);
+				}
+				SetReference(items[index], path.Substring(dot + 1), target);
+				return;
+			}
+			bool isList = f.FieldType.IsGenericType;
+			Type type = isList ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			GameObject go = target as GameObject ?? ((Component)target).gameObject;
+			object value = type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+			if (isList)
+			{
+				((IList)f.GetValue(owner)).Add(value);
+			}
+			else
+			{
+				f.SetValue(owner, value);
+			}
+		}
+
+
 		static void FillAll(GameObject go, List<Component> scene, int depth)
 		{
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
@@ -264,7 +371,10 @@ namespace Host
 			Type type = f.FieldType;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
-				return ScriptableObject.CreateInstance(type);
+				// A blank asset as deserializing gives it: no null among its plain classes.
+				ScriptableObject asset = ScriptableObject.CreateInstance(type);
+				Deserialized(asset, type, 0);
+				return asset;
 			}
 			if (type == typeof(Material))
 			{
@@ -488,6 +598,35 @@ namespace Host
 				return o;
 			}
 			return null;
+		}
+
+		// What deserializing gives an object's serialized fields of the game's own types: strings, lists,
+		// arrays and plain classes never null, nor the plain class elements of an array.
+		static void Deserialized(object o, Type type, int depth)
+		{
+			for (Type t = type; t != null && t.Assembly == s_game; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(k_fields))
+				{
+					if (!IsSerialized(f))
+					{
+						continue;
+					}
+					object value = f.GetValue(o) ?? PlainDefault(f.FieldType, 0);
+					f.SetValue(o, value);
+					Array array = value as Array;
+					Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : null;
+					if (array != null && depth < 3 && element.IsClass && element.Assembly == s_game && !typeof(UnityEngine.Object).IsAssignableFrom(element))
+					{
+						for (int i = 0; i < array.Length; i++)
+						{
+							object item = array.GetValue(i) ?? PlainDefault(element, 0);
+							array.SetValue(item, i);
+							Deserialized(item, element, depth + 1);
+						}
+					}
+				}
+			}
 		}
 
 		static bool HasNull(IList list)

@@ -18,6 +18,8 @@ namespace Host
 			public string[] m_components;
 			public string[] m_values = new string[0];
 			public Root[] m_children = new Root[0];
+			public bool m_active = true;
+			public string m_tag;
 		}
 
 		// The scene a phone build starts with: Preloader and its OBBManager.
@@ -36,6 +38,20 @@ namespace Host
 		static Root With(this Root r, params string[] values)
 		{
 			r.m_values = values;
+			return r;
+		}
+
+		// An object the scene holds inactive (the code shows it with SetActive(true)).
+		static Root HeldInactive(this Root r)
+		{
+			r.m_active = false;
+			return r;
+		}
+
+		// An object the code finds by its tag.
+		static Root Tagged(this Root r, string tag)
+		{
+			r.m_tag = tag;
 			return r;
 		}
 
@@ -86,6 +102,74 @@ namespace Host
 		const string k_starterWeek = "{\"RewardsList\":[" + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay
 			+ "{\"IsSpecial\":true,\"RewardID\":\"DailyReward_Milestone\",\"VIPRewardID\":\"DailyReward_VIP\"}]}";
 
+		// A level's environment scene: Game, the unit highlights a killed unit leaves, the camera manager
+		// with the two cameras it finds by name (the default and the gun camera) and the main camera they
+		// drive.
+		static Root[] LevelEnvironment()
+		{
+			return new[]
+			{
+				R("Game", "Game"),
+				R("UnitHighlightManager", "UnitHighlightManager"),
+				R("Cameras", "CameraManager").Holding(
+					R("DefaultCamera", "CameraDefault").With("CameraBase.m_CameraName=DefaultCamera"),
+					R("GunCamera", "CameraGun").With("CameraBase.m_CameraName=GunCamera")),
+				ForceTouch(),
+			};
+		}
+
+		// A level's gameplay scene: its root and start spline. The level's authored layout (the spline's
+		// shape, its waves and cutscenes) is not here: the start spline is a start point and an end point
+		// whose actions end the level. The player walks by its animation's root motion, which blank art
+		// lacks, so the end point lies a unit behind the start, where the player has passed it on arrival,
+		// and its first action, a wait of 3 seconds, stands for the walk (the level is played, paused or
+		// lost meanwhile); then its end-of-level action ends the mission.
+		static Root[] LevelGameplay()
+		{
+			return new[]
+			{
+				R("Gameplay", "GameplayRoot").Holding(R("StartSpline", "GameSpline").With("GameSpline=" + Spline(k_endLevel))),
+			};
+		}
+
+		// A patrol's environment scene: Game and its cameras, and the patrol manager with its sections (a
+		// start, two middles, as a patrol may take two, and an end), which it strings together from the
+		// patrol's seed, each section loading its own environment scene beside it. The manager comes
+		// first: Game's Awake finds it.
+		static Root[] PatrolEnvironment()
+		{
+			return new[] { R("Patrol", "PatrolManager") }.Concat(LevelEnvironment()).ToArray();
+		}
+
+		// A patrol section prefab: its gameplay variant (held inactive until chosen) with its start
+		// spline (as a level's, its end point's wait standing for the walk through the section; the end
+		// section's then ends the patrol), and the name of the environment scene it loads.
+		static Root PatrolSection(string environment, string spline)
+		{
+			return R(environment, "PatrolSection").With("PatrolSection.m_environmentScene=" + environment).Holding(
+				R("Gameplay", "PatrolGamePlay").HeldInactive().Holding(R("Spline", "GameSpline").With("GameSpline=" + spline)));
+		}
+
+		// A patrol section's environment scene: the root the section takes over, found by its tag.
+		static Root[] PatrolSectionEnvironment()
+		{
+			return new[] { R("Tile").Tagged("PatrolModule") };
+		}
+
+		// A start point and an end point a unit behind it, the end point holding the given actions.
+		static string Spline(string endActions)
+		{
+			return "{ \"m_fLength\": 1, \"m_iSubdivSteps\": 1, \"m_sSplineID\": \"Main\", "
+				+ "\"m_ControlPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
+				+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1, \"m_LevelActionList\": " + endActions + " } ], "
+				+ "\"m_aPoints\": [ { \"m_vPos\": { \"z\": 0 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 0, \"m_iControlPoint\": 0 }, "
+				+ "{ \"m_vPos\": { \"z\": -1 }, \"m_vDir\": { \"z\": 1 }, \"m_fDistance\": 1, \"m_iControlPoint\": 1 } ] }";
+		}
+
+		const string k_walk = "{ \"m_LevelActions_Wait\": [ { \"Duration\": 3 } ], \"m_Types\": [ \"LevelAction_Wait\" ] }";
+		const string k_endLevel = "{ \"m_LevelActions_Wait\": [ { \"Duration\": 3 } ], \"m_LevelActions_EndLevel\": [ { \"Delay\": 0 } ], "
+			+ "\"m_Types\": [ \"LevelAction_Wait\", \"LevelAction_EndLevel\" ] }";
+
 		// Scene name -> its root objects. The UIScreenGroup_* scenes are built from the registration
 		// (ScreenGroups.Register): a PTUIScreenGroup root with a child per screen; the objects listed here
 		// for them go under that root too, as the manager keeps a group alive by keeping its root.
@@ -96,9 +180,33 @@ namespace Host
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("[Global]", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
 			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
+			// The levels: each environment scene holds Game and its cameras; Game.Awake loads the level's
+			// gameplay scene ("<Env> - <Gameplay>", from the missions' data) beside it.
+			{ "RS", LevelEnvironment() },
+			{ "HB", LevelEnvironment() },
+			{ "FD", LevelEnvironment() },
+			{ "RS - RS01_Story", LevelGameplay() },
+			{ "RS - RS01_Kill", LevelGameplay() },
+			{ "RS - RS02_Story", LevelGameplay() },
+			{ "RS - RS02_Time", LevelGameplay() },
+			{ "RS - RS03_Story", LevelGameplay() },
+			{ "HB - HB01_Story", LevelGameplay() },
+			{ "HB - HB01_Kill", LevelGameplay() },
+			{ "HB - HB02_Story", LevelGameplay() },
+			{ "FD - FD01_Story", LevelGameplay() },
+			{ "RS_Patrol", PatrolEnvironment() },
+			{ "HB_Patrol", PatrolEnvironment() },
+			{ "Patrol_Start", PatrolSectionEnvironment() },
+			{ "Patrol_Middle1", PatrolSectionEnvironment() },
+			{ "Patrol_Middle2", PatrolSectionEnvironment() },
+			{ "Patrol_End", PatrolSectionEnvironment() },
+			// The in-game screens' blurred background and their success or failure banners.
+			{ "UIScreenGroup_InGameUI", new[] { R("InGameUIBackground", "InGameUIBackground").HeldInactive(), R("InGameUIBanners", "InGameUIBanners") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
-					R("PTAudio", "PTAudio"),
+					// Its sounds by ID, each with its clips (blank art): the one a results total's tally
+					// plays and drives without a check (a sound it does not hold plays nowhere).
+					R("PTAudio", "PTAudio").With("PTAudio={ \"m_Sounds\": [ { \"ID\": \"InGameUI_Popup_Total_Loop\", \"Sounds\": [ null ] } ] }"),
 					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions"),
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),
@@ -114,12 +222,19 @@ namespace Host
 		public static readonly Dictionary<string, Root> Prefabs = new Dictionary<string, Root>
 		{
 			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
+			{ "Player/Player", R("Player", "Player", "Rigidbody", "Animator", "MeleePlayer") },
+			{ "Patrol/Start", PatrolSection("Patrol_Start", Spline(k_walk)) },
+			{ "Patrol/Middle1", PatrolSection("Patrol_Middle1", Spline(k_walk)) },
+			{ "Patrol/Middle2", PatrolSection("Patrol_Middle2", Spline(k_walk)) },
+			{ "Patrol/End", PatrolSection("Patrol_End", Spline(k_endLevel)) },
 		};
 
 		// A screen's class is UIScreen_<name> but for these.
 		public static readonly Dictionary<string, string> ScreenClasses = new Dictionary<string, string>
 		{
 			{ "Customise", "UIScreen_Customisation" },
+			{ "HUD", "HUD" },
+			{ "TutorialHUD", "TutorialHUD" },
 			// The supply drops screen: UIScreen_SupplyDrops is an empty class; UIScreen_SupplyDrop has its job.
 			{ "SupplyDrops", "UIScreen_SupplyDrop" },
 		};
@@ -138,6 +253,7 @@ namespace Host
 			{ "UIScrollRectFocus", new[] { "ScrollRect" } },
 			{ "Crafting_PipelineButton", new[] { "PTUIScreenButton" } },
 			{ "PTTweenImage", new[] { "Image" } },
+			{ "PlayerGun", new[] { "AudioSource" } },
 			{ "PTTweenLayout", new[] { "LayoutElement" } },
 			{ "PTImageSheen", new[] { "Image" } },
 			{ "UIScreen_CampaignMap", new[] { "PTUIIndexBasedSpriteToggler" } },
@@ -162,16 +278,20 @@ namespace Host
 		// blank element, or N for "field[N]" where the code indexes it up to N - 1, each in a row object
 		// of its own for "field[N]/row"), "field:Type" a blank GameObject holding that component
 		// ("Type+Other" for both; for "field[N]:Type", each of the N), for a list the code searches by
-		// name, "field:Type=name" a blank of that name in it, and "field=parent" the object the owner
-		// sits under; "...@other" makes the blank under the object of the owner's field other (a
-		// template kept among its clones).
+		// name, "field:Type=name" a blank of that name in it, "field=parent" the object the owner sits
+		// under, and "field[*]" every component of the array's or list's element type that the scene
+		// holds; "...@other" makes the blank under the object of the owner's field other (a template
+		// kept among its clones); "path=@prefab" sets the prefab of Prefabs at prefab, and
+		// "path=&other" the object the owner's field other holds, along a path of fields ("field" set,
+		// or added to a list; "field.member"; "field[i].member" in an array's or list's i-th plain
+		// element).
 		public static readonly Dictionary<string, string[]> Blanks = new Dictionary<string, string[]>
 		{
 			{ "Preloader", new[] { "m_OBBManager", "m_uiRootDownloadingOBB", "m_uiPermissionRequestBackground", "m_uiRootPermissionReRequest", "m_uiRootPermisionBlocked" } },
 			{ "OBBManager", new[] { "m_LoadingOBBScreen" } },
 			{ "LoadingScreen", new[] { "m_loadingCamera", "m_loadingScreenContent", "m_audioListener", "m_canvas", "m_skipToFEButton", "m_lowPerformanceWarningDialogDef" } },
 			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
-			{ "Global", new[] { "m_ScreenFades" } },
+			{ "Global", new[] { "m_ScreenFades", "m_gameScreenBlur", "m_uiScreenBlur" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
 			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC", "m_photoCapture" } },
 			{ "SupplyDrop", new[] { "m_cameraAnimObj:Animation", "m_cameraFollow", "m_crates[4]:SupplyDropCrate", "m_cameraGreenCrate", "m_cameraBlueCrate", "m_cameraPurpleCrate", "m_cameraVIPCrate" } },
@@ -201,6 +321,43 @@ namespace Host
 			{ "SupplyRun", new[] { "m_scaner", "m_dropsites[1]:SupplyRunDropsite" } },
 			{ "UICurrencyBar", new[] { "m_playerLevelDisplay", "m_hardCurrencyValue", "m_softCurrencyValue", "m_starCountValue", "m_patrolCountValue", "m_currencyPanelAlignObj", "m_shopButton", "m_shopButtonGlow", "m_VIPButton", "m_IntegrityButton:KnightRepairButton", "m_OptionsButton", "m_leftPanelOriginTransform", "m_mainBarSectionTransform", "m_currencyAlignXFromNumOreDigits[1]" } },
 			{ "UICurrencySpew", new[] { "m_template", "m_root" } },
+			// The levels: Game's camera manager, its cameras and main camera; the player prefab's parts.
+			{ "Game", new[] { "m_CamMgr" } },
+			{ "CameraManager", new[] { "m_MainCamera:OffCenterProjection", "m_Cameras[*]" } },
+			{ "InGameUIBackground", new[] { "m_image" } },
+			{ "InGameUIBanners", new[] { "m_root" } },
+			{ "GameplayRoot", new[] { "StartGameSpline" } },
+			{ "PatrolManager", new[] { "m_startSectionPrefabs=@Patrol/Start", "m_sectionPrefabs=@Patrol/Middle1", "m_sectionPrefabs=@Patrol/Middle2", "m_endSectionPrefabs2[0].m_moduleObject=@Patrol/End", "m_orkEnemyDef", "m_chaosEnemyDef" } },
+			{ "PatrolSection", new[] { "m_gameplayVariants[*]" } },
+			{ "PatrolGamePlay", new[] { "m_startSpline", "m_exitMarker", "m_entranceMarker" } },
+			{ "PlayerGun", new[] { "m_MuzzleFlashLight" } },
+			{ "HUD", new[] { "m_HUDRoot_Gameplay:CanvasGroup", "m_HUDRoot_Letterboxed:CanvasGroup", "m_HUDRoot_Dialogue:CanvasGroup", "m_CannonCooldowns", "m_CarapaceCooldowns", "m_StubberCooldowns", "m_ScoreboxRoot", "m_TimerRoot", "m_ShieldChargesRoot", "m_PlayerHealthRoot", "m_ShieldCooldown", "m_HealthBar", "m_EnemyHealthBar", "m_BuffBar", "m_FloatingHealthBars", "m_DialogPopups", "m_ThreatIndicatorParent", "m_CrosshairParent", "m_CombatTextParent", "m_ObjectivesRoot", "m_PauseBtn", "m_meleeWeaponsDisabled", "m_cutsceneWeaponsDisabled", "m_MeleeIndicatorsRoot", "m_WeaponButtonsRoot" } },
+			{ "HUDEnemyHealthBar", new[] { "m_barRoot", "m_iconOrk", "m_iconChaos", "m_iconNeutral", "m_barFill" } },
+			{ "HUDFloatingHealthBars", new[] { "m_barTemplate", "m_activeBarParent" } },
+			{ "HUDMissionDialog", new[] { "m_LeftMissionDialog", "m_RightMissionDialog", "m_BottomMissionDialog" } },
+			{ "HUDPause", new[] { "m_button", "m_ButtonImage" } },
+			{ "TutorialHUD", new[] { "m_MeleeBarInteraction", "m_fullscreenVignette:PTTweenAlpha" } },
+			{ "UIScreen_PauseMenu", new[] { "m_cheatButtons", "m_missionName", "m_missionObjective", "m_SFXButtonText", "m_musicButtonText", "m_VOButtonText", "m_SFXButton", "m_MusicButton", "m_VOButton", "m_lootReviveNag" } },
+			{ "HUDHealthBar", new[] { "m_healthBarShakeRoot", "m_barFill", "m_healthLossParticles" } },
+			// The results screen: its three panel layouts and tally sequencers (each playing the tally's
+			// lines of its layout in turn), each tally line, the five patrol rank images and three time
+			// bonus colours it indexes, the three medals of a mission's stars.
+			{ "UIScreen_ResultsScreen", new[] { "m_MissionTweenSequencer", "m_PatrolTweenSequencer", "m_SpecialTweenSequencer", "m_patrolMedalPanel", "m_missionMedalPanel", "m_specialMedalPanel", "m_title", "m_missionXPlabel", "m_specialMissionPic", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_rankImage", "m_rankImageList[5]", "m_rankBuddyMessage", "m_timeBonus", "m_timeBonusColors[3]", "m_patrolRankTweener", "m_patrolMedalTweener", "m_medalTweener", "m_medalInfoTextCycler", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener", "m_restartButton", "m_continueButton", "m_boostSalvagedOre", "m_boostTotalXP" }
+				.Concat(Sequence("m_MissionTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_medalTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener"))
+				.Concat(Sequence("m_PatrolTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_patrolRankTweener", "m_patrolMedalTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_medalRewardTweener", "m_salvagedOreTweener", "m_totalOreTweener"))
+				.Concat(Sequence("m_SpecialTweenSequencer", "m_baseScoreTweener", "m_timeBonusTweener", "m_healthBonusTweener", "m_killsTweener", "m_totalScoreTweener", "m_missionXPTweener", "m_killXPTweener", "m_totalXPTweener", "m_salvagedOreTweener", "m_totalOreTweener")).ToArray() },
+			{ "ScoreLineTweener", new[] { "m_ScoreValue", "m_ScoreStat" } },
+			// The level-up screen: the xp bar it animates, its two groups' tween sequences and its five rewards.
+			{ "UIScreen_LevelUp", new[] { "m_playerLevelDisplay", "m_sparkles", "m_continueButton", "m_barGroupTweener:PTTweenSequencer", "m_rewardsGroupTweener:PTTweenSequencer", "m_rewardItemForge", "m_rewardItemHP", "m_rewardItemCustomisation", "m_rewardItemQuest", "m_rewardItemGold" } },
+			{ "LevelUpRewardItem", new[] { "m_root", "m_tweener:LevelUpRewardTweener", "m_nameLabel" } },
+			{ "LevelUpRewardTweener", new[] { "m_image", "m_text" } },
+			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton" } },
+			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
+			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
+			{ "ResultsScreenMedalTweener", new[] { "m_medals[3]" } },
+			{ "ResultsScreenMedal", new[] { "m_filledImage", "m_skull" } },
+			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
+			{ "Player", new[] { "m_SmallGun", "m_PrimaryCannon", "m_Shield", "m_MeleeWeapon", "m_CarapaceWeapon", "m_CameraAnimator", "m_GunCameraAttachPoint", "m_UpperBody" } },
 			{ "PTUIDialogManager", Listed(new[] { "m_backgroundBlur", "m_backgroundSolid", "m_defaultDialog" }, "m_externallyReferencedDialogs", null,
 				"UIDialog_AdReward", "UIDialog_CurrencyMessage", "UIDialog_DailyRewards", "UIDialog_DEVSeededPatrolTest", "UIDialog_InsufficientConsumables",
 				"UIDialog_InsufficientCurrency", "UIDialog_LastChanceDeal", "UIDialog_LootReviveNag", "UIDialog_PatrolRescan", "UIDialog_RepairKnight",
@@ -348,6 +505,17 @@ namespace Host
 			foreach (string name in names)
 			{
 				specs.Add(field + ":" + (type ?? name) + "=" + name);
+			}
+			return specs.ToArray();
+		}
+
+		// A tally sequencer's entries, the owner's tweeners given, in turn.
+		static string[] Sequence(string sequencer, params string[] tweeners)
+		{
+			List<string> specs = new List<string>();
+			for (int i = 0; i < tweeners.Length; i++)
+			{
+				specs.Add(sequencer + ".m_tweenerSequence[" + i + "].tweener=&" + tweeners[i]);
 			}
 			return specs.ToArray();
 		}

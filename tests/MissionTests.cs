@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// A mission played on the host, from Home through the map and the mission's details: the level, the
+// player and the HUD; its end, results and what they grant; the pause menu's quit; a failed mission;
+// a patrol.
+[Collection("Engine")]
+public class MissionTests
+{
+	// A player past the prologue who has played the missions given.
+	static void Played(params string[] missions)
+	{
+		GameDataUnlocking.ApplyFakeMissionResults(0, 0);
+		GameDataUnlocking.UnlockChapter(1);
+		foreach (string id in missions)
+		{
+			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+		}
+	}
+
+	// The test process keeps GameData across the engine's resets, which destroy the kept object its
+	// achievement manager lives on; a start makes both afresh (a mission's end counts achievements).
+	static void KeepAchievements()
+	{
+		if (AchievementManager.GetInstance().Achievements.Count == 0)
+		{
+			AchievementManager.GetInstance().Init();
+		}
+	}
+
+	// From Home, the steps given (the map's taps to a mission's details), Ready, and the loading
+	// screen's continue, which starts the mission. The next boot in this process loads the front end,
+	// as a new process's does, wherever the steps end.
+	static void Play(StringWriter log, Action toDetails, Action<StringWriter> steps)
+	{
+		KeepAchievements();
+		try
+		{
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
+			toDetails();
+			HostRun.Act(log, "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
+			steps(log);
+		}
+		finally
+		{
+			Global.SetNextScene(Global.SCENE_FRONT_END);
+		}
+	}
+
+	// The map's popup (an intervention's, shown once) closed at a touch, if it is up.
+	static void ClosePopup(StringWriter log)
+	{
+		if (PTUIDialogManager.GetActiveDialog() is UIDialog_StoryPopup)
+		{
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen");
+		}
+	}
+
+	// RS01 entered from its details: its level loads, the player is made, and the HUD is up over the
+	// level being played; the pause menu's quit leaves it for Home.
+	[Fact]
+	public void AMissionEnteredLoadsItsLevelWithThePlayerAndHud()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				Game game = Game.GetInstance();
+				Assert.True(game != null && game.IsInActiveState(), log.ToString());
+				Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
+				Assert.Equal("[Player]", game.GetPlayer().name);
+				Assert.True(game.GetHUD().gameObject.activeInHierarchy);
+
+				HostRun.Act(log, "HUD.PauseButtonPressed");
+				Assert.Equal("PauseMenu", Boot.Screen);
+				HostRun.Act(log, "UIScreen_PauseMenu.ExitButtonPressed");
+				Assert.Equal("Home", Boot.Screen);
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// RS01 played to its end: its loot crate opens on the salvage screen, then the results screen
+	// shows its score, stars, xp and loot; the save a new start loads keeps them, and RS02 is open.
+	[Fact]
+	public void AMissionPlayedToItsEndShowsItsResultsAndUnlocksTheNext()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			int xp = player.GetCurrentXP();
+			int level = player.GetCurrentLevel();
+			int items = GameData.GetInstance().GetInventory().GetNonCrates(false).Count;
+			Assert.False(GameDataUnlocking.GetLevelUnlocked("RS02"));
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				HostRun.Act(log, "frames 150");
+				Assert.True(Boot.Screen == "OpenSalvage", log.ToString());
+				HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+
+				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				// The tally plays its lines in turn.
+				HostRun.Act(log, "frames 150");
+				ScoreDataResults results = ScoreData.GetInstance().GetResults();
+				UIScreen_ResultsScreen screen = UnityEngine.Object.FindObjectOfType<UIScreen_ResultsScreen>();
+				Assert.True(results.m_stars >= 1 && results.m_xpEarned > 0 && results.m_bonusItemEarned);
+				Assert.Equal(string.Format("{0:n0}", results.m_totalScore), screen.m_totalScoreTweener.m_ScoreValue.text);
+				Assert.Equal(results.m_stars, Array.FindAll(screen.m_medalTweener.m_medals, m => m.m_skull.gameObject.activeSelf).Length);
+				Assert.Equal(string.Format(GameText.Get("STR_XPVALUE"), results.m_xpFromMission), screen.m_missionXPTweener.m_ScoreValue.text);
+
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+				Assert.Equal("Home", Boot.Screen);
+			});
+
+			GameData.GetInstance().LoadGame();
+			player = GameData.GetInstance().GetPlayerData();
+			Assert.True(GameData.GetInstance().GetLevelByID("RS01").GetChallenge(0).GetBestStars() >= 1);
+			Assert.True(player.GetCurrentLevel() > level || player.GetCurrentXP() > xp);
+			Assert.Equal(items + 1, GameData.GetInstance().GetInventory().GetNonCrates(false).Count);
+			Assert.True(GameDataUnlocking.GetLevelUnlocked("RS02"));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// RS01 played to its end by a player its xp takes to the next level: after the salvage the
+	// level-up screen shows the level's rewards, and its continue goes on to the results.
+	[Fact]
+	public void AMissionThatLevelsThePlayerUpShowsTheLevelUpScreenFirst()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.AddXPAndCheckForLevelUp(player.GetXPInLevel(player.GetCurrentLevel()) - player.GetCurrentXP() - 1);
+			int level = player.GetCurrentLevel();
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				HostRun.Act(log, "frames 150", "UIScreen_OpenSalvage.ContinueButtonPressed");
+				Assert.True(Boot.Screen == "LevelUp", log.ToString());
+				Assert.Equal(level + 1, player.GetCurrentLevel());
+
+				HostRun.Act(log, "frames 150", "UIScreen_LevelUp.ContinueButtonPressed");
+				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// RS01 lost (its player killed, as an enemy's shot would kill it: the plain level holds none): the
+	// failure screen shows why, the mission's salvage is paid, and its abort leaves for Home.
+	[Fact]
+	public void AMissionLostShowsTheFailureScreenAndPaysItsSalvage()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played();
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			int ore = player.GetCurrency(ECurrencyType.Soft);
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
+				HostRun.Act(log, "frames 150");
+
+				Assert.True(Boot.Screen == "FailureScreen", log.ToString());
+				int salvaged = ScoreData.GetInstance().GetResults().m_softCurrencySalvaged;
+				Assert.True(salvaged > 0);
+				Assert.Equal(ore + salvaged, player.GetCurrency(ECurrencyType.Soft));
+				Assert.Equal(GameText.Get("STR_FAILURE_DEATH"), UnityEngine.Object.FindObjectOfType<UIScreen_FailureScreen>().m_reasonLabel.text);
+
+				HostRun.Act(log, "UIScreen_FailureScreen.ContinueButtonPressed");
+				Assert.Equal("Home", Boot.Screen);
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A patrol (drawn on the map's patrols page, open with chapter 2) entered from its details and
+	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank.
+	[Fact]
+	public void APatrolPlayedToItsEndEarnsItsMedal()
+	{
+		HostRun.FromHome(log =>
+		{
+			Played("RS01", "RS02", "RS03");
+			GameDataUnlocking.UnlockChapter(2);
+			int medals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
+			// The map scrolls on to chapter 2, just open, then to the patrols page, whose first button
+			// is PL01's.
+			Play(log, () =>
+			{
+				ClosePopup(log);
+				HostRun.Act(log, "frames 150", "UIScreen_CampaignMap.TogglePatrols");
+				ClosePopup(log);
+				HostRun.Act(log, "frames 150");
+				Assert.True(UIScreen_CampaignMap.GetInstance().DisplayedChapterIsPatrols, log.ToString());
+				HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission");
+			}, l =>
+			{
+				Assert.True(GameData.GetInstance().GetSelectedChallenge().IsPatrol(), log.ToString());
+				HostRun.Act(log, "frames 150");
+				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
+				Assert.Equal(medals + 1, GameData.GetInstance().GetPlayerData().GetNumPatrolMedals());
+				Assert.True(UnityEngine.Object.FindObjectOfType<UIScreen_ResultsScreen>().m_patrolMedalPanel.activeSelf);
+
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+}
