@@ -31,20 +31,12 @@ public class CampaignTests
 			Assert.Equal("MissionDetails", Boot.Screen);
 			Assert.Equal("RS01", GameData.GetInstance().GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
 
-			try
-			{
-				HostRun.Act(log, "UIActions_Missions.EnterMission");
+			HostRun.Act(log, "UIActions_Missions.EnterMission");
 
-				Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
-				Assert.Contains("scene UIScreenGroup_InGameUI\n", log.ToString().Replace("\r", ""));
-				Assert.Equal("RS", Global.GetCurrentScene());
-				Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-			}
-			finally
-			{
-				// The next boot in this process loads the front end, as a new process's does.
-				Global.SetNextScene(Global.SCENE_FRONT_END);
-			}
+			Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
+			Assert.Contains("scene UIScreenGroup_InGameUI\n", log.ToString().Replace("\r", ""));
+			Assert.Equal("RS", Global.GetCurrentScene());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
 

@@ -77,11 +77,13 @@ public static class HostRun
 		return false;
 	}
 
-	// The screen manager keeps its groups and screens for the process; a boot after this one starts
-	// with none, as the game leaves them when it unloads every group.
+	// The screen manager keeps its groups and screens for the process, and Global the scene it loads
+	// next; a boot after this one starts with none, as the game leaves them when it unloads every group.
 	public static void End(string data)
 	{
 		PTUIScreenManager.UnloadScreenGroups(0);
+		// The next boot in this process loads the front end, as a new process's does.
+		Global.SetNextScene(Global.SCENE_FRONT_END);
 		EnginePlayer.Reset();
 		Directory.Delete(data, true);
 	}

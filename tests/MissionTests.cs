@@ -21,33 +21,14 @@ public class MissionTests
 		}
 	}
 
-	// The test process keeps GameData across the engine's resets, which destroy the kept object its
-	// achievement manager lives on; a start makes both afresh (a mission's end counts achievements).
-	static void KeepAchievements()
-	{
-		if (AchievementManager.GetInstance().Achievements.Count == 0)
-		{
-			AchievementManager.GetInstance().Init();
-		}
-	}
-
 	// From Home, the steps given (the map's taps to a mission's details), Ready, and the loading
-	// screen's continue, which starts the mission. The next boot in this process loads the front end,
-	// as a new process's does, wherever the steps end.
+	// screen's continue, which starts the mission.
 	static void Play(StringWriter log, Action toDetails, Action<StringWriter> steps)
 	{
-		KeepAchievements();
-		try
-		{
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
-			toDetails();
-			HostRun.Act(log, "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
-			steps(log);
-		}
-		finally
-		{
-			Global.SetNextScene(Global.SCENE_FRONT_END);
-		}
+		HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
+		toDetails();
+		HostRun.Act(log, "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
+		steps(log);
 	}
 
 	// The map's popup (an intervention's, shown once) closed at a touch, if it is up.
