@@ -7,18 +7,6 @@ using Xunit;
 [Collection("Engine")]
 public class CampaignTests
 {
-	// A player past the prologue (as the loading screen's skip leaves it) who has played the missions
-	// given.
-	static void Played(params string[] missions)
-	{
-		GameDataUnlocking.ApplyFakeMissionResults(0, 0);
-		GameDataUnlocking.UnlockChapter(1);
-		foreach (string id in missions)
-		{
-			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
-		}
-	}
-
 	// From Home the map opens, the first mission's button opens RS01's details, and Ready enters it:
 	// the loading screen, the level's screen groups, then its environment scene.
 	[Fact]
@@ -26,7 +14,7 @@ public class CampaignTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played();
+			HostRun.Played();
 			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission");
 			Assert.Equal("MissionDetails", Boot.Screen);
 			Assert.Equal("RS01", GameData.GetInstance().GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
@@ -47,7 +35,7 @@ public class CampaignTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played("RS01");
+			HostRun.Played("RS01");
 			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission");
 			Assert.Equal(1, UIActions_Missions.GetInstance().GetSelectedChallengeIndex());
 
@@ -67,7 +55,7 @@ public class CampaignTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played("RS01", "RS02", "RS03");
+			HostRun.Played("RS01", "RS02", "RS03");
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			player.AddCurrency(1000, ECurrencyType.Hard);
 			int ingots = player.GetCurrency(ECurrencyType.Hard);
@@ -91,7 +79,7 @@ public class CampaignTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played("RS01");
+			HostRun.Played("RS01");
 			GameData data = GameData.GetInstance();
 			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
 			data.GetInventory().AddItem(helm);

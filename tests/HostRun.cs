@@ -54,6 +54,18 @@ public static class HostRun
 		}
 	}
 
+	// A player past the prologue (as the loading screen's skip leaves it) who has played the missions
+	// given.
+	public static void Played(params string[] missions)
+	{
+		GameDataUnlocking.ApplyFakeMissionResults(0, 0);
+		GameDataUnlocking.UnlockChapter(1);
+		foreach (string id in missions)
+		{
+			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+		}
+	}
+
 	// The player's actions, as the start reads them; each must name something it can call.
 	public static void Act(StringWriter log, params string[] actions)
 	{

@@ -10,17 +10,6 @@ using Xunit;
 [Collection("Engine")]
 public class MissionTests
 {
-	// A player past the prologue who has played the missions given.
-	static void Played(params string[] missions)
-	{
-		GameDataUnlocking.ApplyFakeMissionResults(0, 0);
-		GameDataUnlocking.UnlockChapter(1);
-		foreach (string id in missions)
-		{
-			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
-		}
-	}
-
 	// From Home, the steps given (the map's taps to a mission's details), Ready, and the loading
 	// screen's continue, which starts the mission.
 	static void Play(StringWriter log, Action toDetails, Action<StringWriter> steps)
@@ -47,7 +36,7 @@ public class MissionTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played();
+			HostRun.Played();
 			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
 			{
 				Game game = Game.GetInstance();
@@ -72,7 +61,7 @@ public class MissionTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played();
+			HostRun.Played();
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			int xp = player.GetCurrentXP();
 			int level = player.GetCurrentLevel();
@@ -115,7 +104,7 @@ public class MissionTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played();
+			HostRun.Played();
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			player.AddXPAndCheckForLevelUp(player.GetXPInLevel(player.GetCurrentLevel()) - player.GetCurrentXP() - 1);
 			int level = player.GetCurrentLevel();
@@ -140,7 +129,7 @@ public class MissionTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played();
+			HostRun.Played();
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			int ore = player.GetCurrency(ECurrencyType.Soft);
 			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
@@ -168,7 +157,7 @@ public class MissionTests
 	{
 		HostRun.FromHome(log =>
 		{
-			Played("RS01", "RS02", "RS03");
+			HostRun.Played("RS01", "RS02", "RS03");
 			GameDataUnlocking.UnlockChapter(2);
 			int medals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
 			// The map scrolls on to chapter 2, just open, then to the patrols page, whose first button
