@@ -2,32 +2,11 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// The campaign from Home: the map, a mission's details, entering the mission; a chapter's skip;
-// Wargear's deploy mode from a mission's details.
+// The campaign from Home: a mission's details and their challenges; a chapter's skip; Wargear's
+// deploy mode from a mission's details (entering a mission from its details is in MissionTests).
 [Collection("Engine")]
 public class CampaignTests
 {
-	// From Home the map opens, the first mission's button opens RS01's details, and Ready enters it:
-	// the loading screen, the level's screen groups, then its environment scene.
-	[Fact]
-	public void FromHomeRS01sDetailsOpenAndReadyEntersIt()
-	{
-		HostRun.FromHome(log =>
-		{
-			HostRun.Played();
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission");
-			Assert.Equal("MissionDetails", Boot.Screen);
-			Assert.Equal("RS01", GameData.GetInstance().GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
-
-			HostRun.Act(log, "UIActions_Missions.EnterMission");
-
-			Assert.Equal("RS01", GameData.GetInstance().GetSelectedLevel().GetID());
-			Assert.Contains("scene UIScreenGroup_InGameUI\n", log.ToString().Replace("\r", ""));
-			Assert.Equal("RS", Global.GetCurrentScene());
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
-	}
-
 	// A played mission's details open on its first challenge without stars (RS01's second); the
 	// first row chosen makes the first the mission's challenge.
 	[Fact]

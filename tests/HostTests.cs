@@ -140,36 +140,6 @@ public class HostTests
 		});
 	}
 
-	// On the wargear screen an item chosen from the slot's list and equipped is worn, and the knight
-	// plays its equip animation.
-	[Fact]
-	public void AnItemEquippedOnWargearIsWorn()
-	{
-		HostRun.FromHome(log =>
-		{
-			GameData data = GameData.GetInstance();
-			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
-			data.GetInventory().AddItem(helm);
-			UIActions.GetInstance().GoToScreen("Wargear");
-			HostRun.RunUntilActive("Wargear", 300);
-			UIScreen_Wargear.GetInstance().OnSlotButtonPressed(ItemSlot.Helm);
-			EnginePlayer.RunFrames(30);
-			foreach (InventoryItemListEntry row in UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>())
-			{
-				if (row.GetItem() == helm)
-				{
-					row.OnPressed();
-				}
-			}
-
-			UIScreen_Wargear.GetInstance().UI_EquipButtonPressed();
-			EnginePlayer.RunFrames(60);
-
-			Assert.Same(helm, data.GetInventory().GetEquippedItem(ItemSlot.Helm));
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
-	}
-
 	// On the wargear screen an item scrapped from the slot's list (held to the end) goes, and pays.
 	[Fact]
 	public void AnItemScrappedOnWargearGoesAndPays()

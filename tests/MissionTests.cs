@@ -29,15 +29,20 @@ public class MissionTests
 		}
 	}
 
-	// RS01 entered from its details: its level loads, the player is made, and the HUD is up over the
-	// level being played; the pause menu's quit leaves it for Home.
+	// From Home the map opens, its first button RS01's details, and Ready enters it: its level loads,
+	// the player is made, and the HUD is up over the level being played; the pause menu's quit leaves
+	// it for Home.
 	[Fact]
 	public void AMissionEnteredLoadsItsLevelWithThePlayerAndHud()
 	{
 		HostRun.FromHome(log =>
 		{
 			HostRun.Played();
-			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			Play(log, () =>
+			{
+				HostRun.Act(log, "UICampaignMissionButton.SelectThisMission");
+				Assert.Equal("MissionDetails", Boot.Screen);
+			}, l =>
 			{
 				Game game = Game.GetInstance();
 				Assert.True(game != null && game.IsInActiveState(), log.ToString());
