@@ -148,33 +148,40 @@ namespace Host
 				return Fail("not an action: " + line);
 			}
 			string cls = call.Substring(0, dot);
-			int index = 1;
-			int hash = cls.IndexOf('#');
-			if (hash > 0 && (!int.TryParse(cls.Substring(hash + 1), out index) || index < 1))
+			UnityEngine.Object target = Find(cls);
+			if (target == null)
 			{
-				return Fail("not an object number: " + cls);
+				return Fail("no active " + cls);
 			}
-			cls = hash > 0 ? cls.Substring(0, hash) : cls;
-			Type type = SceneBuilder.FindType(cls);
-			UnityEngine.Object[] targets = type == null ? new UnityEngine.Object[0] : UnityEngine.Object.FindObjectsOfType(type);
-			if (targets.Length < index)
-			{
-				return Fail("no active " + cls + (index > 1 ? " #" + index : ""));
-			}
-			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 			{
 				ParameterInfo[] parameters = method.GetParameters();
 				object[] args;
 				if (method.Name == call.Substring(dot + 1) && parameters.Length == (argument == null ? 0 : 1) && TryArgument(parameters, argument, out args))
 				{
-					EnginePlayer.CallAsEvent(targets[index - 1], method, args);
+					EnginePlayer.CallAsEvent(target, method, args);
 					return true;
 				}
 			}
 			return Fail("no public method " + call.Substring(dot + 1) + " of " + cls + " takes " + (argument == null ? "no argument" : "\"" + argument + "\""));
 		}
 
-		// The argument as the method's one parameter takes it: int, float, bool, string or an enum value.
+		// "Class" or "Class#n": the n-th (from 1, in the order made) active object of the class, or null.
+		static UnityEngine.Object Find(string name)
+		{
+			int index = 1;
+			int hash = name.IndexOf('#');
+			if (hash > 0 && (!int.TryParse(name.Substring(hash + 1), out index) || index < 1))
+			{
+				return null;
+			}
+			Type type = SceneBuilder.FindType(hash > 0 ? name.Substring(0, hash) : name);
+			UnityEngine.Object[] found = type == null ? new UnityEngine.Object[0] : UnityEngine.Object.FindObjectsOfType(type);
+			return found.Length < index ? null : found[index - 1];
+		}
+
+		// The argument as the method's one parameter takes it: int, float, bool, string, an enum value, or
+		// an object of the scene named as a tap names its target (a persistent call's object argument).
 		static bool TryArgument(ParameterInfo[] parameters, string argument, out object[] args)
 		{
 			args = new object[parameters.Length];
@@ -183,6 +190,11 @@ namespace Host
 				return true;
 			}
 			Type t = parameters[0].ParameterType;
+			if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+			{
+				args[0] = Find(argument);
+				return t.IsInstanceOfType(args[0]);
+			}
 			try
 			{
 				args[0] = t.IsEnum ? Enum.Parse(t, argument) : Convert.ChangeType(argument, t, System.Globalization.CultureInfo.InvariantCulture);

@@ -113,7 +113,8 @@ namespace Host
 				R("UnitHighlightManager", "UnitHighlightManager"),
 				R("Cameras", "CameraManager").Holding(
 					R("DefaultCamera", "CameraDefault").With("CameraBase.m_CameraName=DefaultCamera"),
-					R("GunCamera", "CameraGun").With("CameraBase.m_CameraName=GunCamera")),
+					R("GunCamera", "CameraGun").With("CameraBase.m_CameraName=GunCamera"),
+					R("DeathCamera", "CameraDeath").With("CameraBase.m_CameraName=DeathCamera")),
 				ForceTouch(),
 			};
 		}

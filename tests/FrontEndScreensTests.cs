@@ -71,7 +71,8 @@ public class FrontEndScreensTests
 
 	// A quest given once FD01 is cleared shows on its panel with its reward; done and collected, the
 	// reward opens on the salvage screen into the player's hands (an item or gold, as the reward set
-	// drew). The next progress quest sends the player to the codex, where it is done.
+	// drew). The next progress quest sends the player to the codex, where it is done, and the codex's
+	// rows open and show their entries.
 	[Fact]
 	public void AQuestGivenAfterFD01IsCollectedAndTheNextOpensTheCodex()
 	{
@@ -96,9 +97,14 @@ public class FrontEndScreensTests
 			Assert.Equal(item, Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) == soft);
 
 			Assert.Equal("Q_LEARN_CODEX", progress.GetQuest().GetQuestDefID());
+			// RS01 played opens the codex's second entry.
+			HostRun.Played("RS01");
 			HostRun.Act(log, "UIQuestPanel.GoToScreen");
 			Assert.Equal("Codex", Host.Boot.Screen);
 			Assert.True(progress.IsCompleted());
+			// A row's tap opens its entries; an entry's tap shows its text.
+			HostRun.Act(log, "UIScreen_Codex.EntryPressed UICodexEntry", "UIScreen_Codex.EntryPressed UICodexEntry#2");
+			Assert.Equal(PTText.Get("TextBlock_Codex", "STR_CODEX_KNIGHT_WEAPONS_TEXT"), GameObject.Find("m_contentText").GetComponent<PTTextMeshPro>().text);
 			HostRun.Act(log, "UIActions.GoToScreen Home");
 			NoException(log);
 		});

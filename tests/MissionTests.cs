@@ -128,7 +128,7 @@ public class MissionTests
 	}
 
 	// RS01 lost (its player killed, as an enemy's shot would kill it: the plain level holds none): the
-	// failure screen shows why, the mission's salvage is paid, and its abort leaves for Home.
+	// death camera takes over, the failure screen shows why, the mission's salvage is paid, and its abort leaves for Home.
 	[Fact]
 	public void AMissionLostShowsTheFailureScreenAndPaysItsSalvage()
 	{
@@ -141,6 +141,7 @@ public class MissionTests
 			{
 				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
 				HostRun.Act(log, "frames 150");
+				Assert.Equal("DeathCamera", Game.GetInstance().GetCameraManager().GetCurrentGameCamera().m_CameraName);
 
 				Assert.True(Boot.Screen == "FailureScreen", log.ToString());
 				int salvaged = ScoreData.GetInstance().GetResults().m_softCurrencySalvaged;

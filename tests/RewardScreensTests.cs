@@ -158,10 +158,11 @@ public class RewardScreensTests
 			UIShopPanel smaller = dialog.transform.Find("m_panel01").GetComponent<UIShopPanel>();
 			Assert.True(smaller.GetIAPItem().Revives < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().Revives);
 			Assert.Equal(FB_IAPItem.IAPType.BoostDeal, dialog.transform.Find("m_panel03").GetComponent<UIShopPanel>().GetIAPItem().Type);
-			// The panel's buy button passes the panel (an object argument, which the start's input has no form for).
-			dialog.Purchase(smaller);
-			// The purchase's result shows once the dialog is closed, and is dismissed.
-			HostRun.Act(log, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonA");
+			// The panel's buy button passes the panel; the purchase's result shows once the dialog is
+			// closed, and is dismissed.
+			int panel = System.Array.IndexOf(UnityEngine.Object.FindObjectsOfType<UIShopPanel>(), smaller) + 1;
+			HostRun.Act(log, "UIDialog_InsufficientConsumables.Purchase UIShopPanel#" + panel,
+				"UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonA");
 
 			Assert.Equal(hard - smaller.GetIAPItem().InGameCurrencyCost, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
 			Assert.Equal(revives + smaller.GetIAPItem().Revives, data.GetConsumables().Get(EConsumable.Revive).GetCount());

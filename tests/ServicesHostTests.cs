@@ -56,29 +56,21 @@ public class ServicesHostTests
 		});
 	}
 
-	// A Facebook connect on the social login screen reaches Facebook, where nobody logs in: the game
-	// hears the login failed, and the screen still offers the connect with GameSparks not signed in.
+	// A Facebook connect on the social login screen reaches Facebook, where nobody answers: the
+	// screen shows the connect in progress, and after its 5 s with GameSparks not signed in, its
+	// failure dialog.
 	[Fact]
-	public void AFacebookConnectOnSocialLoginEndsFailed()
+	public void AFacebookConnectOnSocialLoginEndsInTheFailureDialog()
 	{
 		HostRun.FromHome(log =>
 		{
-			PTFacebookInterface facebook = PTFacebookInterface.GetInstance();
-			PTFacebookInterface.LoggedInDelegate gameCallback = facebook.LoginCallback;
-			List<bool> reports = new List<bool>();
-			facebook.LoginCallback = (success, isFirstLogin) => { reports.Add(success); gameCallback(success, isFirstLogin); };
-			try
-			{
-				HostRun.Act(log, "UIActions.GoToScreen SocialLogin", "UIScreen_SocialLogin.FBConnectPressed");
-			}
-			finally
-			{
-				facebook.LoginCallback = gameCallback;
-			}
+			HostRun.Act(log, "UIActions.GoToScreen SocialLogin", "UIScreen_SocialLogin.FBConnectPressed");
+			Assert.True(PTFacebookInterface.GetInstance().LoggingInNow);
 
-			UIScreen_SocialLogin screen = UnityEngine.Object.FindObjectOfType<UIScreen_SocialLogin>();
-			Assert.Equal(new[] { false }, reports.ToArray());
-			Assert.True(screen.m_FBConnectRoot.activeSelf && !screen.m_FBConnectedRoot.activeSelf);
+			HostRun.Act(log, "frames 160");
+
+			PTUIDefaultDialog dialog = PTUIDialogManager.GetActiveDialog() as PTUIDefaultDialog;
+			Assert.Equal("STRDLG_SOCIAL_CONNECT_FAILED", dialog.m_message.StringID);
 			Assert.False(BackEnd.GetInstance().IsGameSparksLoggedIn);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});

@@ -227,9 +227,13 @@ public class ServicesTests : IDisposable
 
 	// --- Facebook, with nobody to log in ----------------------------------------------------------
 
+	// A login nobody answers stays in progress until the game is resumed (the player back from
+	// Facebook's login screen); then it is reported failed, once.
 	[Fact]
-	public void CancelledFacebookLoginIsReportedOnceAsFailed()
+	public void AnUnansweredFacebookLoginIsReportedFailedOnceOnResume()
 	{
+		PTFacebook facebookObject = new UnityEngine.GameObject("Facebook").AddComponent<PTFacebook>();
+		UnityEngine.EnginePlayer.RunFrames(2);
 		PTFacebookInterface facebook = PTFacebookInterface.GetInstance();
 		PTFacebookInterface.LoggedInDelegate oldCallback = facebook.LoginCallback;
 		List<bool> reports = new List<bool>();
@@ -237,16 +241,22 @@ public class ServicesTests : IDisposable
 		try
 		{
 			facebook.Login();
+			UnityEngine.EnginePlayer.RunFrames(2);
 			Assert.True(facebook.LoggingInNow);
+			Assert.Empty(reports);
+
+			facebookObject.OnApplicationPause(false);
+			UnityEngine.EnginePlayer.RunFrames(2);
+			facebookObject.OnApplicationPause(false);
 			UnityEngine.EnginePlayer.RunFrames(2);
 
 			Assert.Equal(new[] { false }, reports.ToArray());
 			Assert.False(facebook.LoggingInNow);
-			Assert.False(facebook.IsLoggedIn());
 		}
 		finally
 		{
 			facebook.LoginCallback = oldCallback;
+			UnityEngine.Object.Destroy(facebookObject.gameObject);
 		}
 	}
 

@@ -1,5 +1,5 @@
-// Stand-in for the Facebook SDK: FB, the Graph API entry point. Nobody is logged in and a login ends
-// cancelled, so an API call calls back on a later frame with an FBResult whose Error says so.
+// Stand-in for the Facebook SDK: FB, the Graph API entry point. Nobody is logged in, and nobody here
+// answers a login, so an API call calls back on a later frame with an FBResult whose Error says so.
 using PluginStandIns;
 using UnityEngine;
 
@@ -41,17 +41,13 @@ public static class FB
 		});
 	}
 
-	/// <summary>The login is cancelled: the callback gets a result with no error and nobody is logged in.</summary>
+	/// <summary>
+	/// The login goes to Facebook's own login screen, which nobody here answers: the callback never
+	/// comes, as while the player is away on that screen. The game ends the attempt itself (its
+	/// time-outs, and the re-initialise on resume).
+	/// </summary>
 	public static void Login(string scope = "", Facebook.FacebookDelegate callback = null)
 	{
-		FBResult result = new FBResult("{\"is_logged_in\":false,\"cancelled\":true}", null);
-		PluginsRunner.Post(() =>
-		{
-			if (callback != null)
-			{
-				callback(result);
-			}
-		});
 	}
 
 	public static void Logout()
