@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // The front end's other screens and dialogs, through the player's actions from Home: quests, the
-// forge, wargear's auto-equip, friends, the knight photo, settings and the review dialog, the codex
-// and the dev menus.
+// forge, wargear's auto-equip, events, achievements and friends, the knight photo, settings and the
+// review dialog, the codex and the dev menus.
 [Collection("Engine")]
 public class FrontEndScreensTests
 {
@@ -165,16 +165,46 @@ public class FrontEndScreensTests
 		});
 	}
 
-	// Friends on ViewKnight: with nobody signed in the list has no friend's row; back to the knight.
+	// Achievements, leaderboards and friends with nobody signed in: the services' buttons ask Google
+	// Play Games to sign in, which fails and shows nothing; the prologue done, the next screen
+	// unlocks its achievement, shown in the game's own notification; ViewKnight's friends list has
+	// no friend's row; back to the knight.
 	[Fact]
-	public void FriendsOnViewKnightListNoneOffline()
+	public void AchievementsLeaderboardsAndFriendsOffline()
 	{
 		HostRun.FromHome(log =>
 		{
-			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.ShowYourFriendsPressed", "frames 40");
+			HostRun.Played();
+			HostRun.Act(log, "UIActions_GameServices.EnterAchievements", "UIActions_GameServices.EnterLeaderboards");
+			Assert.False(PTGPGServicesManager.GetInstance().IsAuthenticated());
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight");
+			Assert.IsType<UIAchievementNotification>(PTUINotificationManager.GetActiveNotification());
+			Assert.Equal("Achievement_CompletePrologue", AchievementManager.GetInstance().GetDisplayedAchievementUnlock().GameID);
+			HostRun.Act(log, "UIScreen_ViewKnight.ShowYourFriendsPressed", "frames 40");
 			Assert.Empty(Object.FindObjectsOfType<FriendsListEntry>());
 
 			HostRun.Act(log, "UIScreen_ViewKnight.ShowYourKnightPressed", "UIActions.GoToScreen Home");
+			NoException(log);
+		});
+	}
+
+	// Events offline: nobody is signed in to GameSparks, so no challenge is listed and the events
+	// screen goes back to Home; the dev menu's request for pending server rewards gets the server's
+	// error, and no reward is queued.
+	[Fact]
+	public void EventsOfflineListNoneAndNoServerRewardIsPending()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen EventsOverview");
+			Assert.Equal("EventsOverview", PTUIScreenManager.GetInstance().GetPreviousScreenName());
+			Assert.Equal("Home", Host.Boot.Screen);
+
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.RequestGSForPendingRewards", "frames 30", "UIScreen_DevMenu.RealFEButtonPressed");
+			Assert.Equal(0, ServerRewardManager.GetInstance().GetPendingRewardDataCount());
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
 			NoException(log);
 		});
 	}
