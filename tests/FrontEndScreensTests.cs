@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // The front end's other screens and dialogs, through the player's actions from Home: quests, the
-// forge, wargear's auto-equip, friends, the knight photo, settings and the review dialog, the codex
-// and the dev menus.
+// forge, wargear's auto-equip, friends, the knight photo, settings and the review dialog, the codex,
+// the dev menus and the interventions.
 [Collection("Engine")]
 public class FrontEndScreensTests
 {
@@ -263,6 +263,29 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIDialog_ReviewGame.OnPressedNo");
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
 			Assert.Equal(declined + 1, Data.GetSettings().PlayerDeclinedToRateGameCount);
+			NoException(log);
+		});
+	}
+
+	// Interventions as the player meets them: with RS01 played, entering Home opens the equip-shield
+	// popup, which a touch closes and entering Wargear completes; with RS03 played too, the next
+	// entry of Home jumps to the map, once.
+	[Fact]
+	public void InterventionsPopUpCompleteAndJumpOnce()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Settings");
+			HostRun.Played("RS01", "RS02", "RS03");
+			HostRun.Act(log, "UIActions.GoToScreen Home");
+			Assert.IsType<UIDialog_StoryPopup>(PTUIDialogManager.GetActiveDialog());
+
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Wargear");
+			Assert.True(((Intervention)PTInterventionSystem.GetInterventionData().GetIntervention("UJ02EquipShield_06")).Done);
+			HostRun.Act(log, "UIActions.GoToScreen Home");
+			Assert.Equal("CampaignMap", Host.Boot.Screen);
+			HostRun.Act(log, "UIActions.GoToScreen Home");
+			Assert.Equal("Home", Host.Boot.Screen);
 			NoException(log);
 		});
 	}

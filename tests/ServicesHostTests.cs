@@ -7,7 +7,7 @@ using UTNotifications;
 using Xunit;
 
 // The game's services run from the start: the back end and its server settings, analytics, sign-in,
-// the reminders and store purchases, each through the player's actions from Home.
+// the reminders, store purchases and ads, each through the player's actions from Home.
 [Collection("Engine")]
 public class ServicesHostTests
 {
@@ -94,6 +94,33 @@ public class ServicesHostTests
 			Assert.Equal(new[] { "hour48", "oneweek" }, reminders.Select(n => n.notificationProfile).ToArray());
 			Assert.InRange((reminders[0].fireTimeUtc - now).TotalHours, 47.9, 48.1);
 			Assert.InRange((reminders[1].fireTimeUtc - now).TotalDays, 6.99, 7.01);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// No ad is available. Home's offer panel shows the offerwall's button (the wall counts as always
+	// there), not the video's; its tap counts a visit and the wall fails to show, paying nothing. The
+	// repair dialog's video button stays hidden. (Home entered again once the connection check ran.)
+	[Fact]
+	public void WithNoAdsTheOfferwallFailsToShowAndVideoButtonsStayHidden()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIActions.GoToScreen Home");
+			Transform panel = UnityEngine.Object.FindObjectOfType<UISpecialOfferPanel>().transform;
+			Assert.True(panel.Find("m_offerwallAdButton").gameObject.activeSelf);
+			Assert.False(panel.Find("m_videoAdButton").gameObject.activeSelf);
+			GameDataAdvertising ads = GameData.GetInstance().GetAdvertisingData();
+			int visits = ads.GetOfferwallVisitsCount();
+			int gold = GameData.GetInstance().GetPlayerData().GetCurrency(ECurrencyType.Hard);
+
+			HostRun.Act(log, "UISpecialOfferPanel.DisplayOfferwall", "frames 30");
+			Assert.Equal(visits + 1, ads.GetOfferwallVisitsCount());
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(gold, GameData.GetInstance().GetPlayerData().GetCurrency(ECurrencyType.Hard));
+
+			HostRun.Act(log, "KnightRepairButton.RepairKnight");
+			Assert.False(PTUIDialogManager.GetActiveDialog().transform.Find("m_videoAdButton").gameObject.activeSelf);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
