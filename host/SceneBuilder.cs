@@ -416,8 +416,9 @@ namespace Host
 						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						if (withComponent != null)
 						{
-							AddAll(item, withComponent);
+							Component added = AddAll(item, withComponent);
 							FillAll(item, scene, depth + 1);
+							SetInitialActive(added);
 						}
 						blanks.SetValue(item, i);
 					}

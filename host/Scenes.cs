@@ -223,7 +223,8 @@ namespace Host
 		public static readonly Dictionary<string, Root> Prefabs = new Dictionary<string, Root>
 		{
 			{ "Prefabs/UIComponents/StandardTooltip", R("StandardTooltip", "PTUIToolTipLayout") },
-			{ "Player/Player", R("Player", "Player", "Rigidbody", "Animator", "MeleePlayer") },
+			{ "Player/Player", R("Player", "Player", "Rigidbody", "Animator", "MeleePlayer", "FootstepAudio") },
+			{ "Player/Shell", R("Shell", "Projectile") },
 			{ "Patrol/Start", PatrolSection("Patrol_Start", Spline(k_walk)) },
 			{ "Patrol/Middle1", PatrolSection("Patrol_Middle1", Spline(k_walk)) },
 			{ "Patrol/Middle2", PatrolSection("Patrol_Middle2", Spline(k_walk)) },
@@ -331,8 +332,11 @@ namespace Host
 			{ "PatrolManager", new[] { "m_startSectionPrefabs=@Patrol/Start", "m_sectionPrefabs=@Patrol/Middle1", "m_sectionPrefabs=@Patrol/Middle2", "m_endSectionPrefabs2[0].m_moduleObject=@Patrol/End", "m_orkEnemyDef", "m_chaosEnemyDef" } },
 			{ "PatrolSection", new[] { "m_gameplayVariants[*]" } },
 			{ "PatrolGamePlay", new[] { "m_startSpline", "m_exitMarker", "m_entranceMarker" } },
-			{ "PlayerGun", new[] { "m_MuzzleFlashLight" } },
-			{ "HUD", new[] { "m_HUDRoot_Gameplay:CanvasGroup", "m_HUDRoot_Letterboxed:CanvasGroup", "m_HUDRoot_Dialogue:CanvasGroup", "m_CannonCooldowns", "m_CarapaceCooldowns", "m_StubberCooldowns", "m_ScoreboxRoot", "m_TimerRoot", "m_ShieldChargesRoot", "m_PlayerHealthRoot", "m_ShieldCooldown", "m_HealthBar", "m_EnemyHealthBar", "m_BuffBar", "m_FloatingHealthBars", "m_DialogPopups", "m_ThreatIndicatorParent", "m_CrosshairParent", "m_CombatTextParent", "m_ObjectivesRoot", "m_PauseBtn", "m_meleeWeaponsDisabled", "m_cutsceneWeaponsDisabled", "m_MeleeIndicatorsRoot", "m_WeaponButtonsRoot" } },
+			{ "PlayerGun", new[] { "m_MuzzleFlashLight", "AttackDefinition" } },
+			{ "PlayerCannon", new[] { "m_ProjectilePrefab=@Player/Shell", "m_EndOfBarrel" } },
+			{ "Projectile", new[] { "AttackDef" } },
+			{ "HUD", new[] { "m_HUDRoot_Gameplay:CanvasGroup", "m_HUDRoot_Letterboxed:CanvasGroup", "m_HUDRoot_Dialogue:CanvasGroup", "m_CannonCooldowns", "m_CarapaceCooldowns", "m_StubberCooldowns", "m_ScoreboxRoot", "m_TimerRoot", "m_ShieldChargesRoot", "m_PlayerHealthRoot", "m_ShieldCooldown", "m_HealthBar", "m_EnemyHealthBar", "m_BuffBar", "m_FloatingHealthBars", "m_DialogPopups", "m_ThreatIndicatorParent", "m_CrosshairParent", "m_CombatTextParent", "m_ObjectivesRoot", "m_PauseBtn", "m_meleeWeaponsDisabled", "m_cutsceneWeaponsDisabled", "m_MeleeIndicatorsRoot", "m_WeaponButtonsRoot", "m_CanvasScaler", "m_CrosshairTemplates[4]:BaseCrosshair" } },
+			{ "BaseCrosshair", new[] { "m_CanvasGroup" } },
 			{ "HUDEnemyHealthBar", new[] { "m_barRoot", "m_iconOrk", "m_iconChaos", "m_iconNeutral", "m_barFill" } },
 			{ "HUDFloatingHealthBars", new[] { "m_barTemplate", "m_activeBarParent" } },
 			{ "HUDMissionDialog", new[] { "m_LeftMissionDialog", "m_RightMissionDialog", "m_BottomMissionDialog" } },
@@ -524,7 +528,7 @@ namespace Host
 		// Component types whose objects the scene holds inactive: the code shows them with
 		// SetActive(true) (dialogs when opened, notifications when shown, a list's rows made from its
 		// template when the list is filled).
-		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry" };
+		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry", "BaseCrosshair" };
 
 		// Component type -> the values the scene sets on each of its objects that the code needs ("field=value"):
 		// Home shows the currency bar (whose integrity button opens the repair dialog); the scanner's turn
