@@ -156,6 +156,61 @@ public class MissionTests
 		});
 	}
 
+	// In RS01 the HUD's cannon button selects the battle cannon, and a tap on the screen (a touch
+	// TouchKit reads) fires a shell: a charge used; the cannon hands back to the stubber.
+	[Fact]
+	public void TheCannonButtonSelectsTheCannonAndATapFiresIt()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played();
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				Player player = Game.GetInstance().GetPlayer();
+				HostRun.Act(log, "Player.WeaponButtonPressed");
+				Assert.True(player.IsPrimaryWeaponActive());
+				int charges = player.GetPrimaryWeaponCooldown().GetNumCharges();
+				foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+				{
+					Input.SetTouches(new[] { new Touch { fingerId = 1, position = new Vector2(640, 360), phase = phase } });
+					EnginePlayer.RunFrame();
+				}
+				Input.SetTouches(null);
+				HostRun.Act(log, "frames 20");
+				Assert.Equal(charges - 1, player.GetPrimaryWeaponCooldown().GetNumCharges());
+				Assert.True(player.IsStubberWeaponActive());
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// RS01 lost with no revive in stock: the failure screen's revive offers the consumables' shop;
+	// with one, it is used and the mission starts again, the player alive.
+	[Fact]
+	public void ReviveOffersTheShopWithNoneInStockAndUsesOneToPlayOn()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played();
+			GameDataConsumable revive = GameData.GetInstance().GetConsumables().Get(EConsumable.Revive);
+			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
+			{
+				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
+				HostRun.Act(log, "frames 150", "UIScreen_FailureScreen.ReviveButtonPressed");
+				Assert.True(PTUIDialogManager.GetActiveDialog() is UIDialog_InsufficientConsumables, log.ToString());
+				HostRun.Act(log, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase");
+
+				revive.IncrementCount(1);
+				HostRun.Act(log, "UIScreen_FailureScreen.ReviveButtonPressed", "LoadingScreenContent.ContinueButtonPressed");
+				Assert.Equal(0, revive.GetCount());
+				Assert.Equal(1, ScoreData.GetInstance().GetResults().m_reviveCount);
+				Assert.False(Game.GetInstance().GetPlayer().IsDead());
+				Assert.True(Game.GetInstance().IsInActiveState(), log.ToString());
+			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// A patrol (drawn on the map's patrols page, open with chapter 2) entered from its details and
 	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank.
 	[Fact]
@@ -186,6 +241,54 @@ public class MissionTests
 
 				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
 			});
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A patrol played recharges: its map button then offers the rescan, which a player short of
+	// gold cannot pay for; with enough it is paid and the patrol is drawn again and entered.
+	// (HB01 cleared too: a patrol drawn again after the first two needs an environment whose
+	// mission the player has cleared that no other patrol holds.)
+	[Fact]
+	public void APatrolPlayedIsRescannedForGoldAndEnteredAgain()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played("RS01", "RS02", "RS03", "HB01");
+			GameDataUnlocking.UnlockChapter(2);
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			Action toPatrol = () =>
+			{
+				ClosePopup(log);
+				HostRun.Act(log, "frames 150");
+				if (!UIScreen_CampaignMap.GetInstance().DisplayedChapterIsPatrols)
+				{
+					HostRun.Act(log, "UIScreen_CampaignMap.TogglePatrols");
+				}
+				ClosePopup(log);
+				HostRun.Act(log, "frames 150", "UICampaignMissionButton#1.SelectThisMission");
+			};
+			Play(log, toPatrol, l => HostRun.Act(log, "frames 150", "UIScreen_ResultsScreen.ContinueButtonPressed"));
+			GameDataPatrol patrol = (GameDataPatrol)GameData.GetInstance().GetSelectedChallenge();
+			Assert.False(patrol.HasRecharged());
+
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
+			toPatrol();
+			Assert.True(PTUIDialogManager.GetActiveDialog() is UIDialog_PatrolRescan, log.ToString());
+			HostRun.Act(log, "UIDialog_PatrolRescan.OnPurchasePressed");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().GetType().Name);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase");
+			Assert.False(patrol.HasRecharged());
+
+			player.AddCurrency(CoreValues.Get().Patrols.RechargeCost, ECurrencyType.Hard);
+			int gold = player.GetCurrency(ECurrencyType.Hard);
+			HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed");
+			Assert.True(patrol.HasRecharged());
+			Assert.Equal(gold - CoreValues.Get().Patrols.RechargeCost, player.GetCurrency(ECurrencyType.Hard));
+			HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission");
+			Assert.Equal("MissionDetails", Boot.Screen);
+			HostRun.Act(log, "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
+			Assert.True(Game.GetInstance().IsInActiveState(), log.ToString());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
