@@ -146,7 +146,7 @@ namespace Host
 				FieldInfo f = FindField(c.GetType(), v.Substring(dot + 1, eq - dot - 1));
 				string value = v.Substring(eq + 1);
 				// A serializable class or list as the scene's JSON of its fields.
-				f.SetValue(c, value.StartsWith("{") ? JsonUtility.FromJson(value, f.FieldType) : Convert.ChangeType(value, f.FieldType));
+				f.SetValue(c, value.StartsWith("{") ? JsonUtility.FromJson(value, f.FieldType) : f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType));
 			}
 		}
 
@@ -163,7 +163,8 @@ namespace Host
 				{
 					foreach (string v in values)
 					{
-						SetValues(c.gameObject, new[] { t.Name + "." + v });
+						// A value naming another component's type ("Type.field=value") is set on that one.
+						SetValues(c.gameObject, new[] { v.IndexOf('.') >= 0 && v.IndexOf('.') < v.IndexOf('=') ? v : t.Name + "." + v });
 					}
 				}
 				foreach (FieldInfo f in t.GetFields(k_fields))

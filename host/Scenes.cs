@@ -526,11 +526,14 @@ namespace Host
 		// template when the list is filled).
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry" };
 
-		// Component type -> the values the scene sets on each of its objects that the code needs ("field=value"):
+		// Component type -> the values the scene sets on each of its objects that the code needs ("field=value",
+		// "Type.field=value" on its object's component of that type):
 		// Home shows the currency bar (whose integrity button opens the repair dialog); the scanner's turn
-		// (degrees a second) that ends its scan; the one drop site's ID and its locator's.
+		// (degrees a second) that ends its scan; the one drop site's ID and its locator's; a loot crate's
+		// animator runs on unscaled time (the salvage screen opens crates in a level with the game paused).
 		public static readonly Dictionary<string, string[]> Values = new Dictionary<string, string[]>
 		{
+			{ "AnimatedCrate", new[] { "Animator.m_UpdateMode=UnscaledTime" } },
 			{ "UIScreen_Home", new[] { "UsesCurrencyBar=true" } },
 			{ "SupplyRunScaner", new[] { "m_rotSpeed=180" } },
 			{ "SupplyRunDropsite", new[] { "m_ID=1" } },

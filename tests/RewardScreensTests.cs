@@ -40,6 +40,25 @@ public class RewardScreensTests
 		});
 	}
 
+	// A mission's loot crate opens on the salvage screen while the level is paused: its row shows,
+	// and the tap on it is answered.
+	[Fact]
+	public void AMissionsCrateOpensOnTheSalvageScreenInThePausedLevel()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played();
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission",
+				"LoadingScreenContent.ContinueButtonPressed", "frames 150");
+			Assert.Equal("OpenSalvage", Boot.Screen);
+			Assert.Equal(0f, Time.timeScale);
+
+			HostRun.Act(log, "frames 100", "LootItemListEntry#1.OnPressed", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			Assert.Equal("ResultsScreen", Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// The supply run's free run scans, drops at its site and hands its reward (the configured free
 	// slot) to the salvage screen, which pays it; a paid run with too little gold offers gold instead
 	// and runs nothing.

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Animator: plain, it keeps its parameters (triggers, bools, floats,
-// ints) and the state last played, whose normalized time runs on with the game's time (states have no
-// clips here, so a state is taken as one second long); it moves nothing.
+// ints) and the state last played, whose normalized time runs on with the game's time, or the unscaled
+// time in UnscaledTime mode (states have no clips here, so a state is taken as one second long); it
+// moves nothing.
 using System.Collections.Generic;
 using System.Text;
 
@@ -15,6 +16,8 @@ namespace UnityEngine
 		float m_StateTime;
 		float m_StampedAt;
 		float m_Speed = 1f;
+		// Its update mode, as a scene or prefab sets it.
+		AnimatorUpdateMode m_UpdateMode;
 
 		public float speed
 		{
@@ -59,7 +62,7 @@ namespace UnityEngine
 		{
 			m_StateHash = StringToHash(stateName);
 			m_StateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-			m_StampedAt = Time.time;
+			m_StampedAt = Now();
 		}
 
 		public void CrossFade(string stateName, float transitionDuration)
@@ -81,12 +84,17 @@ namespace UnityEngine
 
 		void Stamp()
 		{
-			float now = Time.time;
+			float now = Now();
 			if (enabled)
 			{
 				m_StateTime += (now - m_StampedAt) * m_Speed;
 			}
 			m_StampedAt = now;
+		}
+
+		float Now()
+		{
+			return m_UpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
 		}
 	}
 }
