@@ -208,7 +208,7 @@ namespace Host
 					// Its sounds by ID, each with its clips (blank art): the one a results total's tally
 					// plays and drives without a check (a sound it does not hold plays nowhere).
 					R("PTAudio", "PTAudio").With("PTAudio={ \"m_Sounds\": [ { \"ID\": \"InGameUI_Popup_Total_Loop\", \"Sounds\": [ null ] } ] }"),
-					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions"),
+					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions", "UIActions_Loyalty"),
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),
 					R("UISharedButtonBar", "UISharedButtonBar"),
@@ -433,9 +433,11 @@ namespace Host
 			{ "DevLootItemListEntry", new[] { "m_NameLabel", "m_SlotLabel", "m_TemplateLabel" } },
 			{ "UIDialog_DEVSeededPatrolTest", new[] { "m_patrolEnvText", "m_SeedDisplayText", "m_PeriodicChallengeIDDisplayText", "m_ProgressionLevelText", "m_patrolModeBtnText" } },
 			{ "QuestsNPC", new[] { "m_model:Animation" } },
-			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton" } },
+			// The benefits table: a row for each VIP level above none (Resources/CoreValues.xml's VIPBens).
+			{ "UIScreen_VIP", new[] { "m_title", "m_message", "m_collected", "m_yesButton", "m_noButton", "m_okButton", "m_benefitsLists[3]" } },
+			{ "VIPBenefitsList", new[] { "m_title", "m_requires", "m_benefits[6]", "m_vipIconBG" } },
 			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
-			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker", "m_warnLoadoutDialog", "m_warnLoadoutWithAutoEquipDialog", "m_warnLoadoutManualEquipDialog", "m_warnAlreadyEquippedDialog" } },
+			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_draggableItem", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker", "m_warnLoadoutDialog", "m_warnLoadoutWithAutoEquipDialog", "m_warnLoadoutManualEquipDialog", "m_warnAlreadyEquippedDialog" } },
 			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content" } },
 			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
 			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot", "m_goToGCDialogDef", "m_failedToConnectDialogDef" } },

@@ -170,6 +170,25 @@ public class HostTests
 		});
 	}
 
+	// On the wargear screen an item's row dragged and dropped on the knight equips it.
+	[Fact]
+	public void AnItemDraggedOntoTheKnightIsEquipped()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			HostRun.Act(log, "UIActions.GoToScreen Wargear", "UIScreen_Wargear.OnSlotButtonPressed Helm");
+			int row = Array.FindIndex(UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>(), r => r.GetItem() == helm) + 1;
+
+			HostRun.Act(log, "InventoryItemListEntry#" + row + ".OnDragStart", "InventoryItemListEntry#" + row + ".OnDragEquip", "InventoryItemListEntry#" + row + ".OnDragEnd");
+
+			Assert.True(helm.IsEquipped());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// On the customise screen a primary colour tapped in the list (its rows, in the palette's order)
 	// and finished with is the knight's.
 	[Fact]

@@ -141,14 +141,17 @@ public class RewardScreensTests
 		});
 	}
 
-	// The VIP screen opens from Home, a benefit's details open from it and close, and the screen's
-	// back leaves it.
+	// The VIP screen opens from Home on its table, a row for each level (the first's requirement shown),
+	// a benefit's details open from it and close, and the screen's back leaves it.
 	[Fact]
 	public void AVIPBenefitsDetailsOpenAndClose()
 	{
 		HostRun.FromHome(log =>
 		{
-			HostRun.Act(log, "UIActions.GoToScreen VIP", "UIScreen_VIP.ShowBenefitDetailsDialog 1");
+			HostRun.Act(log, "UIActions.GoToScreen VIP", "VIPBenefitsList#1.ShowRequirement true", "UIScreen_VIP.ShowBenefitDetailsDialog 1");
+			VIPBenefitsList[] rows = Object.FindObjectsOfType<VIPBenefitsList>();
+			Assert.Equal(3, rows.Length);
+			Assert.Equal(string.Format(GameText.Get("STR_X_VIP_TOKENS_TO_UNLOCK"), 5), rows[0].transform.Find("m_requires").GetComponent<PTTextMeshPro>().text);
 			Assert.Equal("UIDialog_VIPBenefit", PTUIDialogManager.GetActiveDialog().name);
 			HostRun.Act(log, "UIDialog_VIPBenefit.Close", "UIScreen_VIP.UI_PlayerHitsBackOrOK");
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);

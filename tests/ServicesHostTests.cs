@@ -124,4 +124,18 @@ public class ServicesHostTests
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
+
+	// The currency bar's shop button opens the shop from Wargear, and the shop's back goes back there.
+	[Fact]
+	public void TheCurrencyBarsShopButtonOpensTheShopAndBackReturns()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Wargear", "UIActions_Loyalty.GoToShop");
+			Assert.Equal("Shop", Host.Boot.Screen);
+			HostRun.Act(log, "UIActions.GoToPreviousScreen");
+			Assert.Equal("Wargear", Host.Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
 }
