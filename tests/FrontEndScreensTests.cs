@@ -199,6 +199,28 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// A photo taken and posted to Facebook, confirmed: the login asked for is never answered, so the
+	// sharing panel waits until the screen's 15 s time-out puts it back.
+	[Fact]
+	public void APhotoPostedToFacebookWaitsOutItsTimeOut()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen KnightPhoto", "UIScreen_KnightPhoto.TakePhoto", "frames 30", "UIScreen_KnightPhoto.PostPhoto_Facebook");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(GameText.Get("STRDLG_PHOTO_POST_TO_FACEBOOK"), dialog.m_message.TMProObject.text);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "UIScreen_KnightPhoto.PostPhoto_Facebook_Confirm", "frames 400");
+			UIScreen_KnightPhoto screen = Object.FindObjectOfType<UIScreen_KnightPhoto>();
+			Assert.True(screen.m_sharingPanelPleaseWait.activeSelf);
+
+			HostRun.Act(log, "frames 60");
+			Assert.False(screen.m_sharingPanelPleaseWait.activeSelf);
+			Assert.True(screen.m_sharingPanelNormal.activeSelf);
+			HostRun.Act(log, "UIScreen_KnightPhoto.NotNowButton", "UIActions.GoToScreen Home");
+			NoException(log);
+		});
+	}
+
 	// Settings: the review-not-available dialog shows its message and a button that closes it; back
 	// from the help page the satisfaction dialog asks, and an answer closes it.
 	[Fact]

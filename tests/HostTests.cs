@@ -79,6 +79,22 @@ public class HostTests
 		});
 	}
 
+	// The knight renamed from ViewKnight takes the name typed; a rename cancelled keeps it.
+	[Fact]
+	public void AKnightRenamedLaterTakesTheNameAndACancelKeepsIt()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.RenameKnight", "KnightNameInput.OpenTextEntry", "type Galahad", "UIScreen_EnterName.AcceptRename");
+			Assert.Equal("ViewKnight", Boot.Screen);
+			Assert.Equal("Galahad", GameData.GetInstance().GetPlayerData().GetKnightName());
+
+			HostRun.Act(log, "UIScreen_ViewKnight.RenameKnight", "KnightNameInput.OpenTextEntry", "type Tancred", "UIScreen_EnterName.CancelRename");
+			Assert.Equal("Galahad", GameData.GetInstance().GetPlayerData().GetKnightName());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// A start is a new session: what the process the tests share showed in an earlier one (the first-time
 	// popup, once a session) is not yet shown in it.
 	static void NewSession()
