@@ -79,6 +79,22 @@ public class HostTests
 		});
 	}
 
+	// The knight renamed from ViewKnight takes the name typed; a rename cancelled keeps it.
+	[Fact]
+	public void AKnightRenamedLaterTakesTheNameAndACancelKeepsIt()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.RenameKnight", "KnightNameInput.OpenTextEntry", "type Galahad", "UIScreen_EnterName.AcceptRename");
+			Assert.Equal("ViewKnight", Boot.Screen);
+			Assert.Equal("Galahad", GameData.GetInstance().GetPlayerData().GetKnightName());
+
+			HostRun.Act(log, "UIScreen_ViewKnight.RenameKnight", "KnightNameInput.OpenTextEntry", "type Tancred", "UIScreen_EnterName.CancelRename");
+			Assert.Equal("Galahad", GameData.GetInstance().GetPlayerData().GetKnightName());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// A start is a new session: what the process the tests share showed in an earlier one (the first-time
 	// popup, once a session) is not yet shown in it.
 	static void NewSession()
@@ -166,6 +182,25 @@ public class HostTests
 
 			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
 			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// On the wargear screen an item's row dragged and dropped on the knight equips it.
+	[Fact]
+	public void AnItemDraggedOntoTheKnightIsEquipped()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5));
+			data.GetInventory().AddItem(helm);
+			HostRun.Act(log, "UIActions.GoToScreen Wargear", "UIScreen_Wargear.OnSlotButtonPressed Helm");
+			int row = Array.FindIndex(UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>(), r => r.GetItem() == helm) + 1;
+
+			HostRun.Act(log, "InventoryItemListEntry#" + row + ".OnDragStart", "InventoryItemListEntry#" + row + ".OnDragEquip", "InventoryItemListEntry#" + row + ".OnDragEnd");
+
+			Assert.True(helm.IsEquipped());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}

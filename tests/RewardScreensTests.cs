@@ -40,6 +40,25 @@ public class RewardScreensTests
 		});
 	}
 
+	// A mission's loot crate opens on the salvage screen while the level is paused: its row shows,
+	// and the tap on it is answered.
+	[Fact]
+	public void AMissionsCrateOpensOnTheSalvageScreenInThePausedLevel()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played();
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission",
+				"LoadingScreenContent.ContinueButtonPressed", "frames 150");
+			Assert.Equal("OpenSalvage", Boot.Screen);
+			Assert.Equal(0f, Time.timeScale);
+
+			HostRun.Act(log, "frames 100", "LootItemListEntry#1.OnPressed", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			Assert.Equal("ResultsScreen", Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// The supply run's free run scans, drops at its site and hands its reward (the configured free
 	// slot) to the salvage screen, which pays it; a paid run with too little gold offers gold instead
 	// and runs nothing.
@@ -122,14 +141,17 @@ public class RewardScreensTests
 		});
 	}
 
-	// The VIP screen opens from Home, a benefit's details open from it and close, and the screen's
-	// back leaves it.
+	// The VIP screen opens from Home on its table, a row for each level (the first's requirement shown),
+	// a benefit's details open from it and close, and the screen's back leaves it.
 	[Fact]
 	public void AVIPBenefitsDetailsOpenAndClose()
 	{
 		HostRun.FromHome(log =>
 		{
-			HostRun.Act(log, "UIActions.GoToScreen VIP", "UIScreen_VIP.ShowBenefitDetailsDialog 1");
+			HostRun.Act(log, "UIActions.GoToScreen VIP", "VIPBenefitsList#1.ShowRequirement true", "UIScreen_VIP.ShowBenefitDetailsDialog 1");
+			VIPBenefitsList[] rows = Object.FindObjectsOfType<VIPBenefitsList>();
+			Assert.Equal(3, rows.Length);
+			Assert.Equal(string.Format(GameText.Get("STR_X_VIP_TOKENS_TO_UNLOCK"), 5), rows[0].transform.Find("m_requires").GetComponent<PTTextMeshPro>().text);
 			Assert.Equal("UIDialog_VIPBenefit", PTUIDialogManager.GetActiveDialog().name);
 			HostRun.Act(log, "UIDialog_VIPBenefit.Close", "UIScreen_VIP.UI_PlayerHitsBackOrOK");
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
