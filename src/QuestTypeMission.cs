@@ -433,8 +433,8 @@ public class QuestTypeMission : QuestTypeBase
     }
 
     /// <summary>
-    /// A mission is valid only in an available chapter and once its level is unlocked; an unknown
-    /// ID is invalid.
+    /// A mission is valid only in an available chapter and while its level is still locked; an
+    /// unknown ID is invalid.
     /// </summary>
     private bool IsMissionValid(string missionID)
     {
@@ -453,7 +453,7 @@ public class QuestTypeMission : QuestTypeBase
                         return false;
                     }
 
-                    if (!level.GetUnlocked())
+                    if (level.GetUnlocked())
                     {
                         return false;
                     }

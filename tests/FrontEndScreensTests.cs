@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -107,6 +108,32 @@ public class FrontEndScreensTests
 			Assert.Equal(PTText.Get("TextBlock_Codex", "STR_CODEX_KNIGHT_WEAPONS_TEXT"), GameObject.Find("m_contentText").GetComponent<PTTextMeshPro>().text);
 			HostRun.Act(log, "UIActions.GoToScreen Home");
 			NoException(log);
+		});
+	}
+
+	// RS01 played counts its quest done; done but not collected, it is still done at the next start,
+	// whose quests load before the levels' unlocks do.
+	[Fact]
+	public void AMissionQuestDoneByPlayingItIsStillDoneAtTheNextStart()
+	{
+		HostRun.FromHome(log =>
+		{
+			UnlockMissions(log, 2);
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed", "frames 150");
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed", "frames 150", "UIScreen_ResultsScreen.ContinueButtonPressed");
+			Assert.True(Data.GetQuestSystem().GetQuestSlots()[0].IsCompleted(), log.ToString());
+			NoException(log);
+			Data.SaveGameNow();
+
+			// The next start: the data built afresh from the data files, then the save loaded.
+			foreach (string step in new[] { "CreateDefault", "LoadXml", "SetUpChapters" })
+			{
+				typeof(GameData).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Data, null);
+			}
+			Data.LoadGame();
+			QuestSlot next = Data.GetQuestSystem().GetQuestSlots()[0];
+			Assert.Equal("Q_PROG_RS01", next.GetQuest().GetQuestDefID());
+			Assert.True(next.IsCompleted());
 		});
 	}
 

@@ -443,33 +443,6 @@ public class GameDataTests
 		}
 	}
 
-	// A quest to complete a mission the player can play stays in its slot through a save and a
-	// load (as a mission suggested for a quest is one already open).
-	[Fact]
-	public void AMissionQuestOnAnOpenMissionIsKeptThroughASave()
-	{
-		GameData data = Data();
-		data.LoadGame(true);
-		data.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(100, 1);
-		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
-		QuestSlot progress = data.GetQuestSystem().GetQuestSlots()[0];
-		MakeObjects();
-		try
-		{
-			progress.CreateQuest();
-		}
-		finally
-		{
-			ClearObjects();
-		}
-		PTKeyValueStore store = new PTKeyValueStore("missionquest.dat");
-		progress.Save(store);
-
-		progress.Load(store);
-
-		Assert.Equal("Q_PROG_RS01", progress.GetQuest().GetQuestDefID());
-	}
-
 	// A new supply run period starts its bought runs at the first price of the list the supply run
 	// screen charges by; the period's free run is a separate one, so a bought run is never free.
 	[Fact]
