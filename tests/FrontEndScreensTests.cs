@@ -138,7 +138,7 @@ public class FrontEndScreensTests
 	}
 
 	// An item forged from two ingredients dragged into the forge's slots, hurried, collected and
-	// opened on the salvage screen into the inventory.
+	// opened on the salvage screen into the inventory; then an item upgraded.
 	[Fact]
 	public void AnItemForgedFromTwoIngredientsIsHurriedCollectedAndOpened()
 	{
@@ -170,6 +170,16 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
 			Assert.Equal("Crafting", Host.Boot.Screen);
 			Assert.Contains(forged, inventory.GetNonCrates(false));
+
+			// Upgrades (common items have none): a rare helm's row picked and upgraded for gold.
+			inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Rare, 1, ItemSubType.None, new PTRandom(3)));
+			HostRun.Act(log, "UIScreen_Crafting.ToggleMode", "InventoryItemListEntry#2.OnPressed");
+			InventoryItem picked = Object.FindObjectsOfType<InventoryItemListEntry>()[1].GetItem();
+			int upgrades = picked.GetNumUpgrades();
+			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			HostRun.Act(log, "Crafting_UpgradesArea.UpgradeItem");
+			Assert.True(picked.GetNumUpgrades() > upgrades);
+			Assert.True(Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) < soft);
 			NoException(log);
 		});
 	}
