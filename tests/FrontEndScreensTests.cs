@@ -119,7 +119,7 @@ public class FrontEndScreensTests
 		HostRun.FromHome(log =>
 		{
 			UnlockMissions(log, 2);
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed", "frames 150");
+			HostRun.Act(log, "UIActions_Missions.SetCurrentMission 1", "UIActions_Missions.SetSelectedChallengeIndex 0", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed", "frames 150");
 			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed", "frames 150", "UIScreen_ResultsScreen.ContinueButtonPressed");
 			Assert.True(Data.GetQuestSystem().GetQuestSlots()[0].IsCompleted(), log.ToString());
 			NoException(log);
