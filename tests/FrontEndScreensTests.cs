@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -110,8 +111,34 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// RS01 played counts its quest done; done but not collected, it is still done at the next start,
+	// whose quests load before the levels' unlocks do.
+	[Fact]
+	public void AMissionQuestDoneByPlayingItIsStillDoneAtTheNextStart()
+	{
+		HostRun.FromHome(log =>
+		{
+			UnlockMissions(log, 2);
+			HostRun.Act(log, "UIActions_Missions.SetCurrentMission 1", "UIActions_Missions.SetSelectedChallengeIndex 0", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed", "frames 150");
+			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed", "frames 150", "UIScreen_ResultsScreen.ContinueButtonPressed");
+			Assert.True(Data.GetQuestSystem().GetQuestSlots()[0].IsCompleted(), log.ToString());
+			NoException(log);
+			Data.SaveGameNow();
+
+			// The next start: the data built afresh from the data files, then the save loaded.
+			foreach (string step in new[] { "CreateDefault", "LoadXml", "SetUpChapters" })
+			{
+				typeof(GameData).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Data, null);
+			}
+			Data.LoadGame();
+			QuestSlot next = Data.GetQuestSystem().GetQuestSlots()[0];
+			Assert.Equal("Q_PROG_RS01", next.GetQuest().GetQuestDefID());
+			Assert.True(next.IsCompleted());
+		});
+	}
+
 	// An item forged from two ingredients dragged into the forge's slots, hurried, collected and
-	// opened on the salvage screen into the inventory.
+	// opened on the salvage screen into the inventory; then an item upgraded.
 	[Fact]
 	public void AnItemForgedFromTwoIngredientsIsHurriedCollectedAndOpened()
 	{
@@ -143,6 +170,16 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
 			Assert.Equal("Crafting", Host.Boot.Screen);
 			Assert.Contains(forged, inventory.GetNonCrates(false));
+
+			// Upgrades (common items have none): a rare helm's row picked and upgraded for gold.
+			inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Rare, 1, ItemSubType.None, new PTRandom(3)));
+			HostRun.Act(log, "UIScreen_Crafting.ToggleMode", "InventoryItemListEntry#2.OnPressed");
+			InventoryItem picked = Object.FindObjectsOfType<InventoryItemListEntry>()[1].GetItem();
+			int upgrades = picked.GetNumUpgrades();
+			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+			HostRun.Act(log, "Crafting_UpgradesArea.UpgradeItem");
+			Assert.True(picked.GetNumUpgrades() > upgrades);
+			Assert.True(Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) < soft);
 			NoException(log);
 		});
 	}
