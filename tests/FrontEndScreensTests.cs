@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -125,11 +124,8 @@ public class FrontEndScreensTests
 			NoException(log);
 			Data.SaveGameNow();
 
-			// The next start: the data built afresh from the data files, then the save loaded.
-			foreach (string step in new[] { "CreateDefault", "LoadXml", "SetUpChapters" })
-			{
-				typeof(GameData).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Data, null);
-			}
+			// The next start: the data as the files give it, then the save loaded.
+			Data.ResetToDefaults();
 			Data.LoadGame();
 			QuestSlot next = Data.GetQuestSystem().GetQuestSlots()[0];
 			Assert.Equal("Q_PROG_RS01", next.GetQuest().GetQuestDefID());
