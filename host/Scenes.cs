@@ -361,7 +361,8 @@ namespace Host
 			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
 			{ "ResultsScreenMedalTweener", new[] { "m_medals[3]" } },
 			{ "ResultsScreenMedal", new[] { "m_filledImage", "m_skull" } },
-			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
+			{ "UIScreen_PreMission", new[] { "m_ConsumablesRoot", "m_ConsumablePanels[*]", "m_LoadingScreenContent", "m_InfoTextCycler", "m_buttonBlocker" } },
+			{ "UIConsumablePanel", new[] { "m_button", "m_counter", "m_nameLabel", "m_panel", "m_plus", "m_plusBox", "m_activeBlessing", "m_inactiveBlessing", "m_sparkles", "m_smoke", "m_iconBounceRoot" } },
 			{ "Player", new[] { "m_SmallGun", "m_PrimaryCannon", "m_Shield", "m_MeleeWeapon", "m_CarapaceWeapon", "m_CameraAnimator", "m_GunCameraAttachPoint", "m_UpperBody" } },
 			{ "PTUIDialogManager", Listed(new[] { "m_backgroundBlur", "m_backgroundSolid", "m_defaultDialog" }, "m_externallyReferencedDialogs", null,
 				"UIDialog_AdReward", "UIDialog_CurrencyMessage", "UIDialog_DailyRewards", "UIDialog_DEVSeededPatrolTest", "UIDialog_InsufficientConsumables",
@@ -606,6 +607,8 @@ namespace Host
 			// FrontEnd.ChangeCamera throws when no camera position has the name; the names the code
 			// passes, and "Default", UIFrontEndScreen's scene camera unless the scene sets another.
 			{ "FrontEnd.m_FE3DCameraPositions", new[] { "Default", "FEScreen_Home", "FEScreen_NameKnight", "FEScreen_EventDetails", "FEScreen_EventsOverview", "FEScreen_MissionDetails", "FEScreen_Shop", "FEScreen_ViewKnight", "ItemSlot_None", "ItemSlot_Helm", "ItemSlot_Chest", "ItemSlot_Pauldrons", "ItemSlot_Legs", "ItemSlot_Carapace", "ItemSlot_Shield", "FEScreen_KnightPhoto_Zoomed", "FEScreen_KnightPhoto_ZoomedPivot" } },
+			// The pre-mission screen's panels, one for each boost a mission can use.
+			{ "UIScreen_PreMission.m_ConsumablesRoot", new[] { "XP:UIConsumablePanel.m_consumableType=BoostXP", "Loot:UIConsumablePanel.m_consumableType=BoostLoot", "Currency:UIConsumablePanel.m_consumableType=BoostCurrency", "Knight:UIConsumablePanel.m_consumableType=BoostKnight" } },
 			// The forge's ingredient slots, one for each of the core values' six crafting slots.
 			{ "Crafting_UnlockedPipeline.m_slotsParent", new[] { "Slot0:CraftingSlot.m_slotIndex=0", "Slot1:CraftingSlot.m_slotIndex=1", "Slot2:CraftingSlot.m_slotIndex=2", "Slot3:CraftingSlot.m_slotIndex=3", "Slot4:CraftingSlot.m_slotIndex=4", "Slot5:CraftingSlot.m_slotIndex=5" } },
 			// The dev menu's FPS and touch displays, which it finds under the global object by name.

@@ -159,26 +159,29 @@ public class RewardScreensTests
 		});
 	}
 
-	// The insufficient-consumables dialog, opened as the failure screen opens it for revives (its
-	// callers are in game), offers the two packs holding revives, the smaller first, and the boost
-	// deal; the smaller,
-	// bought with gold, is paid for and gives its revives.
+	// The pre-mission screen's XP boost panel opens the insufficient-consumables dialog: the two packs
+	// holding that boost, the smaller first, and the boost deal; the smaller, bought with gold, is
+	// paid for and gives its boosts.
 	[Fact]
-	public void TheInsufficientConsumablesDialogSellsItsSmallerPackForGold()
+	public void APreMissionBoostPanelSellsItsSmallerPackForGold()
 	{
 		HostRun.FromHome(log =>
 		{
+			HostRun.Played("RS01");
 			GameData data = GameData.GetInstance();
 			data.GetPlayerData().AddCurrency(100, ECurrencyType.Hard);
 			int hard = data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
-			int revives = data.GetConsumables().Get(EConsumable.Revive).GetCount();
-			UIDialog_InsufficientConsumables dialog = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetListedDialog("UIDialog_InsufficientConsumables");
-			PTUIDialogManager.QueueDialog(dialog, PTUIDialogManager.BackgroundMode.Blur, 0f);
-			dialog.PopulatePanels(EConsumable.Revive, null, null);
-			HostRun.Act(log, "frames 5");
+			int boosts = data.GetConsumables().Get(EConsumable.BoostXP).GetCount();
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
+			if (PTUIDialogManager.GetActiveDialog() is UIDialog_StoryPopup)
+			{
+				HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen");
+			}
+			HostRun.Act(log, "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission", "UIConsumablePanel#1.IconTapped");
 
+			UIDialog_InsufficientConsumables dialog = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetActiveDialog();
 			UIShopPanel smaller = dialog.transform.Find("m_panel01").GetComponent<UIShopPanel>();
-			Assert.True(smaller.GetIAPItem().Revives < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().Revives);
+			Assert.True(smaller.GetIAPItem().BoostXP < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().BoostXP);
 			Assert.Equal(FB_IAPItem.IAPType.BoostDeal, dialog.transform.Find("m_panel03").GetComponent<UIShopPanel>().GetIAPItem().Type);
 			// The panel's buy button passes the panel; the purchase's result shows once the dialog is
 			// closed, and is dismissed.
@@ -186,8 +189,9 @@ public class RewardScreensTests
 			HostRun.Act(log, "UIDialog_InsufficientConsumables.Purchase UIShopPanel#" + panel,
 				"UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonA");
 
+			Assert.Equal("PreMission", Boot.Screen);
 			Assert.Equal(hard - smaller.GetIAPItem().InGameCurrencyCost, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
-			Assert.Equal(revives + smaller.GetIAPItem().Revives, data.GetConsumables().Get(EConsumable.Revive).GetCount());
+			Assert.Equal(boosts + smaller.GetIAPItem().BoostXP, data.GetConsumables().Get(EConsumable.BoostXP).GetCount());
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
