@@ -211,7 +211,7 @@ public class MissionTests
 		});
 	}
 
-	// A patrol (drawn on the map's patrols page, open with chapter 2) entered from its details and
+	// A patrol (drawn on the map's patrols page, open once HB01 is cleared) entered from its details and
 	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank.
 	[Fact]
 	public void APatrolPlayedToItsEndEarnsItsMedal()
@@ -220,6 +220,7 @@ public class MissionTests
 		{
 			HostRun.Played("RS01", "RS02", "RS03");
 			GameDataUnlocking.UnlockChapter(2);
+			HostRun.Played("HB01");
 			int medals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
 			// The map scrolls on to chapter 2, just open, then to the patrols page, whose first button
 			// is PL01's.
@@ -247,15 +248,14 @@ public class MissionTests
 
 	// A patrol played recharges: its map button then offers the rescan, which a player short of
 	// gold cannot pay for; with enough it is paid and the patrol is drawn again and entered.
-	// (HB01 cleared too: a patrol drawn again after the first two needs an environment whose
-	// mission the player has cleared that no other patrol holds.)
 	[Fact]
 	public void APatrolPlayedIsRescannedForGoldAndEnteredAgain()
 	{
 		HostRun.FromHome(log =>
 		{
-			HostRun.Played("RS01", "RS02", "RS03", "HB01");
+			HostRun.Played("RS01", "RS02", "RS03");
 			GameDataUnlocking.UnlockChapter(2);
+			HostRun.Played("HB01");
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			Action toPatrol = () =>
 			{

@@ -204,7 +204,7 @@ public class RewardScreensTests
 	{
 		HostRun.FromHome(log =>
 		{
-			// A player past HB01, which opens the patrols, whose first patrol was just completed.
+			// A player past HB01, whose clearing opens the patrols, whose first patrol was just completed.
 			GameDataUnlocking.ApplyFakeMissionResults(0, 0);
 			GameDataUnlocking.UnlockChapter(1);
 			GameDataUnlocking.UnlockChapter(2);
