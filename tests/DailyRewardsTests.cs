@@ -41,3 +41,59 @@ public class DailyRewardsTests
 		}
 	}
 }
+
+[Collection("Engine")]
+public class DailyRewardsLaterDaysTests
+{
+	// A day after today's reward was claimed (the game's own clock shift), Home shows the next day's
+	// reward; a player who has become VIP since claims it with its VIP reward.
+	[Fact]
+	public void TheNextDaysRewardIsClaimedWithItsVIPReward()
+	{
+		HostRun.FromBoot(true, Scenes.HomeScreen, log =>
+		{
+			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			GameData game = GameData.GetInstance();
+			GameDataPlayer player = game.GetPlayerData();
+			player.AddVIPTokens(5);
+			int helms = game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count;
+			int ingots = player.GetCurrency(ECurrencyType.Hard);
+
+			DailyRewards.GetInstance().DEV_AdditionalHours = 24;
+			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIActions.GoToScreen Home", "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
+
+			Assert.Equal(2, player.DR_GetLastRewardIndex_Reg());
+			Assert.Equal(2, player.DR_GetLastRewardIndex_VIP());
+			Assert.Equal(helms + 1, game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count);
+			Assert.Equal(ingots + 5, player.GetCurrency(ECurrencyType.Hard));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// Once the starter week is claimed, a player not signed in is asked to connect (the server
+	// settings enable daily rewards): Connect goes to the sign-in screen and asks again a day later,
+	// as Not now does; Never asks no more.
+	[Fact]
+	public void AfterTheStarterWeekTheRewardAsksToConnect()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.DR_SetLastRewardIndex_Reg(7);
+			player.DR_SetNextQueryTimeInSeconds(0);
+			DailyRewards.GetInstance().OnLoadNewSaveGame();
+			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIActions.GoToScreen Home", "UIDialog_DailyRewards.UI_ConnectPressed");
+			Assert.Equal("SocialLogin", Boot.Screen);
+
+			HostRun.Act(log, "UIActions.GoToScreen Home");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			DailyRewards.GetInstance().DEV_AdditionalHours = 25;
+			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIActions.GoToScreen Home", "UIDialog_DailyRewards.UI_NotNowPressed");
+			DailyRewards.GetInstance().DEV_AdditionalHours = 50;
+			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIActions.GoToScreen Home", "UIDialog_DailyRewards.UI_NeverPressed");
+			Assert.Equal(int.MaxValue, player.DR_GetNextConnectReminderTime());
+			Assert.Equal(7, player.DR_GetLastRewardIndex_Reg());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+}
