@@ -46,25 +46,40 @@ public class DailyRewardsTests
 public class DailyRewardsLaterDaysTests
 {
 	// A day after today's reward was claimed (the game's own clock shift), Home shows the next day's
-	// reward; a player who has become VIP since claims it with its VIP reward.
+	// reward, which is claimed.
 	[Fact]
-	public void TheNextDaysRewardIsClaimedWithItsVIPReward()
+	public void TheNextDaysRewardIsClaimedOnceTheDayChanges()
 	{
 		HostRun.FromBoot(true, Scenes.HomeScreen, log =>
 		{
 			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
 			GameData game = GameData.GetInstance();
-			GameDataPlayer player = game.GetPlayerData();
-			player.AddVIPTokens(5);
 			int helms = game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count;
-			int ingots = player.GetCurrency(ECurrencyType.Hard);
 
 			DailyRewards.GetInstance().DEV_AdditionalHours = 24;
 			HostRun.Act(log, "UIActions.GoToScreen Settings", "UIActions.GoToScreen Home", "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
 
-			Assert.Equal(2, player.DR_GetLastRewardIndex_Reg());
-			Assert.Equal(2, player.DR_GetLastRewardIndex_VIP());
+			Assert.Equal(2, game.GetPlayerData().DR_GetLastRewardIndex_Reg());
 			Assert.Equal(helms + 1, game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// A player who becomes VIP after claiming today's reward is shown today's VIP reward back from the
+	// VIP screen (whose rows highlight the player's level), and claims it.
+	[Fact]
+	public void APlayerWhoBecomesVIPClaimsTodaysVIPRewardBackFromTheVIPScreen()
+	{
+		HostRun.FromBoot(true, Scenes.HomeScreen, log =>
+		{
+			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.AddVIPTokens(5);
+			int ingots = player.GetCurrency(ECurrencyType.Hard);
+
+			HostRun.Act(log, "UIActions.GoToScreen VIP", "UIScreen_VIP.UI_PlayerHitsBackOrOK", "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
+
+			Assert.Equal(1, player.DR_GetLastRewardIndex_VIP());
 			Assert.Equal(ingots + 5, player.GetCurrency(ECurrencyType.Hard));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
