@@ -69,6 +69,22 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// The dev menu's seeded patrol, a seed typed, starts PL01 in the RS patrol scene the dialog names,
+	// where the patrol manager strings its sections.
+	[Fact]
+	public void ASeededPatrolFromTheDevMenuLoadsItsPatrolScene()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.OpenPatrolSeedTestDialogBtnPressed",
+				"UIDialog_DEVSeededPatrolTest.OpenTextEntry seed", "type 123", "UIDialog_DEVSeededPatrolTest.StartSeededPatrolBtnPressed");
+			Assert.Equal("PreMission", Host.Boot.Screen);
+			Assert.Equal(123, ((GameDataPatrol)Data.GetSelectedChallenge()).GetSeed());
+			Assert.NotNull(PatrolManager.GetInstance());
+			NoException(log);
+		});
+	}
+
 	// A quest given once FD01 is cleared shows on its panel with its reward; done and collected, the
 	// reward opens on the salvage screen into the player's hands (an item or gold, as the reward set
 	// drew). The next progress quest sends the player to the codex, where it is done, and the codex's
