@@ -179,7 +179,7 @@ namespace Host
 			{ "Preloader", new[] { R("Preloader", "Preloader", "OBBManager") } },
 			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
-			{ "Global", new[] { R("[Global]", "Global"), R("GlobalPrefabs", "GlobalPrefabs") } },
+			{ "Global", new[] { R("[Global]", "Global"), R("GlobalPrefabs", "GlobalPrefabs"), R("BackEndDebug", "BackEndDebug") } },
 			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
 			// The levels: each environment scene holds Game and its cameras; Game.Awake loads the level's
 			// gameplay scene ("<Env> - <Gameplay>", from the missions' data) beside it.
@@ -294,6 +294,7 @@ namespace Host
 			{ "LoadingScreen", new[] { "m_loadingCamera", "m_loadingScreenContent", "m_audioListener", "m_canvas", "m_skipToFEButton", "m_lowPerformanceWarningDialogDef" } },
 			{ "LoadingScreenContent", new[] { "m_missionTitle", "m_missionTitleBanner", "m_buttonsWithVideoAd", "m_buttonsWithoutVideoAd", "m_videoAdButton", "m_bottomOfScreenTitle", "m_missionObjectives", "m_tipText", "m_tipBox", "m_missionImage", "m_loadingIcon", "m_leftAudioTransform", "m_rightAudioTransform", "m_audioBank" } },
 			{ "Global", new[] { "m_ScreenFades", "m_gameScreenBlur", "m_uiScreenBlur" } },
+			{ "BackEndDebug", new[] { "m_label" } },
 			{ "ScreenFades", new[] { "m_StandardFadeQuad:MeshRenderer", "m_FE3DFadeQuad:MeshRenderer", "m_LoadingIndicatorRoot", "m_LoadingIndicatorCanvasGroup" } },
 			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC", "m_photoCapture" } },
 			{ "SupplyDrop", new[] { "m_cameraAnimObj:Animation", "m_cameraFollow", "m_crates[4]:SupplyDropCrate", "m_cameraGreenCrate", "m_cameraBlueCrate", "m_cameraPurpleCrate", "m_cameraVIPCrate" } },

@@ -32,7 +32,7 @@ public class FrontEndScreensTests
 		Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 	}
 
-	// The dev menu's currency buttons pay, its displays and patrol seed dialog run; its missions screen
+	// The dev menu's currency buttons pay, its displays (the back end's overlay too) and patrol seed dialog run; its missions screen
 	// lists a row for each enabled level, its equipment button goes to the loot screen, which lists a
 	// row for each item of the database and gives the item a row is pressed for; both lead back.
 	[Fact]
@@ -42,8 +42,9 @@ public class FrontEndScreensTests
 		{
 			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 			int hard = Data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
-			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.ToggleShowFPS", "UIScreen_DevMenu.ShowTouchesToggle");
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.ToggleShowFPS", "UIScreen_DevMenu.ShowTouchesToggle", "UIScreen_DevMenu.ToggleDevText");
 			Assert.True(Data.ShowFPS == GameObject.Find("[Global]").transform.Find("Debug_PerformanceCanvas").gameObject.activeSelf);
+			Assert.Contains("Versions:", GameObject.Find("BackEndDebug").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
 			HostRun.Act(log, "UIScreen_DevMenu.OpenPatrolSeedTestDialogBtnPressed", "UIDialog_DEVSeededPatrolTest.SwitchPatrolEnv", "PTUIDialogManager.CloseCurrentDialog", "UIScreen_DevMenu.DevFEButtonPressed");
 			Assert.Equal(soft + 500, Data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 			Assert.Equal(hard + 50, Data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
