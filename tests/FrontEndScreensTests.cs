@@ -86,6 +86,22 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// A patrol's row on the dev missions screen, the patrol not drawn, plays it in its level's patrol
+	// scene, whose patrol manager gives the splines a patrol's level takes.
+	[Fact]
+	public void APatrolRowOnTheDevMissionsScreenPlaysInAPatrolScene()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.DevFEButtonPressed", "LevelListEntry#7.Pressed");
+			Assert.Equal("PL01", Data.GetSelectedLevel().GetID());
+			Assert.NotNull(PatrolManager.GetInstance());
+			HostRun.Act(log, "LoadingScreenContent.ContinueButtonPressed", "frames 300");
+			Assert.Equal("ResultsScreen", Host.Boot.Screen);
+			NoException(log);
+		});
+	}
+
 	// A quest given once FD01 is cleared shows on its panel with its reward; done and collected, the
 	// reward opens on the salvage screen into the player's hands (an item or gold, as the reward set
 	// drew). The next progress quest sends the player to the codex, where it is done, and the codex's
