@@ -32,7 +32,7 @@ public class FrontEndScreensTests
 		Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 	}
 
-	// The dev menu's currency buttons pay, its displays and patrol seed dialog run; its missions screen
+	// The dev menu's currency buttons pay, its displays (the back end's overlay too) and patrol seed dialog run; its missions screen
 	// lists a row for each enabled level, its equipment button goes to the loot screen, which lists a
 	// row for each item of the database and gives the item a row is pressed for; both lead back.
 	[Fact]
@@ -42,8 +42,9 @@ public class FrontEndScreensTests
 		{
 			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 			int hard = Data.GetPlayerData().GetCurrency(ECurrencyType.Hard);
-			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.ToggleShowFPS", "UIScreen_DevMenu.ShowTouchesToggle");
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.AddSoftCurrency 500", "UIScreen_DevMenu.AddHardCurrency 50", "UIScreen_DevMenu.ToggleShowFPS", "UIScreen_DevMenu.ShowTouchesToggle", "UIScreen_DevMenu.ToggleDevText");
 			Assert.True(Data.ShowFPS == GameObject.Find("[Global]").transform.Find("Debug_PerformanceCanvas").gameObject.activeSelf);
+			Assert.Contains("Versions:", GameObject.Find("BackEndDebug").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
 			HostRun.Act(log, "UIScreen_DevMenu.OpenPatrolSeedTestDialogBtnPressed", "UIDialog_DEVSeededPatrolTest.SwitchPatrolEnv", "PTUIDialogManager.CloseCurrentDialog", "UIScreen_DevMenu.DevFEButtonPressed");
 			Assert.Equal(soft + 500, Data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 			Assert.Equal(hard + 50, Data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
@@ -65,6 +66,38 @@ public class FrontEndScreensTests
 			Assert.Equal(items + 1, Data.GetInventory().GetNonCrates(false).Count);
 			HostRun.Act(log, "UIScreen_DevLoot.DevMenuButtonPressed", "UIScreen_DevMenu.RealFEButtonPressed");
 			Assert.Equal(Host.Scenes.HomeScreen, Host.Boot.Screen);
+			NoException(log);
+		});
+	}
+
+	// The dev menu's seeded patrol, a seed typed, starts PL01 in the RS patrol scene the dialog names,
+	// where the patrol manager strings its sections.
+	[Fact]
+	public void ASeededPatrolFromTheDevMenuLoadsItsPatrolScene()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.OpenPatrolSeedTestDialogBtnPressed",
+				"UIDialog_DEVSeededPatrolTest.OpenTextEntry seed", "type 123", "UIDialog_DEVSeededPatrolTest.StartSeededPatrolBtnPressed");
+			Assert.Equal("PreMission", Host.Boot.Screen);
+			Assert.Equal(123, ((GameDataPatrol)Data.GetSelectedChallenge()).GetSeed());
+			Assert.NotNull(PatrolManager.GetInstance());
+			NoException(log);
+		});
+	}
+
+	// A patrol's row on the dev missions screen, the patrol not drawn, plays it in its level's patrol
+	// scene, whose patrol manager gives the splines a patrol's level takes.
+	[Fact]
+	public void APatrolRowOnTheDevMissionsScreenPlaysInAPatrolScene()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen DevMenu", "UIScreen_DevMenu.DevFEButtonPressed", "LevelListEntry#7.Pressed");
+			Assert.Equal("PL01", Data.GetSelectedLevel().GetID());
+			Assert.NotNull(PatrolManager.GetInstance());
+			HostRun.Act(log, "LoadingScreenContent.ContinueButtonPressed", "frames 300");
+			Assert.Equal("ResultsScreen", Host.Boot.Screen);
 			NoException(log);
 		});
 	}
