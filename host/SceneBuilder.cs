@@ -130,13 +130,19 @@ namespace Host
 
 		// Scene values: "Type.field=value" set on the object's component of that type (value a plain
 		// value, or a {JSON} object); "Type={JSON}" the component's serialized fields that the JSON names
-		// (read as JsonUtility.FromJsonOverwrite reads them).
+		// (read as JsonUtility.FromJsonOverwrite reads them); "Type.field" that field as data serializes
+		// it, from Resources/SceneObjects/<Type.field>.json (JSON of the component naming the field).
 		public static void SetValues(GameObject go, string[] values)
 		{
 			foreach (string v in values)
 			{
 				int dot = v.IndexOf('.');
 				int eq = v.IndexOf('=');
+				if (eq < 0)
+				{
+					JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("SceneObjects/" + v).text, go.GetComponent(FindType(v.Substring(0, dot))));
+					continue;
+				}
 				if (dot < 0 || eq < dot)
 				{
 					JsonUtility.FromJsonOverwrite(v.Substring(eq + 1), go.GetComponent(FindType(v.Substring(0, eq))));
@@ -408,6 +414,8 @@ namespace Host
 				// reaches (components each on a blank object of its own, named by the field and index).
 				Type element = type.GetElementType();
 				Array blanks = Array.CreateInstance(element, count);
+				string[] values;
+				Scenes.Values.TryGetValue(f.DeclaringType.Name + "." + f.Name + "[]", out values);
 				for (int i = 0; i < count; i++)
 				{
 					if (element == typeof(GameObject))
@@ -428,6 +436,10 @@ namespace Host
 						GameObject item = Blank(f.Name + i, rows ? (Component)Blank(f.Name + "Row" + i, owner).transform : owner);
 						AddChildren(f.DeclaringType.Name + "." + f.Name, item.transform, scene, depth);
 						Component blank = Add(item, element);
+						if (values != null)
+						{
+							SetValues(item, new[] { values[i] });
+						}
 						FillAll(item, scene, depth + 1);
 						SetInitialActive(blank);
 						blanks.SetValue(blank, i);

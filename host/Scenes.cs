@@ -95,13 +95,6 @@ namespace Host
 			return R("ForceTouchProcessor", "ForceTouchProcessor");
 		}
 
-		// DailyRewards' starter week: a day for each of its m_starterWeekDuration (7), the last a milestone
-		// (IsSpecial), each naming the reward sets (Resources/RewardSystem.xml) of its reward and of its VIP
-		// reward.
-		const string k_starterDay = "{\"RewardID\":\"DailyReward\",\"VIPRewardID\":\"DailyReward_VIP\"},";
-		const string k_starterWeek = "{\"RewardsList\":[" + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay + k_starterDay
-			+ "{\"IsSpecial\":true,\"RewardID\":\"DailyReward_Milestone\",\"VIPRewardID\":\"DailyReward_VIP\"}]}";
-
 		// A level's environment scene: Game, the unit highlights a killed unit leaves, the camera manager
 		// with the two cameras it finds by name (the default and the gun camera) and the main camera they
 		// drive.
@@ -180,7 +173,11 @@ namespace Host
 			{ "BootScene", BootRoots() },
 			{ "LoadingScreen", LoadingScreenRoots() },
 			{ "Global", new[] { R("[Global]", "Global"), R("GlobalPrefabs", "GlobalPrefabs"), R("BackEndDebug", "BackEndDebug") } },
-			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList=" + k_starterWeek), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager") } },
+			// DailyRewards' starter week: a day for each of its m_starterWeekDuration (7), the last a
+			// milestone, each naming the reward sets of its reward and of its VIP reward. The supply run's
+			// scanner lies outside the supply run (its screen's exit switches the supply run off), held
+			// inactive until a scan switches it on.
+			{ "FrontEnd", new[] { R("FrontEnd", "FrontEnd").With("FrontEnd.m_StartScreen=" + HomeScreen), R("DailyRewards", "DailyRewards").With("DailyRewards.m_starterWeekRewardsList"), ForceTouch(), R("KnightPhotoStanceCameraManager", "KnightPhotoStanceCameraManager"), R("SupplyRunScaner", "SupplyRunScaner").HeldInactive() } },
 			// The levels: each environment scene holds Game and its cameras; Game.Awake loads the level's
 			// gameplay scene ("<Env> - <Gameplay>", from the missions' data) beside it.
 			{ "RS", LevelEnvironment() },
@@ -207,7 +204,7 @@ namespace Host
 				{
 					// Its sounds by ID, each with its clips (blank art): the one a results total's tally
 					// plays and drives without a check (a sound it does not hold plays nowhere).
-					R("PTAudio", "PTAudio").With("PTAudio={ \"m_Sounds\": [ { \"ID\": \"InGameUI_Popup_Total_Loop\", \"Sounds\": [ null ] } ] }"),
+					R("PTAudio", "PTAudio").With("PTAudio.m_Sounds"),
 					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions", "UIActions_Loyalty"),
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),
@@ -468,11 +465,11 @@ namespace Host
 			{ "Crafting_LockedPipeline", new[] { "m_lockedPipelineButtonText", "m_slotsParent", "m_parentScreen" } },
 			{ "Crafting_UnlockedPipeline", new[] { "m_templatesPanel:UIScrollRectFocus", "m_templatesPanelLowestGearScore", "m_templatesButtonPrefab", "m_templatesList", "m_pipelineHeadingText", "m_pipelineSubHeadingText", "m_slotsParent", "m_commonElements", "m_autoFillSlotButton", "m_hardCurrencyButton", "m_hardCurrencyButtonText", "m_softCurrencyButton", "m_softCurrencyButtonText", "m_skipCraftingCurrencyButton", "m_skipCraftingCurrencyButtonText", "m_PreCraftingPanel", "m_InProgressPanel", "m_completedPanel", "m_collectButton", "m_collectAndEquipButton", "m_pipesRoot", "m_castRoot", "m_qualityChance", "m_chanceBars[5]/row", "m_minGearScore", "m_targetItemIconBG", "m_targetItemIcon", "m_completedItemHolder", "m_parentScreen", "m_cappedItemTooltip" } },
 			{ "CraftingTemplate", new[] { "m_iconImageBG", "m_iconImage", "m_lockedImage", "m_button", "m_typeText", "m_equippedItemIconBG", "m_equippedItemIcon", "m_gearScoreText" } },
-			// The forge's four pipeline buttons: the selection area refreshes buttons 0 to 3.
 			{ "Crafting_UpgradesArea", new[] { "m_leftItemStats", "m_rightItemStats", "m_selectAnItemText", "m_itemName", "m_itemIconBG", "m_itemIconFG", "m_itemTitleElements", "m_arrows", "m_upgradeButton", "m_upgradeButtonText", "m_upgradeButtonProgressBar", "m_doneButtonText", "m_preUpgradeElements", "m_postUpgradeElements", "m_parentScreen", "m_noItemsForUpgradeText", "m_inventoryCanvasGroup", "m_buttonBarCanvasGroup" } },
 			{ "UpgradingItemStats", new[] { "m_titleText", "m_gearScoreText", "m_upgradeDots", "m_statsText", "m_questionMark", "m_missionReqText", "m_obscuringElement", "m_glowTweener:PTTweenAlpha", "m_scaleTweener:PTTweenScale" } },
+			// The forge's four pipeline buttons: the selection area refreshes buttons 0 to 3.
 			{ "Crafting_PipelineSelectionArea", new[] { "m_pipelineButtons[4]", "m_parentScreen" } },
-			{ "Crafting_PipelineButton", new[] { "m_availableText", "m_lockedText", "m_inProgressText", "m_itemIconBG", "m_itemIcon", "m_timeRemainingText", "m_completedText", "m_selected" } },
+			{ "Crafting_PipelineButton", new[] { "m_availableText", "m_lockedText", "m_inProgressText", "m_itemIconBG", "m_itemIcon", "m_timeRemainingText", "m_completedText", "m_selected", "m_parentArea=parent" } },
 			{ "Crafting_SourceArea", new[] { "m_sourceItemsPanel", "m_noItemsText", "m_parentScreen", "m_inventoryItemList" } },
 			// The six reward slots (the screen's NUMBER_REWARDS; it indexes them by the player's six
 			// collected flags, and slots 2 and 3 by number).
@@ -535,7 +532,8 @@ namespace Host
 		public static readonly string[] Inactive = { "PTUIDialogBase", "PTUINotification", "UICustomisationListEntry", "BaseCrosshair" };
 
 		// Component type -> the values the scene sets on each of its objects that the code needs ("field=value",
-		// "Type.field=value" on its object's component of that type):
+		// "Type.field=value" on its object's component of that type; "Type.field[]" for a blank array's
+		// elements, the i-th value on the i-th element's object):
 		// Home shows the currency bar (whose integrity button opens the repair dialog); the scanner's turn
 		// (degrees a second) that ends its scan; the one drop site's ID and its locator's; a loot crate's
 		// animator runs on unscaled time (the salvage screen opens crates in a level with the game paused).
@@ -544,6 +542,8 @@ namespace Host
 			{ "AnimatedCrate", new[] { "Animator.m_UpdateMode=UnscaledTime" } },
 			{ "UIScreen_Home", new[] { "UsesCurrencyBar=true" } },
 			{ "SupplyRunScaner", new[] { "m_rotSpeed=180" } },
+			// The forge's four line buttons, each on its own line.
+			{ "Crafting_PipelineSelectionArea.m_pipelineButtons[]", new[] { "Crafting_PipelineButton.m_pipelineIndex=0", "Crafting_PipelineButton.m_pipelineIndex=1", "Crafting_PipelineButton.m_pipelineIndex=2", "Crafting_PipelineButton.m_pipelineIndex=3" } },
 			{ "SupplyRunDropsite", new[] { "m_ID=1" } },
 			{ "UISupplyRunLocator", new[] { "m_ID=1" } },
 		};

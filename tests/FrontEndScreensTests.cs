@@ -166,10 +166,11 @@ public class FrontEndScreensTests
 		});
 	}
 
-	// An item forged from two ingredients dragged into the forge's slots, hurried, collected and
-	// opened on the salvage screen into the inventory; then an item upgraded.
+	// The forge's second line chosen and unlocked (too little gold offers gold; enough pays its
+	// price); on it an item forged from two ingredients dragged into its slots, hurried, collected
+	// and opened on the salvage screen into the inventory; then an item upgraded.
 	[Fact]
-	public void AnItemForgedFromTwoIngredientsIsHurriedCollectedAndOpened()
+	public void AnItemForgedFromTwoIngredientsOnTheSecondLineIsHurriedCollectedAndOpened()
 	{
 		HostRun.FromHome(log =>
 		{
@@ -178,10 +179,22 @@ public class FrontEndScreensTests
 			{
 				inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(seed)));
 			}
-			UnlockMissions(log, 4, "UIScreen_DevMenu.AddSoftCurrency 50000", "UIScreen_DevMenu.AddHardCurrency 5000");
-			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.GoToCrafting", "CraftingTemplate#2.OnPressed");
+			GameDataPlayer player = Data.GetPlayerData();
+			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
+			UnlockMissions(log, 4, "UIScreen_DevMenu.AddSoftCurrency 50000");
+			HostRun.Act(log, "UIActions.GoToScreen ViewKnight", "UIScreen_ViewKnight.GoToCrafting", "Crafting_PipelineButton#2.Select");
 			GameDataCrafting crafting = Data.GetCraftingData();
 			int pipeline = crafting.GetCurrentlySelectedPipelineIndex();
+			Assert.Equal(1, pipeline);
+			HostRun.Act(log, "Crafting_LockedPipeline.UnlockPipeline");
+			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
+			Assert.False(crafting.IsPipelineUnlocked(pipeline));
+			player.AddCurrency(5000, ECurrencyType.Hard);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "Crafting_LockedPipeline.UnlockPipeline");
+			Assert.True(crafting.IsPipelineUnlocked(pipeline));
+			Assert.Equal(5000 - CoreValues.Get().PUC[pipeline], player.GetCurrency(ECurrencyType.Hard));
+
+			HostRun.Act(log, "CraftingTemplate#2.OnPressed");
 			// The first row is the list's row prefab; the spare helms come first in the list.
 			HostRun.Act(log, "InventoryItemListEntry#2.OnDragStart", "InventoryItemListEntry#2.OnDragEquip", "InventoryItemListEntry#2.OnDragEnd");
 			HostRun.Act(log, "InventoryItemListEntry#2.OnDragStart", "InventoryItemListEntry#2.OnDragEquip", "InventoryItemListEntry#2.OnDragEnd");

@@ -61,9 +61,9 @@ public class RewardScreensTests
 
 	// The supply run's free run scans, drops at its site and hands its reward (the configured free
 	// slot) to the salvage screen, which pays it; a paid run with too little gold offers gold instead
-	// and runs nothing.
+	// and runs nothing; with gold, two paid runs each scan, drop and have their crate paid.
 	[Fact]
-	public void TheFreeSupplyRunIsCollectedAndAPaidOneShortOfGoldOffersGold()
+	public void TheFreeSupplyRunIsCollectedAndPaidOnesWithGold()
 	{
 		HostRun.FromHome(log =>
 		{
@@ -86,8 +86,24 @@ public class RewardScreensTests
 			UIShopPanel offer = PTUIDialogManager.GetActiveDialog().transform.Find("m_panel01").GetComponent<UIShopPanel>();
 			Assert.True(offer.gameObject.activeSelf);
 			Assert.True(offer.GetIAPItem().HardCurrency >= CoreValues.Get().SupplyRunCosts[0]);
-			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UIActions.GoToPreviousScreen");
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase");
 			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
+
+			player.AddCurrency(1000, ECurrencyType.Hard);
+			for (int runs = 2; runs <= 3; runs++)
+			{
+				int hard = player.GetCurrency(ECurrencyType.Hard);
+				// The spend.
+				HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
+				Assert.Equal(hard - CoreValues.Get().SupplyRunCosts[runs - 2], player.GetCurrency(ECurrencyType.Hard));
+				HostRun.Act(log, "frames 300");
+				Assert.True(Boot.Screen == "OpenSalvage", log.ToString());
+				HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
+				Assert.Equal("SupplyRun", Boot.Screen);
+				Assert.Equal(runs, SupplyRun.GetNumberCollectedRewards());
+				Assert.Empty(GameData.GetInstance().GetInventory().GetAllCrates());
+			}
+			HostRun.Act(log, "UIActions.GoToPreviousScreen");
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
