@@ -225,16 +225,17 @@ namespace Host
 			return false;
 		}
 
-		// Frames until a screen is active, or a level is being played (no screen or loading screen over
-		// it), and the screen and dialog managers and the level have stayed the same for k_settledFrames
-		// frames; false if that is not so within frameLimit frames.
+		// Frames until a screen is active, or a level other than the prologue is being played (no screen or
+		// loading screen over it; the prologue plays to its end with no input), and the screen and dialog
+		// managers and the level have stayed the same for k_settledFrames frames; false if that is not so
+		// within frameLimit frames.
 		static bool RunUntilSettled(int frameLimit)
 		{
 			s_sameFrames = 0;
 			for (int i = 0; i < frameLimit && !EnginePlayer.QuitRequested; i++)
 			{
 				RunFrame();
-				bool playing = Game.GetInstance() != null && Game.GetInstance().IsInActiveState() && LoadingScreen.GetInstance() == null;
+				bool playing = Game.GetInstance() != null && Game.GetInstance().IsInActiveState() && LoadingScreen.GetInstance() == null && !GameData.GetInstance().IsPrologueActive();
 				if ((Screen != null || playing) && s_sameFrames >= k_settledFrames)
 				{
 					return true;

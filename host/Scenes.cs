@@ -62,7 +62,8 @@ namespace Host
 		}
 
 		// The loading screen: BootScene holds it too (the only way on from BootScene is LoadingScreen's
-		// Load, which loads the screen groups and then Global.GetNextScene(), the front end at first).
+		// Load, which loads the screen groups and then Global.GetNextScene(): the front end, or for a player
+		// whose prologue is not done the prologue's level, which the preloader selects).
 		// The dialog and notification managers come with it: each keeps only the first of itself across
 		// loads (DontDestroyOnLoad; later copies stay unused), and the game reaches them from the first
 		// loading screen on (its perf warning dialog; GameData's repair notification).
@@ -81,10 +82,18 @@ namespace Host
 		// keeps from its start. BackEnd's Start takes the instance and keeps it across loads (Init_NoFE
 		// makes one only on a start straight into a level); a copy in a scene loaded again, as the front
 		// end is after each mission, would stay uninitialised and throw on the player's pause.
-		// NotificationsManager keeps itself in its Start with no check for a copy either.
+		// NotificationsManager keeps itself in its Start with no check for a copy either. PTAudio, which
+		// keeps the first of itself as the instance and not its object, is on BackEnd's kept object: the
+		// prologue's slideshow, from the first loading screen's Start, plays its sound bank through it, and
+		// the game after. Its sounds by ID, each with its clips (blank art): the one a results total's tally
+		// plays and drives without a check (a sound it does not hold plays nowhere).
 		static Root[] BootRoots()
 		{
-			return LoadingScreenRoots().Concat(new[] { R("BackEnd", "BackEnd"), R("NotificationsManager", "NotificationsManager") }).ToArray();
+			return LoadingScreenRoots().Concat(new[]
+			{
+				R("BackEnd", "BackEnd", "PTAudio").With("PTAudio={ \"m_Sounds\": [ { \"ID\": \"InGameUI_Popup_Total_Loop\", \"Sounds\": [ null ] } ] }"),
+				R("NotificationsManager", "NotificationsManager"),
+			}).ToArray();
 		}
 
 		// ForceTouchProcessor's Awake makes it the instance, it does not keep itself across loads, and
@@ -205,9 +214,6 @@ namespace Host
 			{ "UIScreenGroup_InGameUI", new[] { R("InGameUIBackground", "InGameUIBackground").HeldInactive(), R("InGameUIBanners", "InGameUIBanners") } },
 			{ "UIScreenGroup_SharedElements", new[]
 				{
-					// Its sounds by ID, each with its clips (blank art): the one a results total's tally
-					// plays and drives without a check (a sound it does not hold plays nowhere).
-					R("PTAudio", "PTAudio").With("PTAudio={ \"m_Sounds\": [ { \"ID\": \"InGameUI_Popup_Total_Loop\", \"Sounds\": [ null ] } ] }"),
 					R("UIActions", "UIActions", "UIActions_GameServices", "UIActions_Missions", "UIActions_Loyalty"),
 					R("UICurrencyBar", "UICurrencyBar"),
 					R("UICurrencySpew", "UICurrencySpew"),

@@ -67,6 +67,13 @@ public class Preloader : MonoBehaviour
 		{
 			if (m_OBBManager.IsDone())
 			{
+				// A player whose prologue is not done plays it first: the boot's loading screen loads its
+				// level instead of the front end (BeginPrologue ignores a second call).
+				if (!GameData.GetInstance().IsPrologueDone())
+				{
+					GameData.GetInstance().BeginPrologue();
+					Global.SetNextScene(GameData.GetInstance().GetSelectedLevel().GetEnvScene());
+				}
 				// Polled every frame, so this can run more than once before the scene switch.
 				Application.LoadLevel("BootScene");			
 			}

@@ -19,7 +19,7 @@ public class DailyRewardsTests
 		{
 			GameData game = GameData.GetInstance();
 			game.ResetToDefaults();
-			game.GetPlayerData().SetDoneNameEntry();
+			HostRun.Returning();
 			game.SaveGameNow();
 			game.LoadGame();
 			InventoryItem worn = game.GetInventory().GetEquippedItem(ItemSlot.Helm);

@@ -27,7 +27,7 @@ public static class HostRun
 			GameData.GetInstance().ResetToDefaults();
 			if (returning)
 			{
-				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+				Returning();
 				if (claimedToday)
 				{
 					GameData.GetInstance().GetPlayerData().DR_SetLastRewardIndex_Reg(1);
@@ -52,6 +52,13 @@ public static class HostRun
 			Boot.Leave();
 			End(data);
 		}
+	}
+
+	// A returning player, as the first start left one: the name entered and the prologue played.
+	public static void Returning()
+	{
+		GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+		Played();
 	}
 
 	// A player past the prologue (as the loading screen's skip leaves it) who has played the missions
@@ -94,8 +101,11 @@ public static class HostRun
 	public static void End(string data)
 	{
 		PTUIScreenManager.UnloadScreenGroups(0);
-		// The next boot in this process loads the front end, as a new process's does.
+		// The next boot in this process starts as a new process's does: Global's next scene the front end,
+		// and no tutorial flag up (a start left on EnterName kept the first-time popup's, which then
+		// completed the next new player's popup unshown).
 		Global.SetNextScene(Global.SCENE_FRONT_END);
+		((System.Collections.Generic.HashSet<string>)typeof(WargearTutorialsChecker).GetField("s_activeFlags", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 		EnginePlayer.Reset();
 		Directory.Delete(data, true);
 	}

@@ -16,7 +16,7 @@ public class HostTests
 		try
 		{
 			GameData.GetInstance().ResetToDefaults();
-			GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
+			HostRun.Returning();
 			GameData.GetInstance().SaveGameNow();
 			// As a new start does: the player's data comes from the save.
 			GameData.GetInstance().LoadGame();
@@ -62,6 +62,27 @@ public class HostTests
 		{
 			HostRun.End(data);
 		}
+	}
+
+	// A new player's first start (an empty data folder) plays the prologue (FD01) at the boot, with no
+	// input, and lands on EnterName with it done; then the map's first chapter is open: its first
+	// mission's details, with no dev menu.
+	[Fact]
+	public void TheFirstStartPlaysThePrologueAndOpensTheCampaign()
+	{
+		NewSession();
+		HostRun.FromBoot(false, "EnterName", log =>
+		{
+			Assert.Contains("scene FD - FD01_Story", log.ToString());
+			Assert.True(GameData.GetInstance().IsPrologueDone());
+			Assert.False(GameData.GetInstance().IsPrologueActive());
+
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Customise", "UIPaintColor#2.OnClicked", "UIScreen_Customisation.FinishedButtonPressed",
+				"UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission");
+			Assert.Equal("MissionDetails", Boot.Screen);
+			Assert.Equal("RS01", GameData.GetInstance().GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
 	}
 
 	// A name under three letters typed on name entry gives the default name, not the one typed before.
