@@ -503,6 +503,8 @@ namespace Host
 			{ "UIScreen_ShopPackDetails", new[] { "m_currencyPanel:UIShopCurrencyPanel", "m_packPanel:UIShopPackPanel", "m_limitedPackPanel:UIShopPackPanel", "m_scrollView:ScrollRect", "m_scrollPanel", "m_softCurrencySparkles[6]", "m_hardCurrencySparkles[6]", "m_buttonSet1[3]:PTUIScreenButton", "m_buttonSet2[3]:PTUIScreenButton", "m_supplyDropButton" } },
 			// The game's services: the purchase helper's dialogs.
 			{ "UIPurchaseHelper", new[] { "m_Purchasing", "m_CouldntStartPurchase", "m_CouldntConnectToStore", "m_NoInternet", "m_RestoreItemFail", "m_RestoreProcessFail", "m_Restoring" } },
+			// The front end's actions: the spend confirmation and the inventory cap warning.
+			{ "UIActions", new[] { "m_spendCurrencyDialogDef", "m_inventoryCapDialogDef" } },
 			{ "PTUICommon", new[] { "m_UIBackgroundCamera", "m_UIMainCamera", "m_UIDialogCamera", "m_EventSystem:EventSystem", "m_PCInput" } },
 		};
 

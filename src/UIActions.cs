@@ -215,22 +215,16 @@ public class UIActions : MonoBehaviour
 	// Dialogs
 
 	/// <summary>
-	/// Queues the dialog behind any already waiting; a missing one (not listed) is ignored.
+	/// Queues the dialog behind any already waiting.
 	/// </summary>
 	public void RequestDialog( PTUIDialogDefinition dialogDef )
 	{
-		if ( dialogDef != null )
-		{
-			PTUIDialogManager.QueueDialog( dialogDef, PTUIDialogManager.BackgroundMode.Blur );
-		}
+		PTUIDialogManager.QueueDialog( dialogDef, PTUIDialogManager.BackgroundMode.Blur );
 	}
 
 	public void RequestDialog( PTUIDialogBase dialog )
 	{
-		if ( dialog != null )
-		{
-			PTUIDialogManager.QueueDialog( dialog, PTUIDialogManager.BackgroundMode.Blur );
-		}
+		PTUIDialogManager.QueueDialog( dialog, PTUIDialogManager.BackgroundMode.Blur );
 	}
 
 	// =========================================================================
@@ -340,12 +334,6 @@ public class UIActions : MonoBehaviour
 
 	private void ConfirmSpend( string desc, int hardCost, int softCost, UIPurchaseHelper.PurchaseFlowCompletedFunc completedFunc, SpendCurrencyOptions options )
 	{
-		if ( m_spendCurrencyDialogDef == null )
-		{
-			DoSpend( hardCost, softCost, completedFunc, options );
-			return;
-		}
-
 		UnityEvent onConfirm = new UnityEvent();
 		onConfirm.AddListener( () => DoSpend( hardCost, softCost, completedFunc, options ) );
 		m_spendCurrencyDialogDef.SetMessageStringID( null );
@@ -470,11 +458,6 @@ public class UIActions : MonoBehaviour
 	public void ThrowInventoryCapDialog( Inventory.LimitStatus status )
 	{
 		m_lastInventoryCapStatus = status;
-
-		if ( m_inventoryCapDialogDef == null )
-		{
-			return;
-		}
 
 		UnityEvent onScrap = new UnityEvent();
 		onScrap.AddListener( ScrapWorstItems );

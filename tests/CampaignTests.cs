@@ -27,8 +27,8 @@ public class CampaignTests
 	}
 
 	// With chapter 1's missions played but too few stars for chapter 2, the map scrolls on to chapter
-	// 2 as it opens; its skip pays the chapter's price in ingots and unlocks it, and its unlock
-	// animation plays.
+	// 2 as it opens; its skip, confirmed, pays the chapter's price in ingots and unlocks it, and its
+	// unlock animation plays.
 	[Fact]
 	public void AChapterSkippedIsPaidForAndUnlocked()
 	{
@@ -42,7 +42,7 @@ public class CampaignTests
 			bool animate = false;
 			Assert.False(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
 
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "frames 60", "UICampaignChapterPanel.OnPressedSkipButton", "frames 300");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "frames 60", "UICampaignChapterPanel.OnPressedSkipButton", "PTUIDefaultDialog.PushButtonA", "frames 300");
 
 			Assert.True(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
 			Assert.Equal(ingots - price, player.GetCurrency(ECurrencyType.Hard));

@@ -366,21 +366,73 @@ public class FrontEndScreensTests
 		});
 	}
 
-	// The rating prompt, queued as the results screen queues it, shows the knights; "no" counts a
-	// decline and closes it.
+	// A mission of the map (its chapter, its button there) played to its results (its crate opened,
+	// a level-up passed), the tally run. The map opens on the chapter it was left on: taps to the
+	// first, then on, each a scroll of 0.4 s.
+	static void PlayToResults(StringWriter log, int chapter, int mission)
+	{
+		HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UIScreen_CampaignMap.GoToPrevChapter", "UIScreen_CampaignMap.GoToPrevChapter");
+		for (int i = 1; i < chapter; i++)
+		{
+			HostRun.Act(log, "UIScreen_CampaignMap.GoToNextChapter");
+		}
+		HostRun.Act(log, "frames 15", "UICampaignMissionButton#" + mission + ".SelectThisMission", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed",
+			"frames 150", "UIScreen_OpenSalvage.ContinueButtonPressed");
+		if (Host.Boot.Screen == "LevelUp")
+		{
+			HostRun.Act(log, "UIScreen_LevelUp.ContinueButtonPressed");
+		}
+		HostRun.Act(log, "frames 150");
+		Assert.True(Host.Boot.Screen == "ResultsScreen", log.ToString());
+	}
+
+	// The rating prompt comes as CoreValues asks: after five missions (RS01 to HB02), the fifth
+	// looting a Superior item, its results bring the review dialog; the four before bring none.
 	[Fact]
-	public void TheReviewDialogOpensAndCloses()
+	public void TheReviewDialogComesAfterFiveMissionsOneLootingASuperiorItem()
 	{
 		HostRun.FromHome(log =>
 		{
-			int declined = Data.GetSettings().PlayerDeclinedToRateGameCount;
-			PTUIDialogManager.QueueDialog(PTUIDialogManager.GetListedDialog("UIDialog_ReviewGame"), PTUIDialogManager.BackgroundMode.Blur, 0f);
-			HostRun.Act(log, "frames 10");
-			Assert.IsType<UIDialog_ReviewGame>(PTUIDialogManager.GetActiveDialog());
+			UnlockMissions(log, 6);
+			foreach (int[] mission in new[] { new[] { 1, 1 }, new[] { 1, 2 }, new[] { 1, 3 }, new[] { 2, 1 } })
+			{
+				PlayToResults(log, mission[0], mission[1]);
+				Assert.Null(PTUIDialogManager.GetActiveDialog());
+				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+			}
 
-			HostRun.Act(log, "UIDialog_ReviewGame.OnPressedNo");
+			PlayToResults(log, 2, 2);
+			Assert.Equal(ItemQuality.Superior, ScoreData.GetInstance().GetResults().m_bonusItemQuality);
+			Assert.IsType<UIDialog_ReviewGame>(PTUIDialogManager.GetActiveDialog());
+			NoException(log);
+		});
+	}
+
+	// The review dialog's answers, to a player who has declined twice (so Never shows) and played
+	// four missions since: HB02 played brings it; No declines again (the mission count starts over),
+	// Never stops it for good, Yes marks the game rated; the results then go on to Home.
+	[Theory]
+	[InlineData("OnPressedNo")]
+	[InlineData("OnPressedNever")]
+	[InlineData("OnPressedYes")]
+	public void TheReviewDialogsAnswersEachRunToTheirEnd(string answer)
+	{
+		HostRun.FromHome(log =>
+		{
+			UnlockMissions(log, 6);
+			GameDataSettings settings = Data.GetSettings();
+			settings.PlayerDeclinedToRateGameCount = CoreValues.Get().ReviewGame.MaxShowCountWithoutNeverOption;
+			settings.MissionCompletedCountSinceLastReviewGameDialogPrompted = CoreValues.Get().ReviewGame.AskToReviewMinMissionCountSinceLast - 1;
+			PlayToResults(log, 2, 2);
+			Assert.True(PTUIDialogManager.GetActiveDialog().transform.Find("m_rateNeverButton").gameObject.activeSelf);
+
+			HostRun.Act(log, "UIDialog_ReviewGame." + answer);
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
-			Assert.Equal(declined + 1, Data.GetSettings().PlayerDeclinedToRateGameCount);
+			Assert.Equal(answer == "OnPressedNo", settings.MissionCompletedCountSinceLastReviewGameDialogPrompted == 0);
+			Assert.Equal(answer == "OnPressedNever", settings.PlayerDeclinedToRateGameForever);
+			Assert.Equal(answer == "OnPressedYes", settings.PlayerHasRatedGameBefore);
+			HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
+			Assert.Equal(Host.Scenes.HomeScreen, Host.Boot.Screen);
 			NoException(log);
 		});
 	}

@@ -186,6 +186,33 @@ public class HostTests
 		});
 	}
 
+	// At the inventory's cap the way to Wargear opens the cap's warning instead; its scrap choice
+	// scraps the worst items for scrap, and the next try opens Wargear.
+	[Fact]
+	public void TheInventoryCapWarnsAndItsScrapMakesRoom()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData data = GameData.GetInstance();
+			InventoryLimits limits = CoreValues.Get().InventoryLimits;
+			while (data.GetInventory().GetAllItems().Count < limits.UltraHard)
+			{
+				data.GetInventory().AddItem(data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5)));
+			}
+			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+
+			HostRun.Act(log, "UIActions.GoToScreenWithInventoryLimitCheck Wargear");
+			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
+			Assert.Equal("STRDLG_INVENTORY_FULL", ((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).m_message.StringID);
+
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "UIActions.GoToScreenWithInventoryLimitCheck Wargear");
+			Assert.Equal(limits.UltraHard - limits.NumToScrap, data.GetInventory().GetAllItems().Count);
+			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			Assert.Equal("Wargear", Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// On the wargear screen an item's row dragged and dropped on the knight equips it.
 	[Fact]
 	public void AnItemDraggedOntoTheKnightIsEquipped()

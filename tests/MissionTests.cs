@@ -247,7 +247,8 @@ public class MissionTests
 	}
 
 	// A patrol played recharges: its map button then offers the rescan, which a player short of
-	// gold cannot pay for; with enough it is paid and the patrol is drawn again and entered.
+	// gold cannot pay for; with enough it is confirmed and paid, and the patrol is drawn again and
+	// entered.
 	[Fact]
 	public void APatrolPlayedIsRescannedForGoldAndEnteredAgain()
 	{
@@ -282,7 +283,7 @@ public class MissionTests
 
 			player.AddCurrency(CoreValues.Get().Patrols.RechargeCost, ECurrencyType.Hard);
 			int gold = player.GetCurrency(ECurrencyType.Hard);
-			HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed");
+			HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed", "PTUIDefaultDialog.PushButtonA");
 			Assert.True(patrol.HasRecharged());
 			Assert.Equal(gold - CoreValues.Get().Patrols.RechargeCost, player.GetCurrency(ECurrencyType.Hard));
 			HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission");

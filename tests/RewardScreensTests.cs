@@ -93,6 +93,31 @@ public class RewardScreensTests
 		});
 	}
 
+	// A paid supply run (after the free one) asks before it takes its gold: its price in the
+	// confirmation, its cancel takes nothing, its confirm takes the price.
+	[Fact]
+	public void APaidSupplyRunIsConfirmedBeforeItIsPaid()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.AddCurrency(1000, ECurrencyType.Hard);
+			int gold = player.GetCurrency(ECurrencyType.Hard);
+			int cost = CoreValues.Get().SupplyRunCosts[player.GetSalvageSpinCostIndex()];
+
+			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "frames 300", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
+			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+			Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Hard, cost), dialog.m_message.TMProObject.text);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
+			Assert.Equal(gold, player.GetCurrency(ECurrencyType.Hard));
+
+			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage", "PTUIDefaultDialog.PushButtonA");
+			Assert.Equal(gold - cost, player.GetCurrency(ECurrencyType.Hard));
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	// The currency bar's integrity button opens the repair dialog: with too little gold the repair
 	// offers gold (the insufficient-currency dialog) and leaves the knight as it was; with enough it
 	// pays and restores integrity.
@@ -198,7 +223,8 @@ public class RewardScreensTests
 	}
 
 	// A patrol still recharging on the map's patrols page offers a rescan: short of gold, the rescan
-	// offers gold and the patrol stays recharging; with enough it pays and the patrol is recharged.
+	// offers gold and the patrol stays recharging; with enough it is confirmed, pays and the patrol is
+	// recharged.
 	[Fact]
 	public void ARechargingPatrolsRescanPaysOrOffersGold()
 	{
@@ -226,7 +252,8 @@ public class RewardScreensTests
 			Assert.False(patrol.HasRecharged());
 
 			player.AddCurrency(CoreValues.Get().Patrols.RechargeCost, ECurrencyType.Hard);
-			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed");
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed",
+				"PTUIDefaultDialog.PushButtonA");
 			Assert.True(patrol.HasRecharged());
 			Assert.Equal(0, player.GetCurrency(ECurrencyType.Hard));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
