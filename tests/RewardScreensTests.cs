@@ -61,7 +61,8 @@ public class RewardScreensTests
 
 	// The supply run's free run scans, drops at its site and hands its reward (the configured free
 	// slot) to the salvage screen, which pays it; a paid run with too little gold offers gold instead
-	// and runs nothing; with gold, two paid runs each scan, drop and have their crate paid.
+	// and runs nothing; with gold, two paid runs each ask first (a cancel takes nothing), then scan,
+	// drop and have their crate paid.
 	[Fact]
 	public void TheFreeSupplyRunIsCollectedAndPaidOnesWithGold()
 	{
@@ -93,9 +94,14 @@ public class RewardScreensTests
 			for (int runs = 2; runs <= 3; runs++)
 			{
 				int hard = player.GetCurrency(ECurrencyType.Hard);
-				// The spend.
+				int cost = CoreValues.Get().SupplyRunCosts[runs - 2];
+				// The spend asks first, its price in the confirmation; its cancel takes nothing.
 				HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
-				Assert.Equal(hard - CoreValues.Get().SupplyRunCosts[runs - 2], player.GetCurrency(ECurrencyType.Hard));
+				Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Hard, cost), ((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).m_message.TMProObject.text);
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
+				Assert.Equal(hard, player.GetCurrency(ECurrencyType.Hard));
+				HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage", "PTUIDefaultDialog.PushButtonA");
+				Assert.Equal(hard - cost, player.GetCurrency(ECurrencyType.Hard));
 				HostRun.Act(log, "frames 300");
 				Assert.True(Boot.Screen == "OpenSalvage", log.ToString());
 				HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
@@ -105,31 +111,6 @@ public class RewardScreensTests
 			}
 			HostRun.Act(log, "UIActions.GoToPreviousScreen");
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
-	}
-
-	// A paid supply run (after the free one) asks before it takes its gold: its price in the
-	// confirmation, its cancel takes nothing, its confirm takes the price.
-	[Fact]
-	public void APaidSupplyRunIsConfirmedBeforeItIsPaid()
-	{
-		HostRun.FromHome(log =>
-		{
-			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
-			player.AddCurrency(1000, ECurrencyType.Hard);
-			int gold = player.GetCurrency(ECurrencyType.Hard);
-			int cost = CoreValues.Get().SupplyRunCosts[player.GetSalvageSpinCostIndex()];
-
-			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "frames 300", "UIScreen_OpenSalvage.ContinueButtonPressed");
-			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
-			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
-			Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Hard, cost), dialog.m_message.TMProObject.text);
-			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
-			Assert.Equal(gold, player.GetCurrency(ECurrencyType.Hard));
-
-			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage", "PTUIDefaultDialog.PushButtonA");
-			Assert.Equal(gold - cost, player.GetCurrency(ECurrencyType.Hard));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
