@@ -550,6 +550,10 @@ namespace Host
 			{ "AnimatedCrate", new[] { "Animator.m_UpdateMode=UnscaledTime" } },
 			{ "UIScreen_Home", new[] { "UsesCurrencyBar=true" } },
 			{ "SupplyRunScaner", new[] { "m_rotSpeed=180" } },
+			// A results total's one-shot at its pulse, which stops its looping tally sound and hands the source
+			// back to PTAudio (an ID PTAudio does not hold plays nowhere); with none the loop dies with the
+			// screen and the next results' low-pass sweep reads the destroyed source.
+			{ "ScoreTotalTweener", new[] { "m_audioID=InGameUI_Popup_Total" } },
 			// The forge's four line buttons, each on its own line.
 			{ "Crafting_PipelineSelectionArea.m_pipelineButtons[]", new[] { "Crafting_PipelineButton.m_pipelineIndex=0", "Crafting_PipelineButton.m_pipelineIndex=1", "Crafting_PipelineButton.m_pipelineIndex=2", "Crafting_PipelineButton.m_pipelineIndex=3" } },
 			{ "SupplyRunDropsite", new[] { "m_ID=1" } },
