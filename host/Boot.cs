@@ -81,9 +81,9 @@ namespace Host
 			return RunUntilSettled(frameLimit);
 		}
 
-		// One of the player's actions (the forms are in the README): a tap, the keyboard's text, or frames
-		// with no input; then frames until the managers settle. Prints the action and where it left the
-		// player. False if it named nothing it could call.
+		// One of the player's actions (the forms are in the README): a tap, the keyboard's text, frames
+		// with no input, or the app left and come back to; then frames until the managers settle.
+		// Prints the action and where it left the player. False if it named nothing it could call.
 		public static bool Act(string line)
 		{
 			line = line.Trim();
@@ -106,11 +106,18 @@ namespace Host
 			{
 				done = Type(line.Substring(5));
 			}
+			else if (line == "pause" || line == "resume")
+			{
+				// The player leaves the app, or comes back to it: the engine tells every script; no
+				// frame runs while it is left.
+				EnginePlayer.SendApplicationPause(line == "pause");
+				done = true;
+			}
 			else
 			{
 				done = Tap(line);
 			}
-			if (done)
+			if (done && line != "pause")
 			{
 				RunUntilSettled(k_settleLimit);
 			}

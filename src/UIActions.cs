@@ -31,6 +31,7 @@ public class UIActions : MonoBehaviour
 
 	private const string k_insufficientCurrencyDialogName = "UIDialog_InsufficientCurrency";
 	private const string k_customiseScreenID = "Customise";
+	private const string k_missionDetailsScreenID = "MissionDetails";
 	private const string k_settingsURL = "app-settings:";
 	private const float k_defaultMusicVolume = 0.4f;
 
@@ -49,6 +50,7 @@ public class UIActions : MonoBehaviour
 	private WargearScreenMode m_wargearScreenMode = WargearScreenMode.Normal;
 	private CustomiseScreenMode m_customiseScreenMode = CustomiseScreenMode.Normal;
 	private string m_delayedGoToScreenID = string.Empty;
+	private string m_nextScreenID = string.Empty;
 	private string m_screenPriorToShop = string.Empty;
 	private string m_screenPriorToVIP = string.Empty;
 	private Inventory.LimitStatus m_lastInventoryCapStatus = Inventory.LimitStatus.Below;
@@ -79,7 +81,10 @@ public class UIActions : MonoBehaviour
 	// Screens
 
 	/// <summary>
-	/// Outside the front end the screen is kept, and gone to when the front end next starts.
+	/// Goes to the screen on the next frame, after what the caller does next (an intervention's jump
+	/// clears itself first, so that the screen's activation completes it). Wargear is in deploy mode
+	/// when gone to from a mission's details (their deployment button), else normal. Outside the
+	/// front end the screen is kept, and gone to when the front end next starts.
 	/// </summary>
 	public void GoToScreen( string screenID )
 	{
@@ -88,7 +93,21 @@ public class UIActions : MonoBehaviour
 			m_delayedGoToScreenID = screenID;
 			return;
 		}
-		PTUIScreenManager.ActivateScreen( screenID, PTUIScreenActivate.Normal );
+		if ( screenID == PTUIScreenManager.WARGEAR_SCREEN_ID )
+		{
+			m_wargearScreenMode = ( PTUIScreenManager.GetInstance().GetCurrentScreen().GetName() == k_missionDetailsScreenID ) ? WargearScreenMode.Deploy : WargearScreenMode.Normal;
+		}
+		m_nextScreenID = screenID;
+	}
+
+	private void Update()
+	{
+		if ( !string.IsNullOrEmpty( m_nextScreenID ) )
+		{
+			string screenID = m_nextScreenID;
+			m_nextScreenID = string.Empty;
+			PTUIScreenManager.ActivateScreen( screenID, PTUIScreenActivate.Normal );
+		}
 	}
 
 	public void GoBackToScreen( string screenID )

@@ -29,8 +29,6 @@ public class UIScreen_MissionDetails : UIScreenBase_Map
 		base.BeginEnter();
 		
 		FrontEnd.GetInstance().GetMapElements().SelectFocusMission();
-		// Wargear reached from here (the deployment button) prepares the chosen mission.
-		UIActions.GetInstance().SetWargearScreenMode(WargearScreenMode.Deploy);
 		
 		
 		string comingFromScreen = PTUIScreenManager.GetInstance().GetOutgoingScreen().GetName();

@@ -51,10 +51,11 @@ public class CampaignTests
 		});
 	}
 
-	// A mission's deployment button takes the player to Wargear in deploy mode, where auto-equip
-	// equips the best items for the mission chosen.
+	// Wargear from Home after a mission's details is in normal mode: its mission button goes to the
+	// map. A mission's deployment button takes the player to Wargear in deploy mode, where auto-equip
+	// equips the best items for the mission chosen, and deploy enters it.
 	[Fact]
-	public void AutoEquipInDeployModeEquipsTheBestForTheMission()
+	public void WargearIsInDeployModeOnlyFromTheDeploymentButton()
 	{
 		HostRun.FromHome(log =>
 		{
@@ -62,7 +63,12 @@ public class CampaignTests
 			GameData data = GameData.GetInstance();
 			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
 			data.GetInventory().AddItem(helm);
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoToScreen Wargear");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoBackToScreen CampaignMap", "UIActions.GoToScreen Home", "UIActions.GoToScreen Wargear");
+			Assert.Equal(WargearScreenMode.Normal, UIActions.GetInstance().GetWargearScreenMode());
+			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed");
+			Assert.Equal("CampaignMap", Boot.Screen);
+
+			HostRun.Act(log, "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoToScreen Wargear");
 			Assert.Equal("Wargear", Boot.Screen);
 			Assert.Equal(WargearScreenMode.Deploy, UIActions.GetInstance().GetWargearScreenMode());
 			Assert.NotNull(GameObject.Find("m_autoEquipButton"));
@@ -71,6 +77,9 @@ public class CampaignTests
 
 			Assert.True(helm.IsEquipped());
 			Assert.Equal("RS02", data.GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
+			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed", "LoadingScreenContent.ContinueButtonPressed");
+			Assert.True(Game.GetInstance().IsInActiveState());
+			Assert.Equal("RS02", data.GetSelectedLevel().GetID());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}

@@ -318,7 +318,8 @@ public class FrontEndScreensTests
 	}
 
 	// Settings: the review-not-available dialog shows its message and a button that closes it; back
-	// from the help page the satisfaction dialog asks, and an answer closes it.
+	// from the help page (the app left and come back to) the satisfaction dialog asks, and an answer
+	// closes it.
 	[Fact]
 	public void SettingsDialogsShowTheirTextAndClose()
 	{
@@ -331,10 +332,7 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
 
-			HostRun.Act(log, "UIScreen_Settings.OpenFaqPageAndSetupSatisfactionDialog");
-			EnginePlayer.SendApplicationPause(true);
-			EnginePlayer.SendApplicationPause(false);
-			HostRun.Act(log, "frames 10");
+			HostRun.Act(log, "UIScreen_Settings.OpenFaqPageAndSetupSatisfactionDialog", "pause", "resume");
 			Assert.True(PTUIDialogManager.GetActiveDialog() is PTUIDefaultDialog);
 			HostRun.Act(log, "UIScreen_Settings.OnHelpSatisfactionYes", "PTUIDefaultDialog.PushButtonA", "UIActions.GoToScreen Home");
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
@@ -346,13 +344,7 @@ public class FrontEndScreensTests
 	[Fact]
 	public void CustomiseFinishedUnchangedSaysToChangeSomething()
 	{
-		// A new session, as a start is: the first-time popup, shown once a session, not yet shown.
-		GameData.GetInstance();
-		PTUIIInterventionData interventions = PTInterventionSystem.GetInterventionData();
-		for (int i = 0; i < interventions.GetInterventionCount(); i++)
-		{
-			((Intervention)interventions.GetIntervention(i)).PreviouslyShownThisSession = false;
-		}
+		HostRun.NewSession();
 		HostRun.FromBoot(false, "EnterName", log =>
 		{
 			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Customise", "UIScreen_Customisation.FinishedButtonPressed");
@@ -387,7 +379,7 @@ public class FrontEndScreensTests
 
 	// Interventions as the player meets them: with RS01 played, entering Home opens the equip-shield
 	// popup, which a touch closes and entering Wargear completes; with RS03 played too, the next
-	// entry of Home jumps to the map, once.
+	// entry of Home jumps to the map, which completes the jump: the next start lands on Home.
 	[Fact]
 	public void InterventionsPopUpCompleteAndJumpOnce()
 	{
@@ -405,6 +397,10 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIActions.GoToScreen Home");
 			Assert.Equal("Home", Host.Boot.Screen);
 			NoException(log);
+
+			HostRun.NextStart(log);
+			Assert.Equal("Home", Host.Boot.Screen);
+			Assert.True(((Intervention)PTInterventionSystem.GetInterventionData().GetIntervention("CampaignMap")).Done);
 		});
 	}
 }

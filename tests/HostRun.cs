@@ -25,6 +25,10 @@ public static class HostRun
 		try
 		{
 			GameData.GetInstance().ResetToDefaults();
+			// The reset drops the interventions' save, which only GameData's making registers (once a
+			// process); registered again, as a start has it.
+			InterventionData interventions = (InterventionData)PTInterventionSystem.GetInterventionData();
+			GameData.GetInstance().RegisterSaveGameHandlers(interventions.Load, interventions.Save);
 			if (returning)
 			{
 				GameData.GetInstance().GetPlayerData().SetDoneNameEntry();
@@ -63,6 +67,31 @@ public static class HostRun
 		foreach (string id in missions)
 		{
 			GameDataUnlocking.ApplyFakeMissionResults(GameData.GetInstance().GetLevelIndexByID(id), 0);
+		}
+	}
+
+	// The player leaves (the game saves), and starts again on the same data as a new process would:
+	// the save loaded, a new session, the boot until a screen is settled.
+	public static void NextStart(StringWriter log)
+	{
+		string data = EnginePlayer.PersistentDataPath;
+		Boot.Leave();
+		PTUIScreenManager.UnloadScreenGroups(0);
+		Global.SetNextScene(Global.SCENE_FRONT_END);
+		GameData.GetInstance().LoadGame();
+		NewSession();
+		Assert.True(Boot.Start(data, k_frames, log), log.ToString());
+	}
+
+	// A start is a new session: what the process the tests share showed in an earlier one (the first-time
+	// popup, once a session) is not yet shown in it.
+	public static void NewSession()
+	{
+		GameData.GetInstance();
+		PTUIIInterventionData interventions = PTInterventionSystem.GetInterventionData();
+		for (int i = 0; i < interventions.GetInterventionCount(); i++)
+		{
+			((Intervention)interventions.GetIntervention(i)).PreviouslyShownThisSession = false;
 		}
 	}
 

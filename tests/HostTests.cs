@@ -44,7 +44,7 @@ public class HostTests
 		try
 		{
 			GameData.GetInstance().ResetToDefaults();
-			NewSession();
+			HostRun.NewSession();
 			string example = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "new-player.txt"));
 			string name = Array.Find(example.Split('\n'), line => line.StartsWith("type ")).Substring(5).Trim();
 
@@ -68,7 +68,7 @@ public class HostTests
 	[Fact]
 	public void AShortNameTypedOnNameEntryKeepsTheDefault()
 	{
-		NewSession();
+		HostRun.NewSession();
 		HostRun.FromBoot(false, "EnterName", log =>
 		{
 			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "KnightNameInput.OpenTextEntry", "type Varro", "KnightNameInput.OpenTextEntry", "type Jo");
@@ -93,18 +93,6 @@ public class HostTests
 			Assert.Equal("Galahad", GameData.GetInstance().GetPlayerData().GetKnightName());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
-	}
-
-	// A start is a new session: what the process the tests share showed in an earlier one (the first-time
-	// popup, once a session) is not yet shown in it.
-	static void NewSession()
-	{
-		GameData.GetInstance();
-		PTUIIInterventionData interventions = PTInterventionSystem.GetInterventionData();
-		for (int i = 0; i < interventions.GetInterventionCount(); i++)
-		{
-			((Intervention)interventions.GetIntervention(i)).PreviouslyShownThisSession = false;
-		}
 	}
 
 	// A returning player goes from Home to a front-end screen and back: the screen's scene holds what

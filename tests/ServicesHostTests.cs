@@ -76,9 +76,10 @@ public class ServicesHostTests
 		});
 	}
 
-	// The player leaving the game (a pause) schedules the 48-hour and one-week reminders.
+	// A supply run sent, the player leaves the app and comes back: each time the 48-hour and one-week
+	// reminders are cancelled and scheduled again from then; the run's own notification stays.
 	[Fact]
-	public void PausingSchedulesTheReminders()
+	public void LeavingAndComingBackSchedulesTheRemindersAgain()
 	{
 		HostRun.FromHome(log =>
 		{
@@ -86,14 +87,17 @@ public class ServicesHostTests
 			{
 				Manager.Instance.CancelNotification(left.id);
 			}
+			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "pause");
+			DateTime paused = Manager.Instance.ScheduledNotifications.First(n => n.notificationProfile == "hour48").fireTimeUtc;
 			DateTime now = DateTime.UtcNow;
 
-			EnginePlayer.SendApplicationPause(true);
+			HostRun.Act(log, "resume");
 
-			List<ScheduledNotification> reminders = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
-			Assert.Equal(new[] { "hour48", "oneweek" }, reminders.Select(n => n.notificationProfile).ToArray());
-			Assert.InRange((reminders[0].fireTimeUtc - now).TotalHours, 47.9, 48.1);
-			Assert.InRange((reminders[1].fireTimeUtc - now).TotalDays, 6.99, 7.01);
+			List<ScheduledNotification> scheduled = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
+			Assert.Equal(new[] { "supplyrun", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
+			Assert.True(scheduled[1].fireTimeUtc > paused);
+			Assert.InRange((scheduled[1].fireTimeUtc - now).TotalHours, 47.9, 48.1);
+			Assert.InRange((scheduled[2].fireTimeUtc - now).TotalDays, 6.99, 7.01);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
