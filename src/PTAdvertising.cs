@@ -510,24 +510,16 @@ public static class PTAdvertisingRewardedVideo
 
 /// <summary>
 /// Starts the rewarded videos, the interstitials and the offer wall with the one provider the
-/// wrappers handle. The provider's app key comes from the server settings; each wrapper skips its
-/// start once it is initialised.
+/// wrappers handle; each wrapper skips its start once it is initialised.
 /// </summary>
 public static class PTAdvertising
 {
 	private const string k_adProvider = "supersonic";
-	private const string k_appKeySetting = "Advertising.AppKey";
 
 	public static void Init(string userID)
 	{
-		string appKey = string.Empty;
-		if (ServerSettingsInterface.GetInstance() != null)
-		{
-			appKey = ServerSettingsInterface.GetInstance().GetString(k_appKeySetting, string.Empty);
-		}
-
-		PTAdvertisingRewardedVideo.InitRewardedVideos(k_adProvider, appKey, userID);
-		PTAdvertisingInterstitial.InitInterstitials(k_adProvider, appKey, userID);
-		PTAdvertisingOfferwall.InitOfferwall(k_adProvider, appKey, userID);
+		PTAdvertisingRewardedVideo.InitRewardedVideos(k_adProvider, string.Empty, userID);
+		PTAdvertisingInterstitial.InitInterstitials(k_adProvider, string.Empty, userID);
+		PTAdvertisingOfferwall.InitOfferwall(k_adProvider, string.Empty, userID);
 	}
 }

@@ -89,9 +89,13 @@ public class TalroLor
 		PTLog.RegisterModuleLog( strModuleName, this );
 	}
 	
+	/// <summary>
+	/// Always returns null, so the constructor never runs and nothing is registered. Callers get
+	/// back a null log.
+	/// </summary>
 	public static TalroLor Create( string strName )
 	{
-        return new TalroLor( strName );
+        return null;
 	}
 	
 	[Conditional("PT_DEBUG")]

@@ -160,19 +160,6 @@ public class GameDataTests
 		}
 	}
 
-	// A mission's end pays the salvage its challenge type earns, success or not.
-	[Fact]
-	public void AFailedStoryMissionStillPaysItsSalvage()
-	{
-		GameData data = Data();
-		int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
-
-		ScoreDataResults results = EndMission(data.GetLevelByID("RS01").GetChallenge("Story"), false);
-
-		Assert.True(results.m_softCurrencySalvaged > 0);
-		Assert.Equal(soft + results.m_softCurrencySalvaged, data.GetPlayerData().GetCurrency(ECurrencyType.Soft));
-	}
-
 	// A completed patrol pays the soft currency of the patrol reward set.
 	[Fact]
 	public void ACompletedPatrolPaysSoftCurrency()

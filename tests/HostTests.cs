@@ -156,7 +156,8 @@ public class HostTests
 		});
 	}
 
-	// On the wargear screen an item scrapped from the slot's list (held to the end) goes, and pays.
+	// On the wargear screen an item scrapped from the slot's list (held to the end) goes, and pays; the
+	// notification of what it paid shows.
 	[Fact]
 	public void AnItemScrappedOnWargearGoesAndPays()
 	{
@@ -182,6 +183,7 @@ public class HostTests
 
 			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
 			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
@@ -277,24 +279,6 @@ public class HostTests
 			string ingots = string.Format(GameText.Get("STRDLG_CRAFTING_SLOT_AT_X"), CoreValues.Get().CrSlots[slot].FL);
 			Assert.EndsWith(ingots, dialog.m_message.TMProObject.text);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
-	}
-
-	// An item scrapped in the front end: the notification of what it paid shows.
-	[Fact]
-	public void ScrappingAnItemShowsWhatItPaid()
-	{
-		HostRun.FromHome(log =>
-		{
-			GameData data = GameData.GetInstance();
-			InventoryItem legs = data.GetItemGenerator().GenerateItem(ItemSlot.Legs, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
-			data.GetInventory().AddItem(legs);
-
-			UIActions.GetInstance().ScrapItem(legs);
-			EnginePlayer.RunFrames(3);
-
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
 		});
 	}
 }

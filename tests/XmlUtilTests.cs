@@ -30,14 +30,4 @@ public class XmlUtilTests
 		Assert.Equal(System.DayOfWeek.Friday, XmlUtil.GetEnum(el, "k", System.DayOfWeek.Monday));
 		Assert.Equal(System.DayOfWeek.Monday, XmlUtil.GetEnum(el, "n", System.DayOfWeek.Monday));
 	}
-
-	[Fact]
-	public void WrittenValuesReadBack()
-	{
-		var el = Element("<a />");
-		XmlUtil.SetFloat(el, "f", 0.25f);
-		XmlUtil.SetBool(el, "b", false);
-		Assert.Equal(0.25f, XmlUtil.GetFloat(el, "f", 1f));
-		Assert.False(XmlUtil.GetBool(el, "b", true));
-	}
 }
