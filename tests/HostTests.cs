@@ -192,6 +192,11 @@ public class HostTests
 
 			Assert.DoesNotContain(helm, data.GetInventory().GetAllItems());
 			Assert.True(data.GetPlayerData().GetCurrency(ECurrencyType.Soft) > soft);
+			// Its notification comes after any shown before it (the boot's achievement).
+			for (int i = 0; i < 900 && !(PTUINotificationManager.GetActiveNotification() is UIScrapCompleteNotification); i++)
+			{
+				EnginePlayer.RunFrame();
+			}
 			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
