@@ -95,9 +95,11 @@ public class RewardScreensTests
 			{
 				int hard = player.GetCurrency(ECurrencyType.Hard);
 				int cost = CoreValues.Get().SupplyRunCosts[runs - 2];
-				// The spend asks first, its price in the confirmation; its cancel takes nothing.
+				// The spend asks first, its sentence with the price in the confirmation; its cancel takes nothing.
 				HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
-				Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Hard, cost), ((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).m_message.TMProObject.text);
+				string asked = ((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).m_message.TMProObject.text;
+				Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Hard, cost), asked);
+				Assert.DoesNotContain("STR_SUPPLY_RUN_BUY_SALVAGE", asked);
 				HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
 				Assert.Equal(hard, player.GetCurrency(ECurrencyType.Hard));
 				HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage", "PTUIDefaultDialog.PushButtonA");
