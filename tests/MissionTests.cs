@@ -212,7 +212,8 @@ public class MissionTests
 	}
 
 	// A patrol (drawn on the map's patrols page, open once HB01 is cleared) entered from its details and
-	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank.
+	// played to its end: it earns its patrol medal, and the results screen shows the patrol's rank. The
+	// details' rescan button asks first, and both No and Yes close its confirmation.
 	[Fact]
 	public void APatrolPlayedToItsEndEarnsItsMedal()
 	{
@@ -231,7 +232,13 @@ public class MissionTests
 				ClosePopup(log);
 				HostRun.Act(log, "frames 150");
 				Assert.True(UIScreen_CampaignMap.GetInstance().DisplayedChapterIsPatrols, log.ToString());
-				HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission");
+				HostRun.Act(log, "UICampaignMissionButton#1.SelectThisMission", "UIMissionDetails.OpenConfirmRescanPatrolDialog");
+				PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+				Assert.Equal(GameText.Get("STRDLG_RESCAN_PATROL_CONFIRM"), dialog.m_message.TMProObject.text);
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
+				Assert.Null(PTUIDialogManager.GetActiveDialog());
+				HostRun.Act(log, "UIMissionDetails.OpenConfirmRescanPatrolDialog", "PTUIDefaultDialog.PushButtonA");
+				Assert.Null(PTUIDialogManager.GetActiveDialog());
 			}, l =>
 			{
 				Assert.True(GameData.GetInstance().GetSelectedChallenge().IsPatrol(), log.ToString());
