@@ -360,7 +360,10 @@ namespace Host
 			{ "UIScreen_LevelUp", new[] { "m_playerLevelDisplay", "m_sparkles", "m_continueButton", "m_barGroupTweener:PTTweenSequencer", "m_rewardsGroupTweener:PTTweenSequencer", "m_rewardItemForge", "m_rewardItemHP", "m_rewardItemCustomisation", "m_rewardItemQuest", "m_rewardItemGold" } },
 			{ "LevelUpRewardItem", new[] { "m_root", "m_tweener:LevelUpRewardTweener", "m_nameLabel" } },
 			{ "LevelUpRewardTweener", new[] { "m_image", "m_text" } },
-			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton" } },
+			{ "UIScreen_FailureScreen", new[] { "m_reasonLabel", "m_dialogueText", "m_dialogueImage", "m_videoAdButton", "m_reviveButton", "m_lostLootPanel", "m_dialoguePanel", "m_reviveInfoTextCycler", "m_restartButton", "m_abortButton", "m_lostLootDisplay", "m_lootReviveNag" } },
+			// The lost crates' display: the crate template it copies a crate from, under the display.
+			{ "LostLootDisplay", new[] { "m_itemTemplate" } },
+			{ "LostLootItem", new[] { "m_Image" } },
 			{ "ScoreTotalTweener", new[] { "m_ScoreValue" } },
 			{ "ResultsScreenPatrolMedalTweener", new[] { "m_image", "m_text" } },
 			{ "ResultsScreenMedalTweener", new[] { "m_medals[3]" } },
@@ -501,6 +504,7 @@ namespace Host
 			{ "UIDialog_InsufficientCurrency", new[] { "m_panel01", "m_panel02", "m_warningText", "m_shopButton" } },
 			{ "UIDialog_InsufficientConsumables", new[] { "m_panel01", "m_panel02", "m_panel03", "m_InfoLabel" } },
 			{ "UIDialog_PatrolRescan", new[] { "m_currencyLabel", "m_videoAdButton" } },
+			{ "UIDialog_LootReviveNag", new[] { "m_textMessage1", "m_textMessage2", "m_lostLootDisplay" } },
 			// The two tab button sets (Packs, Soft and Hard currency buttons, indexed by the screen's
 			// constants) and the six sparkle prefabs of each currency, one per pack size.
 			{ "UIScreen_ShopPackDetails", new[] { "m_currencyPanel:UIShopCurrencyPanel", "m_packPanel:UIShopPackPanel", "m_limitedPackPanel:UIShopPackPanel", "m_scrollView:ScrollRect", "m_scrollPanel", "m_softCurrencySparkles[6]", "m_hardCurrencySparkles[6]", "m_buttonSet1[3]:PTUIScreenButton", "m_buttonSet2[3]:PTUIScreenButton", "m_supplyDropButton" } },

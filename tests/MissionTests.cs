@@ -127,8 +127,11 @@ public class MissionTests
 		});
 	}
 
-	// RS01 lost (its player killed, as an enemy's shot would kill it: the plain level holds none): the
-	// death camera takes over, the failure screen shows why, the mission's salvage is paid, and its abort leaves for Home.
+	// RS01 lost (its player killed, as an enemy's shot would kill it: the plain level holds none) past a
+	// checkpoint with a crate collected (as a checkpoint action records and a killed enemy drops), by a
+	// player who has revived before (so restart and abort are open): the death camera takes over, the
+	// failure screen shows why, the mission's salvage is paid; its restart and abort warn the crate will
+	// be lost, the warning's No stays, and its Yes to abort leaves for Home without the crate.
 	[Fact]
 	public void AMissionLostShowsTheFailureScreenAndPaysItsSalvage()
 	{
@@ -136,9 +139,13 @@ public class MissionTests
 		{
 			HostRun.Played();
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
+			player.UseARevive();
 			int ore = player.GetCurrency(ECurrencyType.Soft);
+			int items = GameData.GetInstance().GetInventory().GetNonCrates(false).Count;
 			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
 			{
+				ScoreData.GetInstance().OnCheckpointReached("Main", 1);
+				ScoreData.GetInstance().AddLootItem(GameData.GetInstance().GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5)));
 				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
 				HostRun.Act(log, "frames 150");
 				Assert.Equal("DeathCamera", Game.GetInstance().GetCameraManager().GetCurrentGameCamera().m_CameraName);
@@ -149,9 +156,17 @@ public class MissionTests
 				Assert.Equal(ore + salvaged, player.GetCurrency(ECurrencyType.Soft));
 				Assert.Equal(GameText.Get("STR_FAILURE_DEATH"), UnityEngine.Object.FindObjectOfType<UIScreen_FailureScreen>().m_reasonLabel.text);
 
+				HostRun.Act(log, "UIScreen_FailureScreen.RestartButtonPressed");
+				UIDialog_LootReviveNag nag = PTUIDialogManager.GetActiveDialog() as UIDialog_LootReviveNag;
+				Assert.True(nag != null && nag.m_buttonA.activeSelf && nag.m_buttonB.activeSelf, log.ToString());
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
+				Assert.True(Boot.Screen == "FailureScreen" && PTUIDialogManager.GetActiveDialog() == null, log.ToString());
 				HostRun.Act(log, "UIScreen_FailureScreen.ContinueButtonPressed");
+				Assert.True(PTUIDialogManager.GetActiveDialog() is UIDialog_LootReviveNag, log.ToString());
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
 				Assert.Equal("Home", Boot.Screen);
 			});
+			Assert.Equal(items, GameData.GetInstance().GetInventory().GetNonCrates(false).Count);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
