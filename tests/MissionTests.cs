@@ -30,8 +30,8 @@ public class MissionTests
 	}
 
 	// From Home the map opens, its first button RS01's details, and Ready enters it: its level loads,
-	// the player is made, and the HUD is up over the level being played; the pause menu's quit leaves
-	// it for Home.
+	// the player is made, and the HUD is up over the level being played; the pause menu's quit, with a
+	// crate collected, warns first, and the warning's Yes leaves it for Home.
 	[Fact]
 	public void AMissionEnteredLoadsItsLevelWithThePlayerAndHud()
 	{
@@ -52,7 +52,12 @@ public class MissionTests
 
 				HostRun.Act(log, "HUD.PauseButtonPressed");
 				Assert.Equal("PauseMenu", Boot.Screen);
+				// With a crate collected, the exit first warns it will be lost; the warning's Yes leaves.
+				ScoreData.GetInstance().AddLootItem(GameData.GetInstance().GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Common, 1, ItemSubType.None, new PTRandom(5)));
 				HostRun.Act(log, "UIScreen_PauseMenu.ExitButtonPressed");
+				UIDialog_LootReviveNag nag = PTUIDialogManager.GetActiveDialog() as UIDialog_LootReviveNag;
+				Assert.True(nag != null && nag.m_buttonA.activeSelf, log.ToString());
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
 				Assert.Equal("Home", Boot.Screen);
 			});
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
