@@ -52,35 +52,56 @@ public class CampaignTests
 	}
 
 	// Wargear from Home after a mission's details is in normal mode: its mission button goes to the
-	// map. A mission's deployment button takes the player to Wargear in deploy mode, where auto-equip
-	// equips the best items for the mission chosen, and deploy enters it.
+	// map. A mission's deployment button takes the player to Wargear in deploy mode, where deploy with
+	// a loadout short of the mission's requirements warns instead (with no item that meets them, then,
+	// back on the details and deployed again with one, pointing to auto-equip; OK closes either);
+	// auto-equip equips the best items for the mission chosen, and deploy enters it.
 	[Fact]
 	public void WargearIsInDeployModeOnlyFromTheDeploymentButton()
 	{
 		HostRun.FromHome(log =>
 		{
-			HostRun.Played("RS01");
+			HostRun.Played("RS01", "RS02");
 			GameData data = GameData.GetInstance();
-			InventoryItem helm = data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Superior, 10, ItemSubType.None, new PTRandom(5));
-			data.GetInventory().AddItem(helm);
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoBackToScreen CampaignMap", "UIActions.GoToScreen Home", "UIActions.GoToScreen Wargear");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#3.SelectThisMission", "UIActions.GoBackToScreen CampaignMap", "UIActions.GoToScreen Home");
+			// Home, RS01 played, shows the shield intervention's popup; a tap closes it.
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Wargear");
 			Assert.Equal(WargearScreenMode.Normal, UIActions.GetInstance().GetWargearScreenMode());
 			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed");
 			Assert.Equal("CampaignMap", Boot.Screen);
 
-			HostRun.Act(log, "UICampaignMissionButton#2.SelectThisMission", "UIActions.GoToScreen Wargear");
+			HostRun.Act(log, "UICampaignMissionButton#3.SelectThisMission", "UIActions.GoToScreen Wargear");
 			Assert.Equal("Wargear", Boot.Screen);
 			Assert.Equal(WargearScreenMode.Deploy, UIActions.GetInstance().GetWargearScreenMode());
 			Assert.NotNull(GameObject.Find("m_autoEquipButton"));
 
+			// RS03 asks for a stubber of gear score 5; the starting one has 3.
+			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed");
+			AssertWarning(log, "STRDLG_MISSION_WARNING_LOADOUT");
+			InventoryItem stubber = data.GetItemGenerator().GenerateItem(ItemSlot.Weapon_Gun, ItemQuality.Superior, 10, ItemSubType.Stubber, new PTRandom(5));
+			data.GetInventory().AddItem(stubber);
+			HostRun.Act(log, "UIScreen_Wargear.BackButtonPressed", "UIActions.GoToScreen Wargear", "UIScreen_Wargear.DeployButtonPressed");
+			AssertWarning(log, "STRDLG_MISSION_WARNING_LOADOUT_AUTO_EQUIP");
+
 			HostRun.Act(log, "UIScreen_Wargear.AutoEquipButtonPressed");
 
-			Assert.True(helm.IsEquipped());
-			Assert.Equal("RS02", data.GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
+			Assert.True(stubber.IsEquipped());
+			Assert.Equal("RS03", data.GetLevel(UIActions_Missions.GetInstance().GetSelectedMissionIndex()).GetID());
 			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed", "LoadingScreenContent.ContinueButtonPressed");
 			Assert.True(Game.GetInstance().IsInActiveState());
-			Assert.Equal("RS02", data.GetSelectedLevel().GetID());
+			Assert.Equal("RS03", data.GetSelectedLevel().GetID());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
+	}
+
+	// The warning shown reads its text and shows its OK, which closes it on Wargear.
+	static void AssertWarning(System.IO.StringWriter log, string text)
+	{
+		PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+		Assert.EndsWith(GameText.Get(text), dialog.m_message.TMProObject.text);
+		Assert.True(dialog.m_buttonA.activeSelf);
+		HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+		Assert.Null(PTUIDialogManager.GetActiveDialog());
+		Assert.Equal("Wargear", Boot.Screen);
 	}
 }
