@@ -226,7 +226,7 @@ public class FrontEndScreensTests
 		});
 	}
 
-	// Auto-equip on wargear with the best already worn says so in its warning dialog, whose button
+	// Auto-equip on wargear with the best already worn says so in its warning dialog, in words, whose button
 	// closes it.
 	[Fact]
 	public void AutoEquipWithTheBestWornWarns()
@@ -236,6 +236,7 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIActions_Missions.SetCurrentMission 1", "UIActions_Missions.SetSelectedChallengeIndex 0", "UIActions.GoToScreen Wargear", "UIScreen_Wargear.AutoEquipButtonPressed");
 			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 			Assert.EndsWith(GameText.Get("STRDLG_MISSION_WARNING_BEST_EQUIPPED"), dialog.m_message.TMProObject.text);
+			Assert.DoesNotContain(PTText.k_missingText, dialog.m_message.TMProObject.text);
 			Assert.True(dialog.m_buttonA.activeSelf);
 
 			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
