@@ -332,7 +332,7 @@ public class FrontEndScreensTests
 
 	// Settings: the review-not-available dialog shows its message and a button that closes it; back
 	// from the help page (the app left and come back to) the satisfaction dialog asks, and an answer
-	// closes it.
+	// closes it; the restore of purchases says it is complete, and OK closes it.
 	[Fact]
 	public void SettingsDialogsShowTheirTextAndClose()
 	{
@@ -347,7 +347,10 @@ public class FrontEndScreensTests
 
 			HostRun.Act(log, "UIScreen_Settings.OpenFaqPageAndSetupSatisfactionDialog", "pause", "resume");
 			Assert.True(PTUIDialogManager.GetActiveDialog() is PTUIDefaultDialog);
-			HostRun.Act(log, "UIScreen_Settings.OnHelpSatisfactionYes", "PTUIDefaultDialog.PushButtonA", "UIActions.GoToScreen Home");
+			HostRun.Act(log, "UIScreen_Settings.OnHelpSatisfactionYes", "PTUIDefaultDialog.PushButtonA", "UIPurchaseHelper.StartRestorePurchases");
+			Assert.Equal(GameText.Get("STRIAP_CONTACTINGSTORECOMPLETED"), dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonB.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB", "UIActions.GoToScreen Home");
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
 			NoException(log);
 		});

@@ -158,7 +158,7 @@ public class RewardScreensTests
 
 			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
 			Assert.Equal("STRIAP_PURCHASE_FAILED", dialog.m_message.StringID);
-			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "UIScreen_Deal.ExitDealScreen");
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB", "UIScreen_Deal.ExitDealScreen");
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.False(PTIAPs.GetInstance().APurchaseHasBeenMade());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
@@ -185,7 +185,8 @@ public class RewardScreensTests
 
 	// The pre-mission screen's XP boost panel opens the insufficient-consumables dialog: the two packs
 	// holding that boost, the smaller first, and the boost deal; the smaller, bought with gold, is
-	// paid for and gives its boosts.
+	// paid for and gives its boosts. The purchase dialog says it is purchasing, then its result, which OK
+	// dismisses.
 	[Fact]
 	public void APreMissionBoostPanelSellsItsSmallerPackForGold()
 	{
@@ -207,15 +208,54 @@ public class RewardScreensTests
 			UIShopPanel smaller = dialog.transform.Find("m_panel01").GetComponent<UIShopPanel>();
 			Assert.True(smaller.GetIAPItem().BoostXP < dialog.transform.Find("m_panel02").GetComponent<UIShopPanel>().GetIAPItem().BoostXP);
 			Assert.Equal(FB_IAPItem.IAPType.BoostDeal, dialog.transform.Find("m_panel03").GetComponent<UIShopPanel>().GetIAPItem().Type);
-			// The panel's buy button passes the panel; the purchase's result shows once the dialog is
-			// closed, and is dismissed.
+			// The panel's buy button passes the panel; the purchase dialog shows once the dialog is
+			// closed, and its result is dismissed.
 			int panel = System.Array.IndexOf(UnityEngine.Object.FindObjectsOfType<UIShopPanel>(), smaller) + 1;
-			HostRun.Act(log, "UIDialog_InsufficientConsumables.Purchase UIShopPanel#" + panel,
-				"UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonA");
+			HostRun.Act(log, "UIDialog_InsufficientConsumables.Purchase UIShopPanel#" + panel, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase");
+			PTUIDefaultDialog purchasing = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+			Assert.Equal(GameText.Get("STRIAP_PURCHASING"), purchasing.m_message.TMProObject.text);
+			HostRun.Act(log, "frames 120");
+			Assert.Equal(GameText.Get("STRIAP_PURCHASE_SUCCEEDED") + " " + smaller.GetIAPItem().GetProductTitle(), purchasing.m_message.TMProObject.text);
+			Assert.True(purchasing.m_buttonB.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
 
 			Assert.Equal("PreMission", Boot.Screen);
 			Assert.Equal(hard - smaller.GetIAPItem().InGameCurrencyCost, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
 			Assert.Equal(boosts + smaller.GetIAPItem().BoostXP, data.GetConsumables().Get(EConsumable.BoostXP).GetCount());
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// Packs bought from the same dialog while the first purchase runs are refused: another pack for
+	// gold can't start, and the boost deal finds the store busy. Each says so after the first's result,
+	// and OK dismisses it.
+	[Fact]
+	public void PacksBoughtWhileAPurchaseRunsAreRefused()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played("RS01");
+			GameData.GetInstance().GetPlayerData().AddCurrency(100, ECurrencyType.Hard);
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap");
+			if (PTUIDialogManager.GetActiveDialog() is UIDialog_StoryPopup)
+			{
+				HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen");
+			}
+			HostRun.Act(log, "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission", "UIConsumablePanel#1.IconTapped");
+			Transform dialog = PTUIDialogManager.GetActiveDialog().transform;
+			UIShopPanel[] panels = UnityEngine.Object.FindObjectsOfType<UIShopPanel>();
+			string smaller = "UIDialog_InsufficientConsumables.Purchase UIShopPanel#" + (System.Array.IndexOf(panels, dialog.Find("m_panel01").GetComponent<UIShopPanel>()) + 1);
+			string deal = "UIDialog_InsufficientConsumables.Purchase UIShopPanel#" + (System.Array.IndexOf(panels, dialog.Find("m_panel03").GetComponent<UIShopPanel>()) + 1);
+			HostRun.Act(log, smaller, smaller, deal, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase", "frames 120", "PTUIDefaultDialog.PushButtonB");
+
+			foreach (string refused in new[] { "STRIAP_COULDNTSTARTPURCHASE", "STRIAP_COULDNTCONNECTTOSTORE" })
+			{
+				PTUIDefaultDialog shown = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+				Assert.Equal(GameText.Get(refused), shown.m_message.TMProObject.text);
+				Assert.True(shown.m_buttonB.activeSelf);
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
+			}
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
