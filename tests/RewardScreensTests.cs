@@ -9,7 +9,8 @@ public class RewardScreensTests
 {
 	// A supply drop bought with scrap on the supply drops screen: paid for, its crates open on the
 	// salvage screen (each opened row shows its item) into the inventory's items, which a reload of
-	// the save keeps.
+	// the save keeps. Short of more scrap than the store's packs hold, the offer says so and shows
+	// the shop's button.
 	[Fact]
 	public void ASupplyDropBoughtWithScrapOpensIntoTheInventory()
 	{
@@ -21,11 +22,18 @@ public class RewardScreensTests
 			{
 				data.GetLevel(level).UnlockChallenge(0);
 			}
+			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "UIScreen_SupplyDrop.SelectPreviousCrate", "UIScreen_SupplyDrop.BuyPackX3");
+			Transform offer = PTUIDialogManager.GetActiveDialog().transform;
+			Assert.Equal(GameText.Get("STRDLG_PURCHASE_WARNING"), offer.Find("m_warningText").GetComponent<PTTextMeshPro>().text);
+			Assert.NotEqual(PTText.k_missingText, offer.Find("m_warningText").GetComponent<PTTextMeshPro>().text);
+			Assert.True(offer.Find("m_shopButton").gameObject.activeSelf);
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase");
+
 			data.GetPlayerData().AddCurrency(500, ECurrencyType.Soft);
 			int soft = data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
 			int items = data.GetInventory().GetNonCrates(false).Count;
 
-			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "UIScreen_SupplyDrop.SelectPreviousCrate", "UIScreen_SupplyDrop.BuyPackX1", "frames 300");
+			HostRun.Act(log, "UIScreen_SupplyDrop.BuyPackX1", "frames 300");
 			Assert.Equal("OpenSalvage", Boot.Screen);
 			HostRun.Act(log, "LootItemListEntry#1.OnPressed", "LootItemListEntry#2.OnPressed", "UIScreen_OpenSalvage.ContinueButtonPressed", "UIActions.GoToPreviousScreen");
 
