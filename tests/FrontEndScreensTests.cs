@@ -195,6 +195,17 @@ public class FrontEndScreensTests
 			Assert.Equal(5000 - CoreValues.Get().PUC[pipeline], player.GetCurrency(ECurrencyType.Hard));
 
 			HostRun.Act(log, "CraftingTemplate#2.OnPressed");
+			// The helm worn, dragged in, warns in words first; Cancel and the checker's call leave it out.
+			InventoryItem worn = inventory.GetEquippedItem(ItemSlot.Helm);
+			string row = "InventoryItemListEntry#" + (System.Array.FindIndex(Object.FindObjectsOfType<InventoryItemListEntry>(), r => r.GetItem() == worn) + 1);
+			HostRun.Act(log, row + ".OnDragStart", row + ".OnDragEquip", row + ".OnDragEnd");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.EndsWith(GameText.Get("STR_NOT_LAST_BUT_EQUIPPED_CRAFT"), dialog.m_message.TMProObject.text);
+			Assert.DoesNotContain(PTText.k_missingText, dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonB.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB", "DestroyItemChecker.EndDestroyAction");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(0, crafting.GetNumFilledCraftingSlots(pipeline));
 			// The first row is the list's row prefab; the spare helms come first in the list.
 			HostRun.Act(log, "InventoryItemListEntry#2.OnDragStart", "InventoryItemListEntry#2.OnDragEquip", "InventoryItemListEntry#2.OnDragEnd");
 			HostRun.Act(log, "InventoryItemListEntry#2.OnDragStart", "InventoryItemListEntry#2.OnDragEquip", "InventoryItemListEntry#2.OnDragEnd");

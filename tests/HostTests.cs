@@ -166,7 +166,8 @@ public class HostTests
 	}
 
 	// On the wargear screen an item scrapped from the slot's list (held to the end) goes, and pays; the
-	// notification of what it paid shows.
+	// notification of what it paid shows. The last of its sub-type warns first, in words; its Continue and
+	// the checker's call scrap it.
 	[Fact]
 	public void AnItemScrappedOnWargearGoesAndPays()
 	{
@@ -198,6 +199,19 @@ public class HostTests
 				EnginePlayer.RunFrame();
 			}
 			Assert.IsType<UIScrapCompleteNotification>(PTUINotificationManager.GetActiveNotification());
+
+			InventoryItem melta = data.GetItemGenerator().GenerateItem(ItemSlot.Weapon_Gun, ItemQuality.Common, 1, ItemSubType.Melta, new PTRandom(5));
+			data.GetInventory().AddItem(melta);
+			HostRun.Act(log, "UIScreen_Wargear.OnSlotButtonPressed Weapon_Gun");
+			string meltaRow = "InventoryItemListEntry#" + (Array.FindIndex(UnityEngine.Object.FindObjectsOfType<InventoryItemListEntry>(), r => r.GetItem() == melta) + 1);
+			HostRun.Act(log, meltaRow + ".OnScrapStarted", meltaRow + ".OnScrap");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.EndsWith(string.Format(GameText.Get("STR_LAST_SUBTYPE_SCRAP"), InventoryItem.GetNameForWeaponSubtype(ItemSubType.Melta)), dialog.m_message.TMProObject.text);
+			Assert.DoesNotContain(PTText.k_missingText, dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonA.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "DestroyItemChecker.DoDestroyAction");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			Assert.DoesNotContain(melta, data.GetInventory().GetAllItems());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
