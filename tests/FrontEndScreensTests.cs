@@ -375,6 +375,36 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// A locked choice on customise, finished with: the pattern priced in scrap asks to unlock it for its
+	// price, and Yes buys it; the level-locked layout says the level it unlocks at, and OK closes it.
+	// (The host's tabs show no pages, so the layout list's rows come after the pattern list's.)
+	[Fact]
+	public void CustomiseLockedChoicesSayTheirPriceOrLevel()
+	{
+		HostRun.FromHome(log =>
+		{
+			GameData.GetInstance().GetPlayerData().AddCurrency(500, ECurrencyType.Soft);
+			HostRun.Act(log, "UIActions.GoToScreen Customise", "UIScreen_Customisation.OnTabSelected 4", "UICustomisationTexture#2.OnClicked", "UIScreen_Customisation.FinishedButtonPressed");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(" " + string.Format(GameText.Get("STR_UNLOCKITEMFORCURRENCY"), GameText.Get("STR_PATTERN_CHECKS"), GameText.GetDualCurrencyString(0, 500)), dialog.m_message.TMProObject.text);
+			Assert.Contains(GameText.GetDualCurrencyString(0, 500), dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonA.activeSelf);
+
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+			Assert.Equal(UnlockState.Unlocked, GameData.GetInstance().GetUnlockDefs().GetUnlockDef("UL_COL_BLUE").GetUnlockState());
+
+			HostRun.Act(log, "UIScreen_Customisation.OnTabSelected 5", "UICustomisationTexture#4.OnClicked", "UIScreen_Customisation.FinishedButtonPressed");
+			dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal(" " + string.Format(GameText.Get("STR_REQUIRESLEVELLONG"), GameText.Get("STR_LAYOUT_QUARTER"), 10), dialog.m_message.TMProObject.text);
+			Assert.Contains("10", dialog.m_message.TMProObject.text);
+			Assert.True(dialog.m_buttonA.activeSelf);
+
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			NoException(log);
+		});
+	}
+
 	// A mission of the map (its chapter, its button there) played to its results (its crate opened,
 	// a level-up passed), the tally run. The map opens on the chapter it was left on: taps to the
 	// first, then on, each a scroll of 0.4 s.
