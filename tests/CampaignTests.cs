@@ -27,8 +27,8 @@ public class CampaignTests
 	}
 
 	// With chapter 1's missions played but too few stars for chapter 2, the map scrolls on to chapter
-	// 2 as it opens; its skip, confirmed, pays the chapter's price in ingots and unlocks it, and its
-	// unlock animation plays.
+	// 2 as it opens; its skip asks to unlock the chapter for its price, and, confirmed, pays it in
+	// ingots and unlocks it, and its unlock animation plays.
 	[Fact]
 	public void AChapterSkippedIsPaidForAndUnlocked()
 	{
@@ -42,7 +42,11 @@ public class CampaignTests
 			bool animate = false;
 			Assert.False(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
 
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "frames 60", "UICampaignChapterPanel.OnPressedSkipButton", "PTUIDefaultDialog.PushButtonA", "frames 300");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "frames 60", "UICampaignChapterPanel.OnPressedSkipButton");
+			PTUIDefaultDialog confirm = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.EndsWith(string.Format(GameText.Get("STR_UNLOCKITEMFORCURRENCY"), GameText.Get("STR_CHAPTER_2"), GameText.GetCurrencyString(ECurrencyType.Hard, price)), confirm.m_message.TMProObject.text);
+			Assert.True(confirm.m_buttonA.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA", "frames 300");
 
 			Assert.True(GameDataUnlocking.GetChapterUnlocked(2, ref animate));
 			Assert.Equal(ingots - price, player.GetCurrency(ECurrencyType.Hard));
