@@ -262,8 +262,8 @@ public class RewardScreensTests
 	}
 
 	// A patrol still recharging on the map's patrols page offers a rescan: short of gold, the rescan
-	// offers gold and the patrol stays recharging; with enough it is confirmed, pays and the patrol is
-	// recharged.
+	// offers gold and the patrol stays recharging; with enough its confirmation asks to rescan for the
+	// price, and, confirmed, it pays and the patrol is recharged.
 	[Fact]
 	public void ARechargingPatrolsRescanPaysOrOffersGold()
 	{
@@ -291,8 +291,11 @@ public class RewardScreensTests
 			Assert.False(patrol.HasRecharged());
 
 			player.AddCurrency(CoreValues.Get().Patrols.RechargeCost, ECurrencyType.Hard);
-			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed",
-				"PTUIDefaultDialog.PushButtonA");
+			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase", "UICampaignMissionButton#1.SelectThisMission", "UIDialog_PatrolRescan.OnPurchasePressed");
+			PTUIDefaultDialog confirm = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+			Assert.EndsWith(string.Format(GameText.Get("STR_RESCAN_NOW_BTN"), GameText.GetCurrencyString(ECurrencyType.Hard, CoreValues.Get().Patrols.RechargeCost)), confirm.m_message.TMProObject.text);
+			Assert.True(confirm.m_buttonA.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
 			Assert.True(patrol.HasRecharged());
 			Assert.Equal(0, player.GetCurrency(ECurrencyType.Hard));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
