@@ -441,7 +441,7 @@ public class GSManager
 				user.iLevel = (int)(row.GetNumberValue("LEVEL") ?? user.iLevel);
 				user.iGearRating = (int)(row.GetNumberValue("GEAR") ?? 0);
 				user.bIsLocalPlayer = user.strUID == m_userID;
-				user.bIsFriend = friends != null && friends.GetFriendByUserID(user.strUID) != null;
+				user.bIsFriend = friends.GetFriendByUserID(user.strUID) != null;
 				users.Add(user);
 			}
 		}
@@ -560,14 +560,11 @@ public class GSManager
 	private static GSRequestData FriendIDs(List<BackEndFriend> friends)
 	{
 		List<string> ids = new List<string>();
-		if (friends != null)
+		for (int i = 0; i < friends.Count; ++i)
 		{
-			for (int i = 0; i < friends.Count; ++i)
+			if (!friends[i].bIsLocalPlayer)
 			{
-				if (!friends[i].bIsLocalPlayer)
-				{
-					ids.Add(friends[i].strUID);
-				}
+				ids.Add(friends[i].strUID);
 			}
 		}
 

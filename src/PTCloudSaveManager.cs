@@ -55,11 +55,7 @@ public class PTCloudSaveManager
 	{
 		s_lastCloudRetrieval = DateTime.UtcNow;
 
-		PTCloudSaveKeyValueStore saveData = GameData.GetInstance().GetSaveData();
-		if ( saveData != null )
-		{
-			saveData.SetCloudSaveStatusUnknown();
-		}
+		GameData.GetInstance().GetSaveData().SetCloudSaveStatusUnknown();
 
 		GooglePlayGames.PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution( k_cloudFileName, GooglePlayGames.BasicApi.DataSource.ReadCacheOrNetwork, PTCloudFile.c_conflictResolutionStrategy, CloudSaveOpenedForRead );
 	}
@@ -82,11 +78,8 @@ public class PTCloudSaveManager
 		PTCloudFile.SetRetrievedCloudSave( data );
 
 		PTCloudSaveKeyValueStore saveData = GameData.GetInstance().GetSaveData();
-		if ( saveData != null )
-		{
-			saveData.SetCloudSaveStatusKnown();
-			saveData.SetCloudSaveNeedsChecking();
-		}
+		saveData.SetCloudSaveStatusKnown();
+		saveData.SetCloudSaveNeedsChecking();
 	}
 
 	/// <summary>
@@ -96,11 +89,6 @@ public class PTCloudSaveManager
 	public static bool NeedsResolve()
 	{
 		PTCloudSaveKeyValueStore saveData = GameData.GetInstance().GetSaveData();
-		if ( saveData == null )
-		{
-			return false;
-		}
-
 		saveData.CheckCloudSaveIfNeedsChecking();
 		return saveData.IsConflicted() && !s_resolveInProgress;
 	}
@@ -121,11 +109,6 @@ public class PTCloudSaveManager
 		}
 
 		PTUIDialogBase dialog = PTUIDialogManager.GetListedDialog( k_conflictDialogName );
-		if ( dialog == null )
-		{
-			return;
-		}
-
 		s_resolveInProgress = true;
 		PTUIDialogManager.QueueDialog( dialog, PTUIDialogManager.BackgroundMode.Blur );
 	}
@@ -149,18 +132,12 @@ public class PTCloudSaveManager
 
 	public static SaveInfo GetCloudSaveInfo()
 	{
-		PTCloudSaveKeyValueStore saveData = GameData.GetInstance().GetSaveData();
-		return MakeSaveInfo( saveData != null ? saveData.GetCloudData() : null );
+		return MakeSaveInfo( GameData.GetInstance().GetSaveData().GetCloudData() );
 	}
 
 	private static SaveInfo MakeSaveInfo( PTKeyValueStore kvs )
 	{
 		SaveInfo info = new SaveInfo();
-		if ( kvs == null )
-		{
-			return info;
-		}
-
 		info.knightName = kvs.GetString( "Player.KnightName", GameData.GetInstance().GetPlayerData().GetDefaultKnightName() );
 		info.level = kvs.GetInt( "Player.Level", 1 );
 		info.xpWithinLevel = kvs.GetInt( "Player.XP", 0 );

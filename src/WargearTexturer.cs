@@ -21,7 +21,7 @@ public class WargearTexturer
 		// Read once; the maps are sources only and never change.
 		public Color[] GetPixels()
 		{
-			if (m_pixels == null && m_texture != null)
+			if (m_pixels == null)
 			{
 				m_pixels = m_texture.GetPixels();
 			}
@@ -49,7 +49,7 @@ public class WargearTexturer
 	public Texture2D GetTextureForSlot(ItemSlot slot)
 	{
 		WargearItemDef def = WargearDatabase.GetInstance().FindItemDef(slot);
-		if (def != null && def.liveryItem)
+		if (def.liveryItem)
 		{
 			return m_liveryTexture;
 		}
@@ -131,7 +131,7 @@ public class WargearTexturer
 			m_cache.Add(path, cached);
 		}
 		cached.m_bUsed = true;
-		return (cached.m_texture != null) ? cached : null;
+		return cached;
 	}
 
 	private static string ItemTexturePath(string fileName)
@@ -158,10 +158,6 @@ public class WargearTexturer
 			return;
 		}
 		CachedTexture diffuse = CacheTexture(ItemTexturePath(item.m_DiffuseMapFileName));
-		if (diffuse == null)
-		{
-			return;
-		}
 
 		int width = diffuse.m_texture.width;
 		int height = diffuse.m_texture.height;
@@ -238,15 +234,11 @@ public class WargearTexturer
 	public void UpdateLiveryTextureRegion(KnightState knightState, WargearSlotState slotState)
 	{
 		WargearLiveryData livery = slotState.m_livery;
-		if (!m_bLiveryUpdating || livery == null || slotState.m_itemDef == null)
+		if (!m_bLiveryUpdating || livery == null)
 		{
 			return;
 		}
 		CachedTexture diffuse = CacheTexture(LiveryTexturePath(livery.m_diffuseMapFileName));
-		if (diffuse == null)
-		{
-			return;
-		}
 		CachedTexture baseMask = CacheTexture(LiveryTexturePath(livery.m_baseColMaskFileName));
 		CachedTexture trimMask = CacheTexture(LiveryTexturePath(livery.m_trimMaskFileName));
 		WargearTextureListEntry pattern = livery.GetPattern(knightState.CurrentPattern);
