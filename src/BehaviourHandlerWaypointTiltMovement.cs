@@ -69,12 +69,9 @@ public class BehaviourHandlerWaypointTiltMovement : BehaviourHandlerWaypointMove
 
 		m_fTurnDirection = Mathf.Lerp(m_fTurnDirection, fTargetTurn, Mathf.Clamp01(fTimeStep * TurnBlendRate));
 
-		if (TiltTransform != null)
-		{
-			TiltTransform.localRotation = Quaternion.Euler(0f, 0f, -m_fTurnDirection * MaxTiltAngle * CurrentSpeedMultiplier);
-		}
+		TiltTransform.localRotation = Quaternion.Euler(0f, 0f, -m_fTurnDirection * MaxTiltAngle * CurrentSpeedMultiplier);
 
-		if (m_bForkRotationEnabled && ForkTransform != null)
+		if (m_bForkRotationEnabled)
 		{
 			ForkTransform.localRotation = Quaternion.Euler(m_vAdditionalForkRotation + new Vector3(0f, m_fTurnDirection * MaxForkAngle, 0f));
 		}

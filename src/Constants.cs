@@ -1,6 +1,6 @@
 /// <summary>
 /// Fixed values of the build. The store page's address is one of the build's named values
-/// (PTData), empty when the build carries none.
+/// (PTData).
 /// </summary>
 public static class Constants
 {

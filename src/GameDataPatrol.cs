@@ -138,8 +138,7 @@ public class GameDataPatrol : GameDataChallenge
 		env.SetUsed(true);
 		GetLevel().OverrideEnvironment(env.GetEnvScene());
 
-		int numBands = (patrolValues.EnemyLevel != null) ? patrolValues.EnemyLevel.Length : 0;
-		m_threatBand = (m_isInitialPatrol || numBands == 0) ? 0 : UnityEngine.Random.Range(0, numBands);
+		m_threatBand = m_isInitialPatrol ? 0 : UnityEngine.Random.Range(0, patrolValues.EnemyLevel.Length);
 		m_patrolEnemyLevel = m_isInitialPatrol ? patrolValues.InitialPatrolEnemyLevel : CalcEnemyLevel(patrolValues);
 
 		m_attemptCount = 0;
@@ -153,11 +152,7 @@ public class GameDataPatrol : GameDataChallenge
 	/// </summary>
 	private int CalcEnemyLevel(Patrols patrolValues)
 	{
-		int level = GameData.GetInstance().GetPlayerData().GetCurrentLevel();
-		if (patrolValues.EnemyLevel != null && m_threatBand < patrolValues.EnemyLevel.Length)
-		{
-			level += patrolValues.EnemyLevel[m_threatBand];
-		}
+		int level = GameData.GetInstance().GetPlayerData().GetCurrentLevel() + patrolValues.EnemyLevel[m_threatBand];
 		return Mathf.Max(1, level);
 	}
 

@@ -135,7 +135,7 @@ public class GameDataPeriodicChallengeBase
 	private static DateTime GetNow()
 	{
 		BackEnd backEnd = BackEnd.GetInstance();
-		if ( backEnd != null && backEnd.IsSyncedTimeValid() )
+		if ( backEnd.IsSyncedTimeValid() )
 		{
 			return backEnd.GetCurrentSyncedUTCTime();
 		}
@@ -261,11 +261,7 @@ public class GameDataPeriodicChallengeBase
 	public void OnChallengeEnded( bool won )
 	{
 		ScorePosted = false;
-		BackEnd backEnd = BackEnd.GetInstance();
-		if ( backEnd != null )
-		{
-			backEnd.RequestPeriodicChallengeRankAndTierAndParticipantCountAndOptionallyPostScore( GetChallengeID(), m_data.m_ChallengeState.ChallengeIndex, OnScorePosted, ScoreData.GetInstance().GetScore() );
-		}
+		BackEnd.GetInstance().RequestPeriodicChallengeRankAndTierAndParticipantCountAndOptionallyPostScore( GetChallengeID(), m_data.m_ChallengeState.ChallengeIndex, OnScorePosted, ScoreData.GetInstance().GetScore() );
 	}
 
 	/// <summary>
@@ -328,11 +324,7 @@ public class GameDataPeriodicChallengeBase
 
 	public void RequestRankRefresh()
 	{
-		BackEnd backEnd = BackEnd.GetInstance();
-		if ( backEnd != null )
-		{
-			backEnd.RequestPeriodicChallengeRankAndTierAndParticipantCountAndOptionallyPostScore( GetChallengeID(), m_data.m_ChallengeState.ChallengeIndex, OnRankReceived );
-		}
+		BackEnd.GetInstance().RequestPeriodicChallengeRankAndTierAndParticipantCountAndOptionallyPostScore( GetChallengeID(), m_data.m_ChallengeState.ChallengeIndex, OnRankReceived );
 	}
 
 	public int GetLBRankTier()

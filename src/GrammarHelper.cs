@@ -79,11 +79,6 @@ public static class GrammarHelper
 
 	private static string[] SplitForms( string str )
 	{
-		if ( str == null )
-		{
-			return new string[] { string.Empty };
-		}
-
 		if ( GetGrammarTag( str ).Length > 0 )
 		{
 			str = str.Substring( str.IndexOf( k_tagClose ) + 1 );

@@ -91,7 +91,7 @@ public class InventoryItemList : MonoBehaviour
 			m_entries.Add( entry );
 		}
 
-		if ( resetScroll && m_scrollRect != null )
+		if ( resetScroll )
 		{
 			m_scrollRect.horizontalNormalizedPosition = 0f;
 			m_scrollRect.verticalNormalizedPosition = 1f;
@@ -116,7 +116,7 @@ public class InventoryItemList : MonoBehaviour
 	{
 		for ( int i = 0; i < m_entries.Count; ++i )
 		{
-			if ( m_entries[i].GetWasSeen() && m_entries[i].GetItem() != null )
+			if ( m_entries[i].GetWasSeen() )
 			{
 				m_entries[i].GetItem().SetNew( false );
 			}
@@ -166,44 +166,29 @@ public class InventoryItemList : MonoBehaviour
 	public void OnItemSelected( InventoryItemListEntry entry )
 	{
 		SelectByItem( entry.GetItem() );
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemSelected( entry );
-		}
+		m_receiver.OnItemSelected( entry );
 	}
 
 	public void OnItemDeselected( InventoryItemListEntry entry )
 	{
 		SelectByItem( null );
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemDeselected( entry );
-		}
+		m_receiver.OnItemDeselected( entry );
 	}
 
 	public void OnItemEquipped( InventoryItemListEntry entry )
 	{
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemDragEquipped( entry );
-		}
+		m_receiver.OnItemDragEquipped( entry );
 	}
 
 	public void OnItemScrapStart( InventoryItemListEntry entry )
 	{
 		SetScrolling( false );
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemScrapStart( entry );
-		}
+		m_receiver.OnItemScrapStart( entry );
 	}
 
 	public void OnItemScrapped( InventoryItemListEntry entry )
 	{
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemScrapped( entry );
-		}
+		m_receiver.OnItemScrapped( entry );
 	}
 
 	/// <summary>
@@ -211,10 +196,7 @@ public class InventoryItemList : MonoBehaviour
 	/// </summary>
 	public void EndScrapItem( InventoryItemListEntry entry )
 	{
-		if ( entry != null && entry.ScrapButton != null )
-		{
-			entry.EndScrap();
-		}
+		entry.EndScrap();
 		SetScrolling( true );
 	}
 
@@ -233,26 +215,17 @@ public class InventoryItemList : MonoBehaviour
 		}
 
 		SetScrolling( false );
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemDragStart( entry );
-		}
+		m_receiver.OnItemDragStart( entry );
 	}
 
 	public void OnItemDragEnd( InventoryItemListEntry entry )
 	{
 		SetScrolling( true );
-		if ( m_receiver != null )
-		{
-			m_receiver.OnItemDragEnd( entry );
-		}
+		m_receiver.OnItemDragEnd( entry );
 	}
 
 	private void SetScrolling( bool enable )
 	{
-		if ( m_scrollRect != null )
-		{
-			m_scrollRect.enabled = enable;
-		}
+		m_scrollRect.enabled = enable;
 	}
 }

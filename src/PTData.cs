@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Named values the build carries for the services (such as the server's keys), a ScriptableObject
-/// loaded from Resources. Without the resource it holds nothing, and every value is empty.
+/// loaded from Resources.
 /// </summary>
 public class PTData : ScriptableObject
 {
@@ -25,16 +25,12 @@ public class PTData : ScriptableObject
 		if (s_instance == null)
 		{
 			s_instance = Resources.Load(k_strAssetName) as PTData;
-			if (s_instance == null)
-			{
-				s_instance = ScriptableObject.CreateInstance<PTData>();
-			}
 		}
 		return s_instance;
 	}
 
 	/// <summary>
-	/// The value held under the key, or empty when there is none.
+	/// The value held under the key.
 	/// </summary>
 	public string GetValue(string strKey)
 	{
@@ -45,6 +41,6 @@ public class PTData : ScriptableObject
 				return Entries[i].Value;
 			}
 		}
-		return string.Empty;
+		throw new KeyNotFoundException(strKey);
 	}
 }

@@ -10,11 +10,6 @@ public class PTMultiPostFXConfig : ScriptableObject
 
 	public bool Uses(PTPostFX eEffect)
 	{
-		if (m_Effects == null)
-		{
-			return false;
-		}
-
 		for (int i = 0; i < m_Effects.Length; i++)
 		{
 			if (m_Effects[i] == eEffect)

@@ -81,15 +81,16 @@ public class PTMusic : MonoBehaviour
 
 	/// <summary>
 	/// Plays the track from startTime at volume, fading the one playing out over fadeOutTime; with
-	/// fadeIn the new track rises from silence over fadeInTime.
+	/// fadeIn the new track rises from silence over fadeInTime. An empty ID (no track was playing
+	/// when the caller kept it) plays none.
 	/// </summary>
 	public void PlayMusic( string musicID, bool looping, float volume = 1.0f, float fadeOutTime = 1.0f, float startTime = 0.0f, bool fadeIn = false, float fadeInTime = 1.0f )
 	{
-		AudioClip clip = FindClip( musicID );
-		if ( clip == null )
+		if ( string.IsNullOrEmpty( musicID ) )
 		{
 			return;
 		}
+		AudioClip clip = FindClip( musicID );
 
 		StopCurrentMusic( fadeOutTime );
 
@@ -277,13 +278,9 @@ public class PTMusic : MonoBehaviour
 
 	private AudioClip FindClip( string musicID )
 	{
-		if ( string.IsNullOrEmpty( musicID ) )
-		{
-			return null;
-		}
 		for ( int i = 0; i < m_musicList.Count; i++ )
 		{
-			if ( m_musicList[i].ID == musicID && m_musicList[i].MusicClip != null )
+			if ( m_musicList[i].ID == musicID )
 			{
 				return m_musicList[i].MusicClip;
 			}

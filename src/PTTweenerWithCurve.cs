@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A tween whose value follows a curve over its progress (linear when it has none).
+/// A tween whose value follows a curve over its progress.
 /// </summary>
 public abstract class PTTweenerWithCurve : PTTweenerExtended
 {
@@ -9,10 +9,6 @@ public abstract class PTTweenerWithCurve : PTTweenerExtended
 
 	public override float GetTweenValue()
 	{
-		if ( curve == null )
-		{
-			return m_fValue;
-		}
 		return curve.Evaluate( m_fValue );
 	}
 }

@@ -109,9 +109,6 @@ public class PTUIDialogDefinition : MonoBehaviour
 
 	private static void Raise( UnityEvent onPress )
 	{
-		if ( onPress != null )
-		{
-			onPress.Invoke();
-		}
+		onPress.Invoke();
 	}
 }

@@ -402,28 +402,20 @@ public class UIActions : MonoBehaviour
 	/// </summary>
 	private void OfferCurrency( ECurrencyType type, int cost, UIPurchaseHelper.PurchaseFlowCompletedFunc retry, SpendCurrencyOptions options )
 	{
-		UIDialog_InsufficientCurrency dialog = null;
-		if ( !options.dontShowInsufficientCurrencyDialog && PTUIDialogManager.IsReady() )
-		{
-			dialog = PTUIDialogManager.GetListedDialog( k_insufficientCurrencyDialogName ) as UIDialog_InsufficientCurrency;
-		}
-
-		if ( dialog == null )
+		if ( options.dontShowInsufficientCurrencyDialog )
 		{
 			PlayButtonSound( PTAudio.EUIButtonAudio.Denied );
 			return;
 		}
 
+		UIDialog_InsufficientCurrency dialog = (UIDialog_InsufficientCurrency)PTUIDialogManager.GetListedDialog( k_insufficientCurrencyDialogName );
 		dialog.PopulatePanels( type, cost, retry, null, null );
 		RequestDialog( dialog );
 	}
 
 	private static void PlayButtonSound( PTAudio.EUIButtonAudio sound )
 	{
-		if ( PTAudio.GetInstance() != null )
-		{
-			PTAudio.GetInstance().PlayUIButtonSound( sound );
-		}
+		PTAudio.GetInstance().PlayUIButtonSound( sound );
 	}
 
 	// =========================================================================
@@ -435,17 +427,12 @@ public class UIActions : MonoBehaviour
 	/// </summary>
 	public void ShopPurchase( FB_IAPItem item )
 	{
-		if ( item == null || UIPurchaseHelper.GetInstance() == null )
-		{
-			return;
-		}
-
 		UIPurchaseHelper.GetInstance().StartPurchase( item );
 	}
 
 	public bool IsRestorePurchasesInProgress()
 	{
-		return UIPurchaseHelper.GetInstance() != null && UIPurchaseHelper.GetInstance().IsRestorePurchasesInProgress();
+		return UIPurchaseHelper.GetInstance().IsRestorePurchasesInProgress();
 	}
 
 	// =========================================================================
@@ -456,11 +443,6 @@ public class UIActions : MonoBehaviour
 	/// </summary>
 	public void ScrapItem( InventoryItem item )
 	{
-		if ( item == null )
-		{
-			return;
-		}
-
 		PTDeltaDNAProducts productsSpent = AnalyticsHelper.CreateProducts( new InventoryItem[] { item } );
 
 		ECurrencyType type = ECurrencyType.Soft;
@@ -549,16 +531,8 @@ public class UIActions : MonoBehaviour
 
 	private static void ShowScrapNotification( ECurrencyType type, int amount )
 	{
-		if ( !PTUINotificationManager.IsInitialised() )
-		{
-			return;
-		}
-
 		PTUINotification notification = PTUINotificationManager.GetListedNotification( "UIScrapCompleteNotification" );
-		if ( notification != null )
-		{
-			PTUINotificationManager.QueueEntry( new UIScrapCompleteNotificationData( notification, type, amount ) );
-		}
+		PTUINotificationManager.QueueEntry( new UIScrapCompleteNotificationData( notification, type, amount ) );
 	}
 
 	// =========================================================================
@@ -584,10 +558,7 @@ public class UIActions : MonoBehaviour
 	{
 		GameDataSettings settings = GameData.GetInstance().GetSettings();
 		settings.VOVolume = ( settings.VOVolume > 0.0f ) ? 0.0f : 1.0f;
-		if ( PTAudio.GetInstance() != null )
-		{
-			PTAudio.GetInstance().ToggleMuteTaggedAudioSources( "VO", settings.VOVolume == 0.0f );
-		}
+		PTAudio.GetInstance().ToggleMuteTaggedAudioSources( "VO", settings.VOVolume == 0.0f );
 		GameData.GetInstance().RequestSaveGame();
 	}
 
@@ -603,10 +574,7 @@ public class UIActions : MonoBehaviour
 
 	public void LinkOutToWebpage( string url )
 	{
-		if ( !string.IsNullOrEmpty( url ) )
-		{
-			Application.OpenURL( url );
-		}
+		Application.OpenURL( url );
 	}
 
 	public void LinkOutToFAQ()
@@ -627,10 +595,6 @@ public class UIActions : MonoBehaviour
 		GameData.GetInstance().GetNotifications().SetHasAttemptedToRegisterForNotifications( true );
 		GameData.GetInstance().RequestSaveGame();
 
-		PTNotifications notifications = PTNotifications.GetInstance();
-		if ( notifications != null )
-		{
-			notifications.RegisterForRemoteNotifications( null, null, true );
-		}
+		PTNotifications.GetInstance().RegisterForRemoteNotifications( null, null, true );
 	}
 }

@@ -15,6 +15,7 @@ public class UiFrameworkTests
 		PTTweenScale tween = go.AddComponent<PTTweenScale>();
 		tween.duration = 1f;
 		tween.delay = 0.5f;
+		tween.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
 		tween.RestartWithDelay(true);
 		EnginePlayer.RunFrames(2);
@@ -159,10 +160,12 @@ public class UiFrameworkTests
 	{
 		GameDataPlayer player = StartGameData();
 		UIActions actions = new GameObject("actions").AddComponent<UIActions>();
+		// The sounds a spend plays, as the boot scene's PTAudio does.
+		actions.gameObject.AddComponent<PTAudio>();
 		int hard = player.GetCurrency(ECurrencyType.Hard);
 		bool ran = false;
 
-		actions.SpendCurrency(null, false, ECurrencyType.Hard, hard + 1, () => ran = true);
+		actions.SpendCurrency(null, false, ECurrencyType.Hard, hard + 1, () => ran = true, dontShowInsufficientCurrencyDialog: true);
 		Assert.False(ran);
 		Assert.Equal(hard, player.GetCurrency(ECurrencyType.Hard));
 		Object.DestroyImmediate(actions.gameObject);
@@ -173,6 +176,8 @@ public class UiFrameworkTests
 	{
 		GameDataPlayer player = StartGameData();
 		UIActions actions = new GameObject("actions").AddComponent<UIActions>();
+		// The sounds a spend plays, as the boot scene's PTAudio does.
+		actions.gameObject.AddComponent<PTAudio>();
 		player.AddCurrency(30, ECurrencyType.Soft);
 		int soft = player.GetCurrency(ECurrencyType.Soft);
 		string order = string.Empty;
