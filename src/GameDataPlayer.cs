@@ -965,7 +965,7 @@ public class GameDataPlayer
 		float timeInSeconds = (1 - m_structuralIntegrity) / integrityPerSec;
 		
 		// percentage to deal with floating numbers accuracy. i.e. A number like 59.9999999 will give us 59 but could be confused with 60
-		long ticks = 10000000*(int)(timeInSeconds + .5f);
+		long ticks = 10000000L*(int)(timeInSeconds + .5f);
 		TimeSpan ts = new TimeSpan(ticks);
 		return ts;
 	}
@@ -983,7 +983,7 @@ public class GameDataPlayer
 		float timeInSeconds = (CoreValues.Get().StrInt.MH - GetStructuralIntegrity()) / integrityPerSec;
 		
 		// percentage to deal with floating numbers accuracy. i.e. A number like 59.9999999 will give us 59 but could be confused with 60
-		long ticks = 10000000*(int)(timeInSeconds + .5f);
+		long ticks = 10000000L*(int)(timeInSeconds + .5f);
 		TimeSpan ts = new TimeSpan(ticks);
 
         // During a periodic challenge there is no wait, whatever the integrity.

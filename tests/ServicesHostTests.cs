@@ -76,8 +76,10 @@ public class ServicesHostTests
 		});
 	}
 
-	// A supply run sent, the player leaves the app and comes back: each time the 48-hour and one-week
-	// reminders are cancelled and scheduled again from then; the run's own notification stays.
+	// A supply run sent and the knight's integrity fallen below the repair notice's level (its full
+	// repair 70 minutes away), the player leaves the app and comes back: each time the 48-hour and
+	// one-week reminders are cancelled and scheduled again from then; the run's and the repair's own
+	// notifications stay.
 	[Fact]
 	public void LeavingAndComingBackSchedulesTheRemindersAgain()
 	{
@@ -87,6 +89,7 @@ public class ServicesHostTests
 			{
 				Manager.Instance.CancelNotification(left.id);
 			}
+			GameData.GetInstance().GetPlayerData().SetStructuralIntegrity(0.3f);
 			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "pause");
 			DateTime paused = Manager.Instance.ScheduledNotifications.First(n => n.notificationProfile == "hour48").fireTimeUtc;
 			DateTime now = DateTime.UtcNow;
@@ -94,10 +97,11 @@ public class ServicesHostTests
 			HostRun.Act(log, "resume");
 
 			List<ScheduledNotification> scheduled = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
-			Assert.Equal(new[] { "supplyrun", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
-			Assert.True(scheduled[1].fireTimeUtc > paused);
-			Assert.InRange((scheduled[1].fireTimeUtc - now).TotalHours, 47.9, 48.1);
-			Assert.InRange((scheduled[2].fireTimeUtc - now).TotalDays, 6.99, 7.01);
+			Assert.Equal(new[] { "supplyrun", "repair", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
+			Assert.InRange((scheduled[1].fireTimeUtc - now).TotalMinutes, 69, 71);
+			Assert.True(scheduled[2].fireTimeUtc > paused);
+			Assert.InRange((scheduled[2].fireTimeUtc - now).TotalHours, 47.9, 48.1);
+			Assert.InRange((scheduled[3].fireTimeUtc - now).TotalDays, 6.99, 7.01);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
