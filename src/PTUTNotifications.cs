@@ -122,7 +122,7 @@ public class PTUTNotifications : PTNotifications
 
 		// Must match the code derived in CancelNotification from the same key or DeliveryID value.
 		int requestCode = strNotificationKey.GetHashCode();
-		TimeSpan diff = fireDate - DateTime.Now;
+		TimeSpan diff = fireDate.ToUniversalTime() - DateTime.UtcNow;
 
 		if (diff.TotalSeconds > 1)
 		{

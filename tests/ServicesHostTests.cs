@@ -79,31 +79,42 @@ public class ServicesHostTests
 	// A supply run sent and the knight's integrity fallen below the repair notice's level (its full
 	// repair 70 minutes away), the player leaves the app and comes back: each time the 48-hour and
 	// one-week reminders are cancelled and scheduled again from then; the run's and the repair's own
-	// notifications stay.
+	// notifications stay. The device's clock is nine hours ahead of UTC (Tokyo's), which moves none.
 	[Fact]
 	public void LeavingAndComingBackSchedulesTheRemindersAgain()
 	{
-		HostRun.FromHome(log =>
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		TimeZoneInfo.ClearCachedData();
+		try
 		{
-			foreach (ScheduledNotification left in Manager.Instance.ScheduledNotifications.ToList())
+			HostRun.FromHome(log =>
 			{
-				Manager.Instance.CancelNotification(left.id);
-			}
-			GameData.GetInstance().GetPlayerData().SetStructuralIntegrity(0.3f);
-			HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "pause");
-			DateTime paused = Manager.Instance.ScheduledNotifications.First(n => n.notificationProfile == "hour48").fireTimeUtc;
-			DateTime now = DateTime.UtcNow;
+				foreach (ScheduledNotification left in Manager.Instance.ScheduledNotifications.ToList())
+				{
+					Manager.Instance.CancelNotification(left.id);
+				}
+				GameData.GetInstance().GetPlayerData().SetStructuralIntegrity(0.3f);
+				HostRun.Act(log, "UIActions.GoToScreen SupplyRun", "UIScreen_SupplyRun.SendFreeSalvageTeam", "pause");
+				DateTime paused = Manager.Instance.ScheduledNotifications.First(n => n.notificationProfile == "hour48").fireTimeUtc;
+				DateTime now = DateTime.UtcNow;
 
-			HostRun.Act(log, "resume");
+				HostRun.Act(log, "resume");
 
-			List<ScheduledNotification> scheduled = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
-			Assert.Equal(new[] { "supplyrun", "repair", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
-			Assert.InRange((scheduled[1].fireTimeUtc - now).TotalMinutes, 69, 71);
-			Assert.True(scheduled[2].fireTimeUtc > paused);
-			Assert.InRange((scheduled[2].fireTimeUtc - now).TotalHours, 47.9, 48.1);
-			Assert.InRange((scheduled[3].fireTimeUtc - now).TotalDays, 6.99, 7.01);
-			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-		});
+				List<ScheduledNotification> scheduled = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
+				Assert.Equal(new[] { "supplyrun", "repair", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
+				Assert.InRange((scheduled[1].fireTimeUtc - now).TotalMinutes, 69, 71);
+				Assert.True(scheduled[2].fireTimeUtc > paused);
+				Assert.InRange((scheduled[2].fireTimeUtc - now).TotalHours, 47.9, 48.1);
+				Assert.InRange((scheduled[3].fireTimeUtc - now).TotalDays, 6.99, 7.01);
+				Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			});
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	// No ad is available. Home's offer panel shows the offerwall's button (the wall counts as always
