@@ -398,7 +398,6 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIActions.GoToScreen Customise", "UIScreen_Customisation.OnTabSelected 4", "UICustomisationTexture#2.OnClicked", "UIScreen_Customisation.FinishedButtonPressed");
 			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 			Assert.Equal(" " + string.Format(GameText.Get("STR_UNLOCKITEMFORCURRENCY"), GameText.Get("STR_PATTERN_CHECKS"), GameText.GetDualCurrencyString(0, 500)), dialog.m_message.TMProObject.text);
-			Assert.Contains(GameText.GetDualCurrencyString(0, 500), dialog.m_message.TMProObject.text);
 			Assert.True(dialog.m_buttonA.activeSelf);
 
 			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
@@ -407,7 +406,6 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIScreen_Customisation.OnTabSelected 5", "UICustomisationTexture#4.OnClicked", "UIScreen_Customisation.FinishedButtonPressed");
 			dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 			Assert.Equal(" " + string.Format(GameText.Get("STR_REQUIRESLEVELLONG"), GameText.Get("STR_LAYOUT_QUARTER"), 10), dialog.m_message.TMProObject.text);
-			Assert.Contains("10", dialog.m_message.TMProObject.text);
 			Assert.True(dialog.m_buttonA.activeSelf);
 
 			HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
