@@ -302,6 +302,7 @@ namespace Host
 			{ "FrontEnd", new[] { "m_FE3DCamera", "m_FE3DCameraPositions", "m_KnightGroup", "m_KnightRoot:Animator", "m_KnightReflectionRoot:Animator", "m_KnightLocator_Main", "m_KnightLocator_OtherKnightProfile", "m_KnightLocator_EventKnight", "m_Environment", "m_Map", "m_supplyRun", "m_supplyDrop", "m_questsNPC", "m_photoCapture" } },
 			{ "SupplyDrop", new[] { "m_cameraAnimObj:Animation", "m_cameraFollow", "m_crates[4]:SupplyDropCrate", "m_cameraGreenCrate", "m_cameraBlueCrate", "m_cameraPurpleCrate", "m_cameraVIPCrate" } },
 			{ "UIScreen_Home", new[] { "m_supplyRunButton", "m_supplyRunTimer", "m_supplyRunNotifier", "m_dailyChallengeButton", "m_challengesNotifier", "m_questsButton", "m_multiplayerButton", "m_specialOfferPanel", "m_devMenuButton", "m_facebookButton", "m_facebookButtonTextA", "m_facebookButtonTextB", "m_confirmExitGameDialogDef" } },
+			{ "FrontEndPopupManager", new[] { "m_newVersionAvailableDialogDef" } },
 			{ "UINavButtonTimer", new[] { "m_root", "m_label", "m_glow", "m_glow2" } },
 			{ "UINavButtonNotifier", new[] { "m_button:UINavButton", "m_root", "m_label", "m_glow", "m_spikes1", "m_spikes2" } },
 			{ "UISpecialOfferPanel", new[] { "m_valuePackPanel", "m_currencyPackPanel", "m_supplyDropsPanel", "m_title", "m_videoAdButton", "m_offerwallAdButton" } },

@@ -31,6 +31,32 @@ public class ServicesHostTests
 		});
 	}
 
+	// The server's settings name a newer version than the build: Home, idle, tells the player, and OK
+	// closes the dialog. The settings file beside the program is put back as it was.
+	[Fact]
+	public void HomeTellsOfANewerVersionTheServerNames()
+	{
+		string file = System.IO.Path.Combine(AppContext.BaseDirectory, "S3/settings/ServerSettings.json");
+		string shipped = System.IO.File.ReadAllText(file);
+		System.IO.File.WriteAllText(file, shipped.Replace("{\n", "{\n \"LatestVersion\": { \"d\": \"2.0.0.0\" },\n"));
+		try
+		{
+			HostRun.FromHome(log =>
+			{
+				HostRun.Act(log, "frames 60");
+				PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+				Assert.Equal(GameText.Get("STRDLG_NEW_VERSION_AVAILABLE"), dialog.m_message.TMProObject.text);
+				HostRun.Act(log, "PTUIDefaultDialog.PushButtonA");
+				Assert.Null(PTUIDialogManager.GetActiveDialog());
+				Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			});
+		}
+		finally
+		{
+			System.IO.File.WriteAllText(file, shipped);
+		}
+	}
+
 	// The analytics the back end starts keep a session's events: its start in the front end, an item
 	// scrapped on the wargear screen, and the pause when the player leaves the game.
 	[Fact]
