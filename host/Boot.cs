@@ -82,7 +82,8 @@ namespace Host
 		}
 
 		// One of the player's actions (the forms are in the README): a tap, the keyboard's text, frames
-		// with no input, or the app left and come back to; then frames until the managers settle.
+		// with no input, the back button, or the app left and come back to; then frames until the
+		// managers settle.
 		// Prints the action and where it left the player. False if it named nothing it could call.
 		public static bool Act(string line)
 		{
@@ -105,6 +106,14 @@ namespace Host
 			else if (line.StartsWith("type "))
 			{
 				done = Type(line.Substring(5));
+			}
+			else if (line == "back")
+			{
+				// The device's back button (Escape): down for the next frame, then released.
+				Input.SetKey(KeyCode.Escape, true);
+				RunFrame();
+				Input.SetKey(KeyCode.Escape, false);
+				done = true;
 			}
 			else if (line == "pause" || line == "resume")
 			{

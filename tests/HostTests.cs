@@ -336,4 +336,25 @@ public class HostTests
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
+
+	// The device's back button: on Home it asks whether to exit, with Yes and No, and No closes it; in a
+	// level being played it opens the pause menu.
+	[Fact]
+	public void BackOnHomeAsksToExitAndInALevelPauses()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "back");
+			PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+			Assert.Equal("Exit the game?", dialog.m_message.TMProObject.text);
+			Assert.Equal("Yes No", dialog.m_buttonAText.TMProObject.text + " " + dialog.m_buttonBText.TMProObject.text);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+
+			HostRun.Played();
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed", "back");
+			Assert.Equal("PauseMenu", Boot.Screen);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
 }

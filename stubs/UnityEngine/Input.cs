@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine's Input: no device here, so no touches, keys or buttons unless a host
 // feeds them. The feeding calls are the stand-in's own, not the engine's: SetTouches(Touch[]) sets the
 // touches from now on; SetMousePosition(Vector3); SetMouseButton(button, pressed) and SetKey(key,
-// pressed) press or release, and GetMouseButtonDown/Up and GetKeyDown are true during the frame
-// (Time.frameCount) in which the press or release was fed.
+// pressed) press or release, and GetMouseButtonDown/Up are true during the frame (Time.frameCount) in
+// which the press or release was fed, GetKeyDown during the frame after a key's press, which a host
+// feeds between frames.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -77,7 +78,7 @@ namespace UnityEngine
 			}
 		}
 
-		// The stand-in's own: presses or releases a key.
+		// The stand-in's own: presses or releases a key between frames, as seen from the next frame on.
 		public static void SetKey(KeyCode key, bool pressed)
 		{
 			bool was;
@@ -85,7 +86,7 @@ namespace UnityEngine
 			if (was != pressed)
 			{
 				s_Keys[key] = pressed;
-				s_KeyChangedFrame[key] = Time.frameCount;
+				s_KeyChangedFrame[key] = Time.frameCount + 1;
 			}
 		}
 	}
