@@ -139,6 +139,8 @@ namespace Host
 		{
 			if (EnginePlayer.QuitRequested)
 			{
+				// The game quit itself: the frame of its call ends, and the engine tells every script.
+				EnginePlayer.RunFrame();
 				s_log.WriteLine("the game quit");
 			}
 			else
