@@ -126,8 +126,9 @@ public class RewardScreensTests
 	}
 
 	// The currency bar's integrity button opens the repair dialog: with too little gold the repair
-	// offers gold (the insufficient-currency dialog) and leaves the knight as it was; with enough it
-	// pays and restores integrity.
+	// offers gold (the insufficient-currency dialog) and leaves the knight as it was; its store pack,
+	// bought and the dialog closed as the scene wires the buy, fails unpaid and the failure's OK shows;
+	// with enough gold it pays and restores integrity.
 	[Fact]
 	public void RepairingFromTheCurrencyBarPaysOrOffersGold()
 	{
@@ -142,7 +143,13 @@ public class RewardScreensTests
 			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
 			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
 			Assert.Equal(0.3f, player.GetStructuralIntegrity(), 3);
-			HostRun.Act(log, "UIDialog_InsufficientCurrency.CloseWithoutMakingPurchase");
+			UIShopPanel pack = PTUIDialogManager.GetActiveDialog().transform.Find("m_panel01").GetComponent<UIShopPanel>();
+			HostRun.Act(log, "UIShopPanel#" + (System.Array.IndexOf(UnityEngine.Object.FindObjectsOfType<UIShopPanel>(), pack) + 1) + ".Purchase",
+				"UIDialog_InsufficientCurrency.Close", "frames 90");
+			PTUIDefaultDialog failed = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
+			Assert.Equal(GameText.Get("STRIAP_PURCHASE_FAILED") + " " + GameText.Get("STRIAP_STOREERROR"), failed.m_message.TMProObject.text);
+			Assert.True(failed.m_buttonB.activeSelf);
+			HostRun.Act(log, "PTUIDefaultDialog.PushButtonB");
 
 			player.AddCurrency(cost + 5, ECurrencyType.Hard);
 			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
@@ -162,7 +169,7 @@ public class RewardScreensTests
 		{
 			HostRun.Act(log, "UIActions.GoToScreen Deal", "UIScreen_Deal.ViewDetails");
 			Assert.Equal("UIDialog_ShopPackDetails", PTUIDialogManager.GetActiveDialog().name);
-			HostRun.Act(log, "UIDialog_ShopPackDetails.Close", "UIScreen_Deal.Purchase");
+			HostRun.Act(log, "UIDialog_ShopPackDetails.Close", "UIScreen_Deal.Purchase", "frames 90");
 
 			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
 			Assert.Equal("STRIAP_PURCHASE_FAILED", dialog.m_message.StringID);

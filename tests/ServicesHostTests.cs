@@ -159,7 +159,7 @@ public class ServicesHostTests
 			string[] listed = UnityEngine.Object.FindObjectsOfType<UIShopCurrencyPanel>().Where(p => p.GetIAPItem() != null).Select(p => p.GetIAPItem().GetProductTitle()).ToArray();
 			Assert.Equal(new[] { "Small Gold Pack", "Large Gold Pack" }, listed);
 
-			HostRun.Act(log, "UIShopCurrencyPanel#2.Purchase");
+			HostRun.Act(log, "UIShopCurrencyPanel#2.Purchase", "frames 90");
 
 			PTUIDefaultDialog dialog = PTUIDialogManager.GetActiveDialog() as PTUIDefaultDialog;
 			Assert.NotNull(dialog);

@@ -1,5 +1,6 @@
 // Stand-in helper for the SDK stand-ins: a hidden component on a kept GameObject that runs the SDKs'
-// callbacks on a later frame, as the real SDKs answer asynchronously.
+// callbacks on a later frame, or once a wait of the game's real (unscaled) time is over, as the real SDKs
+// answer asynchronously.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,10 +10,23 @@ namespace PluginStandIns
 	internal sealed class PluginsRunner : MonoBehaviour
 	{
 		private static PluginsRunner s_instance;
-		private static readonly List<Action> s_queued = new List<Action>();
+		private static readonly List<Queued> s_queued = new List<Queued>();
+
+		/// <summary>An action queued, and the seconds of real time it still waits.</summary>
+		private sealed class Queued
+		{
+			public float wait;
+			public Action action;
+		}
 
 		/// <summary>Queues an action to run on the next frame's Update.</summary>
 		public static void Post(Action action)
+		{
+			PostAfter(0f, action);
+		}
+
+		/// <summary>Queues an action to run on the first Update once the given seconds of real time have passed.</summary>
+		public static void PostAfter(float seconds, Action action)
 		{
 			if (action == null)
 			{
@@ -21,7 +35,7 @@ namespace PluginStandIns
 			EnsureRunner();
 			lock (s_queued)
 			{
-				s_queued.Add(action);
+				s_queued.Add(new Queued { wait = seconds, action = action });
 			}
 		}
 
@@ -38,16 +52,21 @@ namespace PluginStandIns
 
 		private void Update()
 		{
-			// Actions queued while these run wait for the next frame.
-			Action[] due;
+			// Each wait counts down by the frame's unscaled time; actions queued while these run wait for the
+			// next frame.
+			List<Queued> due;
 			lock (s_queued)
 			{
-				due = s_queued.ToArray();
-				s_queued.Clear();
+				foreach (Queued queued in s_queued)
+				{
+					queued.wait -= Time.unscaledDeltaTime;
+				}
+				due = s_queued.FindAll(queued => queued.wait <= 0f);
+				s_queued.RemoveAll(queued => queued.wait <= 0f);
 			}
-			foreach (Action action in due)
+			foreach (Queued queued in due)
 			{
-				action();
+				queued.action();
 			}
 		}
 

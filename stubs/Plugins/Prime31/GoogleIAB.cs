@@ -1,7 +1,8 @@
 // Stand-in for Prime31's GoogleIAB (Google Play billing): unpaid. Billing is reported supported after init;
 // an inventory query is answered as the store does, with the details (title, price) of each product asked
 // for that the stand-in's own small catalogue sells, and nothing bought; a purchase fails through
-// GoogleIABManager.purchaseFailedEvent, and nothing is ever consumed.
+// GoogleIABManager.purchaseFailedEvent once the store's purchase sheet has been up a while, and nothing is
+// ever consumed.
 using System.Collections.Generic;
 using PluginStandIns;
 
@@ -47,9 +48,13 @@ public static class GoogleIAB
 		PluginsRunner.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuInfos));
 	}
 
+	/// <summary>The seconds of real time the store's purchase sheet is up before it answers: the game's own
+	/// in-game purchases (PTIAPs) answer after two waits of a second.</summary>
+	private const float k_purchaseSheetSeconds = 2f;
+
 	public static void purchaseProduct(string sku)
 	{
-		PluginsRunner.Post(() => GoogleIABManager.RaisePurchaseFailed("Billing unavailable: there is no store on this device", k_billingUnavailable));
+		PluginsRunner.PostAfter(k_purchaseSheetSeconds, () => GoogleIABManager.RaisePurchaseFailed("Billing unavailable: there is no store on this device", k_billingUnavailable));
 	}
 
 	/// <summary>Fails: the inventory holds nothing.</summary>
