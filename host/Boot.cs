@@ -19,6 +19,9 @@ namespace Host
 		const int k_settleLimit = 900;
 		const int k_settledFrames = 10;
 
+		// The frames a swipe's finger takes to move from one point to the other (a sixth of a second).
+		const int k_swipeFrames = 5;
+
 		// The screen active now (the first the boot settled on, then the one the last action left); null
 		// if none.
 		public static string Screen { get; private set; }
@@ -82,8 +85,8 @@ namespace Host
 		}
 
 		// One of the player's actions (the forms are in the README): a tap, the keyboard's text, frames
-		// with no input, the back button, or the app left and come back to; then frames until the
-		// managers settle.
+		// with no input, the back button, a touch or a swipe on the screen, or the app left and come back
+		// to; then frames until the managers settle.
 		// Prints the action and where it left the player. False if it named nothing it could call.
 		public static bool Act(string line)
 		{
@@ -114,6 +117,10 @@ namespace Host
 				RunFrame();
 				Input.SetKey(KeyCode.Escape, false);
 				done = true;
+			}
+			else if (line.StartsWith("touch ") || line.StartsWith("swipe "))
+			{
+				done = Touch(line);
 			}
 			else if (line == "pause" || line == "resume")
 			{
@@ -234,6 +241,42 @@ namespace Host
 			}
 			keyboard.text = text;
 			keyboard.Finish();
+			return true;
+		}
+
+		// A finger on the screen, at points in pixels from the bottom left, as the engine reports it in
+		// Input.touches frame by frame: "touch x y [n]" goes down at a point, stays there for n frames in
+		// all (1 unless given) and is lifted; "swipe x1 y1 x2 y2" goes down at the first point, moves to the
+		// second over k_swipeFrames frames and is lifted there.
+		static bool Touch(string line)
+		{
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			bool swipe = words[0] == "swipe";
+			int[] n = new int[words.Length - 1];
+			for (int i = 0; i < n.Length; i++)
+			{
+				if (!int.TryParse(words[i + 1], out n[i]))
+				{
+					return Fail("not an action: " + line);
+				}
+			}
+			if (swipe ? n.Length != 4 : n.Length < 2 || n.Length > 3 || n.Length == 3 && n[2] < 1)
+			{
+				return Fail("not an action: " + line);
+			}
+			Vector2 from = new Vector2(n[0], n[1]);
+			Vector2 to = swipe ? new Vector2(n[2], n[3]) : from;
+			int held = swipe ? k_swipeFrames : n.Length == 3 ? n[2] - 1 : 0;
+			Vector2 at = from;
+			for (int i = 0; i <= held + 1; i++)
+			{
+				Vector2 next = i > held ? to : Vector2.Lerp(from, to, held == 0 ? 0f : (float)i / held);
+				TouchPhase phase = i == 0 ? TouchPhase.Began : i > held ? TouchPhase.Ended : swipe ? TouchPhase.Moved : TouchPhase.Stationary;
+				Input.SetTouches(new[] { new Touch { fingerId = 0, position = next, deltaPosition = next - at, phase = phase } });
+				RunFrame();
+				at = next;
+			}
+			Input.SetTouches(null);
 			return true;
 		}
 

@@ -176,10 +176,11 @@ public class MissionTests
 		});
 	}
 
-	// In RS01 the HUD's cannon button selects the battle cannon, and a tap on the screen (a touch
-	// TouchKit reads) fires a shell: a charge used; the cannon hands back to the stubber.
+	// In RS01 a touch on the screen held (the start's touch line, which TouchKit reads) fires the stubber:
+	// rounds used; the HUD's cannon button selects the battle cannon, and a tap fires a shell: a charge
+	// used; the cannon hands back to the stubber.
 	[Fact]
-	public void TheCannonButtonSelectsTheCannonAndATapFiresIt()
+	public void ATouchFiresTheStubberAndOnceTheCannonIsSelectedAShell()
 	{
 		HostRun.FromHome(log =>
 		{
@@ -187,16 +188,13 @@ public class MissionTests
 			Play(log, () => HostRun.Act(log, "UICampaignMissionButton.SelectThisMission"), l =>
 			{
 				Player player = Game.GetInstance().GetPlayer();
+				int rounds = player.GetGun().GetAmmo();
+				HostRun.Act(log, "touch 640 360 20");
+				Assert.True(player.GetGun().GetAmmo() < rounds, log.ToString());
 				HostRun.Act(log, "Player.WeaponButtonPressed");
 				Assert.True(player.IsPrimaryWeaponActive());
 				int charges = player.GetPrimaryWeaponCooldown().GetNumCharges();
-				foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
-				{
-					Input.SetTouches(new[] { new Touch { fingerId = 1, position = new Vector2(640, 360), phase = phase } });
-					EnginePlayer.RunFrame();
-				}
-				Input.SetTouches(null);
-				HostRun.Act(log, "frames 20");
+				HostRun.Act(log, "touch 640 360", "frames 20");
 				Assert.Equal(charges - 1, player.GetPrimaryWeaponCooldown().GetNumCharges());
 				Assert.True(player.IsStubberWeaponActive());
 			});

@@ -7,10 +7,11 @@ using Xunit;
 [Collection("Engine")]
 public class RewardScreensTests
 {
-	// A supply drop bought with scrap on the supply drops screen: paid for, its crates open on the
-	// salvage screen (each opened row shows its item) into the inventory's items, which a reload of
-	// the save keeps. Short of more scrap than the store's packs hold, the offer says so and shows
-	// the shop's button.
+	// A supply drop bought with scrap on the supply drops screen, a swipe to the right (the start's swipe
+	// line, in the screen's swipe area) having selected the crate before the last: paid for, its crates
+	// open on the salvage screen (each opened row shows its item) into the inventory's items, which a
+	// reload of the save keeps. Short of more scrap than the store's packs hold, the offer says so and
+	// shows the shop's button.
 	[Fact]
 	public void ASupplyDropBoughtWithScrapOpensIntoTheInventory()
 	{
@@ -22,7 +23,7 @@ public class RewardScreensTests
 			{
 				data.GetLevel(level).UnlockChallenge(0);
 			}
-			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "UIScreen_SupplyDrop.SelectPreviousCrate", "UIScreen_SupplyDrop.BuyPackX3");
+			HostRun.Act(log, "UIActions.GoToScreen SupplyDrops", "swipe 10 10 200 10", "UIScreen_SupplyDrop.BuyPackX3");
 			Transform offer = PTUIDialogManager.GetActiveDialog().transform;
 			Assert.Equal(GameText.Get("STRDLG_PURCHASE_WARNING"), offer.Find("m_warningText").GetComponent<PTTextMeshPro>().text);
 			Assert.NotEqual(PTText.k_missingText, offer.Find("m_warningText").GetComponent<PTTextMeshPro>().text);
