@@ -561,6 +561,8 @@ namespace Host
 			{ "ScoreTotalTweener", new[] { "m_audioID=InGameUI_Popup_Total" } },
 			// The forge's four line buttons, each on its own line.
 			{ "Crafting_PipelineSelectionArea.m_pipelineButtons[]", new[] { "Crafting_PipelineButton.m_pipelineIndex=0", "Crafting_PipelineButton.m_pipelineIndex=1", "Crafting_PipelineButton.m_pipelineIndex=2", "Crafting_PipelineButton.m_pipelineIndex=3" } },
+			// A pack panel's saving: the text id the deal screen formats the same saving with.
+			{ "UIShopPackPanel", new[] { "m_percentageStringID" } },
 			{ "SupplyRunDropsite", new[] { "m_ID=1" } },
 			{ "UISupplyRunLocator", new[] { "m_ID=1" } },
 		};

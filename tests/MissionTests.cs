@@ -218,6 +218,8 @@ public class MissionTests
 				Game.GetInstance().GetPlayer().Kill(AttackType.PlayerStubber, AttackSource.Enemy);
 				HostRun.Act(log, "frames 150", "UIScreen_FailureScreen.ReviveButtonPressed");
 				Assert.True(PTUIDialogManager.GetActiveDialog() is UIDialog_InsufficientConsumables, log.ToString());
+				// Its packs (the store's boost deal among them) named and priced, and its text shown.
+				Assert.DoesNotContain(PTUIDialogManager.GetActiveDialog().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Length == 0 || t.text == PTText.k_missingText);
 				HostRun.Act(log, "UIDialog_InsufficientConsumables.CloseWithoutMakingPurchase");
 
 				revive.IncrementCount(1);

@@ -125,7 +125,7 @@ public class RewardScreensTests
 		});
 	}
 
-	// The currency bar's integrity button opens the repair dialog: with too little gold the repair
+	// The currency bar's integrity button opens the repair dialog, its texts shown: with too little gold the repair
 	// offers gold (the insufficient-currency dialog) and leaves the knight as it was; its store pack,
 	// bought and the dialog closed as the scene wires the buy, fails unpaid and the failure's OK shows;
 	// with enough gold it pays and restores integrity.
@@ -140,7 +140,9 @@ public class RewardScreensTests
 			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
 
 			// The offer is queued behind the repair dialog, and shows once that is closed.
-			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
+			HostRun.Act(log, "KnightRepairButton.RepairKnight");
+			Assert.DoesNotContain(PTUIDialogManager.GetActiveDialog().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
+			HostRun.Act(log, "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
 			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
 			Assert.Equal(0.3f, player.GetStructuralIntegrity(), 3);
 			UIShopPanel pack = PTUIDialogManager.GetActiveDialog().transform.Find("m_panel01").GetComponent<UIShopPanel>();
@@ -161,7 +163,7 @@ public class RewardScreensTests
 	}
 
 	// The deal screen opens on the current deal (the starter deal the store lists), its details open
-	// and close, buying it fails at the store unpaid, and its exit goes back to Home.
+	// (their texts shown) and close, buying it fails at the store unpaid, and its exit goes back to Home.
 	[Fact]
 	public void TheDealScreenShowsItsDealAndLeavesUnpaid()
 	{
@@ -169,6 +171,7 @@ public class RewardScreensTests
 		{
 			HostRun.Act(log, "UIActions.GoToScreen Deal", "UIScreen_Deal.ViewDetails");
 			Assert.Equal("UIDialog_ShopPackDetails", PTUIDialogManager.GetActiveDialog().name);
+			Assert.DoesNotContain(PTUIDialogManager.GetActiveDialog().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
 			HostRun.Act(log, "UIDialog_ShopPackDetails.Close", "UIScreen_Deal.Purchase", "frames 90");
 
 			PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();

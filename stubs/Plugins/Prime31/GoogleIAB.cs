@@ -28,6 +28,7 @@ public static class GoogleIAB
 		new GoogleSkuInfo("w40kscrap_small", "Small Scrap Pack", 990000),
 		new GoogleSkuInfo("w40kdeal_starter", "Starter Deal", 1990000),
 		new GoogleSkuInfo("w40kdeal_starter_full", "Starter Deal", 3990000),
+		new GoogleSkuInfo("w40kboost_deal", "Boost Deal", 1990000),
 	};
 
 	/// <summary>Answers with nothing bought and the details of each product asked for that the store sells.</summary>
