@@ -108,9 +108,8 @@ public class QuestSlot
 			{
 				// Weekly expiry is the next Monday midnight. Example: on a Wednesday, DayOfWeek is
 				// 3, delta is 2, stepping back gives Monday, plus 7 gives next Monday. On Sunday
-				// delta is -1, so it steps forward to Monday and then adds a week, which is eight
-				// days away.
-				int delta = (int)m_expiryTime.DayOfWeek - 1;
+				// (DayOfWeek 0) delta is 6, so the next Monday is the day after.
+				int delta = ((int)m_expiryTime.DayOfWeek + 6) % 7;
 				m_expiryTime = (m_expiryTime.AddDays( -1.0 * delta )).Date;
 				m_expiryTime = m_expiryTime.AddDays(7.0);
 			}

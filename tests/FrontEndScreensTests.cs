@@ -213,7 +213,13 @@ public class FrontEndScreensTests
 
 			int items = inventory.GetAllItems().Count;
 
-			HostRun.Act(log, "Crafting_UnlockedPipeline.BeginCrafting false", "Crafting_UnlockedPipeline.SkipSelectedCrafting");
+			// The forging time, then the time left and the hurry's price (under an hour, free), in words.
+			Transform line = Object.FindObjectOfType<Crafting_UnlockedPipeline>().transform;
+			Assert.DoesNotContain(PTText.k_missingText, line.Find("m_pipelineSubHeadingText").GetComponent<PTTextMeshPro>().text);
+			HostRun.Act(log, "Crafting_UnlockedPipeline.BeginCrafting false");
+			Assert.DoesNotContain(PTText.k_missingText, line.Find("m_pipelineSubHeadingText").GetComponent<PTTextMeshPro>().text);
+			Assert.Equal(GameText.Get("STR_NO_COST"), line.Find("m_skipCraftingCurrencyButtonText").GetComponent<PTTextMeshPro>().text);
+			HostRun.Act(log, "Crafting_UnlockedPipeline.SkipSelectedCrafting");
 			InventoryItem forged = crafting.GetPipelineItem(pipeline);
 			Assert.True(crafting.GetPipelineCompleted(pipeline));
 			Assert.Equal(items - 2, inventory.GetAllItems().Count);
@@ -233,6 +239,33 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "Crafting_UpgradesArea.UpgradeItem");
 			Assert.True(picked.GetNumUpgrades() > upgrades);
 			Assert.True(Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) < soft);
+			NoException(log);
+		});
+	}
+
+	// At level 15 the daily and weekly quests are given: the daily runs out at the next midnight (UTC),
+	// the weekly at the next Monday's, on a Sunday that night; their panels show the time left.
+	[Fact]
+	public void TheDailyQuestRunsOutAtMidnightAndTheWeeklyOnMonday()
+	{
+		HostRun.FromHome(log =>
+		{
+			Data.GetPlayerData().SetCurrentLevel(15);
+			HostRun.Act(log, "UIActions.GoToScreen Quests");
+			System.DateTime today = System.DateTime.UtcNow.Date;
+			System.DateTime[] ends = { today.AddDays(1), today.AddDays(7 - ((int)today.DayOfWeek + 6) % 7) };
+			for (int i = 0; i < 2; i++)
+			{
+				QuestSlot slot = Data.GetQuestSystem().GetQuestSlots()[i + 1];
+				string before = ScoreData.FormatTimeSpan(ends[i] - System.DateTime.UtcNow);
+				string shown = slot.GetTimerString();
+				Assert.Contains(shown, new[] { before, ScoreData.FormatTimeSpan(ends[i] - System.DateTime.UtcNow) });
+				Assert.DoesNotContain(PTText.k_missingText, shown);
+			}
+			foreach (UIQuestPanel panel in Object.FindObjectsOfType<UIQuestPanel>())
+			{
+				Assert.DoesNotContain(PTText.k_missingText, panel.transform.Find("m_questTimer").GetComponent<PTTextMeshPro>().text);
+			}
 			NoException(log);
 		});
 	}

@@ -88,6 +88,8 @@ public class RewardScreensTests
 			Assert.True(player.GetSupplyRunRewardCollected()[CoreValues.Get().SupplyRunFreeRewardIndex]);
 			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
 			Assert.True(player.GetCurrency(ECurrencyType.Soft) > soft, log.ToString());
+			// The next free team in 8 hours, counting down.
+			Assert.Matches("^(08:00:00|07:59:[0-5][0-9])$", UnityEngine.Object.FindObjectOfType<UIScreen_SupplyRun>().transform.Find("m_timer/m_label").GetComponent<PTTextMeshPro>().text);
 
 			// The offer: the store's first gold pack that covers the run's price.
 			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
@@ -139,8 +141,14 @@ public class RewardScreensTests
 			int cost = player.GetStructuralIntegrityRepairCost();
 			player.SubtractCurrency(player.GetCurrency(ECurrencyType.Hard), ECurrencyType.Hard);
 
+			// The dialog's title, integrity, its effect, the time to full repair and the price, in words.
+			HostRun.Act(log, "KnightRepairButton.RepairKnight");
+			foreach (string text in new[] { "m_title", "m_integrityPercentage", "m_combatEffectiveness", "m_repairTime", "m_repairCost" })
+			{
+				Assert.DoesNotContain(PTText.k_missingText, PTUIDialogManager.GetActiveDialog().transform.Find(text).GetComponent<PTTextMeshPro>().text);
+			}
 			// The offer is queued behind the repair dialog, and shows once that is closed.
-			HostRun.Act(log, "KnightRepairButton.RepairKnight", "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
+			HostRun.Act(log, "UIDialog_RepairKnight.RepairNow", "UIDialog_RepairKnight.Close");
 			Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
 			Assert.Equal(0.3f, player.GetStructuralIntegrity(), 3);
 			UIShopPanel pack = PTUIDialogManager.GetActiveDialog().transform.Find("m_panel01").GetComponent<UIShopPanel>();
