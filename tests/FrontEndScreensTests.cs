@@ -213,7 +213,13 @@ public class FrontEndScreensTests
 
 			int items = inventory.GetAllItems().Count;
 
-			HostRun.Act(log, "Crafting_UnlockedPipeline.BeginCrafting false", "Crafting_UnlockedPipeline.SkipSelectedCrafting");
+			// The forging time, then the time left and the hurry's price (under an hour, free), in words.
+			Transform line = Object.FindObjectOfType<Crafting_UnlockedPipeline>().transform;
+			Assert.DoesNotContain(PTText.k_missingText, line.Find("m_pipelineSubHeadingText").GetComponent<PTTextMeshPro>().text);
+			HostRun.Act(log, "Crafting_UnlockedPipeline.BeginCrafting false");
+			Assert.DoesNotContain(PTText.k_missingText, line.Find("m_pipelineSubHeadingText").GetComponent<PTTextMeshPro>().text);
+			Assert.Equal(GameText.Get("STR_NO_COST"), line.Find("m_skipCraftingCurrencyButtonText").GetComponent<PTTextMeshPro>().text);
+			HostRun.Act(log, "Crafting_UnlockedPipeline.SkipSelectedCrafting");
 			InventoryItem forged = crafting.GetPipelineItem(pipeline);
 			Assert.True(crafting.GetPipelineCompleted(pipeline));
 			Assert.Equal(items - 2, inventory.GetAllItems().Count);
@@ -235,6 +241,43 @@ public class FrontEndScreensTests
 			Assert.True(Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) < soft);
 			NoException(log);
 		});
+	}
+
+	// At level 15 the daily and weekly quests are given: the daily runs out at the next midnight (UTC),
+	// the weekly at the next Monday's, so on a Sunday (the game's clock set to one) both that night;
+	// their panels show the time left.
+	[Fact]
+	public void TheDailyQuestRunsOutAtMidnightAndTheWeeklyOnMonday()
+	{
+		System.Reflection.FieldInfo offset = typeof(PTAntiCheatTime).GetField("s_dLocalClockOffsetMS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		object kept = offset.GetValue(null);
+		System.DateTime now = System.DateTime.UtcNow;
+		System.DateTime sunday = now.Date.AddDays(7 - (int)now.DayOfWeek).AddHours(12);
+		try
+		{
+			HostRun.FromHome(log =>
+			{
+				offset.SetValue(null, (sunday - System.DateTime.UtcNow).TotalMilliseconds);
+				Data.GetPlayerData().SetCurrentLevel(15);
+				HostRun.Act(log, "UIActions.GoToScreen Quests");
+				System.DateTime end = sunday.Date.AddDays(1);
+				for (int i = 0; i < 2; i++)
+				{
+					string before = ScoreData.FormatTimeSpan(end - PTAntiCheatTime.GetDeviceDateTimeUTC());
+					string shown = Data.GetQuestSystem().GetQuestSlots()[i + 1].GetTimerString();
+					Assert.Contains(shown, new[] { before, ScoreData.FormatTimeSpan(end - PTAntiCheatTime.GetDeviceDateTimeUTC()) });
+				}
+				foreach (UIQuestPanel panel in Object.FindObjectsOfType<UIQuestPanel>())
+				{
+					Assert.DoesNotContain(PTText.k_missingText, panel.transform.Find("m_questTimer").GetComponent<PTTextMeshPro>().text);
+				}
+				NoException(log);
+			});
+		}
+		finally
+		{
+			offset.SetValue(null, kept);
+		}
 	}
 
 	// Auto-equip on wargear with the best already worn says so in its warning dialog, in words, whose button

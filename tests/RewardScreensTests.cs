@@ -89,6 +89,8 @@ public class RewardScreensTests
 			Assert.True(player.GetSupplyRunRewardCollected()[CoreValues.Get().SupplyRunFreeRewardIndex]);
 			Assert.Equal(1, SupplyRun.GetNumberCollectedRewards());
 			Assert.True(player.GetCurrency(ECurrencyType.Soft) > soft, log.ToString());
+			// The next free team in 8 hours, counting down.
+			Assert.Matches("^(08:00:00|07:59:[0-5][0-9])$", UnityEngine.Object.FindObjectOfType<UIScreen_SupplyRun>().transform.Find("m_timer/m_label").GetComponent<PTTextMeshPro>().text);
 
 			// The offer: the store's first gold pack that covers the run's price.
 			HostRun.Act(log, "UIScreen_SupplyRun.BuyAdditionalSalvage");
