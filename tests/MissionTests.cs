@@ -64,8 +64,9 @@ public class MissionTests
 		});
 	}
 
-	// RS01 played to its end: its loot crate opens on the salvage screen, then the results screen
-	// shows its score, stars, xp and loot; the save a new start loads keeps them, and RS02 is open.
+	// RS01 played to its end: its loot crate opens on the salvage screen, then the results screen, its
+	// tally skipped at a touch, shows its score, stars, xp and loot; the save a new start loads keeps
+	// them, and RS02 is open.
 	[Fact]
 	public void AMissionPlayedToItsEndShowsItsResultsAndUnlocksTheNext()
 	{
@@ -84,10 +85,11 @@ public class MissionTests
 				HostRun.Act(log, "UIScreen_OpenSalvage.ContinueButtonPressed");
 
 				Assert.True(Boot.Screen == "ResultsScreen", log.ToString());
-				// The tally plays its lines in turn.
-				HostRun.Act(log, "frames 150");
+				// A touch during the tally (the engine's mouse button, from the first touch) skips it to its end.
+				HostRun.Act(log, "touch 640 360");
 				ScoreDataResults results = ScoreData.GetInstance().GetResults();
 				UIScreen_ResultsScreen screen = UnityEngine.Object.FindObjectOfType<UIScreen_ResultsScreen>();
+				Assert.True(screen.m_continueButton.IsInteractable());
 				Assert.True(results.m_stars >= 1 && results.m_xpEarned > 0 && results.m_bonusItemEarned);
 				Assert.Equal(string.Format("{0:n0}", results.m_totalScore), screen.m_totalScoreTweener.m_ScoreValue.text);
 				Assert.Equal(results.m_stars, Array.FindAll(screen.m_medalTweener.m_medals, m => m.m_skull.gameObject.activeSelf).Length);

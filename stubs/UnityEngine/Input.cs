@@ -1,9 +1,10 @@
 // Stand-in for the Unity engine's Input: no device here, so no touches, keys or buttons unless a host
 // feeds them. The feeding calls are the stand-in's own, not the engine's: SetTouches(Touch[]) sets the
-// touches from now on; SetMousePosition(Vector3); SetMouseButton(button, pressed) and SetKey(key,
-// pressed) press or release, and GetMouseButtonDown/Up are true during the frame (Time.frameCount) in
-// which the press or release was fed, GetKeyDown during the frame after a key's press, which a host
-// feeds between frames.
+// touches from now on, and the first one drives the mouse, as the engine's does by default
+// (simulateMouseWithTouches): its position, and button 0 down from its Began until its Ended;
+// SetMousePosition(Vector3); SetMouseButton(button, pressed) and SetKey(key, pressed) press or release,
+// and GetMouseButtonDown/Up and GetKeyDown are true during the frame after the press or release, which
+// a host feeds between frames.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -56,10 +57,16 @@ namespace UnityEngine
 			return s_Keys.TryGetValue(key, out pressed) && pressed && s_KeyChangedFrame.TryGetValue(key, out frame) && frame == Time.frameCount;
 		}
 
-		// The stand-in's own: the touches Input reports from now on (none by default).
+		// The stand-in's own: the touches Input reports from now on (none by default), the first driving
+		// the mouse.
 		public static void SetTouches(Touch[] touches)
 		{
 			s_Touches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
+			if (s_Touches.Length > 0)
+			{
+				mousePosition = s_Touches[0].position;
+			}
+			SetMouseButton(0, s_Touches.Length > 0 && s_Touches[0].phase != TouchPhase.Ended && s_Touches[0].phase != TouchPhase.Canceled);
 		}
 
 		// The stand-in's own: where the mouse pointer is, in pixels from the bottom left.
@@ -68,13 +75,14 @@ namespace UnityEngine
 			mousePosition = position;
 		}
 
-		// The stand-in's own: presses or releases a mouse button (0 left, 1 right, 2 middle).
+		// The stand-in's own: presses or releases a mouse button (0 left, 1 right, 2 middle) between
+		// frames, as seen from the next frame on.
 		public static void SetMouseButton(int button, bool pressed)
 		{
 			if (s_Buttons[button] != pressed)
 			{
 				s_Buttons[button] = pressed;
-				s_ButtonChangedFrame[button] = Time.frameCount;
+				s_ButtonChangedFrame[button] = Time.frameCount + 1;
 			}
 		}
 
