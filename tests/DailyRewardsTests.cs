@@ -66,23 +66,34 @@ public class DailyRewardsLaterDaysTests
 	}
 
 	// A player who becomes VIP after claiming today's reward is shown today's VIP reward back from the
-	// VIP screen (whose rows highlight the player's level), and claims it.
+	// VIP screen (whose rows highlight the player's level), and claims it. The dialog, both times, and
+	// the VIP screen show all their texts.
 	[Fact]
 	public void APlayerWhoBecomesVIPClaimsTodaysVIPRewardBackFromTheVIPScreen()
 	{
 		HostRun.FromBoot(true, Scenes.HomeScreen, log =>
 		{
+			NoMissingText(PTUIDialogManager.GetActiveDialog());
 			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
 			GameDataPlayer player = GameData.GetInstance().GetPlayerData();
 			player.AddVIPTokens(5);
 			int ingots = player.GetCurrency(ECurrencyType.Hard);
 
-			HostRun.Act(log, "UIActions.GoToScreen VIP", "UIScreen_VIP.UI_PlayerHitsBackOrOK", "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
+			HostRun.Act(log, "UIActions.GoToScreen VIP");
+			NoMissingText(UnityEngine.Object.FindObjectOfType<UIScreen_VIP>());
+			HostRun.Act(log, "UIScreen_VIP.UI_PlayerHitsBackOrOK");
+			NoMissingText(PTUIDialogManager.GetActiveDialog());
+			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed");
 
 			Assert.Equal(1, player.DR_GetLastRewardIndex_VIP());
 			Assert.Equal(ingots + 5, player.GetCurrency(ECurrencyType.Hard));
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
+	}
+
+	static void NoMissingText(Component shown)
+	{
+		Assert.DoesNotContain(shown.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
 	}
 
 	// Once the starter week is claimed, a player not signed in is asked to connect (the server

@@ -187,7 +187,7 @@ public class RewardScreensTests
 	}
 
 	// The VIP screen opens from Home on its table, a row for each level (the first's requirement shown),
-	// a benefit's details open from it and close, and the screen's back leaves it.
+	// a benefit's details open from it (their texts shown) and close, and the screen's back leaves it.
 	[Fact]
 	public void AVIPBenefitsDetailsOpenAndClose()
 	{
@@ -198,6 +198,7 @@ public class RewardScreensTests
 			Assert.Equal(3, rows.Length);
 			Assert.Equal(string.Format(GameText.Get("STR_X_VIP_TOKENS_TO_UNLOCK"), 5), rows[0].transform.Find("m_requires").GetComponent<PTTextMeshPro>().text);
 			Assert.Equal("UIDialog_VIPBenefit", PTUIDialogManager.GetActiveDialog().name);
+			Assert.DoesNotContain(PTUIDialogManager.GetActiveDialog().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
 			HostRun.Act(log, "UIDialog_VIPBenefit.Close", "UIScreen_VIP.UI_PlayerHitsBackOrOK");
 			Assert.Equal(Scenes.HomeScreen, Boot.Screen);
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
