@@ -263,8 +263,8 @@ namespace Host
 						if (all)
 						{
 							// "field[*]": every component of the array's or list's element type that the
-							// scene holds.
-							f.SetValue(c, OfType(scene, f.FieldType));
+							// scene holds, its own children from the scene table among them.
+							f.SetValue(c, OfType(scene, f.FieldType, c));
 							continue;
 						}
 						IList list = value as IList;
@@ -293,10 +293,17 @@ namespace Host
 			}
 		}
 
-		static IList OfType(List<Component> scene, Type collection)
+		static IList OfType(List<Component> scene, Type collection, Component owner)
 		{
 			Type element = collection.IsArray ? collection.GetElementType() : collection.GetGenericArguments()[0];
 			List<Component> found = scene.FindAll(element.IsInstanceOfType);
+			foreach (Component child in owner.gameObject.GetComponentsInChildren(element, true))
+			{
+				if (!found.Contains(child))
+				{
+					found.Add(child);
+				}
+			}
 			IList items = collection.IsArray ? Array.CreateInstance(element, found.Count) : (IList)Activator.CreateInstance(collection);
 			for (int i = 0; i < found.Count; i++)
 			{

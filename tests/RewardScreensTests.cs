@@ -244,6 +244,9 @@ public class RewardScreensTests
 			Assert.Equal("PreMission", Boot.Screen);
 			Assert.Equal(hard - smaller.GetIAPItem().InGameCurrencyCost, data.GetPlayerData().GetCurrency(ECurrencyType.Hard));
 			Assert.Equal(boosts + smaller.GetIAPItem().BoostXP, data.GetConsumables().Get(EConsumable.BoostXP).GetCount());
+			// The screen's XP panel shows its name and the boosts bought.
+			UIConsumablePanel xp = UnityEngine.Object.FindObjectsOfType<UIConsumablePanel>()[0];
+			Assert.Equal(GameText.Get("STR_CONSUMABLE_NAME_BOOSTXP") + " " + (boosts + smaller.GetIAPItem().BoostXP), xp.m_nameLabel.text + " " + xp.m_counter.text);
 			Assert.Null(PTUIDialogManager.GetActiveDialog());
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
