@@ -316,6 +316,8 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "UIActions.GoToScreen ViewKnight");
 			Assert.IsType<UIAchievementNotification>(PTUINotificationManager.GetActiveNotification());
 			Assert.Equal("Achievement_CompletePrologue", AchievementManager.GetInstance().GetDisplayedAchievementUnlock().GameID);
+			// Its name and description, and the currency bar's level and medals, have their texts.
+			Assert.DoesNotContain(Object.FindObjectsOfType<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
 			HostRun.Act(log, "UIScreen_ViewKnight.ShowYourFriendsPressed", "frames 40");
 			Assert.Empty(Object.FindObjectsOfType<FriendsListEntry>());
 
