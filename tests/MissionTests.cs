@@ -94,6 +94,7 @@ public class MissionTests
 				Assert.Equal(string.Format("{0:n0}", results.m_totalScore), screen.m_totalScoreTweener.m_ScoreValue.text);
 				Assert.Equal(results.m_stars, Array.FindAll(screen.m_medalTweener.m_medals, m => m.m_skull.gameObject.activeSelf).Length);
 				Assert.Equal(string.Format(GameText.Get("STR_XPVALUE"), results.m_xpFromMission), screen.m_missionXPTweener.m_ScoreValue.text);
+				Assert.DoesNotContain(screen.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
 
 				HostRun.Act(log, "UIScreen_ResultsScreen.ContinueButtonPressed");
 				Assert.Equal("Home", Boot.Screen);
