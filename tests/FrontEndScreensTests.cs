@@ -233,6 +233,8 @@ public class FrontEndScreensTests
 			// Upgrades (common items have none): a rare helm's row picked and upgraded for gold.
 			inventory.AddItem(Data.GetItemGenerator().GenerateItem(ItemSlot.Helm, ItemQuality.Rare, 1, ItemSubType.None, new PTRandom(3)));
 			HostRun.Act(log, "UIScreen_Crafting.ToggleMode", "InventoryItemListEntry#2.OnPressed");
+			// The upgrades view (titles, the item's stats before and after, the button) is in words.
+			Assert.DoesNotContain(Object.FindObjectOfType<UIScreen_Crafting>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.Contains(PTText.k_missingText));
 			InventoryItem picked = Object.FindObjectsOfType<InventoryItemListEntry>()[1].GetItem();
 			int upgrades = picked.GetNumUpgrades();
 			int soft = Data.GetPlayerData().GetCurrency(ECurrencyType.Soft);
