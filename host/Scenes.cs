@@ -275,6 +275,8 @@ namespace Host
 			{ "CraftingSlot", new[] { "PTUIScreenButton" } },
 			{ "PTPhotoCapture", new[] { "Camera" } },
 			{ "PTPhotoOverlayCapture", new[] { "Camera" } },
+			// A forge advisor's action is a button (it lights it up).
+			{ "Crafting_AdvisorAction", new[] { "UINavButton" } },
 		};
 
 		// Component type -> its serialized references that the code reads without a null check: "field"
@@ -451,6 +453,12 @@ namespace Host
 			{ "VIPBenefitsList", new[] { "m_title", "m_requires", "m_benefits[6]", "m_vipIconBG", "m_highlightingColors[2]" } },
 			{ "UIScreen_Shop", new[] { "m_valuePacksGrid", "m_supplyDropsGrid", "m_hardCurrencyGrid", "m_softCurrencyGrid", "m_freeGoldButton", "m_backButtonRectTransform", "m_barRectTransform", "m_packsNavButton", "m_packsPanelButton", "m_disableValuePackPanel", "m_disableSupplyDropPanel", "m_disableSupplyDropMessage", "m_supplyDropNavButton", "m_supplyDropPanelButton" } },
 			{ "UIScreen_Wargear", new[] { "m_inventoryItemWindow", "m_inventoryItemList", "m_slotButtonHolder", "NoItemsMessage", "EquippedItemPanel", "ComparisonItemPanel", "ComparisonCancelButton:Button", "m_draggableItem", "m_itemDropArea", "m_itemDropTutorialBoundary", "m_itemDropTutorialFinger", "m_advisorWindow", "m_repaintButton", "m_inventoryPanel", "m_inventoryPanelTitleText", "m_overallGearScoreText", "m_craftingNotification", "m_customisingNotification", "m_enterMissionButton", "m_enterMissionButtonText", "m_backButton", "m_customisationButton", "m_craftingButton", "m_autoEquipButton", "m_deploymentBar", "m_slotsPanelRect", "m_requirementsPanel", "m_newCarapaceWeaponCallout", "m_destroyItemChecker", "m_warnLoadoutDialog", "m_warnLoadoutWithAutoEquipDialog", "m_warnLoadoutManualEquipDialog", "m_warnAlreadyEquippedDialog" } },
+			// A slot's requirements: an icon and gear score for each sub-type of the slot that a mission names,
+			// at most the cannon's four, an "or" between them.
+			{ "WargearRequirements", new[] { "m_iconBackgrounds[4]", "m_icons[4]", "m_orSeparators[3]", "m_gearScores[4]", "m_requiresText" } },
+			// Deploy mode's hotlinks, shown in place of the list when no item can meet a mission's requirement:
+			// the forge advisor's actions, as on the forge's message area.
+			{ "WargearAdvisorHotlinks", new[] { "m_actionsScrollArea", "m_actionsList", "m_actionsTemplate:Crafting_AdvisorAction" } },
 			{ "InventoryItemList", new[] { "m_entryPrefab", "m_content", "m_scrollRect" } },
 			{ "ItemCompareLayout", new[] { "m_equippedInfoPanel", "m_comparingInfoPanel", "m_equipButton" } },
 			{ "UIScreen_SocialLogin", new[] { "m_FBConnectRoot", "m_FBConnectedRoot", "m_FBMessage", "m_GCConnectRoot", "m_GCConnectedRoot", "m_GCMessage", "m_GPGSConnectRoot", "m_GPGSConnectedRoot", "m_GPGSMessage", "m_ContinueButton:UINavButton", "m_FBRoot", "m_GCRoot", "m_GPGSRoot", "m_goToGCDialogDef", "m_failedToConnectDialogDef" } },

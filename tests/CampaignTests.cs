@@ -78,6 +78,11 @@ public class CampaignTests
 			Assert.Equal("Wargear", Boot.Screen);
 			Assert.Equal(WargearScreenMode.Deploy, UIActions.GetInstance().GetWargearScreenMode());
 			Assert.NotNull(GameObject.Find("m_autoEquipButton"));
+			// The gun slot: the requirements panel shows the gear score RS03 asks of a stubber.
+			HostRun.Act(log, "UIScreen_Wargear.OnSlotButtonPressed Weapon_Gun");
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+			object panel = typeof(UIScreen_Wargear).GetField("m_requirementsPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIScreen_Wargear.GetInstance());
+			Assert.Equal("<sprite=8>5", ((PTTextMeshPro[])typeof(WargearRequirements).GetField("m_gearScores", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel))[0].text);
 
 			// RS03 asks for a stubber of gear score 5; the starting one has 3.
 			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed");
