@@ -569,6 +569,9 @@ namespace Host
 			{ "ScoreTotalTweener", new[] { "m_audioID=InGameUI_Popup_Total" } },
 			// The forge's four line buttons, each on its own line.
 			{ "Crafting_PipelineSelectionArea.m_pipelineButtons[]", new[] { "Crafting_PipelineButton.m_pipelineIndex=0", "Crafting_PipelineButton.m_pipelineIndex=1", "Crafting_PipelineButton.m_pipelineIndex=2", "Crafting_PipelineButton.m_pipelineIndex=3" } },
+			// The forge's upgrade button's progress bar (its only fill tween): its curve, the tween's value from 0
+			// to 1; the upgrade ends when it reaches 1.
+			{ "PTTweenFillImage", new[] { "curve={ \"m_Keys\": [ { \"m_Time\": 0, \"m_Value\": 0, \"m_OutTangent\": 1 }, { \"m_Time\": 1, \"m_Value\": 1, \"m_InTangent\": 1 } ] }" } },
 			// A pack panel's saving: the text id the deal screen formats the same saving with.
 			{ "UIShopPackPanel", new[] { "m_percentageStringID" } },
 			{ "SupplyRunDropsite", new[] { "m_ID=1" } },

@@ -168,7 +168,7 @@ public class FrontEndScreensTests
 
 	// The forge's second line chosen and unlocked (too little gold offers gold; enough pays its
 	// price); on it an item forged from two ingredients dragged into its slots, hurried, collected
-	// and opened on the salvage screen into the inventory; then an item upgraded.
+	// and opened on the salvage screen into the inventory; then an item upgraded, to its upgraded view.
 	[Fact]
 	public void AnItemForgedFromTwoIngredientsOnTheSecondLineIsHurriedCollectedAndOpened()
 	{
@@ -241,6 +241,9 @@ public class FrontEndScreensTests
 			HostRun.Act(log, "Crafting_UpgradesArea.UpgradeItem");
 			Assert.True(picked.GetNumUpgrades() > upgrades);
 			Assert.True(Data.GetPlayerData().GetCurrency(ECurrencyType.Soft) < soft);
+			// Its progress bar fills, and the upgraded item's view shows.
+			HostRun.Act(log, "frames 30");
+			Assert.True(Object.FindObjectOfType<Crafting_UpgradesArea>().transform.Find("m_postUpgradeElements").gameObject.activeSelf);
 			NoException(log);
 		});
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's AnimationCurve: keys in time order, evaluated as cubic Hermite
-// segments with the keys' tangents, held at the end values outside the keys.
+// segments with the keys' tangents, held at the end values outside the keys. A scene serializes its keys
+// (m_Keys, each m_Time, m_Value, m_InTangent, m_OutTangent), as JSON reads them.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +9,7 @@ namespace UnityEngine
 	[Serializable]
 	public partial class AnimationCurve
 	{
-		List<Keyframe> m_Keys = new List<Keyframe>();
+		[SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
 
 		public AnimationCurve()
 		{

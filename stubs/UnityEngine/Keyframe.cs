@@ -3,10 +3,10 @@ namespace UnityEngine
 {
 	public partial struct Keyframe
 	{
-		float m_Time;
-		float m_Value;
-		float m_InTangent;
-		float m_OutTangent;
+		[SerializeField] float m_Time;
+		[SerializeField] float m_Value;
+		[SerializeField] float m_InTangent;
+		[SerializeField] float m_OutTangent;
 
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
