@@ -563,6 +563,9 @@ namespace Host
 			{ "AnimatedCrate", new[] { "Animator.m_UpdateMode=UnscaledTime" } },
 			{ "UIScreen_Home", new[] { "UsesCurrencyBar=true" } },
 			{ "SupplyRunScaner", new[] { "m_rotSpeed=180" } },
+			// Wargear's requirements panel grows in (its share a second) as a slot's item falls short of the
+			// mission's requirement; at none it never shows.
+			{ "UIScreen_Wargear", new[] { "m_inventoryHeightChangeSpeed=4" } },
 			// A results total's one-shot at its pulse, which stops its looping tally sound and hands the source
 			// back to PTAudio (an ID PTAudio does not hold plays nowhere); with none the loop dies with the
 			// screen and the next results' low-pass sweep reads the destroyed source.

@@ -83,8 +83,10 @@ public class UIActions : MonoBehaviour
 	/// <summary>
 	/// Goes to the screen on the next frame, after what the caller does next (an intervention's jump
 	/// clears itself first, so that the screen's activation completes it). Wargear is in deploy mode
-	/// when gone to from a mission's details (their deployment button), else normal. Outside the
-	/// front end the screen is kept, and gone to when the front end next starts.
+	/// when gone to from a mission's details (their deployment button), else normal, with the
+	/// wargear advisor off (as the knight's screen leaves it), no longer judging the mission a
+	/// deployment chose. Outside the front end the screen is kept, and gone to when the front end
+	/// next starts.
 	/// </summary>
 	public void GoToScreen( string screenID )
 	{
@@ -96,6 +98,10 @@ public class UIActions : MonoBehaviour
 		if ( screenID == PTUIScreenManager.WARGEAR_SCREEN_ID )
 		{
 			m_wargearScreenMode = ( PTUIScreenManager.GetInstance().GetCurrentScreen().GetName() == k_missionDetailsScreenID ) ? WargearScreenMode.Deploy : WargearScreenMode.Normal;
+			if ( m_wargearScreenMode == WargearScreenMode.Normal )
+			{
+				FrontEnd.GetInstance().GetWargearAdvisor().Deactivate();
+			}
 		}
 		m_nextScreenID = screenID;
 	}

@@ -246,7 +246,7 @@ public class UIQuestPanel : MonoBehaviour
 			}
 			else if( m_quest.Screen == QuestTypeBase.EScreen.Wargear )
 			{
-				PTUIScreenManager.ActivateScreen( "Wargear" );
+				UIActions.GetInstance().GoToScreen( "Wargear" );
 			}
 			else if( m_quest.Screen == QuestTypeBase.EScreen.Settings )
 			{

@@ -55,11 +55,12 @@ public class CampaignTests
 		});
 	}
 
-	// Wargear from Home after a mission's details is in normal mode: its mission button goes to the
-	// map. A mission's deployment button takes the player to Wargear in deploy mode, where deploy with
-	// a loadout short of the mission's requirements warns instead (with no item that meets them, then,
-	// back on the details and deployed again with one, pointing to auto-equip; OK closes either);
-	// auto-equip equips the best items for the mission chosen, and deploy enters it.
+	// Wargear, after a mission's deployment was looked at and left, is in normal mode from a quest's
+	// go-to button: its gun slot lists the items, and its mission button goes to the map. A
+	// mission's deployment button takes the player to Wargear in deploy mode, where a slot short of
+	// the mission's requirement shows it, and deploy with such a loadout warns instead (with no item
+	// that meets them, then, back on the details and deployed again with one, pointing to auto-equip;
+	// OK closes either); auto-equip equips the best items for the mission chosen, and deploy enters it.
 	[Fact]
 	public void WargearIsInDeployModeOnlyFromTheDeploymentButton()
 	{
@@ -67,11 +68,19 @@ public class CampaignTests
 		{
 			HostRun.Played("RS01", "RS02");
 			GameData data = GameData.GetInstance();
-			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#3.SelectThisMission", "UIActions.GoBackToScreen CampaignMap", "UIActions.GoToScreen Home");
+			data.GetPlayerData().SetCurrentLevel(5);
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton#3.SelectThisMission", "UIActions.GoToScreen Wargear", "UIScreen_Wargear.BackButtonPressed", "UIActions.GoBackToScreen CampaignMap", "UIActions.GoToScreen Home");
+			// At level 5 the daily quest's slot is open; today's quest: kills with the stubber, whose go-to
+			// button goes to Wargear.
+			QuestSlot daily = data.GetQuestSystem().GetQuestSlots()[1];
+			while (daily.GetQuest().GetQuestDefID() != "Q_KILL_WITH_STUBBER")
+			{
+				daily.CreateQuest();
+			}
 			// Home, RS01 played, shows the shield intervention's popup; a tap closes it.
-			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Wargear");
+			HostRun.Act(log, "UIDialog_StoryPopup.TouchedScreen", "UIActions.GoToScreen Quests", "UIQuestPanel#2.GoToScreen");
 			Assert.Equal(WargearScreenMode.Normal, UIActions.GetInstance().GetWargearScreenMode());
-			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed");
+			HostRun.Act(log, "UIScreen_Wargear.OnSlotButtonPressed Weapon_Gun", "UIScreen_Wargear.DeployButtonPressed");
 			Assert.Equal("CampaignMap", Boot.Screen);
 
 			HostRun.Act(log, "UICampaignMissionButton#3.SelectThisMission", "UIActions.GoToScreen Wargear");
@@ -81,7 +90,8 @@ public class CampaignTests
 			// The gun slot: the requirements panel shows the gear score RS03 asks of a stubber.
 			HostRun.Act(log, "UIScreen_Wargear.OnSlotButtonPressed Weapon_Gun");
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-			object panel = typeof(UIScreen_Wargear).GetField("m_requirementsPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIScreen_Wargear.GetInstance());
+			WargearRequirements panel = (WargearRequirements)typeof(UIScreen_Wargear).GetField("m_requirementsPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIScreen_Wargear.GetInstance());
+			Assert.True(panel.gameObject.activeSelf);
 			Assert.Equal("<sprite=8>5", ((PTTextMeshPro[])typeof(WargearRequirements).GetField("m_gearScores", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel))[0].text);
 
 			// RS03 asks for a stubber of gear score 5; the starting one has 3.
