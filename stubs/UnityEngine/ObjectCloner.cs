@@ -275,8 +275,19 @@ namespace UnityEngine
 			}
 			if (standIn || IsGameSerializable(t))
 			{
+				// As the engine's copy is a serialization and back, a game object's class that takes the
+				// serialization callbacks gets them: the source before, the copy after.
+				ISerializationCallbackReceiver receiver = value as ISerializationCallbackReceiver;
+				if (receiver != null)
+				{
+					receiver.OnBeforeSerialize();
+				}
 				object copy = t.IsValueType ? Activator.CreateInstance(t) : CreateBlank(t);
 				CopyFields(value, copy, t, map, depth);
+				if (receiver != null)
+				{
+					((ISerializationCallbackReceiver)copy).OnAfterDeserialize();
+				}
 				return copy;
 			}
 			return value;
