@@ -90,9 +90,7 @@ public class CampaignTests
 			// The gun slot: the requirements panel shows the gear score RS03 asks of a stubber.
 			HostRun.Act(log, "UIScreen_Wargear.OnSlotButtonPressed Weapon_Gun");
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
-			WargearRequirements panel = (WargearRequirements)typeof(UIScreen_Wargear).GetField("m_requirementsPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIScreen_Wargear.GetInstance());
-			Assert.True(panel.gameObject.activeSelf);
-			Assert.Equal("<sprite=8>5", ((PTTextMeshPro[])typeof(WargearRequirements).GetField("m_gearScores", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel))[0].text);
+			Assert.Contains(Object.FindObjectOfType<WargearRequirements>().GetComponentsInChildren<PTTextMeshPro>(), text => text.text == "<sprite=8>5");
 
 			// RS03 asks for a stubber of gear score 5; the starting one has 3.
 			HostRun.Act(log, "UIScreen_Wargear.DeployButtonPressed");

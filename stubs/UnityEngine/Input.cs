@@ -2,7 +2,7 @@
 // feeds them. The feeding calls are the stand-in's own, not the engine's: SetTouches(Touch[]) sets the
 // touches from now on, and the first one drives the mouse, as the engine's does by default
 // (simulateMouseWithTouches): its position, and button 0 down from its Began until its Ended;
-// SetMousePosition(Vector3); SetMouseButton(button, pressed) and SetKey(key, pressed) press or release,
+// SetMouseButton(button, pressed) and SetKey(key, pressed) press or release,
 // and GetMouseButtonDown/Up and GetKeyDown are true during the frame after the press or release, which
 // a host feeds between frames.
 using System.Collections.Generic;
@@ -67,12 +67,6 @@ namespace UnityEngine
 				mousePosition = s_Touches[0].position;
 			}
 			SetMouseButton(0, s_Touches.Length > 0 && s_Touches[0].phase != TouchPhase.Ended && s_Touches[0].phase != TouchPhase.Canceled);
-		}
-
-		// The stand-in's own: where the mouse pointer is, in pixels from the bottom left.
-		public static void SetMousePosition(Vector3 position)
-		{
-			mousePosition = position;
 		}
 
 		// The stand-in's own: presses or releases a mouse button (0 left, 1 right, 2 middle) between
