@@ -221,9 +221,9 @@ public class Achievement
 			return;
 		}
 
-		// Always true, so only the connection check gates this path, unlike the incremental
+		// Both the connection and sign-in state gate this path, like the incremental
 		// report.
-		bool authenticated = true;
+		bool authenticated = PTGPGServicesManager.GetInstance().IsAuthenticated();
 
 		// we are sync'ing online, not local
 		if(PTInternet.IsConnected() && authenticated)
