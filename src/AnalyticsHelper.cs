@@ -101,7 +101,7 @@ public class AnalyticsHelper
 		{
 			// Real currency.
 			string spentCurrency = IAP.GetCurrencyCode();
-			// The store price is a decimal amount, so it is scaled by 100 and truncated to an
+			// The store price is a decimal amount, so it is scaled by 100 and rounded to an
 			// integer of minor units; a price of 4.99 becomes 499.
 			spentPrice *= 100.0f;
 
@@ -113,7 +113,7 @@ public class AnalyticsHelper
 				spentCurrency = "USD";
 			}
 
-			productsSpent.SetRealCurrency(new PTDeltaDNARealCurrency(spentCurrency, (int)(spentPrice)));
+			productsSpent.SetRealCurrency(new PTDeltaDNARealCurrency(spentCurrency, (int)Math.Round(spentPrice)));
 		}
 
 		// Create transaction.
