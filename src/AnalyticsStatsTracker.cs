@@ -77,7 +77,7 @@ public class AnalyticsStatsTracker
 			// nor a destructible object.
 			m_killCount++;
 		}
-		else if (attackInfo == null || attackInfo.Source == AttackSource.Player)
+		else if (attackInfo != null && attackInfo.Source == AttackSource.Player)
 		{
 			// Get the type of the victim.
 			if (attackable is AttackableSemiDestructibleScenery)
