@@ -71,8 +71,11 @@ public class ArmorDef : ScriptableObject
 		// This applies the resistance to the caller's attack in place, so its damage stays reduced
 		// after the call.
 		ArmorDef.ApplyResistances(incomingAttack, obj);	// apply resist
-		// Zero damage, for example from full resistance, divides by zero here and gives an int
-		// from an infinite value.
+		// Zero damage, for example from full resistance, can never kill, so it needs the most lockons.
+		if (incomingAttack.Damage <= 0)
+		{
+			return int.MaxValue;
+		}
 		int iLockCount = Mathf.CeilToInt(obj.GetHP() / incomingAttack.Damage);	// that should be more or less the worst case
 		return iLockCount;
 	}
@@ -96,8 +99,8 @@ public class ArmorDef : ScriptableObject
 				}
 				else
 				{
-					// Slots added to pad the array default to 0.
-					data[i] = 0.0f;
+					// Slots added to pad the array default to 1, no resistance.
+					data[i] = 1.0f;
 				}
 			}
 			Resistances = data;
