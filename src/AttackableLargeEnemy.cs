@@ -199,7 +199,7 @@ public class AttackableLargeEnemy : AttackableWaypointNPC {
 					m_MovementBehaviour.enabled = false;
 					m_eState = EState.Melee;
 				}
-				else if (!m_bMeleeAllowed) {
+				else if (!m_bMeleeAllowed && m_MeleeIndicator != null) {
 					// Melee was withdrawn before the player engaged, so the threat is ended rather
 					// than eliminated.
 					m_MeleeIndicator.OnThreatEnded();
