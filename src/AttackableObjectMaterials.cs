@@ -26,6 +26,7 @@ public class AttackableObjectMaterials
 	{
 		if( forceReinit )
 		{
+			UseSharedMaterials();
 			m_Initialised = false;
 			m_UsingInstancedMaterials = false;
 		}
@@ -115,9 +116,9 @@ public class AttackableObjectMaterials
 				if( renderer != null )
 				{
 					Material[] originalMtls = m_OriginalMtls[i]; 	// original materials
-					// renderer.materials makes per-renderer copies; the slots are then replaced
+					// renderer.sharedMaterials returns a new array of the current materials; the slots are then replaced
 					// with the shared instanced copies.
-					Material[] mtls = renderer.materials; 			// unique instance materials for this renderer
+					Material[] mtls = renderer.sharedMaterials; 			// array of current materials for this renderer
 					
 					// swapout shared materials with the appropriate instanced one
 					for( int j = 0; j < mtls.Length; ++j )
