@@ -221,6 +221,11 @@ public class AttackableSceneryItem : AttackableObject
 
     private void PlayRandomHeavyDamageAnim()
     {
+        if (m_HeavyDamageAnimClips == null || m_HeavyDamageAnimClips.Length == 0)
+        {
+            return;
+        }
+
         AnimationClip randomClip = m_HeavyDamageAnimClips[UnityEngine.Random.Range(0, m_HeavyDamageAnimClips.Length)];
 
         if (randomClip != null)
