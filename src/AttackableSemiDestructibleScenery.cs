@@ -106,7 +106,7 @@ public class AttackableSemiDestructibleScenery : AttackableObject {
 
             // Matching is by GameObject reference, so an entry in m_indestructibleChunks that is
             // not a direct child of m_chunksParent has no effect.
-            for (int j = 0; j < m_indestructibleChunks.Length; j++)
+            for (int j = 0; m_indestructibleChunks != null && j < m_indestructibleChunks.Length; j++)
             {
                 if (m_indestructibleChunks[j] == chunk.m_obj)
                 {
