@@ -62,14 +62,14 @@ public class BackEnd : MonoBehaviour, PTIBackEnd
 
     #region InitialisationAndDestructions
     /// <summary>
-    /// Creates the component with new instead of AddComponent, so the instance is not attached to
-    /// any GameObject. Init_NoFE is the path that creates a GameObject.
+    /// Creates the instance through Init_NoFE, which attaches it to a new GameObject and
+    /// initialises it.
     /// </summary>
     public static BackEnd GetInstance()
     {
         if (m_instance == null)
         {
-            m_instance = new BackEnd();
+            Init_NoFE();
             PTAntiCheatTime.SetBackEnd(m_instance);
         }
 
@@ -1431,16 +1431,17 @@ public class BackEnd : MonoBehaviour, PTIBackEnd
     }
 
     /// <summary>
-    /// Only the most recently added waiting post is checked, and only if it is of the timed-out
-    /// type. Its retry delay grows linearly: after the 1st timeout it waits 5 seconds, after the
-    /// 3rd it waits 15. An empty waiting list makes the index -1, which throws.
+    /// The most recently added waiting post of the timed-out type is moved to the retry list.
+    /// Its retry delay grows linearly: after the 1st timeout it waits 5 seconds, after the
+    /// 3rd it waits 15. If no waiting post has that type, nothing happens.
     /// </summary>
     private void OnPostScoreTimedOut(string postType)
     {
-        ScorePostData scorePost = m_scorePostsWaitingForConfirmation[m_scorePostsWaitingForConfirmation.Count - 1];
-        if(scorePost.m_type.Equals(postType))
+        int postIndex = m_scorePostsWaitingForConfirmation.FindLastIndex(p => p.m_type.Equals(postType));
+        if(postIndex >= 0)
         {
-            m_scorePostsWaitingForConfirmation.RemoveAt(m_scorePostsWaitingForConfirmation.Count - 1);
+            ScorePostData scorePost = m_scorePostsWaitingForConfirmation[postIndex];
+            m_scorePostsWaitingForConfirmation.RemoveAt(postIndex);
             scorePost.m_postAttemptCount++;
             scorePost.m_timeBeforeRetrying = scorePost.m_postAttemptCount * c_timeBeforeRetryingScorePostPerAttempt;
             m_scorePostsToRetry.Add(scorePost);
