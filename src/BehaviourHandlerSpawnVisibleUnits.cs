@@ -58,7 +58,7 @@ public class BehaviourHandlerSpawnVisibleUnits : BehaviourHandlerSpawnUnits
 			theSpawnSeq.BeginSpawning();
 			for(int j=0; j<theSpawnSeq.Events.Count; j++)
 			{
-				((Spawner)(theSpawnSeq.Events[j].Spawner)).SetCustomSpawnLocationData(m_aCustomSpawnLocData[j]);
+				((Spawner)(theSpawnSeq.Events[j].Spawner)).SetCustomSpawnLocationData(m_aCustomSpawnLocData[j % m_aCustomSpawnLocData.Length]);
 			}
 		}
 		
