@@ -109,30 +109,29 @@ public class BehaviourHandlerTankAttack : BehaviourHandlerAttack
 			// about 1.4 seconds.
 			m_RotateCanonTimer += 0.7f * Time.deltaTime;
 			Quaternion targetCannonRotation = Quaternion.LookRotation(Vector3.Slerp(m_CannonStartRotEuler, m_TargetCannonRotEuler, m_RotateCanonTimer));
+			Vector3 cannonBaseRot = targetCannonRotation.eulerAngles;
 						
-			// These checks and clamps act on the quaternion's x component, not on an angle in
-			// degrees.
-			if(targetCannonRotation.x > 180.0f)
+			// These checks and clamps act on the pitch angle in degrees.
+			if(cannonBaseRot.x > 180.0f)
 			{
-				targetCannonRotation.x = targetCannonRotation.x-360.0f;
+				cannonBaseRot.x = cannonBaseRot.x-360.0f;
 			}
 			else 
-			if(targetCannonRotation.x < -180.0f)
+			if(cannonBaseRot.x < -180.0f)
 			{
-				targetCannonRotation.x = targetCannonRotation.x+360.0f;
+				cannonBaseRot.x = cannonBaseRot.x+360.0f;
 			}
 			
-			if(targetCannonRotation.x>weaponXRotMax)
+			if(cannonBaseRot.x>weaponXRotMax)
 			{
-				targetCannonRotation.x=weaponXRotMax;
+				cannonBaseRot.x=weaponXRotMax;
 			}
 			
-			if(targetCannonRotation.x<weaponXRotMin)
+			if(cannonBaseRot.x<weaponXRotMin)
 			{
-				targetCannonRotation.x=weaponXRotMin;
+				cannonBaseRot.x=weaponXRotMin;
 			}
 			
-			Vector3 cannonBaseRot = targetCannonRotation.eulerAngles;
 			// Only pitch is applied; the hull handles yaw.
 			cannonBaseRot.y = 0.0f;
 			cannonBaseRot.z = 0f;
