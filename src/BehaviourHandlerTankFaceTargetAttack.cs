@@ -110,10 +110,14 @@ public class BehaviourHandlerTankFaceTargetAttack : BehaviourHandlerAttack
 
     protected virtual void Update_BehaviourState()
     {
-        // The attack counts as running only while both the animation and the weapon are Active.
-        // Once either returns to Idle, the state falls back to preparing or inactive, depending on
-        // the bursts left.
+        // The attack counts as running while both the animation and the weapon are Active, or
+        // while either is still preparing. Otherwise, once either is Idle, the state falls back to
+        // preparing or inactive, depending on the bursts left.
         if(m_eAnimState == EAnimState.Active && m_eWeaponState == EWeaponState.Active)
+        {
+            m_eBehaviourState = EBehaviourState.Attacking;
+        }
+        else if(m_eAnimState == EAnimState.PrepareAnimation || m_eWeaponState == EWeaponState.PreparingShooting)
         {
             m_eBehaviourState = EBehaviourState.Attacking;
         }
