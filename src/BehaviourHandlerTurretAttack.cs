@@ -138,6 +138,8 @@ public class BehaviourHandlerTurretAttack : BehaviourHandlerAttack
 							}
 
                             m_vAttackPosOnTarget = m_TargetObjRef.Attackable.GetLocalTargetPoint();
+							m_fSourceXRot = m_fCurrentXRot;
+							m_fSourceYRot = m_fCurrentYRot;
 							CalculateDesiredAngles(true);
 	
 							// The timer runs from 1 to 0 as the lerp factor. TrackingRate times
@@ -328,7 +330,7 @@ public class BehaviourHandlerTurretAttack : BehaviourHandlerAttack
 		}
 		// The target direction is rotated into the frame after the desired yaw, so the pitch comes
 		// only from the angle to forward. Pointing up gives a negative X rotation.
-		Vector3 vDirTransformed = Quaternion.Inverse((Quaternion.Euler(0.0f,fDesiredYRot,0.0f)) * YRotNode.transform.parent.rotation) * m_vTargetDir;
+		Vector3 vDirTransformed = Quaternion.Inverse(YRotNode.transform.parent.rotation * (Quaternion.Euler(0.0f,fDesiredYRot,0.0f))) * m_vTargetDir;
         float fDot = Vector3.Dot(vDirTransformed.normalized, Vector3.forward);
         float fDesiredXRot = Mathf.Acos(fDot) * Mathf.Rad2Deg;
         if (vDirTransformed.y > 0.0f)
