@@ -138,9 +138,9 @@ public class CameraManager : MonoBehaviour
         {
             ActivateCamera(m_GameCamera, fBlendTime);
         }
-        // Note the flag is true while the gun camera is on, so SwitchGameCamera then blends to the
-        // new camera at once.
-        m_bGameCameraActive = bEnable;
+        // Note the flag is false while the gun camera is on, so SwitchGameCamera then only stores the
+        // new camera.
+        m_bGameCameraActive = !bEnable;
     }
 
     public void SwitchGameCamera(string strCam, float fBlendTime)
