@@ -60,9 +60,9 @@ public class CannonCrosshair : BaseCrosshair
 			m_ReloadIndicatorR.transform.localScale = scale;
 
 			Color 		c = m_ReloadIndicatorL.color;
-			// Multiplies the image's current alpha, so the fade builds on top of the previous
+			// Sets the image's alpha directly from the timer, independent of the previous
 			// frame's value.
-			c.a = c.a * alpha;
+			c.a = alpha;
 			m_ReloadIndicatorL.color = c;
 			m_ReloadIndicatorR.color = c;
 		}
