@@ -39,8 +39,8 @@ public class CraftingRecipe
 
     /// <summary>
     /// Scores a recipe by how many ingredients match each listed subtype, quality and named item.
-    /// It returns 0 as soon as any rule has fewer matches than the length of its own list, so
-    /// longer lists demand more matches per entry. An empty list adds nothing.
+    /// It returns 0 as soon as any entry has fewer matches than its own required Count.
+    /// An empty list adds nothing.
     /// </summary>
     private int Evaluate(List<InventoryItem> ingredients)
     {
@@ -49,7 +49,7 @@ public class CraftingRecipe
         for (int SubTypeLoop = 0; SubTypeLoop < SubTypes.Count; ++SubTypeLoop)
         {
             var matches = ingredients.FindAll(x => x.GetSubType() == SubTypes[SubTypeLoop].SubType);
-            if (matches.Count < SubTypes.Count)
+            if (matches.Count < SubTypes[SubTypeLoop].Count)
             {
                 return 0;
             }
@@ -60,7 +60,7 @@ public class CraftingRecipe
         for (int QualityLoop = 0; QualityLoop < Qualities.Count; ++QualityLoop)
         {
             var matches = ingredients.FindAll(x => x.GetQuality() == Qualities[QualityLoop].Quality);
-            if (matches.Count < Qualities.Count)
+            if (matches.Count < Qualities[QualityLoop].Count)
             {
                 return 0;
             }
@@ -71,7 +71,7 @@ public class CraftingRecipe
         for (int NamedItemLoop = 0; NamedItemLoop < NamedItems.Count; ++NamedItemLoop)
         {
             var matches = ingredients.FindAll(x => x.ContainsName(NamedItems[NamedItemLoop].ItemNameStrID));
-            if (matches.Count < NamedItems.Count)
+            if (matches.Count < NamedItems[NamedItemLoop].Count)
             {
                 return 0;
             }
