@@ -225,11 +225,15 @@ public class Crafting_UpgradesArea : MonoBehaviour
                 {
                     warningColorOnReq = false;
 
-                    // If the target gear score can't be reached this way, the cost and count keep
-                    // their earlier values, with the count at 1.
+                    // If the target gear score can't be reached this way, the cost is for a
+                    // single upgrade, with the count at 1.
                     if (equippedWargearItem.CanBeUpgradedToGearScore(requiredGearScore))
                     {
                         m_upgradeCost = equippedWargearItem.GetCostOfUpgradingToGearScore(requiredGearScore, out m_numUpgradesProposed);
+                    }
+                    else
+                    {
+                        m_upgradeCost = equippedWargearItem.CalcUpgradeCost();
                     }
                 }
                 else
