@@ -128,9 +128,9 @@ public class GameDataAdvertising
     {
         DateTime dtNow      = PTAntiCheatTime.GetDeviceDateTimeUTC();
         
-        // This countdown runs 24 hours from the last use, while availability resets on the UTC
-        // date change, so the two can disagree; use at 22:00 shows 24h left but resets at 00:00.
-        DateTime dtEnd      = m_lastTimePatrolUsed.AddDays( 1.0 );
+        // This countdown runs to the UTC midnight after the last use, matching when availability
+        // resets on the UTC date change.
+        DateTime dtEnd      = m_lastTimePatrolUsed.Date.AddDays( 1.0 );
 
         if( dtNow >= dtEnd )
         {
