@@ -370,7 +370,7 @@ public class Inventory
     public InventoryItem FindCurrentBestItem(ItemSlot slot, ItemSubType subtype, float minGearScore = 0)
     {
         // minGearScore is inclusive, and ">=" below means a later item with an equal score
-        // replaces an earlier one. Equipped items and crates are not filtered out here.
+        // replaces an earlier one. Crates are skipped, but equipped items are not filtered out here.
         float bestGearScore = minGearScore;
         InventoryItem bestItm = null;
         int count = m_ItemList.Count;
@@ -379,7 +379,7 @@ public class Inventory
         while (idx < count)
         {
             var itm = m_ItemList[idx];
-            if (itm.GetSlot() == slot)
+            if (itm.GetSlot() == slot && !itm.IsCrate())
             {
                 // ItemSubType.None matches any subtype.
                 if (subtype == ItemSubType.None || itm.GetSubType() == subtype)
