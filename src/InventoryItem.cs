@@ -92,7 +92,7 @@ public class InventoryItem
 	{
 		InventoryItem item = new InventoryItem (m_eSlot, 
 			m_eQuality, 
-			m_Stats.m_iLevel);
+			GetLevel());
 
 		item.m_subType = m_subType;
 		item.m_strItemID = m_strItemID;
@@ -114,7 +114,10 @@ public class InventoryItem
 		
 		// Stats are copied into the new object that the constructor built, so the copy does not
 		// share the ItemStats instance with the source.
-		item.m_Stats.Copy(m_Stats);
+		if (m_Stats != null)
+			item.m_Stats.Copy(m_Stats);
+		else
+			item.m_Stats = null;
 
 		item.m_satisfiesMissionEntryConditions = this.m_satisfiesMissionEntryConditions;
 		item.m_canBeUpgradedToSatisfyEntryConditions = this.m_canBeUpgradedToSatisfyEntryConditions;
