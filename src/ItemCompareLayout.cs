@@ -111,6 +111,13 @@ public class ItemCompareLayout : MonoBehaviour
 			if (m_progressValue <= 0.0f)
 			{
 				EndEquip();
+
+				// A show requested while equipping runs once the equip finishes.
+				if (m_queuedShow)
+				{
+					m_queuedShow = false;
+					StartSlideIn(m_queuedDefaultPos);
+				}
 			}
 			else
 			{
