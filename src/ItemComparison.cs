@@ -41,6 +41,7 @@ public class ItemComparison : MonoBehaviour
 
 		System.Collections.Generic.List<ItemStats.StatID> statIDs = new System.Collections.Generic.List<ItemStats.StatID>();
 		// Either item may be null; its column then shows dashes and its stats count as 0.
+		m_iconBG1.enabled = m_icon1.enabled = itm1 != null;
 		if(itm1 == null)
 		{
 			m_item1Name.text = "-";
@@ -53,6 +54,7 @@ public class ItemComparison : MonoBehaviour
 			m_icon1.color = itm1.GetQualityColor();
 		}
 
+		m_iconBG2.enabled = m_icon2.enabled = itm2 != null;
 		if(itm2 == null)
 		{
 			m_item2Name.text = "-";
