@@ -78,8 +78,8 @@ public class ItemUpgradeDots : MonoBehaviour
                 }
             }
 
-            // Hides unused dots up to kMaxDots, so m_dots needs at least five entries.
-            for (; iterDots < kMaxDots; iterDots++)
+            // Hides every unused dot in m_dots.
+            for (; iterDots < m_dots.Length; iterDots++)
             {
                 m_dots[iterDots].gameObject.SetActive(false);
             }
