@@ -507,13 +507,13 @@ public class KeyEventListener : MonoBehaviour
         // If we were the main listener, clean up all subscriptions that are left (OnEventMissed behaviours).
         if( m_SubscribedListeners.Count > 0 )
         {
-            foreach( KeyValuePair<string, Dictionary<string, Subscriber>> pair in m_SubscribedListeners )
+            foreach( KeyValuePair<string, Dictionary<string, Subscriber>> pair in new List<KeyValuePair<string, Dictionary<string, Subscriber>>>( m_SubscribedListeners ) )
             {
                 Dictionary<string, Subscriber> subs = pair.Value;
 
                 if( subs.Count > 0 )
                 {
-                    foreach( KeyValuePair<string, Subscriber> pair2 in subs )
+                    foreach( KeyValuePair<string, Subscriber> pair2 in new List<KeyValuePair<string, Subscriber>>( subs ) )
                     {
                         OnNotify 		callback = pair2.Value.m_defaultBehaviour;
                         OnCommandNotify command = pair2.Value.m_defaultCommand;
