@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Reflection;
+using System.Globalization;
 using System.Collections.Generic;
 
 
@@ -84,7 +85,7 @@ public class KeyEventObject : MonoBehaviour
             float           delay       = 0.0f;
             if (args.Length > 2 && args[2] != null)
             {
-                delay = float.Parse( args[2] );
+                delay = float.Parse( args[2], CultureInfo.InvariantCulture );
             }
             // Could take a delay, kill all units with those stuff!
             StartCoroutine( DelayedKillAllAttackableObjectWithID( unitIDtoKill, unitAttkSrc, delay ));
@@ -115,6 +116,7 @@ public class KeyEventObject : MonoBehaviour
                 // A negative speed plays each clip backwards. It stays set for any later PlayAnim
                 // call.
                 anim[ state.name ].speed = (-1.0f);                
+                anim[ state.name ].time = anim[ state.name ].length;
             }
 
             anim.Play();
