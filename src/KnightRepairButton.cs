@@ -40,7 +40,7 @@ public class KnightRepairButton : MonoBehaviour
 		int i;
 		for (i = 0; i < m_colours.Length; i++)
 		{
-			if (structuralIntegrity < m_divisions[i] || i == m_colours.Length - 1)
+			if (i == m_colours.Length - 1 || structuralIntegrity < m_divisions[i])
 			{
 				m_fill.color = m_colours[i];
 				Color invertedColor = m_colours[i];
