@@ -220,7 +220,7 @@ public class LeaderboardPanel : MonoBehaviour
 		float f = y * 0.5f - m_Grid.cellSize.y;
 		// Clamped to the scrollable range, so rows near either end stop at the edge; with content
 		// shorter than the view the upper bound is negative and Clamp returns 0.
-		float y2 = Mathf.Clamp(m_Grid.cellSize.y * (float)row + f, 0f, component.sizeDelta.y - y);
+		float y2 = Mathf.Clamp(m_Grid.cellSize.y * (float)row + f, 0f, Mathf.Max(0f, component.sizeDelta.y - y));
 		anchoredPosition.y = y2;
 		component.anchoredPosition = anchoredPosition;
 	}
