@@ -81,11 +81,14 @@ public class LevelActionSequencer : MonoBehaviour
         if (m_eState == EState.Processing)
         {
             m_IsDone = false;
-            // An empty action list throws here, as Begin does not check for it.
-            LevelAction curAction = m_ProcessingActions[0];
-            if (curAction.InternalProcess(Time.deltaTime) == true)
+            // An empty action list goes straight to the finished check below.
+            if (m_ProcessingActions.Count > 0)
             {
-                m_ProcessingActions.Remove(curAction);
+                LevelAction curAction = m_ProcessingActions[0];
+                if (curAction.InternalProcess(Time.deltaTime) == true)
+                {
+                    m_ProcessingActions.Remove(curAction);
+                }
             }
 
             if (m_ProcessingActions.Count <= 0)
