@@ -530,14 +530,14 @@ public class MissionModel : MonoBehaviour
         	// TriggerUnlockingAnim runs.
         	if (!unlocked || m_waitingForUnlock)
         	{
-        		materials[m_orangeMaterialIndex] = m_lockedOrangeMat;
-        		materials[m_redMaterialIndex] = m_lockedRedMat;
+        		if (m_orangeMaterialIndex != -1) materials[m_orangeMaterialIndex] = m_lockedOrangeMat;
+        		if (m_redMaterialIndex != -1) materials[m_redMaterialIndex] = m_lockedRedMat;
         		m_glitchEffectStyle = EGlitchMode.None;
         	}
         	else 
         	{
-        		materials[m_orangeMaterialIndex] = m_unlockedOrangeMat;
-        		materials[m_redMaterialIndex] = m_unlockedRedMat;
+        		if (m_orangeMaterialIndex != -1) materials[m_orangeMaterialIndex] = m_unlockedOrangeMat;
+        		if (m_redMaterialIndex != -1) materials[m_redMaterialIndex] = m_unlockedRedMat;
         		m_glitchEffectTimer = 0f;
         		m_glitchEffectStyle = EGlitchMode.Normal;
         	}
@@ -568,8 +568,8 @@ public class MissionModel : MonoBehaviour
         if (null != renderer)
         {
         	Material[] materials = renderer.materials;
-        	materials[m_orangeMaterialIndex] = m_unlockingOrangeMat;
-        	materials[m_redMaterialIndex] = m_unlockingRedMat;
+        	if (m_orangeMaterialIndex != -1) materials[m_orangeMaterialIndex] = m_unlockingOrangeMat;
+        	if (m_redMaterialIndex != -1) materials[m_redMaterialIndex] = m_unlockingRedMat;
         	renderer.materials = materials;
         	
         	m_unlockingInProgress = true;
@@ -586,8 +586,8 @@ public class MissionModel : MonoBehaviour
     	if (null != renderer)
         {
         	Material[] materials = renderer.materials;
-        	materials[m_orangeMaterialIndex] = m_unlockedOrangeMat;
-        	materials[m_redMaterialIndex] = m_unlockedRedMat;
+        	if (m_orangeMaterialIndex != -1) materials[m_orangeMaterialIndex] = m_unlockedOrangeMat;
+        	if (m_redMaterialIndex != -1) materials[m_redMaterialIndex] = m_unlockedRedMat;
         	renderer.materials = materials;
         }  	
     }
