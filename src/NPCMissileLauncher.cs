@@ -194,7 +194,8 @@ public class NPCMissileLauncher : MonoBehaviour
 				// Goes back to Turning, but Update_Facing only recomputes the facing from
 				// StartAttack. The old average direction is kept, so firing resumes almost at
 				// once.
-				TargetNext(m_currentTarget.RefID);
+				string currentKey = m_attackTargets.FirstOrDefault(p => object.Equals(p.Value, m_currentTarget)).Key;
+				TargetNext(currentKey ?? m_currentTarget.RefID);
 			}
 
 		}
@@ -282,11 +283,11 @@ public class NPCMissileLauncher : MonoBehaviour
 	{
 		m_attackTargets.Remove(prevRefID);
 		
-		// Removes only the first object with a matching name, then stops, since the list cannot be
+		// Removes only the first object with a matching ID, then stops, since the list cannot be
 		// changed while it is being iterated.
 		foreach(AttackableObject obj in m_attackObjs)
 		{
-			if(obj.name == prevRefID)
+			if(obj.GetInstanceID().ToString() == prevRefID)
 			{
 				m_attackObjs.Remove(obj);
 				break;
@@ -379,14 +380,14 @@ public class NPCMissileLauncher : MonoBehaviour
 		{			
 			if(lockedTarget.m_AttackableRef.IsValid())
 			{
-				string attackableID = lockedTarget.m_AttackableRef.Attackable.name;
+				string attackableID = lockedTarget.m_AttackableRef.Attackable.GetInstanceID().ToString();
         	
-        		if((m_attackTargets != null) && (m_attackTargets.Count > 0) && (m_attackTargets.ContainsKey(lockedTarget.m_AttackableRef.Attackable.name)))
+        		if((m_attackTargets != null) && (m_attackTargets.Count > 0) && (m_attackTargets.ContainsKey(attackableID)))
         		{
         			PlayerAttackBurstTarget existingTarget = m_attackTargets[attackableID];
         			// Each further lock on the same unit adds one burst rather than a second map
-        			// entry. Units are keyed by GameObject name, so two units sharing a name also
-        			// merge here.
+        			// entry. Units are keyed by instance ID, so units sharing a name stay
+        			// separate.
         			existingTarget.NumBursts += 1;
         		}
         		else
