@@ -53,6 +53,7 @@ public class NPCWeapon : MonoBehaviour
 	private static int s_iNPCAttackIDCounter = 1;
 	private float m_fThreatIndicatorTimer = 0f;
     private bool m_bMuzzleFlashActive = false;
+	private float m_fMuzzleFlashTimer = 0f;
 
 	private AttackableObjectReference m_TargetObjRef;
 	private Vector3 m_vTargetLocalPos;
@@ -265,6 +266,15 @@ public class NPCWeapon : MonoBehaviour
 
 	void Update()
 	{
+		if( m_bMuzzleFlashActive )
+		{
+			m_fMuzzleFlashTimer -= Time.deltaTime;
+			if( m_fMuzzleFlashTimer <= 0f )
+			{
+				m_bMuzzleFlashActive = false;
+			}
+		}
+
 		// A dead parent drops straight back to Ready and gives up its marker, so a burst or
 		// warning never finishes after death.
 		if( ( null != m_ParentAttackable ) && m_ParentAttackable.IsDead() && ( m_eState != EState.Ready ) )
@@ -467,7 +477,7 @@ public class NPCWeapon : MonoBehaviour
 			}
 
 			Vector3 vTargetVel = Vector3.zero;
-			if( m_TargetObjRef.IsValid() )
+			if( m_TargetObjRef != null && m_TargetObjRef.IsValid() )
 			{
 				vTargetVel = m_TargetObjRef.Attackable.GetVelocity();
 			}
@@ -521,6 +531,7 @@ public class NPCWeapon : MonoBehaviour
 		}
 
 		m_bMuzzleFlashActive = true;
+		m_fMuzzleFlashTimer = MuzzleFlashDuration;
 
 		// Advance to next shot firing structure
 		m_iShotLaunchDataIndex++;
