@@ -108,7 +108,7 @@ public class ObjectiveStopUnits : Objective
 
 			// Both checks run in the same frame, so if the last kill and an extra miss land
 			// together the failure call comes second.
-			if (m_iKillCount >= m_NumUnitsToStop)
+			if (m_iKillCount >= m_NumUnitsToStop - m_MissesAllowed)
 			{
 				ObjectiveEnded(EObjectiveState.Success);
 			}
