@@ -67,8 +67,11 @@ public class ObjectiveTimeLimit : Objective
 		
 	private void Update()
 	{
-		// The timer counts down even when the objective is not active, and never goes below zero.
-		m_fTimer = Mathf.Max(0.0f, m_fTimer - Time.deltaTime);
+		// The timer counts down only while the objective is active, and never goes below zero.
+		if (m_eState == EObjectiveState.Active)
+		{
+			m_fTimer = Mathf.Max(0.0f, m_fTimer - Time.deltaTime);
+		}
 
 		if (m_eState == EObjectiveState.Active)
 		{
