@@ -37,7 +37,7 @@ public class OverviewPanel : MonoBehaviour
 		statValues += requiredGS;
 		// The gear score tick needs the player's score to be at least the required one.
 		ECheckBoxState opTechState = playerGS < requiredGS ? ECheckBoxState.Cross : ECheckBoxState.Tick;
-		statValues += GameText.GetCheckBoxString(opTechState) + "\n";
+		statValues += GameText.GetCheckBoxString(opTechState) + "\n\n\n";
 
 		List<InventoryItem> equippedItems = GameData.GetInstance().GetInventory().GetEquippedItems();
 
