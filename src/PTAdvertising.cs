@@ -151,7 +151,7 @@ public static class PTAdvertisingOfferwall
 	{
 
 		// As with interstitials, the flag turns true only in the success callback, so repeated
-		// calls before then subscribe the handlers again.
+		// calls before then request the init again.
 		if(s_isOfferwallInitialised == false)
 		{
 			Supersonic.Agent.start ();
@@ -217,6 +217,13 @@ public static class PTAdvertisingOfferwall
 		// credited event.
 		SupersonicConfig.Instance.setClientSideCallbacks(true);
 		Supersonic.Agent.initOfferwall(appKey, userID);
+		SupersonicEvents.onOfferwallInitSuccessEvent -= SupersonicOfferwallInitSuccessEvent;
+		SupersonicEvents.onOfferwallInitFailEvent -= SupersonicOfferwallInitFailEvent;
+		SupersonicEvents.onOfferwallOpenedEvent -= SupersonicOfferwallOpenedEvent;
+		SupersonicEvents.onOfferwallAdCreditedEvent -= SupersonicOfferwallAdCreditedEvent;
+		SupersonicEvents.onOfferwallClosedEvent -= SupersonicOfferwallClosedEvent;
+		SupersonicEvents.onOfferwallShowFailEvent -= SupersonicOfferwallShowFailEvent;
+		SupersonicEvents.onGetOfferwallCreditsFailEvent -= SupersonicGetOfferwallCreditsFailEvent;
 		SupersonicEvents.onOfferwallInitSuccessEvent += SupersonicOfferwallInitSuccessEvent;
 		SupersonicEvents.onOfferwallInitFailEvent += SupersonicOfferwallInitFailEvent;
 		SupersonicEvents.onOfferwallOpenedEvent += SupersonicOfferwallOpenedEvent;
