@@ -123,8 +123,7 @@ public class PTAntiCheatTime : MonoBehaviour
 			
 			if (dUptime > s_LastValidUptime + 10)
 			{
-				s_LastValidTime 	= DateTime.UtcNow;
-				s_LastValidTime		=  s_LastValidTime.AddMilliseconds(s_dLocalClockOffsetMS); 
+				s_LastValidTime 	= s_LastValidTime.AddSeconds(dUptime - s_LastValidUptime);
 				
 				s_LastValidUptime 	= GetDeviceUptime();
 				
