@@ -95,6 +95,8 @@ public class PTAudio : MonoBehaviour
 
 	private List<TaggedAudioSource> m_taggedAudioSources = new List<TaggedAudioSource>();
 
+	private Dictionary<AudioLowPassFilter, Coroutine> m_LowPassSweeps = new Dictionary<AudioLowPassFilter, Coroutine>();
+
 	public static PTAudio GetInstance()
 	{
 		return s_Instance;
@@ -447,7 +449,7 @@ public class PTAudio : MonoBehaviour
 			AudioClip[] sounds = value.Sounds;
 			foreach (AudioClip other in sounds)
 			{
-				if (loopingAudioSource.clip.Equals(other))
+				if ((bool)loopingAudioSource && loopingAudioSource.clip.Equals(other))
 				{
 					audioSource = loopingAudioSource;
 					flag = true;
@@ -462,6 +464,7 @@ public class PTAudio : MonoBehaviour
 		if (flag)
 		{
 			audioSource.Stop();
+			audioSource.loop = false;
 			// Reparents to the manager so a pooled source does not follow or die with the object
 			// it was attached to.
 			audioSource.transform.parent = base.transform;
@@ -486,6 +489,7 @@ public class PTAudio : MonoBehaviour
 			if (!(null == audioSource))
 			{
 				audioSource.Stop();
+				audioSource.loop = false;
 				audioSource.transform.parent = base.transform;
 				audioSource.transform.localPosition = Vector3.zero;
 				m_LoopingAudioSourceList.Remove(audioSource);
@@ -542,6 +546,7 @@ public class PTAudio : MonoBehaviour
 				yield return null;
 			}
 			src.Stop();
+			src.loop = false;
 			src.transform.localPosition = Vector3.zero;
 			m_LoopingAudioSourceList.Remove(src);
 		}
@@ -576,6 +581,7 @@ public class PTAudio : MonoBehaviour
 				// A reused source may still be registered under an old tag, which would make tag
 				// muting hit the wrong sound.
 				TryRemoveASFromTaggedAudioSources(m_Sources[i]);
+				m_Sources[i].mute = false;
 				return m_Sources[i];
 			}
 		}
@@ -705,10 +711,14 @@ public class PTAudio : MonoBehaviour
 		int count = m_Sources.Count;
 		for (int i = 0; i < count; i++)
 		{
+			if (!m_Sources[i])
+			{
+				continue;
+			}
 			if (m_bLowPassFilterEnabled)
 			{
 				// Each filter sweeps on its own coroutine; toggling again before a sweep ends
-				// leaves two coroutines running against each other.
+				// replaces the running sweep.
 				EnableLowPassFilter(m_Sources[i].gameObject.GetComponent<AudioLowPassFilter>());
 			}
 			else
@@ -720,12 +730,22 @@ public class PTAudio : MonoBehaviour
 
 	public void EnableLowPassFilter(AudioLowPassFilter aAudioLowPassFilter)
 	{
-		StartCoroutine(EnableLowPassFilterFreq(aAudioLowPassFilter));
+		StartLowPassSweep(aAudioLowPassFilter, EnableLowPassFilterFreq(aAudioLowPassFilter));
 	}
 
 	public void DisableLowPassFilter(AudioLowPassFilter aAudioLowPassFilter)
 	{
-		StartCoroutine(DisableLowPassFilterFreq(aAudioLowPassFilter));
+		StartLowPassSweep(aAudioLowPassFilter, DisableLowPassFilterFreq(aAudioLowPassFilter));
+	}
+
+	private void StartLowPassSweep(AudioLowPassFilter aAudioLowPassFilter, IEnumerator sweep)
+	{
+		Coroutine running;
+		if (m_LowPassSweeps.TryGetValue(aAudioLowPassFilter, out running) && running != null)
+		{
+			StopCoroutine(running);
+		}
+		m_LowPassSweeps[aAudioLowPassFilter] = StartCoroutine(sweep);
 	}
 
 	private IEnumerator EnableLowPassFilterFreq(AudioLowPassFilter aAudioLowPassFilter)
@@ -795,7 +815,7 @@ public class PTAudio : MonoBehaviour
 	{
 		foreach (AudioSource source in m_Sources)
 		{
-			if (source.isPlaying)
+			if ((bool)source && source.isPlaying)
 			{
 				m_PausedAudio.Add(source);
 				source.Pause();
@@ -805,7 +825,7 @@ public class PTAudio : MonoBehaviour
 		// is not playing now.
 		foreach (TaggedAudioSource taggedAudioSource in m_taggedAudioSources)
 		{
-			if (taggedAudioSource.src.isPlaying)
+			if ((bool)taggedAudioSource.src && taggedAudioSource.src.isPlaying)
 			{
 				m_PausedAudio.Add(taggedAudioSource.src);
 				taggedAudioSource.src.Pause();
