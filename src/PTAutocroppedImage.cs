@@ -142,7 +142,7 @@ public class PTAutocroppedImage : MonoBehaviour
             // Half modes use half the texture height, so e.g. a 512x512 texture in TopHalf acts as
             // 512x256 with aspect 2.
             float atlasScale = atlasMode == AtlasModes.Full ? 1.0f : 0.5f;
-            float atlasOffset = atlasMode == AtlasModes.BottomHalf ? 1.0f : atlasMode == AtlasModes.TopHalf ? 0.5f : 1.0f;
+            float atlasOffset = atlasMode == AtlasModes.BottomHalf ? 0.0f : atlasMode == AtlasModes.TopHalf ? 0.5f : 0.0f;
 
             // Aspect uses only the used part of the height; a zero-height rect makes frameAspect
             // infinite or NaN.
@@ -201,7 +201,7 @@ public class PTAutocroppedImage : MonoBehaviour
                         break;
                     }
 
-                    m_rawImage.uvRect = new Rect( 1.0f, heightOffset, 1.0f, atlasScale * ( 1.0f - cropAmount ) );
+                    m_rawImage.uvRect = new Rect( 0.0f, heightOffset, 1.0f, atlasScale * ( 1.0f - cropAmount ) );
                 }
             }
 
