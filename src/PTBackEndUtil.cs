@@ -187,7 +187,7 @@ public class PTBackEndUtil
 			IList<object> collection = dict[strKey] as IList<object>;
 
 			// Add the strings to our list.
-			foreach(object var in collection)
+			foreach(object var in collection ?? new List<object>())
 			{
 				// Null items in the list throw here.
 				result.Add(var.ToString());
