@@ -65,10 +65,9 @@ public class PTColourBarsImage : MaskableGraphic
     }
     protected override void OnFillVBO(List<UIVertex> vbo)
     {
-        // Geometry is rebuilt only after SetSplit marks it dirty.
-        if (m_updateRequired)
+        // Geometry is rebuilt on every fill; split edits mark it dirty.
+        m_updateRequired = false;
         {
-            m_updateRequired = false;
 
             if (m_canRefreshVertices)
             {
@@ -256,11 +255,15 @@ public class PTColourBarsImage : MaskableGraphic
         // needs at least two splits.
         float pos = (1.0f + m_splits[index - 1].m_split) * 0.5f;
         m_splits.Insert(index, new Split(pos, Color.white));
+        m_updateRequired = true;
+        SetVerticesDirty();
     }
 
     public void DeleteSplit(int index)
     {
         m_splits.RemoveAt(index);
+        m_updateRequired = true;
+        SetVerticesDirty();
     }
 
     public void Distribute()
@@ -273,6 +276,8 @@ public class PTColourBarsImage : MaskableGraphic
         {
             m_splits[i].m_split = inv * i;
         }
+        m_updateRequired = true;
+        SetVerticesDirty();
     }
 
     public void Reverse()
@@ -297,6 +302,8 @@ public class PTColourBarsImage : MaskableGraphic
         {
             m_splits[i].m_colour = colArr[i];
         }
+        m_updateRequired = true;
+        SetVerticesDirty();
     }
 
     public void SetSplit(int index, float position)
