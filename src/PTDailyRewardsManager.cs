@@ -535,8 +535,8 @@ public abstract class PTDailyRewardsManager : MonoBehaviour
         else
             utcDate = PTAntiCheatTime.GetDeviceDateTimeUTC().AddMinutes(m_notificationDelayMins);
 
-        // Always false, so the notification is only marked pending here and is made on pause.
-        bool displayImmediately = false;
+        // Only the delayed retry makes it, so a claim only marks it pending and it is made on pause.
+        bool displayImmediately = isADelayedRetry;
         if(displayImmediately) {
             // create a push notification for the future.  use the time from the content    
             Dictionary<string, string> info = new Dictionary<string, string>();
