@@ -76,7 +76,7 @@ public class PTEnvAudio : MonoBehaviour {
 	void OnTriggerEnter(Collider col)
 	{
 		// Only the object tagged MainCamera starts the sound when it enters the sphere.
-		if (col.gameObject.tag == "MainCamera")
+		if (col.gameObject.tag == "MainCamera" && !(looping && audioSrc != null))
 		{
             audioSrc = PTAudio.GetInstance().Play(envAudioID, Vector3.zero, volume, looping, transform, false);
             if (audioSrc != null)
@@ -97,6 +97,7 @@ public class PTEnvAudio : MonoBehaviour {
             {
 				if (looping) {
                 	PTAudio.GetInstance().StopLoopingSound(audioSrc);
+                	audioSrc = null;
             	} else if (repeat) {
 					repeatActive = false;
 				}
