@@ -51,9 +51,14 @@ public class PTGameObjectDisabler : MonoBehaviour
 			}
 		}
 
-		// Always runs, so with disableOnAndroid set the object is hidden every frame even after a
+		// Always runs, so with disableOnAndroid set the object is hidden every frame on Android even after a
 		// check above re-enabled it.
-		if (gameObject.activeSelf && disableOnAndroid)
+		if (gameObject.activeSelf && disableOnAndroid && Application.platform == RuntimePlatform.Android)
+		{
+			gameObject.SetActive(false);
+		}
+
+		if (gameObject.activeSelf && disableOnIOS && Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 			gameObject.SetActive(false);
 		}
