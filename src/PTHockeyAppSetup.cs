@@ -4,13 +4,13 @@ public class PTHockeyAppSetup : MonoBehaviour
 {
 	private void Awake()
 	{
-		// The iOS reporter's whole GameObject is destroyed, which also removes anything else on
-		// that object.
+		// Only the iOS reporter component is destroyed, leaving anything else on
+		// that object in place.
 		HockeyAppIOS hockeyAppIOS = GetComponent<HockeyAppIOS>();
 
 		if (hockeyAppIOS != null)
 		{
-			Destroy(hockeyAppIOS.gameObject);
+			Destroy(hockeyAppIOS);
 		}
 
 		HockeyAppAndroid hockeyAppAndroid = GetComponent<HockeyAppAndroid>();
