@@ -74,6 +74,11 @@ public class PTIAPs
     int m_CountOfSavedTransactions = c_UnresolvedTransactionCount;
 
     /// <summary>
+    /// Count of item callbacks received during the current restore.
+    /// </summary>
+    int m_CountOfResolvedTransactions = 0;
+
+    /// <summary>
     /// Internal timer used with c_FakeImplWaits.
     /// </summary>
     float m_fFakeImplementationTimer;
@@ -415,9 +420,10 @@ public class PTIAPs
             Item.TransactionID = strTransactionId;
 
             m_RestoreEventItems.Enqueue(Item);
+            ++m_CountOfResolvedTransactions;
 
             // If last item has resolved set status
-            if (m_RestoreEventStates.Count >= m_CountOfSavedTransactions && m_CountOfSavedTransactions != c_UnresolvedTransactionCount)
+            if (m_CountOfResolvedTransactions >= m_CountOfSavedTransactions && m_CountOfSavedTransactions != c_UnresolvedTransactionCount)
             {
                 // Transmit signal to game
                 m_RestoreEventStates.Enqueue(ERestoreEvent.ProcessSuccess);
@@ -519,6 +525,7 @@ public class PTIAPs
 
         // Ready the ProcessesRestore 
         m_CountOfSavedTransactions = c_UnresolvedTransactionCount;
+        m_CountOfResolvedTransactions = 0;
         m_CountOfPreviousTransactions = PTStoreManager.GetInstance().GetSavedTransactionsCount();
         PTStoreManager.GetInstance().RestoreCompletedTransactions(RestoreProcessSuccess, RestoreProcessFailure);
 
