@@ -44,7 +44,10 @@ public class PTInterventionSystem
 
     public static void ResetToInitialState()
     {
-        s_data.Reset();
+        if (s_data != null)
+        {
+            s_data.Reset();
+        }
     }
 
     public static void ClearArrowOnNextScreenTransition()
