@@ -16,8 +16,8 @@ public class PTJSONUtil
 		{
 			object o = dict[strKey];
 			
-			// A key present with a null value throws here instead of returning the default.
-			return o.ToString(); 
+			// A key present with a null value gives the default.
+			return o != null ? o.ToString() : strDefault; 
 		}
 		return strDefault;
 	}
@@ -107,8 +107,9 @@ public class PTJSONUtil
         {
 			object o = dict[strKey];
 			
+			if (o == null) return bDefault;
 			string s = o.ToString();
-			// Any present value that is not one of these spellings counts as false, not as the
+			// Any present non-null value that is not one of these spellings counts as false, not as the
 			// default.
 			if ( s == "true" || s == "True" || s == "TRUE" || s == "1" || s == "1.0")
 				return true;
