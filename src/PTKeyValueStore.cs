@@ -67,7 +67,10 @@ public class PTKeyValueStore
 
     public void Remove( string strKey )
     {
-        m_Data.Remove( strKey );
+        if ( m_Data.Remove( strKey ) )
+        {
+            m_iDirtyCount++;
+        }
     }
 
     public int GetNumKeys()
@@ -148,7 +151,7 @@ public class PTKeyValueStore
     protected MemoryStream ConvertToMemoryStream()
     {
         MemoryStream memStream = new MemoryStream();
-        StringBuilder sb = new StringBuilder(256, 4096);
+        StringBuilder sb = new StringBuilder(256);
         using (TextWriter tw = new StreamWriter(memStream))
         {
             foreach (KeyValuePair<string, PTValue> kvPair in m_Data)
