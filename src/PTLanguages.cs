@@ -98,7 +98,9 @@ public class PTLanguages
     public static string GetFilenameWithLanguage(string filename)
     {
         int i = filename.LastIndexOf('.');
-        return filename.Insert(i, GetCurrentLanguageID());
+        if (i < 0)
+            i = filename.Length;
+        return filename.Insert(i, "." + GetCurrentLanguageID());
     }
 
     public static string GetStringWithoutLanguageExtension(string inString)
