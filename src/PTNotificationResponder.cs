@@ -43,8 +43,9 @@ public class PTNotificationResponder : MonoBehaviour
     public void OnLocalNotification(IDictionary<string, string> userInfoDictionary)
     {
         string analyticsName = string.Empty;
-        // Throws if ParseUserInfoString returned null for an empty string, since the null check
-        // comes after this use.
+        // ParseUserInfoString returns null for an empty string, so there is nothing to handle.
+        if (userInfoDictionary == null)
+            return;
         if (userInfoDictionary.ContainsKey("AnalyticsName"))
         {
             var dictionaryEntry = userInfoDictionary["AnalyticsName"];
@@ -52,7 +53,7 @@ public class PTNotificationResponder : MonoBehaviour
                 analyticsName = dictionaryEntry;
         }
         
-        PTAnalytics.GetInstance().AddAnalyticsToInfoDict(userInfoDictionary, analyticsName);
+        PTAnalytics.GetInstance()?.AddAnalyticsToInfoDict(userInfoDictionary, analyticsName);
         if (userInfoDictionary != null)
         {
             // Waits in a coroutine because PTAnalytics may not exist yet when the notification
