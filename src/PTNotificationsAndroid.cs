@@ -62,7 +62,7 @@ public class PTNotificationsAndroid : PTNotifications
 
 		// The request code must match the one CancelNotification derives from the same key or
 		// value, or a cancel misses.
-		int requestCode = strNotificationKey.GetHashCode();
+		int requestCode = (strNotificationKey ?? string.Empty).GetHashCode();
 	    TimeSpan diff = fireDate - DateTime.Now;
 
 	    // Notifications due within a second or in the past are dropped, not shown.
@@ -87,8 +87,8 @@ public class PTNotificationsAndroid : PTNotifications
 		if (strNotificationKey == "DeliveryID" && strValue != null )
 			strNotificationKey = strValue;
 
-		// Throws when strKey is null, the default argument.
-		int requestCode = strNotificationKey.GetHashCode();
+		// A null strKey, the default argument, hashes as an empty key, as in CreateNotification.
+		int requestCode = (strNotificationKey ?? string.Empty).GetHashCode();
 		EtceteraAndroid.cancelNotification(requestCode);
 	}
 	#endregion
