@@ -16,6 +16,7 @@ public class PTPhotoCapture : MonoBehaviour
     RenderTexture m_renderTexture;
     RenderTexture m_bloomRT0;
     RenderTexture m_bloomRT1;
+    RenderTexture m_copyRT;
     Texture2D     m_capturedTexture;
     Camera        m_captureCamera;
     Material      m_finalBlitMtl;
@@ -114,7 +115,13 @@ public class PTPhotoCapture : MonoBehaviour
 
         // A new copyRT is allocated on every capture, and the overlay camera then renders into it
         // as its target.
-        RenderTexture copyRT = new RenderTexture(m_width, m_height, 32, RenderTextureFormat.Default );
+        if( m_copyRT != null )
+        {
+            m_copyRT.Release();
+            Destroy( m_copyRT );
+        }
+        m_copyRT = new RenderTexture(m_width, m_height, 32, RenderTextureFormat.Default );
+        RenderTexture copyRT = m_copyRT;
         Graphics.SetRenderTarget(copyRT);
         
         // For example, the default m_gammaAdjust of 0.8 gives _OneOverGamma = 1.25. A value of
