@@ -126,6 +126,7 @@ public class PTScrollPanelHintArrows : MonoBehaviour
 	
 	void Reset()
 	{
+		if(!Application.isPlaying) return;
 		// Any re-init clears the movement hide; a Hide request persists.
 		m_hiddenByMovement = false;
 		if(m_initialised == false)
