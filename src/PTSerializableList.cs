@@ -36,7 +36,12 @@ public class PTSerializableList<T> : List<T>, IXmlSerializable
         while (true)
         {
             string type = reader.GetAttribute("Type");
-            XmlSerializer ser = PTSerializerCache.GetSerializer( type );
+            // WriteXml writes no Type attribute; each item's element is named by its type.
+            XmlSerializer ser = PTSerializerCache.GetSerializer( type ?? reader.Name );
+            if (ser == null)
+            {
+                ser = new XmlSerializer(typeof(T));
+            }
             T res = (T)ser.Deserialize(reader);
 				
             Add(res);
