@@ -46,13 +46,19 @@ public abstract class PTTutorial : MonoBehaviour
 
     public virtual void OnRestart()
     {
-        HideCurrentStage();
+        if( !m_abortFlowActive )
+        {
+            HideCurrentStage();
+        }
         AbortAndRestart();
     }
 
     public virtual void OnAbort()
     {
-        HideCurrentStage();
+        if( !m_abortFlowActive )
+        {
+            HideCurrentStage();
+        }
         if( m_abortTutorialStage != null )
         {
             // An abort while the abort stage is already running does nothing, so that stage is not
