@@ -54,6 +54,7 @@ public class PTUICommon : MonoBehaviour
             // This runs whenever the DPI differs from m_dpi, and can replace the threshold just
             // set for the pencil.
             eventSystem.pixelDragThreshold = (int)pixels;
+            m_dpi = currentDpi;
         }
     }
 }
