@@ -40,7 +40,7 @@ public class PTUIDragReceiver :MonoBehaviour, IPointerEnterHandler, IPointerExit
 	void Update()
 	{
 		PTUIDraggable draggable = PTUIDraggable.GetCurrentDraggable();
-		if(draggable != null)
+		if(draggable != null && m_pointerCondition != PointerCondition.Inactive)
 		{
 			draggable.Highlight( m_pointerCondition == PointerCondition.Active );
 		}
