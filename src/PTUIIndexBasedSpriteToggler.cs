@@ -9,7 +9,8 @@ public class PTUIIndexBasedSpriteToggler : MonoBehaviour
 		for( int i=0; i<m_spriteToggles.Length; i++ )
 		{
 			// Exactly one toggle is on, the one at index; out of range turns all off.
-			m_spriteToggles[i].Toggle( i == index );
+			if( m_spriteToggles[i] != null )
+				m_spriteToggles[i].Toggle( i == index );
 		}
 	}
 
