@@ -42,11 +42,10 @@ public class PTUIKeepOnScreen : MonoBehaviour
         Vector2 status = Vector2.zero;
         Vector2 origPosition = desiredPosition;
 
-        // The x checks allow for the pivot, but the y checks measure from the element's bottom
-        // edge whatever its pivot is.
-        if (origPosition.x + m_UiElement.rect.width * m_UiElement.pivot.x > m_parentFullScreenPanel.rect.width)
+        // The x and y checks both allow for the pivot.
+        if (origPosition.x + m_UiElement.rect.width * (1f - m_UiElement.pivot.x) > m_parentFullScreenPanel.rect.width)
         {
-            status += -Vector2.right * (origPosition.x + m_UiElement.pivot.x * m_UiElement.rect.width - m_parentFullScreenPanel.rect.width);
+            status += -Vector2.right * (origPosition.x + (1f - m_UiElement.pivot.x) * m_UiElement.rect.width - m_parentFullScreenPanel.rect.width);
         }
 
         if (origPosition.x - m_UiElement.rect.width * m_UiElement.pivot.x < 0)
@@ -54,14 +53,14 @@ public class PTUIKeepOnScreen : MonoBehaviour
             status += Vector2.right * Mathf.Abs(origPosition.x - m_UiElement.rect.width * m_UiElement.pivot.x);
         }
 
-        if (origPosition.y + m_UiElement.rect.height > m_parentFullScreenPanel.rect.height)
+        if (origPosition.y + m_UiElement.rect.height * (1f - m_UiElement.pivot.y) > m_parentFullScreenPanel.rect.height)
         {
-            status += -Vector2.up * (origPosition.y + m_UiElement.rect.height - m_parentFullScreenPanel.rect.height);
+            status += -Vector2.up * (origPosition.y + m_UiElement.rect.height * (1f - m_UiElement.pivot.y) - m_parentFullScreenPanel.rect.height);
         }
 
-        if (origPosition.y < 0)
+        if (origPosition.y - m_UiElement.rect.height * m_UiElement.pivot.y < 0)
         {
-            status += Vector2.up * Mathf.Abs(origPosition.y);
+            status += Vector2.up * Mathf.Abs(origPosition.y - m_UiElement.rect.height * m_UiElement.pivot.y);
         }
 
         // Both corrections can apply, so an element wider than the panel ends up pushed to both
