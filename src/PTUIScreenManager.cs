@@ -542,11 +542,13 @@ public class PTUIScreenManager : MonoBehaviour
 		{
 			m_UpcomingScreen = null;
 			eActivateType = PTUIScreenActivate.Normal;
+			m_ActivateType = eActivateType;
 		}
 		if (eActivateType == PTUIScreenActivate.ExitUIWithoutFadeOut)
 		{
 			m_UpcomingScreen = null;
 			eActivateType = PTUIScreenActivate.SkipFadeOut;
+			m_ActivateType = eActivateType;
 		}
 		
 		if (targetScreen != null)
