@@ -79,12 +79,16 @@ public class PTUIScrollRectSnapper : UIScrollRectFocus
 	private int DetermineTargetSnapIndex(float normalisedPosition, float speed)
 	{
 		int childCount = m_gridLayout.gameObject.transform.childCount;
-		// With a single child this divides by zero and the index comes from an infinite position.
+		// A single child is the only possible target.
+		if (childCount <= 1)
+		{
+			return 0;
+		}
 		normalisedPosition += 0.5f / (childCount - 1);
 
 		int index = Mathf.Min(childCount - 1, (int)(normalisedPosition * (childCount - 1)));
 
-		float center = (float)index / (float)childCount;
+		float center = (index + 0.5f) / (float)(childCount - 1);
 		if (normalisedPosition > center)
 		{
 			// A negative speed past the threshold moves the result to the next item.
