@@ -113,7 +113,7 @@ public class PTUTNotifications : PTNotifications
 		//		as the request code, if we ever add some way to reply to notifications then we will need to change this
 		var infoEnum = infoDict.Keys.GetEnumerator();
 		infoEnum.MoveNext();
-		string strNotificationKey = infoEnum.Current;
+		string strNotificationKey = infoEnum.Current ?? string.Empty;
 		
 		// If DeliveryID is being passed in as the user data, don't use it for the hash. We should change this if the code 
 		// is ever used for other notification systems mainly because it assumes that we're directly discarding and returning this value
