@@ -106,10 +106,12 @@ public class PTValueTweener
                 m_change = -m_change;           // bounce = reverse, loop
             else
             {
-                // A one-way bounce keeps its direction at 1, so Update later reverses it, and it
+                // A one-way bounce reverses its direction at 1, and it
                 // stops only on returning to 0.
                 if (m_value == 0.0f)            // one-way bounce = reverse, stop (once the value has returned to 0)
                     m_change = 0.0f;
+                else
+                    m_change = -m_change;
             }
         }
         else
