@@ -64,6 +64,7 @@ public class PTVersionNumber
 				if ( foundNonZero == false && numsList[i] == "0" )
 				{
 					numsList.RemoveAt(0);
+					i--;
 				}
 				else
 				{
@@ -85,10 +86,9 @@ public class PTVersionNumber
 				newNum.bugfix = strToInt( numsList[2] );
 			}
 
-			// other is read from the unshifted array, so after leading zeros are removed it can
-			// differ from numsList.
-			if (nums.Length > 3)
-				newNum.other = strToInt(nums[3]);
+			// other is read from the fourth part left after leading zeros are removed.
+			if (numsList.Count > 3)
+				newNum.other = strToInt(numsList[3]);
 		}
 
 		return newNum;
