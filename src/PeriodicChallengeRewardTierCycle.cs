@@ -11,6 +11,7 @@ public class PeriodicChallengeRewardTierCycle : PeriodicChallengeRewardTier
     
     private float m_fTimerSwitchElement;
     private int m_indexSwitchElement;
+    private bool[] m_hasReward;
     private CanvasGroup m_canvasGroup;
     bool m_doFading = false;
 
@@ -36,13 +37,17 @@ public class PeriodicChallengeRewardTierCycle : PeriodicChallengeRewardTier
         if (m_fTimerSwitchElement > m_fTimeBeforeSwitchToNextElement)
         {
             m_rewardViews[m_indexSwitchElement].gameObject.SetActive(false);
-            m_indexSwitchElement++;
-            // Wraps back to the first view. Views hidden because they had no reward are
-            // reactivated when the cycle reaches them.
-            if (m_indexSwitchElement >= m_rewardViews.Length)
+            int remaining = m_rewardViews.Length;
+            do
             {
-                m_indexSwitchElement = 0;
-            }
+                m_indexSwitchElement++;
+                // Wraps back to the first view. Views hidden because they had no reward are
+                // skipped when the cycle reaches them.
+                if (m_indexSwitchElement >= m_rewardViews.Length)
+                {
+                    m_indexSwitchElement = 0;
+                }
+            } while (m_hasReward != null && !m_hasReward[m_indexSwitchElement] && --remaining > 0);
             m_rewardViews[m_indexSwitchElement].gameObject.SetActive(true);
 
             m_fTimerSwitchElement = 0.0f;
@@ -52,6 +57,12 @@ public class PeriodicChallengeRewardTierCycle : PeriodicChallengeRewardTier
     public override void SetupRewardView(int index, RewardInstance rid, uint? itemGenSeed)
     {
         base.SetupRewardView(index, rid, itemGenSeed);
+
+        if (m_hasReward == null || m_hasReward.Length != m_rewardViews.Length)
+            m_hasReward = new bool[m_rewardViews.Length];
+        // Indices past the view array are ignored, as in the base class.
+        if (index < m_rewardViews.Length)
+            m_hasReward[index] = m_rewardViews[index].gameObject.activeSelf;
 
         // Every slot setup restarts the cycle and leaves only view 0 visible, overriding the
         // visibility the base class just set.
