@@ -140,8 +140,8 @@ public class PlayerAutoCannon : PlayerRotatingLauncher
 		Vector3 vTargetPosWorld = m_currentTarget.AttackRef.Attackable.GetLocalTargetPoint();
 		vTargetPosWorld = m_currentTarget.AttackRef.Attackable.transform.TransformPoint( vTargetPosWorld );
 
-		// Damage here uses level 1, unlike GetBurstDamage, which uses the player's level.
-		m_attackDef.GetAttackInfo(m_attackInfo, 1);
+		// Damage here uses the player's level, matching GetBurstDamage.
+		m_attackDef.GetAttackInfo(m_attackInfo, Game.GetInstance().GetPlayer().GetLevel());
 		m_attackInfo.HitPos = vTargetPosWorld;
 		m_attackInfo.SourceFaction = FactionType.DarkAngel;
 		m_currentTarget.AttackRef.Attackable.OnAttacked( m_attackInfo );
