@@ -220,9 +220,8 @@ public class PlayerGatlingCannon : PlayerCannon
 					attackable.OnAttacked(ai);
 				}
 				
-				// Flash on every third simulated shot only; m_MuzzleFlash is not null-checked
-				// here.
-				if ((m_currentShotCount % 3) == 0)
+				// Flash on every third simulated shot only, when a muzzle flash is configured.
+				if (m_MuzzleFlash != null && (m_currentShotCount % 3) == 0)
 				{
 					m_MuzzleFlash.Play();
 				}
