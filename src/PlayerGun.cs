@@ -197,11 +197,11 @@ public class PlayerGun : MonoBehaviour
 		if (!m_bFiring)
 		{
 			m_fReloadTimer += fTimeStep;
-			// Loops so a long frame restores several rounds; it compares against m_fReloadShotTime
-			// but subtracts m_fTimePerShotReloaded.
+			// Loops so a long frame restores several rounds; it compares against and subtracts
+			// m_fReloadShotTime.
 			while(m_fReloadTimer > m_fReloadShotTime)
 			{
-				m_fReloadTimer -= m_fTimePerShotReloaded;
+				m_fReloadTimer -= m_fReloadShotTime;
 				m_iAmmo = Mathf.Min(m_iAmmo + 1, m_iAmmoCapacity);
 			}
 		}
