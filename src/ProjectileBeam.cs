@@ -36,9 +36,12 @@ public class ProjectileBeam : Projectile
 	{
 		base.Launch( vFrom, vAt, vTargetVel, parent, vOffset, sourceFaction, iNPCAttackID, bApplyDamageMod, fDamageBuffFactor );
 
-		// Each launch builds its own material so fading one beam does not fade the others sharing
+		// Each beam builds its own material once so fading one beam does not fade the others sharing
 		// the prefab.
-		m_MtlInst = new Material( Renderers[0].sharedMaterial );
+		if( m_MtlInst == null )
+		{
+			m_MtlInst = new Material( Renderers[0].sharedMaterial );
+		}
 
 		foreach (Renderer r in Renderers)
 		{
