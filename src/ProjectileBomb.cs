@@ -247,7 +247,7 @@ public class ProjectileBomb : Projectile
             {
                 // Hitting the launcher does not stop the bomb, so it cannot blow up on whoever
                 // fired it.
-                if (attackableObject == m_parent)
+                if (attackableObject != null && attackableObject == m_parent)
                 {
                     bDestroy = false;
                 }
