@@ -59,7 +59,7 @@ public class ProjectileMissile : Projectile
 	/// </summary>
 	public void Launch(Vector3 vFrom, Vector3 vDir, AttackableObjectReference target, AttackableObject parent, Vector3 vOffset, FactionType sourceFaction, int iNPCAttackID = 0, bool bApplyDamageMod = false)
 	{
-		base.Launch(vFrom, vFrom + vDir, Vector3.zero, parent, vOffset, sourceFaction, iNPCAttackID);
+		base.Launch(vFrom, vFrom + vDir, Vector3.zero, parent, vOffset, sourceFaction, iNPCAttackID, bApplyDamageMod);
 
 		m_vFrom = vFrom;
 		m_vDir = vDir;
