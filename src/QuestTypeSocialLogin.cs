@@ -28,6 +28,7 @@ public class QuestTypeSocialLogin : QuestTypeBase
 	public QuestTypeSocialLogin( QuestSettings settings, ELogin login ) : base( settings )
 	{
 		Settings	= settings;
+		m_login		= login;
 
 		m_isQuestDef = true;
 	}
