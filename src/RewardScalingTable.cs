@@ -35,9 +35,9 @@ public class RewardScalingTable
     // an input of 100 becomes about 150 before rounding.
     float num1 = m_scalingPoints[index2].m_level - m_scalingPoints[index1].m_level;
     float num2 = level - m_scalingPoints[index1].m_level;
-    // With a single point, or two points at equal levels, this divides by zero; Clamp01 of NaN
-    // gives 0 and of infinity gives 1.
-    float t = Mathf.Clamp01(num2 / num1);
+    // With a single point, or two points at equal levels, this divides by zero; at that level t is
+    // 0, and elsewhere Clamp01 of infinity gives 1 and of negative infinity gives 0.
+    float t = num2 == 0f ? 0f : Mathf.Clamp01(num2 / num1);
     float num3 = Mathf.Lerp(m_scalingPoints[index1].m_multiplier, m_scalingPoints[index2].m_multiplier, t);
     int num4 = PTMath.RoundToNiceFriendlyInt(input * num3);
     return num4;
