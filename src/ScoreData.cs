@@ -241,7 +241,7 @@ public class ScoreData
                 m_currentData.m_kills++;
             }
 
-            ScoreEvent(EScoreEvent.Kill, sd, attackable.GetLevel());
+            ScoreEvent(EScoreEvent.Kill, sd, attackable != null ? attackable.GetLevel() : 0);
 
             // A swift-death bonus applies only when the definition sets a positive time and the
             // target died faster than that time.
@@ -583,7 +583,7 @@ public class ScoreData
                 playerData.AddCurrency(m_results.m_hardCurrencyReward, ECurrencyType.Hard);
             }
 
-            m_results.m_softCurrencyAwarded = (int)(m_results.m_softCurrencyReward + m_results.m_softCurrencySalvaged * softCurrencyRankMultiplier);
+            m_results.m_softCurrencyAwarded = m_results.m_softCurrencyReward + m_results.m_softCurrencySalvaged;
         }
 
         if (selectedChallengeType != EChallengeType.Periodic)
