@@ -121,11 +121,11 @@ public class ScreenBlur : MonoBehaviour
                     BlurCamera.transform.rotation = pSourceCamera.transform.rotation;
                     BlurCamera.rect = m_CaptureRect;
                     BlurCamera.CopyFrom( pSourceCamera );
-                    // Only the first camera gets a depth clear; later cameras draw over it into
+                    // The first camera always clears at least depth; later cameras draw over it into
                     // the same capture.
-                    if(i==0)
+                    if(i==0 && BlurCamera.clearFlags == CameraClearFlags.Nothing)
                     {
-                        BlurCamera.clearFlags |= CameraClearFlags.Depth; // must clear else you see last frame, sometime
+                        BlurCamera.clearFlags = CameraClearFlags.Depth; // must clear else you see last frame, sometime
                     }
 
                     // Next setting recalculates the render & projection matrixes, which CopyFrom() seems not to do
