@@ -42,16 +42,20 @@ public class ServerRewardManager
     {
         if (m_pendingRewardList == null)
             m_pendingRewardList = new List<GSRewardsData>();
+        List<GSRewardsData> newRewardList = new List<GSRewardsData>();
         foreach (GSRewardsData rewardsData in pendingRewardListToAdd)
         {
             // Contains uses the equality of GSRewardsData, so repeated refreshes do not queue the
             // same reward twice.
             if (!m_pendingRewardList.Contains(rewardsData))
+            {
                 m_pendingRewardList.Add(rewardsData);
+                newRewardList.Add(rewardsData);
+            }
         }
-        // Only the first periodic-challenge reward in a batch fires the quest and analytics
-        // events.
-        foreach (GSRewardsData rewardsData in pendingRewardListToAdd)
+        // Only the first newly queued periodic-challenge reward in a batch fires the quest and
+        // analytics events.
+        foreach (GSRewardsData rewardsData in newRewardList)
         {
             if (rewardsData.isFromPeriodicChallenge)
             {
