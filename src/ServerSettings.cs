@@ -265,10 +265,10 @@ internal class PTServerSettingsParser
 
 			if (vals.Length == 1)
 			{
-				// A single part goes to the TimeSpan(long) constructor, which counts 100 ns ticks,
-				// not milliseconds, so "5000" is half a millisecond.
+				// A single part is read as milliseconds,
+				// so "5000" is five seconds.
 				int.TryParse(vals[0], out ms);
-				ts = new TimeSpan(ms);
+				ts = TimeSpan.FromMilliseconds(ms);
 			}
 			else if (vals.Length == 3)
 			{
@@ -310,7 +310,7 @@ internal class PTServerSettingsParser
 		if(hasValue && outVal != null)
 		{
 			// Must read as a string and convert with float.parse due to the protocol being JSON. !!!
-			return(float.Parse((string)outVal));
+			return(float.Parse((string)outVal, System.Globalization.CultureInfo.InvariantCulture));
 		}
         
 		return(defaultValue);
