@@ -207,7 +207,7 @@ class ServerSettingsInterface : MonoBehaviour
 	/// </summary>
 	void AtBootServerSettingsReceived(S3ResponseRecievedMessageArgs Args)
 	{
-		if (Args == null || Args.Response == null)
+		if (Args == null || Args.Response == null || !string.IsNullOrEmpty(Args.Response.error))
 		{
 			m_cbAtBootOnServerSettingsObtained(null);
 		}
@@ -242,7 +242,7 @@ class ServerSettingsInterface : MonoBehaviour
 		if (m_cbAtBootOnServerFileDownloaded != null)
 		{
 			// Args.Response is assumed non-null whenever Args is.
-			if (Args != null && Args.Response.bytes.Length > 0)
+			if (Args != null && string.IsNullOrEmpty(Args.Response.error) && Args.Response.bytes.Length > 0)
 			{
 				m_cbAtBootOnServerFileDownloaded(Args.Response);
 			}
