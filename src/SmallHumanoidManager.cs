@@ -115,9 +115,16 @@ public class SmallHumanoidManager
 			if (pCurDest != null)
 			{
 				pCurDest.Release(ash);
-				// This can store null when no destination was found, leaving a key that
-				// RemoveHumanoid would call Release on.
-				s_CurrentDestinations[ash] = pClosestDestination;				
+				// When no destination was found the key is removed, so RemoveHumanoid
+				// never calls Release on null.
+				if (pClosestDestination != null)
+				{
+					s_CurrentDestinations[ash] = pClosestDestination;
+				}
+				else
+				{
+					s_CurrentDestinations.Remove(ash);
+				}
 			}
 			else if (pClosestDestination != null)
 			{
