@@ -102,8 +102,8 @@ public class SpawnSequencer : SpawnerBase
 
 		if(Mode != ESpawnSequencerMode.Standard)
 		{
-			// The reference is never cleared in this class, so only the first BeginSpawning
-			// subscribes and later runs reuse that subscription.
+			// The reference is cleared once the key event fires, so a run after that subscribes
+			// again; otherwise later runs reuse the existing subscription.
 			if(m_KeyEventSubscriptionRef == string.Empty)
 			{
 				// Make the subscription
@@ -129,6 +129,7 @@ public class SpawnSequencer : SpawnerBase
 
 		KeyEventManager.GetInstance().
 			GetListenerByID(KeyEventListenerID).MarkUnsubscribe(KeyEventID, m_KeyEventSubscriptionRef, KeyEventListenerID);
+		m_KeyEventSubscriptionRef = string.Empty;
 	}
 
 //*****************************************************************************
