@@ -247,9 +247,9 @@ public class SupplyRun : MonoBehaviour
 	
 	static public void CreateDeviceNotification()
 	{
-		// The device notification is scheduled 15 seconds ahead in local time. The same string is
+		// The device notification is scheduled SupplyRunInterval hours ahead in local time. The same string is
 		// also its key.
-		DateTime			idleTime					= DateTime.Now.AddSeconds(15);
+		DateTime			idleTime					= DateTime.Now.AddHours(CoreValues.Get().SupplyRunInterval);
 
 		string				sIDIdle						= Analytics.GenerateID();
 		string				notificationType			= "Supply Run";

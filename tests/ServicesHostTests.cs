@@ -128,8 +128,9 @@ public class ServicesHostTests
 				HostRun.Act(log, "resume");
 
 				List<ScheduledNotification> scheduled = Manager.Instance.ScheduledNotifications.OrderBy(n => n.fireTimeUtc).ToList();
-				Assert.Equal(new[] { "supplyrun", "repair", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
-				Assert.InRange((scheduled[1].fireTimeUtc - now).TotalMinutes, 69, 71);
+				Assert.Equal(new[] { "repair", "supplyrun", "hour48", "oneweek" }, scheduled.Select(n => n.notificationProfile).ToArray());
+				Assert.InRange((scheduled[0].fireTimeUtc - now).TotalMinutes, 69, 71);
+				Assert.InRange((scheduled[1].fireTimeUtc - now).TotalHours, 7.9, 8.1);
 				Assert.True(scheduled[2].fireTimeUtc > paused);
 				Assert.InRange((scheduled[2].fireTimeUtc - now).TotalHours, 47.9, 48.1);
 				Assert.InRange((scheduled[3].fireTimeUtc - now).TotalDays, 6.99, 7.01);
