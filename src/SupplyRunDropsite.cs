@@ -24,8 +24,8 @@ public class SupplyRunDropsite : MonoBehaviour {
 		m_launchPodOriginalRot		= m_launchPod.transform.rotation;
 
 		// The speed covers the angle gap in m_launchPodTime seconds. For example, z=40 with an end
-		// of 10 gives 30/3 = 10 deg/s. Only the magnitude is kept, and Update always turns in the
-		// negative direction.
+		// of 10 gives 30/3 = 10 deg/s. Only the magnitude is kept, and Update turns toward the
+		// end angle and stops there.
 		float launchPodDegree		= m_launchPod.transform.localRotation.eulerAngles.z;
 		float degreeDiff			= m_launchPodEndDegree - launchPodDegree;
 		m_launchPodSpeed			= degreeDiff / m_launchPodTime;
@@ -47,9 +47,11 @@ public class SupplyRunDropsite : MonoBehaviour {
 										-m_rotSpeed * Time.deltaTime,
 										Space.World);
 
-		m_launchPod.transform.Rotate(	new Vector3(0, 0, 1),
-									-m_launchPodSpeed * Time.deltaTime,
-									Space.World);
+		Vector3 launchPodEuler = m_launchPod.transform.localEulerAngles;
+		launchPodEuler.z = Mathf.MoveTowardsAngle(	launchPodEuler.z,
+													m_launchPodEndDegree,
+													m_launchPodSpeed * Time.deltaTime);
+		m_launchPod.transform.localEulerAngles = launchPodEuler;
     }
 
 	public GameObject GetLocaterInner()	{ return m_locaterInner; }

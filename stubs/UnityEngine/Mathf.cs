@@ -108,5 +108,23 @@ namespace UnityEngine
 			}
 			return current + Sign(target - current) * maxDelta;
 		}
+
+		// The shortest signed turn from current to target, in -180..180 degrees.
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = Repeat(target - current, 360f);
+			return delta > 180f ? delta - 360f : delta;
+		}
+
+		// MoveTowards for angles: turns the shortest way round and stops at target.
+		public static float MoveTowardsAngle(float current, float target, float maxDelta)
+		{
+			float delta = DeltaAngle(current, target);
+			if (-maxDelta < delta && delta < maxDelta)
+			{
+				return target;
+			}
+			return MoveTowards(current, current + delta, maxDelta);
+		}
 	}
 }
