@@ -14,11 +14,13 @@ public class TeleporterController : MonoBehaviour
 	public Animator m_portalAnimController;
 
 	private bool m_startTimer;
+	private float m_timeRemaining;
 
 	private void OnEnable()
 	{
 		// A lifetime of zero means the portal stays open until disabled; the timer never starts.
 		if (m_teleporterLifetime != 0) m_startTimer = true;
+		m_timeRemaining = m_teleporterLifetime;
 
 		for (int i = 0; i < m_animationsToPlay.Length; i++)
 		{
@@ -70,10 +72,9 @@ public class TeleporterController : MonoBehaviour
 	{
 		if (m_startTimer)
 		{
-			// The public lifetime field is consumed in place, so a second enable does not start a
-			// fresh countdown.
-			m_teleporterLifetime -= Time.deltaTime;
-			if (m_teleporterLifetime <= 0f)
+			// A private copy of the lifetime is consumed, so each enable starts a fresh countdown.
+			m_timeRemaining -= Time.deltaTime;
+			if (m_timeRemaining <= 0f)
 			{
 				// Only items with AttackableSceneryItem are killed; other entries are skipped
 				// silently.
