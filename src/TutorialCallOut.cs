@@ -46,7 +46,10 @@ public class TutorialCallOut : MonoBehaviour
 			return;
 		}
 
-		s_current = this;
+		if (m_button != null)
+		{
+			m_button.onClick.RemoveListener(Close);
+		}
 		m_intervention				= intervention;
 		GameObject old				= m_targetObject;
 		m_targetObject				= GameObject.Find(intervention.ButtonName);
@@ -77,6 +80,7 @@ public class TutorialCallOut : MonoBehaviour
 					m_button.onClick.AddListener(Close);
 				}
 
+				s_current = this;
 				gameObject.SetActive(true);
 				UpdateArrowPosition(intervention.ArrowAngle, intervention.ArrowDistanceOffset);
 			}
@@ -133,6 +137,10 @@ public class TutorialCallOut : MonoBehaviour
 		if ( m_targetObject != null )
 		{
 			m_button						= m_targetObject.GetComponent<Button>();
+			if (!m_button)
+			{
+				m_button					= m_targetObject.GetComponentInChildren<Button>();
+			}
 			if(m_button != null)
 			{
 				if ( !m_intervention.DragAndDrop )
