@@ -98,10 +98,10 @@ public class UICampaignChapterPanel : MonoBehaviour
 	private bool m_patrol = false;
 	private bool m_unlocked = false;
 	/// <summary>
-	/// Starts non-zero, so the Awake capture only runs if this is reset to zero; being static, the
+	/// Starts at zero, so the first panel to wake captures it; being static, the
 	/// first value is shared by every panel.
 	/// </summary>
-	private static Vector2 s_titlesOrigAnchoredPos = new Vector2(0f, -64f);
+	private static Vector2 s_titlesOrigAnchoredPos = Vector2.zero;
 
 	private State m_state = State.Unavailable;
 	public bool IsUnlocked()
@@ -430,6 +430,7 @@ public class UICampaignChapterPanel : MonoBehaviour
 	    {
 			m_UnlockAnimAllowed = false;
 			m_playingUnlockAnim = true;
+			m_unlockAnimTimer = 0;
 			m_needToPlayUnlockAnim = false;
 			Animation chapterAnimation = GetComponent<Animation>();
 			
@@ -459,8 +460,8 @@ public class UICampaignChapterPanel : MonoBehaviour
 				}
 			}
 
-			// The timer is never reset, so after the first playback a later animation on this
-			// panel ends at its very first Refresh.
+			// The timer is reset when playback starts, so each animation on this
+			// panel runs for its full length.
 			if(m_unlockAnimTimer >= m_unlockAnimTime)
 			{
 				m_playingUnlockAnim = false;
