@@ -591,10 +591,10 @@ public class UICampaignMissionButton : UICampaignMapComponent
 						component.gameObject.SetActive(unlocked);
 					}
 					int bestStars = challenges[j].GetBestStars();
-					// Zero or two stars use the not-cleared colour, one star uses the cleared
+					// Zero stars use the not-cleared colour, one or two stars use the cleared
 					// colour, and three stars use the 3-star colour.
 					Color notClearedColor = m_notClearedColor;
-					if (bestStars == 1)
+					if (bestStars >= 1)
 					{
 						notClearedColor = m_clearedColor;
 					}
