@@ -161,8 +161,8 @@ public class UIDialog_DailyRewards : PTUIDialogBase
 
         bool hideVIPBanner = (displayMode == DisplayModes.SuggestSocialConnection);
 
-        // todaysReward is used here without the null check that guarded the dot above.
-        m_rewardTile_Today.Display_TileMode(MakeReward(todaysReward.RewardID), todaysState, idx, hideVIPBanner);
+        // With no reward for today, the today tile receives a null reward.
+        m_rewardTile_Today.Display_TileMode(MakeReward(todaysReward != null ? todaysReward.RewardID : string.Empty), todaysState, idx, hideVIPBanner);
         // futureRewards must not be empty here. It may be the 30-long list, but index 0 is
         // tomorrow in both lists.
         m_rewardTile_Tomorrow.Display_TileMode(MakeReward(futureRewards[0].RewardID), DailyRewardTile.TimeStates.Future, idx + 1, hideVIPBanner);
@@ -182,11 +182,11 @@ public class UIDialog_DailyRewards : PTUIDialogBase
         {
             // The shown VIP level is at least 1 whenever a VIP reward is due.
             int playerVIPLevel = Mathf.Max(1, GameData.GetInstance().GetPlayerData().GetVIPLevel());
-            m_vipBanner.ShowAsVIP(MakeReward(todaysReward.VIPRewardID), playerVIPLevel);
+            m_vipBanner.ShowAsVIP(MakeReward(todaysReward != null ? todaysReward.VIPRewardID : string.Empty), playerVIPLevel);
         }
         else
         {
-            m_vipBanner.ShowAsNotVIP(MakeReward(todaysReward.VIPRewardID));
+            m_vipBanner.ShowAsNotVIP(MakeReward(todaysReward != null ? todaysReward.VIPRewardID : string.Empty));
         }
 
         // If the normal reward is already taken but a VIP reward is due, the dialog is showing the
