@@ -217,7 +217,7 @@ public class UIDialog_StoryPopup : PTUIDialogBase
 		m_focusIndex++;
 		m_popupIndex++;
 		// Further simultaneous slots open after a delay; the last one waits for a touch.
-		if (m_focusIndex < m_numSimulataneousPopups)
+		if (m_focusIndex < m_numSimulataneousPopups && m_popupIndex < m_textStrings.Length)
 		{
 			m_state = State.Delay;
 			m_timer = WaitTime;
@@ -235,7 +235,7 @@ public class UIDialog_StoryPopup : PTUIDialogBase
 		{
 			// A slot keeps its popup open when the same character speaks next in that slot; after
 			// the last string every popup clears.
-			if( m_popupIndex >= m_imageStrings.Length || m_imageStrings[m_popupIndex + i] != m_imageStrings[m_popupIndex + i - m_numSimulataneousPopups] )
+			if( m_popupIndex + i >= m_imageStrings.Length || m_imageStrings[m_popupIndex + i] != m_imageStrings[m_popupIndex + i - m_numSimulataneousPopups] )
 			{
 				m_dialogPopup[i].Clear(m_popupIndex >= m_imageStrings.Length);
 				m_continuing[i] = false;
@@ -246,7 +246,7 @@ public class UIDialog_StoryPopup : PTUIDialogBase
 			}
 			
 			//This bit is essential.  It stops the VO from continuing playing after the box closes.
-			if( m_popupIndex >= m_imageStrings.Length || m_textStrings[m_popupIndex + i] == string.Empty )
+			if( m_popupIndex + i >= m_imageStrings.Length || m_textStrings[m_popupIndex + i] == string.Empty )
 			{
 				m_dialogPopup[i].FadeVOAudio();
 			}
