@@ -53,6 +53,9 @@ public class UIMapLineRenderer : MaskableGraphic, IMaterialModifier
 	protected float m_revealPercentage = 0.5f;
 	protected float m_maxV;
 
+	private Material m_revealMaterial;
+	private Material m_revealBase;
+
 	protected override void Start()
 	{
 		base.Start();
@@ -116,8 +119,34 @@ public class UIMapLineRenderer : MaskableGraphic, IMaterialModifier
 	{
 		// Reveal is set in V units, for example a total V of 40 at 0.5 gives 20; the value comes
 		// from the last vertex fill.
-		baseMaterial.SetFloat("_RevealV", m_maxV * m_revealPercentage);
-		return baseMaterial;
+		if (m_revealMaterial == null || m_revealBase != baseMaterial)
+		{
+			DestroyRevealMaterial();
+			m_revealMaterial = new Material(baseMaterial);
+			m_revealMaterial.hideFlags = HideFlags.HideAndDontSave;
+			m_revealBase = baseMaterial;
+		}
+		else
+		{
+			m_revealMaterial.CopyPropertiesFromMaterial(baseMaterial);
+		}
+		m_revealMaterial.SetFloat("_RevealV", m_maxV * m_revealPercentage);
+		return m_revealMaterial;
+	}
+
+	private void DestroyRevealMaterial()
+	{
+		if (m_revealMaterial == null) return;
+		if (Application.isPlaying) Destroy(m_revealMaterial);
+		else DestroyImmediate(m_revealMaterial);
+		m_revealMaterial = null;
+		m_revealBase = null;
+	}
+
+	protected override void OnDestroy()
+	{
+		DestroyRevealMaterial();
+		base.OnDestroy();
 	}
 
 	public void SetRevealPercentage(float percent)
