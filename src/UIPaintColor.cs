@@ -61,10 +61,12 @@ public class UIPaintColor : UICustomisationListEntry
 	{
 		m_frame.sprite = m_selected ? m_selSprite : m_defSprite;
 
-        // Rows are reused, but nothing here switches the "none" image off or the paint back on for
-        // a later ordinary colour.
+        // Rows are reused, so each branch sets both the "none" image and the paint swatch
+        // visibility.
         if (m_data.m_id != "none")
         {
+            m_none.gameObject.SetActive(false);
+            m_paint.gameObject.SetActive(true);
             m_paint.color = m_data.m_uiColor;
         }
         else
