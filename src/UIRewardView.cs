@@ -89,6 +89,7 @@ public class UIRewardView : MonoBehaviour
 		this.m_currencyGroup.SetActive(false);
 		this.m_consumableGroup.SetActive(false);
 		this.m_customisationGroup.SetActive(false);
+		this.m_vipTokenGroup.SetActive(false);
 		// The mystery group is optional on some prefabs, unlike the other groups, which are used
 		// without a null check.
 		if (this.m_mysteryGroup != null)
