@@ -174,14 +174,19 @@ public class UIScreen_Codex : UIScreenBase_Map
                 size.y = tex.height;
                 rt.sizeDelta = size;
             }
+            else
+            {
+                m_contentImage.texture = null;
+            }
+            m_contentImage.enabled = m_contentImage.texture != null;
             var textContent = entry.GetTextContent();
             if (textContent != null)
             {
                 m_contentText.text = PTText.Get("TextBlock_Codex", textContent);
-                // The text wraps around the image, with a 50 margin beside it and 20 below. This
-                // reads the current texture, which may be the previous entry's if this one has no
-                // image.
-                m_contentText.SetIndentUntil(m_contentImage.texture.width + 50f, m_contentImage.texture.height + 20f);
+                // The text wraps around the image, with a 50 margin beside it and 20 below. With no
+                // image there is no indent.
+                var contentTex = m_contentImage.texture;
+                m_contentText.SetIndentUntil(contentTex != null ? contentTex.width + 50f : 0f, contentTex != null ? contentTex.height + 20f : 0f);
                 m_contentText.ForceMeshUpdate();
                 // Extents are half-sizes, so doubling gives the full text height, plus 50 padding;
                 // e.g. extents.y 300 gives a height of 650.
@@ -227,6 +232,8 @@ public class UIScreen_Codex : UIScreenBase_Map
     {
         for (int i = 0; i < list.Count; i++)
         {
+            if (!list[i].Unlocked)
+                continue;
             var indx = list[i].UIEntryIndex;
             m_codexEntryParent.gameObject.transform.GetChild(indx).gameObject.SetActive(true);
 
@@ -245,6 +252,8 @@ public class UIScreen_Codex : UIScreenBase_Map
     {
         for (int i = 0; i < list.Count; i++)
         {
+            if (!list[i].Unlocked)
+                continue;
             var indx = list[i].UIEntryIndex;
             m_codexEntryParent.gameObject.transform.GetChild(indx).gameObject.SetActive(false);
 
