@@ -14,8 +14,8 @@ public class UIScreen_GameServices : UIFrontEndScreen
     public void LoginCallback( bool bSuccess, bool isFirstLogin )
     {
          // Pays only once; the flag is set and saved in the same step so a later login does not
-         // pay again. The success arguments are not checked.
-         if ( !GameData.GetInstance().GetSettings().FacebookLoginRewarded )
+         // pay again. Nothing is paid unless the login succeeded.
+         if ( bSuccess && !GameData.GetInstance().GetSettings().FacebookLoginRewarded )
         {           
             // Need +ve Max() fallback to S in case server hydra not modified to add H setting
             int hardAmount = 0;
