@@ -222,7 +222,7 @@ public class UIScreen_OpenSalvage : UIScreen
 		}
 
 		ClearList();
-		m_crateSceneRoot.SetActive(true);
+		m_crateSceneRoot.SetActive(false);
     }
 
 	private void Update()
@@ -369,7 +369,7 @@ public class UIScreen_OpenSalvage : UIScreen
 
 					// The auto-equip item is matched by reference. It is cleared afterwards so at
 					// most one item is equipped per visit.
-					if (m_currentCrate.m_item == m_equipThisItem)
+					if (m_equipThisItem != null && m_currentCrate.m_item == m_equipThisItem)
 					{
 						GameData.GetInstance().GetInventory().EquipItem(m_equipThisItem);
 						m_equippedSomething = true;
