@@ -129,7 +129,7 @@ public class UIScreen_PeriodicChallengeResultsScreen : UIScreen_PeriodicChalleng
 
     private void RefreshLeaderboard(bool requestDataNow = true)
     {
-        if (m_leaderboard != null)
+        if (m_leaderboard != null && GameData.GetInstance().GetActivePeriodicChallenge() != null)
         {
             // Expects an ID of the form "code.name.index", for example "a.b.3" gives "a", "b" and
             // "3"; everything after the second dot goes into the index.
