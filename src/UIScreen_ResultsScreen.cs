@@ -95,6 +95,7 @@ public class UIScreen_ResultsScreen : UIScreen
 
         if(m_isPatrol)
         {
+            m_specialMedalPanel.SetActive(false);
             m_patrolMedalPanel.SetActive(true);
             m_missionMedalPanel.SetActive(false);
 
