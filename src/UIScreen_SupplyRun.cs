@@ -172,6 +172,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 			if (leftTime.TotalSeconds == 0.0 && SupplyRun.CanReset())
 			{
 				Reset();
+				SetUpRewards();
 				SetUpFreeSalvage(available: true);
 			}
 			if (SupplyRun.IsCollectedAllRewards())
