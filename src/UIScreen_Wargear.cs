@@ -351,11 +351,11 @@ public class UIScreen_Wargear : UIFrontEndScreen, IInventoryItemListParent
 
             bool showHotlinks = DisplayHotlinks(items);
 
-            // An empty list never shows the no-items message, and the mission requirement check is
+            // An empty list always shows the no-items message, and the mission requirement check is
             // skipped, which avoids reading an equipped item that does not exist.
             if (items.Count == 0)
             {
-                NoItemsMessage.gameObject.SetActive(false);
+                NoItemsMessage.gameObject.SetActive(true);
             }
             else
             {
