@@ -164,8 +164,11 @@ public Mode m_mode = Mode.ContainSelected;
 		// shift back to a normalised position.
 		float distance = selectedItemPos - comparePos;
 		float target   = currentPos + distance;
-		// A zero difference, where the content is no bigger than the viewport, gives a non-finite
-		// target here.
+		// Nothing can scroll when the content is no bigger than the viewport.
+		if (contentDifference <= 0.0f)
+		{
+			return;
+		}
 		float lerpTo   = target / contentDifference;
 
 		if ( m_mode == Mode.CentreSelected )
