@@ -167,7 +167,8 @@ public class UISpecialOfferPanel : MonoBehaviour
 				{
 					item = (FB_IAPItem)IAPPackManager.GetDefaultDeal( FB_IAPItem.IAPType.SoftCurrency );
 				}
-				else if( ( s_currentOfferType == EOffer.Deal ) || ( s_currentOfferType == EOffer.None ) )
+				else if( ( s_currentOfferType == EOffer.Deal ) || ( s_currentOfferType == EOffer.None ) ||
+					( ( s_currentOfferType == EOffer.SupplyDrops ) && ( SupplyDrop.IsSupplyDropAvailable() == false ) ) )
 				{
 					s_currentOfferType = GetRandomOffer();
 					if( ( s_currentOfferType == EOffer.HardCurrency ) || ( s_currentOfferType == EOffer.SoftCurrency ) )
