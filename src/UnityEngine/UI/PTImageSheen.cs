@@ -47,12 +47,12 @@ namespace UnityEngine.UI
 
         // Vertices 2 and 3 get a red offset of 0.5 and vertices 1 and 2 get green 1, which tags
         // each corner of a quad.
-        if ( i == 2 || i == 3 )
+        if ( i % 4 == 2 || i % 4 == 3 )
         {
           num2 = 1f;
         }
 
-        if ( i == 1 || i == 2 )
+        if ( i % 4 == 1 || i % 4 == 2 )
         {
           num3 = 1f;
         }
