@@ -64,6 +64,7 @@ public class VolumeTrails : MonoBehaviour
 	{
 		if(isPlaying)
 		{
+			bool anyPlaying = false;
 			for(int i = 0; i < m_trails.Length; i++)
 			{
 				// A trail animates only after its delay has passed and before it finishes.
@@ -83,9 +84,9 @@ public class VolumeTrails : MonoBehaviour
 					
 					m_trailExpandTimers[i] += Time.deltaTime;
 					
-					// isPlaying is overwritten by each animating trail, so the last one updated in
-					// a frame decides. Trails still in their delay do not keep it true.
-					isPlaying = m_trailExpandTimers[i] < m_animationTime;
+					// isPlaying stays true while any trail, animating or still in its delay,
+					// has not finished.
+					anyPlaying |= m_trailExpandTimers[i] < m_animationTime;
 				}
 				else
 				{
@@ -93,8 +94,10 @@ public class VolumeTrails : MonoBehaviour
 					m_trails[i].renderer.material.SetVector("_CentrePos", transform.position);
 
 					m_trailDelayTimers[i] += Time.deltaTime;
+					anyPlaying |= m_trailExpandTimers[i] < m_animationTime;
 				}
 			}
+			isPlaying = anyPlaying;
 		}
 	}
 }
