@@ -78,7 +78,7 @@ public class WargearAdvisorHotlinks : MonoBehaviour
 				}
 				case WargearAdvisorActionType.UpgradeItem:
 				{
-					collectAction = action;
+					upgradeAction = action;
 					break;
 				}
 				case WargearAdvisorActionType.CraftNewItem:
