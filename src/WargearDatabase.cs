@@ -722,9 +722,8 @@ public class WargearDatabase : ScriptableObject
 
 	private GradientCacheEntry[]	m_gradientCache		= new GradientCacheEntry[16];
 	/// <summary>
-	/// A cache miss here does not return null when the palette has any gradient texture: it returns
-	/// the first palette entry's m_gradientTex. GetColorGradient then keeps that and never builds a
-	/// texture for col. Returns null only when the palette has no gradient textures at all.
+	/// On a cache miss this returns the palette entry's own m_gradientTex for col, if it has one.
+	/// Returns null otherwise, so GetColorGradient builds a texture for col.
 	/// </summary>
 	public Texture2D FindInGradientCache( WargearColorUsage usage , string col )
 	{
@@ -740,11 +739,11 @@ public class WargearDatabase : ScriptableObject
 			}
 		}
 		
-		// Load the default primary color:
+		// Use the palette's own gradient for this color, if it has one:
 		List<WargearColor> col_set = GetPalette(usage);
 		for(int i=0; i<col_set.Count; i++)
 		{
-			if( col_set[i].m_gradientTex != null ) 
+			if( col_set[i].m_id == col && col_set[i].m_gradientTex != null ) 
 			{
 				return col_set[i].m_gradientTex;
 			}
