@@ -81,8 +81,8 @@ public class XmlUtil {
 	public static string GetString(XmlElement el, string attrName, string deflt) {
 		string str = deflt;
 		
-		// The default is overwritten, so a missing attribute yields an empty string, not deflt.
-		str = el.GetAttribute(attrName);
+		// A missing attribute keeps deflt; a present attribute's value is returned as is.
+		if(el.HasAttribute(attrName)) str = el.GetAttribute(attrName);
 		
 		return str;
 	}

@@ -20,7 +20,7 @@ public class XmlUtilTests
 		Assert.Equal(3, XmlUtil.GetInt(el, "missing", 3));
 		Assert.True(XmlUtil.GetBool(el, "b", false));
 		Assert.True(XmlUtil.GetBool(el, "bad", true));
-		Assert.Equal("", XmlUtil.GetString(el, "missing", "d"));
+		Assert.Equal("d", XmlUtil.GetString(el, "missing", "d"));
 	}
 
 	[Fact]
