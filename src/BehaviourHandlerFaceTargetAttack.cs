@@ -100,6 +100,10 @@ public class BehaviourHandlerFaceTargetAttack : BehaviourHandlerAttack
 		{
 			m_eBehaviourState = EBehaviourState.Attacking;
 		}
+		else if( m_eAnimState == EAnimState.PrepareAnimation || m_eWeaponState == EWeaponState.PreparingShooting)
+		{
+			m_eBehaviourState = EBehaviourState.Attacking;
+		}
 		else if( m_eAnimState == EAnimState.Active || m_eWeaponState == EWeaponState.Active)
 		{
 			m_eBehaviourState = EBehaviourState.Inactive;
