@@ -236,6 +236,11 @@ public class ItemsTests
 
 		Assert.Equal(ItemSubType.Stubber, CraftingRecipe.FindBest(stubbers).SubTypes[0].SubType);
 		Assert.Equal(ItemQuality.Superior, CraftingRecipe.FindBest(superiorLegs).Qualities[0].Quality);
+		// One stubber is short of the two its recipe asks for, so the named helm's recipe is met.
+		List<InventoryItem> helmAndStubber = new List<InventoryItem>();
+		helmAndStubber.Add(generator.GenerateNamedItem("ITM_HELM_ANCIENT", 5));
+		helmAndStubber.Add(stubbers[0]);
+		Assert.Equal("STR_ITEM_ANCIENT_HELM", CraftingRecipe.FindBest(helmAndStubber).NamedItems[0].ItemNameStrID);
 	}
 
 	[Fact]
