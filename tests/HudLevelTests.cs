@@ -86,6 +86,20 @@ public class HudLevelTests : System.IDisposable
 		Assert.True(sequencer.IsFinished);
 	}
 
+	// A sequence begun with no actions is done on its first frame.
+	[Fact]
+	public void SequencerWithNoActionsFinishesOnItsFirstFrame()
+	{
+		EnginePlayer.Reset();
+		LevelActionSequencer sequencer = new GameObject("sequence").AddComponent<LevelActionSequencer>();
+		sequencer.GetLevelActions();
+
+		sequencer.Begin();
+		EnginePlayer.RunFrames(1);
+		Assert.True(sequencer.IsFinished);
+		Assert.Equal(0, EnginePlayer.ExceptionCount);
+	}
+
 	[Fact]
 	public void CutsceneCountsAsActiveWhilePlayingUntilRemoved()
 	{
