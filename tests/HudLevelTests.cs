@@ -201,4 +201,31 @@ public class HudLevelTests : System.IDisposable
 
 		Assert.True(stop.IsSucceeded());
 	}
+
+	// Of two units to stop with one allowed through, one through and the other killed is a success.
+	[Fact]
+	public void StopUnitsObjectiveSucceedsWithTheAllowedMissThrough()
+	{
+		EnginePlayer.Reset();
+		ObjectiveManager.GetInstance().Reset(false);
+		ObjectiveStopUnits stop = new GameObject("stop units").AddComponent<ObjectiveStopUnits>();
+		stop.m_NumUnitsToStop = 2;
+		stop.m_MissesAllowed = 1;
+		HUDObjectivePercentageBar bar = Asleep<HUDObjectivePercentageBar>();
+		bar.CounterLabel = Part<TextMeshProUGUI>(bar);
+		bar.BarFill = Part<Image>(bar);
+		bar.Icon = Part<Image>(bar);
+		typeof(Objective).GetField("m_HUDObjective", k_fields).SetValue(stop, bar);
+		typeof(Objective).GetField("m_eState", k_fields).SetValue(stop, EObjectiveState.Active);
+		stop.enabled = true;
+		AttackableObject through = Asleep<AttackableObject>();
+		SetField(through, "m_fCurrentHP", 10f);
+		AttackableObject killed = Asleep<AttackableObject>();
+
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableDespawned, through);
+		ObjectiveManager.GetInstance().OnAttackableObjectEvent(EObjectiveAttackableEvent.AttackableKilled, killed);
+		EnginePlayer.RunFrames(1);
+
+		Assert.True(stop.IsSucceeded());
+	}
 }
