@@ -211,7 +211,7 @@ public class ProjectileRocket : Projectile
 				bEndProjectile = false;
 				m_iCollisionLayers &= ~(1 << LayerHelper.GetShieldLayer());	//Hit this, don't hit it again and again and again
 			}
-			else if (atk == m_parent)
+			else if (atk != null && atk == m_parent)
 			{
 				bEndProjectile = false;
 			}
