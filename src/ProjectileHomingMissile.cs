@@ -65,9 +65,8 @@ public class ProjectileHomingMissile : Projectile
     public void Launch(Vector3 vFrom, Vector3 vDir, AttackableObjectReference target, AttackableObject parent, 
                         Vector3 vOffset, FactionType sourceFaction, int iNPCAttackID = 0, bool bApplyDamageMod = false)
     {
-        // Only the aim direction matters to the base launch; bApplyDamageMod is ignored and false
-        // is always passed.
-        base.Launch(vFrom, vFrom + vDir, Vector3.zero, parent, vOffset, sourceFaction, iNPCAttackID, false);
+        // Only the aim direction matters to the base launch.
+        base.Launch(vFrom, vFrom + vDir, Vector3.zero, parent, vOffset, sourceFaction, iNPCAttackID, bApplyDamageMod);
 
         m_vFrom = vFrom;
         m_vDir = vDir;
