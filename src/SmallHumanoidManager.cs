@@ -180,7 +180,14 @@ public class SmallHumanoidManager
 			if (pCurDest != null)
 			{
 				pCurDest.Release(ash);
-				s_CurrentDestinations[ash] = pClosestDestination;
+				if (pClosestDestination != null)
+				{
+					s_CurrentDestinations[ash] = pClosestDestination;
+				}
+				else
+				{
+					s_CurrentDestinations.Remove(ash);
+				}
 			}
 			else if (pClosestDestination != null)
 			{
