@@ -143,6 +143,20 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// Before RS01 is played, the codex's first row has only a locked entry under it: opening the
+	// row shows no other row.
+	[Fact]
+	public void ACodexRowWhoseEntryIsLockedOpensNoRow()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen Codex", "UIScreen_Codex.EntryPressed UICodexEntry");
+			Assert.Equal("Codex", Host.Boot.Screen);
+			Assert.Single(Object.FindObjectsOfType<UICodexEntry>());
+			NoException(log);
+		});
+	}
+
 	// RS01 played counts its quest done; done but not collected, it is still done at the next start,
 	// whose quests load before the levels' unlocks do.
 	[Fact]
