@@ -13,8 +13,7 @@ public static class PTAdvertisingInterstitial
 	public static void InitInterstitials(string adProvider, string appKey, string userID)
 	{
 		// The flag is set only by the init-success callback, so calls made before that callback
-		// arrives start the SDK and subscribe the handlers again, and each handler then runs once
-		// per subscription.
+		// arrives start the SDK and request the init again.
 		if(s_isInterstitialsInitialised == false)
 		{
 			Supersonic.Agent.start ();
@@ -63,6 +62,15 @@ public static class PTAdvertisingInterstitial
 		// Handlers are attached after the init request, so an init result delivered synchronously
 		// inside initInterstitial would be missed.
 		Supersonic.Agent.initInterstitial(appKey, userID);
+		SupersonicEvents.onInterstitialInitSuccessEvent -= SupersonicISInitSuccess;
+		SupersonicEvents.onInterstitialInitFailedEvent -= SupersonicISInitFail;
+		SupersonicEvents.onInterstitialReadyEvent -= SupersonicISReady;
+		SupersonicEvents.onInterstitialLoadFailedEvent -= SupersonicISLoadFailedEvent;
+		SupersonicEvents.onInterstitialOpenEvent -= SupersonicISDidOpenEvent;
+		SupersonicEvents.onInterstitialShowSuccessEvent -= SupersonicISShowSuccess;
+		SupersonicEvents.onInterstitialShowFailedEvent -= SupersonicISShowFail;
+		SupersonicEvents.onInterstitialClickEvent -= SupersonicISAdClicked;
+		SupersonicEvents.onInterstitialCloseEvent -= SupersonicISDidClose;
 		SupersonicEvents.onInterstitialInitSuccessEvent += SupersonicISInitSuccess;
 		SupersonicEvents.onInterstitialInitFailedEvent += SupersonicISInitFail;
 		SupersonicEvents.onInterstitialReadyEvent += SupersonicISReady;
@@ -329,8 +337,8 @@ public static class PTAdvertisingRewardedVideo
 	public static void InitRewardedVideos(string adProvider, string appKey, string userID)
 	{
 
-		// The flag is set only in the init-success callback, so calls before it arrives subscribe
-		// the handlers again.
+		// The flag is set only in the init-success callback, so calls before it arrives request
+		// the init again.
 		if(!s_isVideoAdInitialised)
 		{
 			Supersonic.Agent.start ();
@@ -415,6 +423,14 @@ public static class PTAdvertisingRewardedVideo
 	static void InitSuperSonicVideoAd( string adProvider, string appKey, string userID)
 	{
 		Supersonic.Agent.initRewardedVideo(appKey, userID);  
+		SupersonicEvents.onRewardedVideoInitSuccessEvent -= SupersonicRewardedVideoInitSuccessEvent;
+		SupersonicEvents.onRewardedVideoInitFailEvent -= SupersonicRewardedVideoInitFailEvent;
+		SupersonicEvents.onRewardedVideoAdOpenedEvent -= SupersonicRewardedVideoAdOpenedEvent;
+		SupersonicEvents.onRewardedVideoAdRewardedEvent -= SupersonicRewardedVideoAdRewardedEvent;
+		SupersonicEvents.onRewardedVideoAdClosedEvent -= SupersonicRewardedVideoAdClosedEvent;
+		SupersonicEvents.onVideoAvailabilityChangedEvent -= SupersonicVideoAvailabilityChangedEvent;
+		SupersonicEvents.onVideoStartEvent -= SupersonicVideoStartEvent;
+		SupersonicEvents.onVideoEndEvent -= SupersonicVideoEndEvent;
 		SupersonicEvents.onRewardedVideoInitSuccessEvent += SupersonicRewardedVideoInitSuccessEvent;
 		SupersonicEvents.onRewardedVideoInitFailEvent += SupersonicRewardedVideoInitFailEvent;
 		SupersonicEvents.onRewardedVideoAdOpenedEvent += SupersonicRewardedVideoAdOpenedEvent;
