@@ -125,10 +125,10 @@ public class PTJSONUtil
 		
 		if(dict.ContainsKey(strKey))
 		{
-			// A value that is not a list makes o null and the foreach throws.
+			// A value that is not a list makes o null, which gives an empty list.
 			IList<object> o = dict[strKey] as IList<object>;
 			
-			foreach(object item in o)
+			foreach(object item in o ?? new List<object>())
 				strOut.Add(item.ToString());            
 		}
 		return strOut;
