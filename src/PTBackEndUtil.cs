@@ -154,8 +154,9 @@ public class PTBackEndUtil
 		if(dict.ContainsKey(strKey))
 		{
 			object o = dict[strKey];
-			// A null value throws here. A present key that isn't an accepted true form gives
-			// false, never the default.
+			if (o == null) return bDefault;
+			// A present value that isn't an accepted true form gives false, never the
+			// default.
 			string str = o.ToString();
 			if (str == "true" || str == "True" || str == "TRUE" || str == "1" || str == "1.0")
 			{
