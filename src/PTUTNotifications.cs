@@ -144,8 +144,8 @@ public class PTUTNotifications : PTNotifications
 		if (strNotificationKey == "DeliveryID" && strValue != null )
 			strNotificationKey = strValue;
 
-		// Throws when strKey is null.
-		int requestCode = strNotificationKey.GetHashCode();
+		// A null strKey, the default argument, hashes as an empty key, as in CreateNotification.
+		int requestCode = (strNotificationKey ?? string.Empty).GetHashCode();
 		Manager.Instance.CancelNotification(requestCode);
 	}
 	#endregion
