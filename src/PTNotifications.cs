@@ -156,9 +156,8 @@ public class PTNotifications : MonoBehaviour
 		if (m_unsentNotification != null)
 		{
 			var info = m_unsentNotification.m_info as IDictionary;
-			// Throws if strKey is null, since IDictionary.Contains rejects a null key on
-			// Dictionary.
-			if (info.Contains(strKey))
+			// A null strKey, the default argument, matches no key; IDictionary.Contains rejects it.
+			if (strKey != null && info.Contains(strKey))
 			{
 				if (strValue == null || info[strKey].ToString() == strValue)
 				{
