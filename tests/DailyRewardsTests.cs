@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -61,6 +62,23 @@ public class DailyRewardsLaterDaysTests
 
 			Assert.Equal(2, game.GetPlayerData().DR_GetLastRewardIndex_Reg());
 			Assert.Equal(helms + 1, game.GetInventory().GetItemListForSlot(ItemSlot.Helm).Count);
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
+	// Today's reward claimed, the player leaves the app: the daily reward's reminder is scheduled.
+	[Fact]
+	public void LeavingAfterTodaysClaimSchedulesTheDailyRewardReminder()
+	{
+		HostRun.FromBoot(true, Scenes.HomeScreen, log =>
+		{
+			foreach (UTNotifications.ScheduledNotification left in UTNotifications.Manager.Instance.ScheduledNotifications.ToList())
+			{
+				UTNotifications.Manager.Instance.CancelNotification(left.id);
+			}
+			HostRun.Act(log, "UIDialog_DailyRewards.UI_ClaimRewardPressed", "frames 200", "UIScreen_OpenSalvage.ContinueButtonPressed", "pause", "resume");
+
+			Assert.Contains(UTNotifications.Manager.Instance.ScheduledNotifications, n => n.notificationProfile == "dailyreward");
 			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
 		});
 	}
