@@ -303,7 +303,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			m_lockedIcon.CrossFadeAlpha(0f, 0.75f, true);
 			m_initialPadlockPosition = m_lockedIcon.transform.position;
 			m_unlocked = true;
-			PTAudio.GetInstance().Play2D("FrontEnd_Padlock");
+			PTAudio.GetInstance().Play2D(kPadlockAudioID);
 			if (m_isPatrolMission)
 			{
 				SetUpAsPatrolMission(m_level, fullRefresh);
@@ -357,7 +357,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				// below drives it every frame.
 				if (m_needToPlayUnlockAnim && !m_unlockingInProgress)
 				{
-					sizeDelta.x = 140f;
+					sizeDelta.x = kWidthWhenLocked;
 				}
 				else if (!m_needToPlayUnlockAnim)
 				{
@@ -365,11 +365,11 @@ public class UICampaignMissionButton : UICampaignMapComponent
 					// group shows a message instead of a padlock.
 					if (m_unlocked || flag)
 					{
-						sizeDelta.x = 360f;
+						sizeDelta.x = kWidthWhenUnlocked;
 					}
 					else
 					{
-						sizeDelta.x = 140f;
+						sizeDelta.x = kWidthWhenLocked;
 					}
 				}
 				component2.sizeDelta = sizeDelta;
@@ -385,7 +385,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				m_unlockingAnimTimer += Time.deltaTime;
 				// The timer runs from 0 to 1 over kunlockAnimTime, and the width curve maps it
 				// onto 140 to 360. A curve value of 0.5 gives a width of 250.
-				float num = Mathf.Lerp(140f, 360f, m_buttonPanelWidthCurve.Evaluate(m_unlockingAnimTimer));
+				float num = Mathf.Lerp(kWidthWhenLocked, kWidthWhenUnlocked, m_buttonPanelWidthCurve.Evaluate(m_unlockingAnimTimer));
 				sizeDelta2.x = num;
 				component3.sizeDelta = sizeDelta2;
 				CanvasRenderer canvasRenderer = null;
@@ -404,9 +404,9 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				// scaled by the timer. At a timer of 0.5 the rightward drift is 0.3 world units.
 				m_lockedIcon.transform.position = m_initialPadlockPosition + (Vector3.up * m_unlockingPadlockAnimCurve.Evaluate(m_unlockingAnimTimer) + Vector3.right * m_distanceToPopLockOff * m_unlockingAnimTimer);
 				m_lockedIcon.transform.Rotate(Vector3.forward * 3f);
-				if (m_unlockingAnimTimer >= 0.3f && !m_glowAudioPlayed)
+				if (m_unlockingAnimTimer >= kGlowPlayTime && !m_glowAudioPlayed)
 				{
-					PTAudio.GetInstance().Play2D("FrontEnd_Mission_Glow");
+					PTAudio.GetInstance().Play2D(kGlowAudioID);
 					m_glowAudioPlayed = true;
 				}
 				// Once the timer passes 1, the padlock is hidden and its position and rotation are
