@@ -5,8 +5,7 @@ using UnityEngine.UI;
 public class UIKnightIntegrityMeter : MonoBehaviour
 {
     /// <summary>
-    /// Glow pulse rates in radians per second for states 1 to 3. Refresh repeats these numbers as
-    /// literals.
+    /// Glow pulse rates in radians per second for states 1 to 3.
     /// </summary>
     private const float c_glowRateYellow = 3f;
     private const float c_glowRateOrange = 6f;
@@ -90,16 +89,16 @@ public class UIKnightIntegrityMeter : MonoBehaviour
                 break;
 
             case 1:
-                num = 3f;
+                num = c_glowRateYellow;
                 break;
 
             case 2:
-                num = 6f;
+                num = c_glowRateOrange;
                 break;
 
             case 3:
                 {
-                    num = 12f;
+                    num = c_glowRateRed;
                     break;
                 }
         }
