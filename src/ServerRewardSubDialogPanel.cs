@@ -44,7 +44,7 @@ public class ServerRewardSubDialogPanel : MonoBehaviour
     int count = rewardInstanceList.Count;
     // At most three previews are used even if more objects are assigned. Unused slots are hidden,
     // and rewards beyond three are not shown.
-    int num = Mathf.Min(m_rewardPreviewObjs.Length, 3);
+    int num = Mathf.Min(m_rewardPreviewObjs.Length, c_maxRewardViewObjectsInLayout);
     for (int index = 0; index < num; ++index)
     {
       if (index < count)
