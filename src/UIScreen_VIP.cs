@@ -81,7 +81,7 @@ public class UIScreen_VIP : UIFrontEndScreen
 		m_collected.text = string.Format(GameText.Get("STR_X_COLLECTED"), GameData.GetInstance().GetPlayerData().GetVIPTokens());
 		// Base Enter runs after the texts are set, and the tip timer restarts at its full period.
 		base.Enter();
-		m_timer = 10f;
+		m_timer = TipTimer;
 	}
 
 	public override void Exit()
@@ -115,9 +115,9 @@ public class UIScreen_VIP : UIFrontEndScreen
 		if (m_timer <= 0f)
 		{
 			// Adds the period so an overshoot carries into the next cycle; the tips go 1, 2, 3, 1.
-			m_timer += 10f;
+			m_timer += TipTimer;
 			m_tipIndex++;
-			if (m_tipIndex > 3)
+			if (m_tipIndex > NUMBER_TIPS)
 			{
 				m_tipIndex = 1;
 			}
