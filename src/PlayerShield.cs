@@ -153,7 +153,7 @@ public class PlayerShield : AttackableObject
 		for (int i = count - 1; i >= 0; i--)
 		{
 			this.m_BlockTaps[i].m_fAge += deltaTime;
-			if (this.m_BlockTaps[i].m_fAge >= 8f)
+			if (this.m_BlockTaps[i].m_fAge >= k_fBlockTapValidTime)
 			{
 				this.m_BlockTaps.RemoveAt(i);
 			}
