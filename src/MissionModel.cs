@@ -399,7 +399,7 @@ public class MissionModel : MonoBehaviour
             
             // Outside the 0 to 5 window the displacement is left at its last value rather than
             // cleared.
-            if (m_glitchEffectTimer <= 5f)
+            if (m_glitchEffectTimer <= m_glitchEffectTime)
             {
                 MeshRenderer renderer = GetComponent<MeshRenderer>();
                 float intensity = 1f;
