@@ -741,8 +741,7 @@ public class ItemStats
         }
         if (biasTotal > 0)
         {
-            // The literal 5 has to stay equal to BiasableStatsCount.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < BiasableStatsCount; i++)
             {
                 stats[i] /= biasTotal;
             }
