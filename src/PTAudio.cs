@@ -355,7 +355,7 @@ public class PTAudio : MonoBehaviour
 		return null;
 	}
 
-	public void PlayOnAudioSource(AudioSource ASToUse, string strID, float fVol, float volumeOverride = -1f)
+	public void PlayOnAudioSource(AudioSource ASToUse, string strID, float fVol, float volumeOverride = k_fVolumeOverrideDefault)
 	{
 		if (null == ASToUse)
 		{
@@ -369,7 +369,7 @@ public class PTAudio : MonoBehaviour
 			ASToUse.clip = value.Sounds[num2];
 			// -1 means no override; any other value replaces fVol and ignores ActAsMusic scaling,
 			// though VolumeMin/Max still multiplies it.
-			if (volumeOverride != -1f)
+			if (volumeOverride != k_fVolumeOverrideDefault)
 			{
 				ASToUse.volume = volumeOverride;
 			}
@@ -752,23 +752,23 @@ public class PTAudio : MonoBehaviour
 	{
 		// 16000 Hz per second moves between 22000 and 6000 Hz in one second.
 		float rate = 16000f;
-		while (aAudioLowPassFilter.cutoffFrequency > 6000f)
+		while (aAudioLowPassFilter.cutoffFrequency > k_fLowPassCutOffEnabledFrequency)
 		{
 			aAudioLowPassFilter.cutoffFrequency -= rate * Time.deltaTime;
 			yield return null;
 		}
-		aAudioLowPassFilter.cutoffFrequency = 6000f;
+		aAudioLowPassFilter.cutoffFrequency = k_fLowPassCutOffEnabledFrequency;
 	}
 
 	private IEnumerator DisableLowPassFilterFreq(AudioLowPassFilter aAudioLowPassFilter)
 	{
 		float rate = 16000f;
-		while (aAudioLowPassFilter.cutoffFrequency < 22000f)
+		while (aAudioLowPassFilter.cutoffFrequency < k_fLowPassCutOffDisabledFrequency)
 		{
 			aAudioLowPassFilter.cutoffFrequency += rate * Time.deltaTime;
 			yield return null;
 		}
-		aAudioLowPassFilter.cutoffFrequency = 22000f;
+		aAudioLowPassFilter.cutoffFrequency = k_fLowPassCutOffDisabledFrequency;
 	}
 
 	public void LoadAudioBank(PTAudioBank audioBank)
