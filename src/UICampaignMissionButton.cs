@@ -200,51 +200,51 @@ public class UICampaignMissionButton : UICampaignMapComponent
 		// When the label sits almost straight above or below the dot, line root 1 is used and only
 		// its height is scaled. Otherwise line root 0 is used and both width and height are
 		// scaled.
-		bool flag = Mathf.Abs(m_labelOffset.x) < 1f;
-		int num = 0;
-		if (flag)
+		bool isVertical = Mathf.Abs(m_labelOffset.x) < 1f;
+		int lineIndex = 0;
+		if (isVertical)
 		{
-			num = 1;
+			lineIndex = 1;
 		}
 		for (int i = 0; i < m_lineRoots.Length; i++)
 		{
-			m_lineRoots[i].SetActive(num == i);
+			m_lineRoots[i].SetActive(lineIndex == i);
 		}
 		// Negative offsets mirror the line and its attach point on that axis, so one line prefab
 		// can serve all four quadrants.
-		Vector3 one = Vector3.one;
+		Vector3 mirrorScale = Vector3.one;
 		if (m_labelOffset.x < 0f)
 		{
-			one.x = -1f;
+			mirrorScale.x = -1f;
 		}
 		if (m_labelOffset.y < 0f)
 		{
-			one.y = -1f;
+			mirrorScale.y = -1f;
 		}
-		m_lineRoots[num].transform.localScale = one;
-		m_attachPoints[num].transform.localScale = one;
-		float num2 = Mathf.Abs(m_labelOffset.x);
-		float num3 = Mathf.Abs(m_labelOffset.y);
+		m_lineRoots[lineIndex].transform.localScale = mirrorScale;
+		m_attachPoints[lineIndex].transform.localScale = mirrorScale;
+		float width = Mathf.Abs(m_labelOffset.x);
+		float height = Mathf.Abs(m_labelOffset.y);
 		// Offsets are clamped to at least 1 unit, and each unit becomes 64 pixels. An offset of
 		// (-2.5, 0.3) picks root 0, mirrors X, and gives a size of 160 by 64.
-		if (num3 < 1f)
+		if (height < 1f)
 		{
-			num3 = 1f;
+			height = 1f;
 		}
-		if (num2 < 1f)
+		if (width < 1f)
 		{
-			num2 = 1f;
+			width = 1f;
 		}
-		Vector2 sizeDelta = m_lineScaleables[num].sizeDelta;
-		sizeDelta.y = num3 * 64f;
-		if (!flag)
+		Vector2 sizeDelta = m_lineScaleables[lineIndex].sizeDelta;
+		sizeDelta.y = height * 64f;
+		if (!isVertical)
 		{
-			sizeDelta.x = num2 * 64f;
+			sizeDelta.x = width * 64f;
 		}
-		m_lineScaleables[num].sizeDelta = sizeDelta;
+		m_lineScaleables[lineIndex].sizeDelta = sizeDelta;
 		// The button is reparented to the end of the chosen line, then centred on that attach
 		// point.
-		m_button.transform.SetParent(m_attachPoints[num].transform, false);
+		m_button.transform.SetParent(m_attachPoints[lineIndex].transform, false);
 		m_button.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
 	}
 
@@ -260,10 +260,10 @@ public class UICampaignMissionButton : UICampaignMapComponent
 		}
 		bool unlocked = m_level.GetUnlocked();
 		m_hasNewlyUnlockedChallenge = m_level.HasANewlyUnlockedChallenge();
-		bool flag = m_level.GetChallenge(0).IsPatrol();
+		bool isPatrol = m_level.GetChallenge(0).IsPatrol();
 		// Highlight only unlocked campaign missions whose first challenge has no stars yet.
 		// Patrols are never highlighted.
-		m_highlight = (unlocked && !flag && m_level.GetChallenge(0).GetBestStars() == 0);
+		m_highlight = (unlocked && !isPatrol && m_level.GetChallenge(0).GetBestStars() == 0);
 		// A change in lock state also forces a full refresh, because locked and unlocked layouts
 		// turn on different objects.
 		if (unlocked != m_unlocked)
@@ -336,9 +336,9 @@ public class UICampaignMissionButton : UICampaignMapComponent
 		}
 		else
 		{
-			bool flag = m_level.GetChallenge(0).IsPatrol();
+			bool isPatrol = m_level.GetChallenge(0).IsPatrol();
 			m_specialMissionType = m_level.GetChallenge(0).GetSpecialMissionType();
-			if (flag)
+			if (isPatrol)
 			{
 				SetUpAsPatrolMission(m_level, fullRefresh);
 			}
@@ -363,7 +363,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				{
 					// Patrol buttons take the full width even when locked, because their locked
 					// group shows a message instead of a padlock.
-					if (m_unlocked || flag)
+					if (m_unlocked || isPatrol)
 					{
 						sizeDelta.x = kWidthWhenUnlocked;
 					}
@@ -385,8 +385,8 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				m_unlockingAnimTimer += Time.deltaTime;
 				// The timer runs from 0 to 1 over kunlockAnimTime, and the width curve maps it
 				// onto 140 to 360. A curve value of 0.5 gives a width of 250.
-				float num = Mathf.Lerp(kWidthWhenLocked, kWidthWhenUnlocked, m_buttonPanelWidthCurve.Evaluate(m_unlockingAnimTimer));
-				sizeDelta2.x = num;
+				float panelWidth = Mathf.Lerp(kWidthWhenLocked, kWidthWhenUnlocked, m_buttonPanelWidthCurve.Evaluate(m_unlockingAnimTimer));
+				sizeDelta2.x = panelWidth;
 				component3.sizeDelta = sizeDelta2;
 				CanvasRenderer canvasRenderer = null;
 				if (!m_isPatrolMission)
@@ -424,8 +424,8 @@ public class UICampaignMissionButton : UICampaignMapComponent
 		}
 		// The campaign "new" badge appears only while the button is interactable. Patrols show
 		// theirs regardless of that state.
-		bool flag2 = m_hasNewlyUnlockedChallenge && (m_button.IsInteractable() || m_isPatrolMission);
-		if (flag2)
+		bool showNewBadge = m_hasNewlyUnlockedChallenge && (m_button.IsInteractable() || m_isPatrolMission);
+		if (showNewBadge)
 		{
 			if (m_isPatrolMission)
 			{
@@ -541,32 +541,32 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			{
 				// Each unlocked challenge is worth 3 stars. Two unlocked challenges with 3 and 1
 				// best stars show "4 of 6" in the not-cleared colour.
-				int num = 0;
-				int num2 = 0;
+				int starsAvailable = 0;
+				int starsEarned = 0;
 				for (int i = 0; i < challenges.Count; i++)
 				{
 					GameDataChallenge gameDataChallenge = challenges[i];
 					if (gameDataChallenge.GetUnlocked())
 					{
-						num2 += gameDataChallenge.GetBestStars();
-						num += 3;
+						starsEarned += gameDataChallenge.GetBestStars();
+						starsAvailable += 3;
 					}
 				}
-				m_rewardCountLabel.text = string.Format(GameText.Get("STR_FORMAT_INT_OF_INT"), num2, num);
-				m_rewardCountLabel.color = ((num2 != num) ? m_notClearedColor : m_3starColor);
+				m_rewardCountLabel.text = string.Format(GameText.Get("STR_FORMAT_INT_OF_INT"), starsEarned, starsAvailable);
+				m_rewardCountLabel.color = ((starsEarned != starsAvailable) ? m_notClearedColor : m_3starColor);
 			}
 			else
 			{
 				// Special missions count a single reward: the bonus crate, which is either looted
 				// or not.
-				int num3 = 1;
-				int num4 = 0;
+				int rewardsAvailable = 1;
+				int rewardsEarned = 0;
 				if (level.GetChallenge(0).GetBonusItemLootedCount() > 0)
 				{
-					num4 = 1;
+					rewardsEarned = 1;
 				}
-				m_rewardCountLabel.text = string.Format(GameText.Get("STR_FORMAT_INT_OF_INT"), num4, num3);
-				m_rewardCountLabel.color = ((num4 != num3) ? m_notClearedColor : m_3starColor);
+				m_rewardCountLabel.text = string.Format(GameText.Get("STR_FORMAT_INT_OF_INT"), rewardsEarned, rewardsAvailable);
+				m_rewardCountLabel.color = ((rewardsEarned != rewardsAvailable) ? m_notClearedColor : m_3starColor);
 			}
 			if (!GameDataUnlocking.GetLevelEnabled(m_missionIndex))
 			{
@@ -695,10 +695,10 @@ public class UICampaignMissionButton : UICampaignMapComponent
 	{
 		if (m_missionIndex != -1)
 		{
-			// flag stays true unless the pressed item is a patrol that cannot be entered yet. A
+			// canEnter stays true unless the pressed item is a patrol that cannot be entered yet. A
 			// locked VIP patrol opens the VIP screen instead, and one still recharging offers a
 			// paid or ad-watched rescan.
-			bool flag = true;
+			bool canEnter = true;
 			GameDataLevel level = GameData.GetInstance().GetLevel(m_missionIndex);
 			if (level.GetChallenge(0).IsPatrol())
 			{
@@ -709,7 +709,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				}
 				else
 				{
-					flag = false;
+					canEnter = false;
 					if (!m_unlocked)
 					{
 						if (gameDataPatrol.GetLockedReason() == GameDataPatrol.EPatrolLockedReason.VIPLevel2 || gameDataPatrol.GetLockedReason() == GameDataPatrol.EPatrolLockedReason.VIPLevel3)
@@ -729,7 +729,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 					}
 				}
 			}
-			if (flag)
+			if (canEnter)
 			{
 				if (m_unlocked)
 				{
