@@ -44,8 +44,8 @@ public class ServerRewardSubDialogPanel : MonoBehaviour
     int count = rewardInstanceList.Count;
     // At most three previews are used even if more objects are assigned. Unused slots are hidden,
     // and rewards beyond three are not shown.
-    int num = Mathf.Min(m_rewardPreviewObjs.Length, c_maxRewardViewObjectsInLayout);
-    for (int index = 0; index < num; ++index)
+    int previewCount = Mathf.Min(m_rewardPreviewObjs.Length, c_maxRewardViewObjectsInLayout);
+    for (int index = 0; index < previewCount; ++index)
     {
       if (index < count)
       {
