@@ -79,36 +79,36 @@ public class UIKnightIntegrityMeter : MonoBehaviour
 
     private void Refresh()
     {
-        bool flag = this.m_iState > 0;
-        float num = 0f;
+        bool glowing = this.m_iState > 0;
+        float glowRate = 0f;
         int iState = this.m_iState;
         switch (iState)
         {
             case 0:
-                num = 0f;
+                glowRate = 0f;
                 break;
 
             case 1:
-                num = c_glowRateYellow;
+                glowRate = c_glowRateYellow;
                 break;
 
             case 2:
-                num = c_glowRateOrange;
+                glowRate = c_glowRateOrange;
                 break;
 
             case 3:
                 {
-                    num = c_glowRateRed;
+                    glowRate = c_glowRateRed;
                     break;
                 }
         }
         this.m_innerImage.color = this.m_integrityColors[this.m_iState];
         this.m_glowImage.color = this.m_integrityColors[this.m_iState];
-        this.m_glowImage.enabled = flag;
-        if (flag)
+        this.m_glowImage.enabled = glowing;
+        if (glowing)
         {
             // Alpha swings between 0 and 1. At rate 12 one cycle takes about 0.52 s.
-            float f = (UnityEngine.Mathf.Sin((RealTime.time * num)) * 0.5f) + 0.5f;
+            float f = (UnityEngine.Mathf.Sin((RealTime.time * glowRate)) * 0.5f) + 0.5f;
             Color color = this.m_glowImage.color;
             color.a = f;
             this.m_glowImage.color = color;
