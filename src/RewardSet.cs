@@ -50,29 +50,29 @@ public class RewardSet
   /// </summary>
   public int GetWeightedRandomRewardDefIdx(string source, bool noAssertIfNoneFound = false, PTRandom ptRandom = null)
   {
-    float num1 = 0.0f;
+    float totalWeight = 0.0f;
     for (int index = 0; index < m_rewardDefs.Count; ++index)
     {
       if (source == null || source == string.Empty || source == m_rewardDefs[index].GetSource())
-        num1 += m_rewardDefs[index].GetWeight();
+        totalWeight += m_rewardDefs[index].GetWeight();
     }
-    float num2 = 0.0f;
-    float num3;
+    float rangeStart = 0.0f;
+    float roll;
     if (ptRandom == null)
-      num3 = Random.Range(0.0f, num1);
+      roll = Random.Range(0.0f, totalWeight);
     else
-      num3 = ptRandom.Range(0.0f, num1);
+      roll = ptRandom.Range(0.0f, totalWeight);
     for (int index = 0; index < m_rewardDefs.Count; ++index)
     {
       if (source == null || source == string.Empty || source == m_rewardDefs[index].GetSource())
       {
-        float num4 = num2;
-        float num5 = num2 + m_rewardDefs[index].GetWeight();
+        float low = rangeStart;
+        float high = rangeStart + m_rewardDefs[index].GetWeight();
         // Both bounds are inclusive, so a roll landing exactly on a boundary goes to the earlier
         // definition.
-        if (num3 >= num4 && num3 <= num5)
+        if (roll >= low && roll <= high)
           return index;
-        num2 = num5;
+        rangeStart = high;
       }
     }
     // Both paths return -1 when nothing matches, for example when all weights are zero or no
