@@ -95,30 +95,30 @@ public class Crafting_ForgeAnimator : MonoBehaviour
 	private void Update()
 	{
         GameDataCrafting craftingData = GameData.GetInstance().GetCraftingData();
-        int num = craftingData.GetCurrentlySelectedPipelineIndex();
+        int pipelineIndex = craftingData.GetCurrentlySelectedPipelineIndex();
 		// Animates only a selected, occupied, unfinished pipeline; otherwise the UI is reset once
 		// and then left alone.
-		bool flag = num >= 0 && craftingData.GetPipelineItem(num) != null && !craftingData.GetPipelineCompleted(num);
-		if (flag)
+		bool isForging = pipelineIndex >= 0 && craftingData.GetPipelineItem(pipelineIndex) != null && !craftingData.GetPipelineCompleted(pipelineIndex);
+		if (isForging)
 		{
 			m_uiIsInResetState = false;
-			TimeSpan continuousPipelineTimeRemaining = craftingData.GetContinuousPipelineTimeRemaining(num);
-			float pipelineDuration = craftingData.GetPipelineDuration(num);
+			TimeSpan continuousPipelineTimeRemaining = craftingData.GetContinuousPipelineTimeRemaining(pipelineIndex);
+			float pipelineDuration = craftingData.GetPipelineDuration(pipelineIndex);
 			// Elapsed seconds come from the remaining ticks, at 10,000,000 ticks per second.
-			float num2 = pipelineDuration - (float)continuousPipelineTimeRemaining.Ticks / 1E+07f;
-			float num3 = num2 * m_invDuration;
-			float num4 = 0f;
+			float elapsed = pipelineDuration - (float)continuousPipelineTimeRemaining.Ticks / 1E+07f;
+			float mainProgress = elapsed * m_invDuration;
+			float slotFill = 0f;
 			// Once the opening animation is over, slot fill follows the real crafting progress
 			// instead of the animation timeline.
-			if (num3 >= 1f)
+			if (mainProgress >= 1f)
 			{
-				num4 = craftingData.GetPipelineProgressFraction(num, m_totalDuration);
+				slotFill = craftingData.GetPipelineProgressFraction(pipelineIndex, m_totalDuration);
 			}
 			else
 			{
-				num4 = GetInterpolatedValue(num3, m_slotFillStart, m_slotFillEnd);
+				slotFill = GetInterpolatedValue(mainProgress, m_slotFillStart, m_slotFillEnd);
 			}
-			UpdateUI(num3, num4);
+			UpdateUI(mainProgress, slotFill);
 		}
 		else if (!m_uiIsInResetState)
 		{
@@ -131,8 +131,8 @@ public class Crafting_ForgeAnimator : MonoBehaviour
 		float interpolatedValue = GetInterpolatedValue(mainProgressValue, m_castStart, m_castEnd);
 		m_cast.UpdateObjects(PTMath.EaseIn(interpolatedValue));
 		// The cast elements fade out as the cast closes, and the gear score fades with them.
-		float num = 1f - interpolatedValue;
-		m_fadeInOutCastElements.alpha = num;
+		float castElementsAlpha = 1f - interpolatedValue;
+		m_fadeInOutCastElements.alpha = castElementsAlpha;
 		float castFillY = 0f;
 		// The cast fill only drains after the opening animation; before that it stays at height 0.
 		if (mainProgressValue >= 1f)
@@ -143,15 +143,15 @@ public class Crafting_ForgeAnimator : MonoBehaviour
 		{
 			slotFillValue = GetInterpolatedValue(mainProgressValue, m_slotFillStart, m_slotFillEnd);
 		}
-		float interpolatedValue2 = GetInterpolatedValue(mainProgressValue, m_valveMoveStart, m_valveMoveEnd);
-		float interpolatedValue3 = GetInterpolatedValue(mainProgressValue, m_lidRotateStart, m_lidRotateEnd);
-		float interpolatedValue4 = GetInterpolatedValue(mainProgressValue, m_lidLockStart, m_lidLockEnd);
+		float valveMove = GetInterpolatedValue(mainProgressValue, m_valveMoveStart, m_valveMoveEnd);
+		float lidRotate = GetInterpolatedValue(mainProgressValue, m_lidRotateStart, m_lidRotateEnd);
+		float lidLock = GetInterpolatedValue(mainProgressValue, m_lidLockStart, m_lidLockEnd);
 		for (int i = 0; i < m_slots.Length; i++)
 		{
-			m_slots[i].UpdateLid(interpolatedValue, interpolatedValue3, interpolatedValue4);
+			m_slots[i].UpdateLid(interpolatedValue, lidRotate, lidLock);
 			m_slots[i].UpdateFillAmount(slotFillValue);
-			m_slots[i].UpdateValve(interpolatedValue2);
-			m_slots[i].UpdateGearScoreFade(num);
+			m_slots[i].UpdateValve(valveMove);
+			m_slots[i].UpdateGearScoreFade(castElementsAlpha);
 		}
 		UpdateWipeMask(mainProgressValue);
 		UpdateCastFill(castFillY);
