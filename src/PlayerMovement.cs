@@ -226,7 +226,7 @@ public class PlayerMovement
 		GameSpline spline = this.m_Player.GetSpline();
 		float num = this.m_Player.GetSplineTracker().GetDistance();
 		// Steers at a point 5 units further along the spline than the tracked distance.
-		GameSplineSample gameSplineSample = spline.SampleAtDistance(num + 5f);
+		GameSplineSample gameSplineSample = spline.SampleAtDistance(num + c_fSteeringTargetDistFowards);
 		Debug.DrawLine(this.m_MainTransform.position, gameSplineSample.vPos, Color.cyan);
 		this.SteerTowards(gameSplineSample.vPos, fTimeStep);
 		// Lerp factor is fTimeStep * 1.5, so at 60 fps the speed closes about 2.5% of the gap each
