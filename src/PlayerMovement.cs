@@ -224,9 +224,9 @@ public class PlayerMovement
 			return;
 		}
 		GameSpline spline = this.m_Player.GetSpline();
-		float num = this.m_Player.GetSplineTracker().GetDistance();
+		float splineDistance = this.m_Player.GetSplineTracker().GetDistance();
 		// Steers at a point 5 units further along the spline than the tracked distance.
-		GameSplineSample gameSplineSample = spline.SampleAtDistance(num + c_fSteeringTargetDistFowards);
+		GameSplineSample gameSplineSample = spline.SampleAtDistance(splineDistance + c_fSteeringTargetDistFowards);
 		Debug.DrawLine(this.m_MainTransform.position, gameSplineSample.vPos, Color.cyan);
 		this.SteerTowards(gameSplineSample.vPos, fTimeStep);
 		// Lerp factor is fTimeStep * 1.5, so at 60 fps the speed closes about 2.5% of the gap each
@@ -242,7 +242,7 @@ public class PlayerMovement
 		this.m_Animator.speed = this.m_fCurAnimSpeed;
 		this.m_Animator.SetFloat("WalkSpeed", this.m_fDirectionMultiplier * this.m_fCurWalkSpeed);
 		Vector3 position = this.m_MainTransform.position;
-		GameSplineSample gameSplineSample2 = spline.SampleAtDistance(num);
+		GameSplineSample gameSplineSample2 = spline.SampleAtDistance(splineDistance);
 		// Only height follows the spline; horizontal position comes from the animation and
 		// steering.
 		position.y = gameSplineSample2.vPos.y;
@@ -255,16 +255,16 @@ public class PlayerMovement
 	/// </summary>
 	private void SteerTowards(Vector3 vTarget, float fTimeStep)
 	{
-		Vector3 vector = this.m_MainTransform.forward;
-		Vector3 vector2 = vTarget - this.m_MainTransform.position;
-		vector2.Normalize();
+		Vector3 forward = this.m_MainTransform.forward;
+		Vector3 toTarget = vTarget - this.m_MainTransform.position;
+		toTarget.Normalize();
 		// With direction -1 the target direction is flipped so the walker keeps its back towards
 		// the path.
-		float num = PTMath.XZAngleBetweenVectors(vector, vector2 * this.m_fDirectionMultiplier);
-		float num2 = Mathf.Clamp(-num / 45f, -1f, 1f);
-		float f = num2 * Mathf.Abs(num2);
-		float num3 = 250f * f * fTimeStep;
-		this.m_MainTransform.Rotate(new Vector3(0f, num3, 0f));
+		float angleToTarget = PTMath.XZAngleBetweenVectors(forward, toTarget * this.m_fDirectionMultiplier);
+		float turnFraction = Mathf.Clamp(-angleToTarget / 45f, -1f, 1f);
+		float f = turnFraction * Mathf.Abs(turnFraction);
+		float yawStep = 250f * f * fTimeStep;
+		this.m_MainTransform.Rotate(new Vector3(0f, yawStep, 0f));
 	}
 
 	public void OnDeath()
