@@ -21,10 +21,9 @@ public class PlayerShotRaycaster
 		RaycastHit[] array = Physics.RaycastAll(ray, num, LayerHelper.PlayerShotLayerMask());
 		// RaycastAll gives no order, so hits are sorted nearest first.
 		Array.Sort(array, new HitDistanceComparer());
-		RaycastHit[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < array.Length; i++)
 		{
-			RaycastHit raycastHit2 = array2[i];
+			RaycastHit raycastHit2 = array[i];
 			GameObject gameObject = raycastHit2.collider.gameObject;
 			if (raycastHit2.collider.enabled)
 			{
