@@ -17,33 +17,33 @@ public class PlayerShotRaycaster
 	public bool FireShot(AttackDef atkDef, Ray ray, ref RaycastHit raycastHit, ref AttackableObject attackable)
 	{
 		atkDef.GetAttackInfo(this.m_AttackInfo, Game.GetInstance().GetPlayer().GetLevel());
-		float num = 1000f;
-		RaycastHit[] array = Physics.RaycastAll(ray, num, LayerHelper.PlayerShotLayerMask());
+		float range = 1000f;
+		RaycastHit[] hits = Physics.RaycastAll(ray, range, LayerHelper.PlayerShotLayerMask());
 		// RaycastAll gives no order, so hits are sorted nearest first.
-		Array.Sort(array, new HitDistanceComparer());
-		for (int i = 0; i < array.Length; i++)
+		Array.Sort(hits, new HitDistanceComparer());
+		for (int i = 0; i < hits.Length; i++)
 		{
-			RaycastHit raycastHit2 = array[i];
-			GameObject gameObject = raycastHit2.collider.gameObject;
-			if (raycastHit2.collider.enabled)
+			RaycastHit hit = hits[i];
+			GameObject gameObject = hit.collider.gameObject;
+			if (hit.collider.enabled)
 			{
 				attackable = this.FindAttackableParent(gameObject);
 				if (attackable != null)
 				{
-					this.m_AttackInfo.HitPos = raycastHit2.point;
-					this.m_AttackInfo.HitCollider = raycastHit2.collider;
-					raycastHit = raycastHit2;
+					this.m_AttackInfo.HitPos = hit.point;
+					this.m_AttackInfo.HitCollider = hit.collider;
+					raycastHit = hit;
 					return true;
 				}
-				this.m_AttackInfo.HitPos = raycastHit2.point;
-				this.m_AttackInfo.HitCollider = raycastHit2.collider;
-				raycastHit = raycastHit2;
+				this.m_AttackInfo.HitPos = hit.point;
+				this.m_AttackInfo.HitCollider = hit.collider;
+				raycastHit = hit;
 				return true;
 			}
 		}
 		// On a miss the hit point is placed at the 1000 unit range limit so effects still have an
 		// end point.
-		raycastHit.point = ray.GetPoint(num);
+		raycastHit.point = ray.GetPoint(range);
 		return false;
 	}
 
