@@ -77,7 +77,6 @@ public class UIMissionDetails : MonoBehaviour
     private LeaderboardPanel m_leaderboardPanelComponent = null;
     private UINavButton m_leaderboardButtonComponent = null;
 
-    // CR #192 - Fix mission details' Leaderboard button interaction state
     public void UpdateLeaderboardButtonState( ) 
     {
         bool isInteractable = true;
@@ -502,7 +501,6 @@ GameDataPatrol patrolChallenge = challenge as GameDataPatrol;
 
         UpdatePanelDisplayMode();
 
-        // CR #192 - Fix mission details' Leaderboard button interaction state
         UpdateLeaderboardButtonState();
     }
     
