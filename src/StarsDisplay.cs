@@ -7,8 +7,8 @@ public class StarsDisplay : MonoBehaviour
 
     public void Refresh()
     {
-        int num = GameDataUnlocking.GetCurrentTotalStars();
+        int totalStars = GameDataUnlocking.GetCurrentTotalStars();
         // Shows the current total stars with the shared integer format.
-        m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), num);
+        m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), totalStars);
     }
 }
