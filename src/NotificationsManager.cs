@@ -43,33 +43,33 @@ public class NotificationsManager : MonoBehaviour
 		DateTime deviceDateTimeUTC = PTAntiCheatTime.GetDeviceDateTimeUTC();
 		deviceDateTimeUTC = deviceDateTimeUTC.AddDays(2.0);
 		// This id is passed to the analytics event only, not to the notification payload.
-		string text = Analytics.GenerateID();
+		string analyticsId = Analytics.GenerateID();
 		string noun = "48H Callback";
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary["48HR_Callback"] = deviceDateTimeUTC.ToString();
-		dictionary["AnalyticsID"] = "GameOpenedWith_48HRNotif";
-		PTAnalytics.GetInstance().AddAnalyticsToInfoDict(dictionary, noun);
+		Dictionary<string, string> notificationInfo = new Dictionary<string, string>();
+		notificationInfo["48HR_Callback"] = deviceDateTimeUTC.ToString();
+		notificationInfo["AnalyticsID"] = "GameOpenedWith_48HRNotif";
+		PTAnalytics.GetInstance().AddAnalyticsToInfoDict(notificationInfo, noun);
 		// Range with ints excludes the upper bound, so this picks one of three texts, 1 to 3.
-		int num = UnityEngine.Random.Range(1, 4);
-		string key = string.Format("STR_NOTIFICATION_48HRS_{0}", num);
-		PTNotifications.GetInstance().CreateNotification("hour48", PTText.Get("TextBlock_Main", "STR_NOTIF_TITLE_48HRS"), PTText.Get("TextBlock_Main", key), PTText.Get("TextBlock_Main", "STR_NOTIFICATION_SLIDETO"), deviceDateTimeUTC, dictionary);
-		PTAnalytics.GetInstance().RecordEvent_NotificationSentLocal(noun, text);
+		int textNumber = UnityEngine.Random.Range(1, 4);
+		string key = string.Format("STR_NOTIFICATION_48HRS_{0}", textNumber);
+		PTNotifications.GetInstance().CreateNotification("hour48", PTText.Get("TextBlock_Main", "STR_NOTIF_TITLE_48HRS"), PTText.Get("TextBlock_Main", key), PTText.Get("TextBlock_Main", "STR_NOTIFICATION_SLIDETO"), deviceDateTimeUTC, notificationInfo);
+		PTAnalytics.GetInstance().RecordEvent_NotificationSentLocal(noun, analyticsId);
 	}
 
 	private void Create1WeekNotification()
 	{
 		DateTime deviceDateTimeUTC = PTAntiCheatTime.GetDeviceDateTimeUTC();
 		deviceDateTimeUTC = deviceDateTimeUTC.AddDays(7.0);
-		string text = Analytics.GenerateID();
+		string analyticsId = Analytics.GenerateID();
 		string noun = "1 Week Callback";
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary["1Week_Callback"] = deviceDateTimeUTC.ToString();
-		dictionary["AnalyticsID"] = "GameOpenedWith_1WeekNotif";
-		PTAnalytics.GetInstance().AddAnalyticsToInfoDict(dictionary, noun);
+		Dictionary<string, string> notificationInfo = new Dictionary<string, string>();
+		notificationInfo["1Week_Callback"] = deviceDateTimeUTC.ToString();
+		notificationInfo["AnalyticsID"] = "GameOpenedWith_1WeekNotif";
+		PTAnalytics.GetInstance().AddAnalyticsToInfoDict(notificationInfo, noun);
 		// Picks one of two texts, 1 or 2.
-		int num = UnityEngine.Random.Range(1, 3);
-		string key = string.Format("STR_NOTIFICATION_1WEEK_{0}", num);
-		PTNotifications.GetInstance().CreateNotification("oneweek", PTText.Get("TextBlock_Main", "STR_NOTIF_TITLE_ONEWEEK"), PTText.Get("TextBlock_Main", key), PTText.Get("TextBlock_Main", "STR_NOTIFICATION_SLIDETO"), deviceDateTimeUTC, dictionary);
-		PTAnalytics.GetInstance().RecordEvent_NotificationSentLocal(noun, text);
+		int textNumber = UnityEngine.Random.Range(1, 3);
+		string key = string.Format("STR_NOTIFICATION_1WEEK_{0}", textNumber);
+		PTNotifications.GetInstance().CreateNotification("oneweek", PTText.Get("TextBlock_Main", "STR_NOTIF_TITLE_ONEWEEK"), PTText.Get("TextBlock_Main", key), PTText.Get("TextBlock_Main", "STR_NOTIFICATION_SLIDETO"), deviceDateTimeUTC, notificationInfo);
+		PTAnalytics.GetInstance().RecordEvent_NotificationSentLocal(noun, analyticsId);
 	}
 }
