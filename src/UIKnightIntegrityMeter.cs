@@ -66,23 +66,22 @@ public class UIKnightIntegrityMeter : MonoBehaviour
 
     private void UpdateVisibility(int iState)
     {
-        bool flag = iState > 0;
-        if (this.m_isVisible != flag)
+        bool visible = iState > 0;
+        if (this.m_isVisible != visible)
         {
-            this.m_outerImage.enabled = flag;
-            this.m_innerImage.enabled = flag;
-            this.m_glowImage.enabled = flag;
-            this.m_KnightHead.enabled = !flag;
+            this.m_outerImage.enabled = visible;
+            this.m_innerImage.enabled = visible;
+            this.m_glowImage.enabled = visible;
+            this.m_KnightHead.enabled = !visible;
         }
-        this.m_isVisible = flag;
+        this.m_isVisible = visible;
     }
 
     private void Refresh()
     {
         bool glowing = this.m_iState > 0;
         float glowRate = 0f;
-        int iState = this.m_iState;
-        switch (iState)
+        switch (this.m_iState)
         {
             case 0:
                 glowRate = 0f;
@@ -108,9 +107,9 @@ public class UIKnightIntegrityMeter : MonoBehaviour
         if (glowing)
         {
             // Alpha swings between 0 and 1. At rate 12 one cycle takes about 0.52 s.
-            float f = (UnityEngine.Mathf.Sin((RealTime.time * glowRate)) * 0.5f) + 0.5f;
+            float alpha = (UnityEngine.Mathf.Sin((RealTime.time * glowRate)) * 0.5f) + 0.5f;
             Color color = this.m_glowImage.color;
-            color.a = f;
+            color.a = alpha;
             this.m_glowImage.color = color;
         }
     }
