@@ -102,10 +102,10 @@ public class PerformanceSettingsUI : MonoBehaviour
 	/// </summary>
 	private void IncrementQuality(int delta)
 	{
-		int num = (int)(PerformanceManager.UserQualityLevel + delta);
-		if (Enum.IsDefined(typeof(EUserVisualQualityLevels), num))
+		int level = (int)(PerformanceManager.UserQualityLevel + delta);
+		if (Enum.IsDefined(typeof(EUserVisualQualityLevels), level))
 		{
-			PerformanceManager.UserQualityLevel = (EUserVisualQualityLevels)num;
+			PerformanceManager.UserQualityLevel = (EUserVisualQualityLevels)level;
 			PerformanceManager.ApplyPerformanceSettings();
 			this.UpdateText();
 		}
@@ -113,10 +113,10 @@ public class PerformanceSettingsUI : MonoBehaviour
 
 	private void IncrementResolution(int delta)
 	{
-		int num = (int)(PerformanceManager.UserResolutionLevel + delta);
-		if (Enum.IsDefined(typeof(EUserResolutionLevels), num))
+		int level = (int)(PerformanceManager.UserResolutionLevel + delta);
+		if (Enum.IsDefined(typeof(EUserResolutionLevels), level))
 		{
-			PerformanceManager.UserResolutionLevel = (EUserResolutionLevels)num;
+			PerformanceManager.UserResolutionLevel = (EUserResolutionLevels)level;
 			PerformanceManager.ApplyPerformanceSettings();
 			this.UpdateText();
 			// The screen is forced to black, hiding the frames while the resolution switches;
@@ -128,10 +128,10 @@ public class PerformanceSettingsUI : MonoBehaviour
 
 	private void UpdateText()
 	{
-		bool isAuto = PerformanceManager.UserQualityLevel == PerformanceManager.AutoQualityLevel;
-		this.Txt_QualityLevel.text = this.GetVisualQualityString(PerformanceManager.UserQualityLevel, isAuto);
-		bool isAuto2 = PerformanceManager.UserResolutionLevel == PerformanceManager.AutoResolutionLevel;
-		this.Txt_Resolution.text = this.GetResolutionString(PerformanceManager.UserResolutionLevel, isAuto2);
+		bool isAutoQuality = PerformanceManager.UserQualityLevel == PerformanceManager.AutoQualityLevel;
+		this.Txt_QualityLevel.text = this.GetVisualQualityString(PerformanceManager.UserQualityLevel, isAutoQuality);
+		bool isAutoResolution = PerformanceManager.UserResolutionLevel == PerformanceManager.AutoResolutionLevel;
+		this.Txt_Resolution.text = this.GetResolutionString(PerformanceManager.UserResolutionLevel, isAutoResolution);
 		// The warning compares enum order, so this relies on higher values meaning heavier
 		// settings.
 		bool active = PerformanceManager.UserQualityLevel > PerformanceManager.AutoQualityLevel || PerformanceManager.UserResolutionLevel > PerformanceManager.AutoResolutionLevel;
@@ -146,9 +146,9 @@ public class PerformanceSettingsUI : MonoBehaviour
 		return str + ((!isAuto) ? string.Empty : this.GetAutoSuffix());
 	}
 
-	private string GetVisualQualityString(EUserVisualQualityLevels resLevel, bool isAuto)
+	private string GetVisualQualityString(EUserVisualQualityLevels qualityLevel, bool isAuto)
 	{
-		string str = GameText.Get("STR_QUALITY_" + resLevel.ToString().ToUpper());
+		string str = GameText.Get("STR_QUALITY_" + qualityLevel.ToString().ToUpper());
 		return str + ((!isAuto) ? string.Empty : this.GetAutoSuffix());
 	}
 
