@@ -119,16 +119,15 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 			m_Anim.Sample();
 			m_Anim[m_AnimName].enabled = false;
 		}
-		ParticleSystem[] rippleAnims = m_RippleAnims;
-		foreach (ParticleSystem particleSystem in rippleAnims)
+		foreach (ParticleSystem ripple in m_RippleAnims)
 		{
-			particleSystem.Simulate(Time.unscaledDeltaTime, withChildren: true, restart: false);
+			ripple.Simulate(Time.unscaledDeltaTime, withChildren: true, restart: false);
 		}
 	}
 
 	public void SetTargetScreenPos(Vector2 screenPos, ETutorialBackgroundHoleScale eHoleScale, bool ForceUseBlurredBackground = false)
 	{
-		Vector2 vector = Game.GetInstance().GetHUD().ScreenCoordsToCanvasCoords(screenPos);
+		Vector2 canvasPos = Game.GetInstance().GetHUD().ScreenCoordsToCanvasCoords(screenPos);
 		if (m_useBlurredBackground || ForceUseBlurredBackground)
 		{
 			// The hole takes normalized screen coordinates from 0 to 1, such as (540, 960) on a
@@ -138,8 +137,8 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 		}
 		if (TutorialNodeHandTransform != null && TutorialNodeTextTransform != null)
 		{
-			TutorialNodeHandTransform.GetComponent<RectTransform>().anchoredPosition = vector;
-			TutorialNodeTextTransform.GetComponent<PTUIKeepOnScreen>().SetDesiredPosition(vector);
+			TutorialNodeHandTransform.GetComponent<RectTransform>().anchoredPosition = canvasPos;
+			TutorialNodeTextTransform.GetComponent<PTUIKeepOnScreen>().SetDesiredPosition(canvasPos);
 		}
 	}
 
@@ -158,12 +157,12 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 		bool flag = true;
 		// The 3D Touch fingers show only with alternatives on and force touch active; the normal
 		// fingers show in every other case.
-		bool active = m_use3DTouchAlternatives && UsePressureGridAnims == flag;
-		bool flag2 = !active;
-		m_fingers.SetActive(flag2);
+		bool showForceTouchFingers = m_use3DTouchAlternatives && UsePressureGridAnims == flag;
+		bool showNormalFingers = !showForceTouchFingers;
+		m_fingers.SetActive(showNormalFingers);
 		if (m_3DTouchBits.m_fingers_3DTouch != null)
 		{
-			m_3DTouchBits.m_fingers_3DTouch.SetActive(active);
+			m_3DTouchBits.m_fingers_3DTouch.SetActive(showForceTouchFingers);
 		}
 		m_animCurrentlyActive = true;
 	}
@@ -184,7 +183,7 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 
 	public void ShowInfoText(int index)
 	{
-		bool flag = false;
+		bool textShown = false;
 		for (int i = 0; i < m_infoTexts.Length; i++)
 		{
 			if (m_infoTexts[i] != null)
@@ -192,7 +191,7 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 				m_infoTexts[i].SetActive(i == index);
 				if (i == index)
 				{
-					flag = true;
+					textShown = true;
 				}
 			}
 		}
@@ -202,7 +201,7 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 			m_3DTouchBits.m_mainInstructionalString.StringID = ((!UsePressureGridAnims) ? m_3DTouchBits.m_stringIDForTwoFingers : m_3DTouchBits.m_stringIDFor3DTouch);
 			m_3DTouchBits.m_mainInstructionalString.RefreshTextFromStringID();
 		}
-		m_infoTextsFrame.SetActive(flag);
+		m_infoTextsFrame.SetActive(textShown);
 	}
 
 	public void SetCrossHairPosition(Vector2 m_CrossHairPosition)
@@ -227,8 +226,7 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 
 	public void SetCrossHairColor(ECrossHairColor color)
 	{
-		Image[] aCrossHairImageBits = m_aCrossHairImageBits;
-		foreach (Image image in aCrossHairImageBits)
+		foreach (Image image in m_aCrossHairImageBits)
 		{
 			image.color = ((color != ECrossHairColor.Original) ? Color.gray : m_CrosshairOriginalColor);
 		}
@@ -247,21 +245,21 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 		}
 		ShowInfoText(0);
 		ShowWeaponKnightImage();
-		bool flag = true;
+		bool useNormalAnims = true;
 		if (m_use3DTouchAlternatives)
 		{
-			flag = !UsePressureGridAnims;
-			m_fingers.SetActive(flag);
-			m_CrosshairRectTransform.gameObject.SetActive(flag);
-			bool flag2 = !flag;
-			if (flag2)
+			useNormalAnims = !UsePressureGridAnims;
+			m_fingers.SetActive(useNormalAnims);
+			m_CrosshairRectTransform.gameObject.SetActive(useNormalAnims);
+			bool useForceTouchAnims = !useNormalAnims;
+			if (useForceTouchAnims)
 			{
 				m_Anim.enabled = false;
 			}
-			m_3DTouchBits.m_Anim_3DTouch.gameObject.SetActive(flag2);
+			m_3DTouchBits.m_Anim_3DTouch.gameObject.SetActive(useForceTouchAnims);
 		}
 		// The normal animation is only set up when the 3D Touch path is not in use.
-		if (flag)
+		if (useNormalAnims)
 		{
 			m_Anim.enabled = m_AnimationActive;
 			if (m_AnimationActive)
