@@ -102,9 +102,9 @@ public class UIScreen_Codex : UIScreenBase_Map
         {
             if (codexEntries[i].Unlocked)
             {
-                var obj = (GameObject)Instantiate(m_codexEntryTemplate);
-                obj.transform.SetParent(m_codexEntryParent.transform, false);
-                var uiCodexEntry = obj.GetComponent<UICodexEntry>();
+                var entryObject = (GameObject)Instantiate(m_codexEntryTemplate);
+                entryObject.transform.SetParent(m_codexEntryParent.transform, false);
+                var uiCodexEntry = entryObject.GetComponent<UICodexEntry>();
                 uiCodexEntry.SetUp(codexEntries[i], m_indentationLevel, m_indexCounter);
                 m_indexCounter++;
 
@@ -114,7 +114,7 @@ public class UIScreen_Codex : UIScreenBase_Map
 
                 // Only top-level entries start out visible. This runs after the recursion, so
                 // children are created while their parent is still active.
-                obj.SetActive(m_indentationLevel == 0);
+                entryObject.SetActive(m_indentationLevel == 0);
             }
         }
 
@@ -128,10 +128,10 @@ public class UIScreen_Codex : UIScreenBase_Map
         int childs = m_codexEntryParent.transform.childCount;
         for (int i = childs - 1; i >= 0; i--)
         {
-            var obj = m_codexEntryParent.transform.GetChild(i).gameObject;
-            if (obj != m_codexEntryTemplate.gameObject)
+            var child = m_codexEntryParent.transform.GetChild(i).gameObject;
+            if (child != m_codexEntryTemplate.gameObject)
             {
-                GameObject.Destroy(obj);
+                GameObject.Destroy(child);
             }
         }
 
@@ -271,10 +271,10 @@ public class UIScreen_Codex : UIScreenBase_Map
     private void UpdateEntriesScrollHeight() 
     {
         var parentTransform = m_codexEntryParent.gameObject.transform;
-        var num = parentTransform.childCount;
+        var childCount = parentTransform.childCount;
         int numActive = 0;
 
-        for(int i=0; i<num; i++) 
+        for(int i=0; i<childCount; i++) 
         {
             if (parentTransform.GetChild(i).gameObject.activeSelf) 
                 numActive++;
