@@ -284,16 +284,16 @@ public class AttackableObjectManager
 	public static AttackableObjectReference GetRandomAttackableOfType<T>( bool hostile, bool allowSubtypes = true )
 	{
 		List<AttackableObject> options = new List<AttackableObject>();
-		foreach( var attack in s_AllObjects )
+		foreach( var attackable in s_AllObjects )
 		{
-			if( attack.GetType() == typeof( T ) || ( allowSubtypes && attack.GetType().IsSubclassOf( typeof( T ) ) ) )
+			if( attackable.GetType() == typeof( T ) || ( allowSubtypes && attackable.GetType().IsSubclassOf( typeof( T ) ) ) )
 			{
 				if( hostile )
 				{
-					if( !attack.IsFriendly() )
-						options.Add( attack );
-				} else if( attack.IsFriendly() )
-					options.Add( attack );
+					if( !attackable.IsFriendly() )
+						options.Add( attackable );
+				} else if( attackable.IsFriendly() )
+					options.Add( attackable );
 			}
 		}
 
@@ -379,8 +379,8 @@ public class AttackableObjectManager
 			return null;
 
 		int idx = UnityEngine.Random.Range( 0, refs.Count );
-		var array = refs.ToArray();
-		return array[idx];
+		var matches = refs.ToArray();
+		return matches[idx];
 	}
 
 	public static AttackableObjectReference GetFirstActiveObjectRefWithID( string unitID )
