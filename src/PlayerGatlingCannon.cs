@@ -73,7 +73,7 @@ public class PlayerGatlingCannon : PlayerCannon
 		m_currentAudioState = GatlingCannonAudioState.Idle;
 		
 		InventoryItem item = GameData.GetInstance().GetActiveKnightState().GetEquippedItem(ItemSlot.Weapon_Cannon);
-		float timePerShot = (float)item.GetStats().m_fAttackRate/1000.0f;
+		float timePerShot = item.GetStats().m_fAttackRate/1000.0f;
 		// With an attack rate of 20 ms and a 1 s burst this gives 50 bullets per burst; an attack
 		// rate of 0 divides by zero and yields infinity.
 		m_bulletsPerBurst = Mathf.Round(m_fBurstDuration / timePerShot);
@@ -215,7 +215,7 @@ public class PlayerGatlingCannon : PlayerCannon
 					AttackInfo ai = m_shotRaycaster.m_AttackInfo;
 					// Damage is scaled by the bullets this shot represents, so total burst damage
 					// follows bullets per burst.
-					ai.Damage = ai.Damage * (float)m_bulletsPerShot;
+					ai.Damage = ai.Damage * m_bulletsPerShot;
 					ai.SourceFaction = FactionType.DarkAngel;
 					attackable.OnAttacked(ai);
 				}
@@ -404,14 +404,14 @@ public class PlayerGatlingCannon : PlayerCannon
 
 		for (int i = 0; i < numSamples; ++i)
 		{
-			float r2 = d * UnityEngine.Random.Range(0.0f, 1.0f );
+			float radius = d * UnityEngine.Random.Range(0.0f, 1.0f );
 			float a = aOffset + (float)(i) / (float)numSamples * Mathf.PI * 2.0f;
 
 			float sinA = Mathf.Sin(a);
 			float cosA = Mathf.Cos(a);
 			// The vertical offset is halved, so the spread is an ellipse twice as wide as it is
 			// tall.
-			Vector3 newRayDir = rayDir + (sinA * r2 * 0.5f * upVec) + (cosA * r2 * rightVec);
+			Vector3 newRayDir = rayDir + (sinA * radius * 0.5f * upVec) + (cosA * radius * rightVec);
 			newRayDir.Normalize();
 			r.direction = newRayDir;
 
