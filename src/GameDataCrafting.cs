@@ -278,26 +278,26 @@ public class GameDataCrafting
 
 	public int GetNumAvailableCraftingSlots(int pipelineIndex)
 	{
-		int num = 0;
+		int numAvailable = 0;
 		for( int slot = 0; slot < GameDataCraftingPipeline.NumSlots; ++slot )
 		{
 			if( IsSlotAvailable( pipelineIndex, slot ) )
 			{
-				++num;
+				++numAvailable;
 			}
 		}
-		return num;
+		return numAvailable;
 	}
 
 	public int GetNumFilledCraftingSlots(int pipelineIndex)
 	{
-		int num = 0;
+		int numFilled = 0;
 		for (int i = 0; i < GameDataCraftingPipeline.NumSlots; ++i)
 		{
 			if (m_pipelines[pipelineIndex].GetSlotItem(i) != null)
-				++num;
+				++numFilled;
 		}
-		return num;
+		return numFilled;
 	}
 
 	public bool IsSlotAvailable(int pipelineIndex, int slot)
@@ -453,16 +453,16 @@ public class GameDataCrafting
 
 	public int GetNumCompletedPipelines()
 	{
-		int num = 0;
+		int numCompleted = 0;
 		for( int p = 0; p < m_pipelines.Length; ++p )
 		{
 			if( m_pipelines[p].Completed() )
 			{
-				++ num;
+				++ numCompleted;
 			}
 		}
 
-		return num;
+		return numCompleted;
 	}
 
 	/// <summary>
@@ -897,13 +897,13 @@ public class GameDataCraftingPipeline
 
 		if (item.IsWeapon())
 		{
-			string text = string.Format("STRNOT_CRAFTING_WEAPON_{0}", textID.ToString());
-			notificationText = GameText.Get(text);
+			string textKey = string.Format("STRNOT_CRAFTING_WEAPON_{0}", textID.ToString());
+			notificationText = GameText.Get(textKey);
 		}
 		else
 		{
-			string text = string.Format("STRNOT_CRAFTING_ARMOR_{0}", textID.ToString());
-			notificationText = GameText.Get(text);
+			string textKey = string.Format("STRNOT_CRAFTING_ARMOR_{0}", textID.ToString());
+			notificationText = GameText.Get(textKey);
 		}
 
 		string itemName = item.GetNameText_NoColour();
