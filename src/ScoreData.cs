@@ -467,8 +467,8 @@ public class ScoreData
             }
         }
 
-        ScoreDataEventPopup sdep2 = new ScoreDataEventPopup(eventType, score);
-        m_popupList.Add(sdep2);
+        ScoreDataEventPopup popup = new ScoreDataEventPopup(eventType, score);
+        m_popupList.Add(popup);
     }
 
     public void FreezeMultiplierForCutscene()
@@ -510,7 +510,7 @@ public class ScoreData
         {
             // Get salvaged soft currency for the mission.
             string rewardListKey = "Mission_RepeatableReward";
-            string sourceEnumId = ((EChallengeType)selectedChallenge.GetChallengeType()).ToString();
+            string sourceEnumId = selectedChallenge.GetChallengeType().ToString();
             RewardInstance soft = gameData.GetRewardSystem().CreateRewardInstance(rewardListKey, sourceEnumId, selectedChallenge.GetEnemyLevel());
 			if (selectedChallenge.GetSpecialMissionType() == SpecialMissionType.Prologue)
 			{
@@ -528,7 +528,7 @@ public class ScoreData
                     // Combined multiplier = VIP rate × currency-boost multiplier × (1 + item
                     // bonus). For example, 1.2 × 2 × 1.25 = 3, so a base of 50 becomes 150. The
                     // cast truncates toward zero.
-                    float multiplier = CoreValues.Get().VIPBens[(int)vipLevel].CuRe;
+                    float multiplier = CoreValues.Get().VIPBens[vipLevel].CuRe;
                     if (GameData.GetInstance().GetConsumables().IsCurrentlyActive(EConsumable.BoostCurrency))
                     {
                         // Boost the consumable value if currency boost is active
@@ -818,7 +818,7 @@ public class ScoreData
         else if (selectedChallengeType == EChallengeType.Patrol)
         {
             string rewardList = "Patrol_Reward";
-            string enumId = ((EChallengeType)selectedChallengeType).ToString();
+            string enumId = selectedChallengeType.ToString();
 
             RewardInstance soft = null;
             // The first patrol bases its soft-currency reward on the player's level. Later patrols
@@ -910,7 +910,7 @@ public class ScoreData
         int vipLevel = GameData.GetInstance().GetPlayerData().GetVIPLevel();
         // The star reward is scaled by the VIP rate only; the consumable and item multipliers are
         // not applied here.
-        m_results.m_softCurrencyReward = (int)(rewardAmount * CoreValues.Get().VIPBens[(int)vipLevel].CuRe);
+        m_results.m_softCurrencyReward = (int)(rewardAmount * CoreValues.Get().VIPBens[vipLevel].CuRe);
         
         m_results.m_xpEarned += missionStarXp;
         m_results.m_xpFromMission = missionStarXp;
