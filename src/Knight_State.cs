@@ -99,30 +99,30 @@ public class KnightState
         stats.m_fCritDamage = ItemStats.GetCritPercentage(stats.m_iItemCritDamage) * 0.01f + playerLevellingScaling.fBaseCritDamage;
 
         // obtain info for all the combat module weapons
-        InventoryItem item2;
-        item2 = GetEquippedItem(ItemSlot.Weapon_Gun);
-        stats.m_fGunDamage = (item2 != null) ? item2.GetStats().m_fWeaponDamage : 0f;
+        InventoryItem equippedItem;
+        equippedItem = GetEquippedItem(ItemSlot.Weapon_Gun);
+        stats.m_fGunDamage = (equippedItem != null) ? equippedItem.GetStats().m_fWeaponDamage : 0f;
         // -1 marks "no weapon" in the subtype; an empty slot gives no subtype and 0 damage.
-        stats.m_gunSubtype = (ItemSubType)((item2 != null) ? (int)item2.GetSubType() : -1);
+        stats.m_gunSubtype = (ItemSubType)((equippedItem != null) ? (int)equippedItem.GetSubType() : -1);
 
-        item2 = GetEquippedItem(ItemSlot.Weapon_Cannon);
-        stats.m_fCannonDamage = (item2 != null) ? item2.GetStats().m_fWeaponDamage : 0f;
-        stats.m_fCannonBlastRadius = (item2 != null) ? item2.GetStats().m_fBlastRadius * 0.01f : 0f;
-        stats.m_cannonSubtype = (ItemSubType)((item2 != null) ? (int)item2.GetSubType() : -1);
+        equippedItem = GetEquippedItem(ItemSlot.Weapon_Cannon);
+        stats.m_fCannonDamage = (equippedItem != null) ? equippedItem.GetStats().m_fWeaponDamage : 0f;
+        stats.m_fCannonBlastRadius = (equippedItem != null) ? equippedItem.GetStats().m_fBlastRadius * 0.01f : 0f;
+        stats.m_cannonSubtype = (ItemSubType)((equippedItem != null) ? (int)equippedItem.GetSubType() : -1);
 
-        item2 = GetEquippedItem(ItemSlot.Weapon_Carapace);
-        stats.m_fCarapaceDamage = (item2 != null) ? item2.GetStats().m_fWeaponDamage : 0f;
-        stats.m_fCarapaceBlastRadius = (item2 != null) ? item2.GetStats().m_fBlastRadius * 0.01f : 0f;
-        stats.m_carapaceSubtype = (ItemSubType)((item2 != null) ? (int)item2.GetSubType() : -1);
+        equippedItem = GetEquippedItem(ItemSlot.Weapon_Carapace);
+        stats.m_fCarapaceDamage = (equippedItem != null) ? equippedItem.GetStats().m_fWeaponDamage : 0f;
+        stats.m_fCarapaceBlastRadius = (equippedItem != null) ? equippedItem.GetStats().m_fBlastRadius * 0.01f : 0f;
+        stats.m_carapaceSubtype = (ItemSubType)((equippedItem != null) ? (int)equippedItem.GetSubType() : -1);
 
-        item2 = GetEquippedItem(ItemSlot.Weapon_Melee);
-        stats.m_fMeleeDamage = (item2 != null) ? item2.GetStats().m_fWeaponDamage : 0f;
-        stats.m_meleeSubtype = (ItemSubType)((item2 != null) ? (int)item2.GetSubType() : -1);
+        equippedItem = GetEquippedItem(ItemSlot.Weapon_Melee);
+        stats.m_fMeleeDamage = (equippedItem != null) ? equippedItem.GetStats().m_fWeaponDamage : 0f;
+        stats.m_meleeSubtype = (ItemSubType)((equippedItem != null) ? (int)equippedItem.GetSubType() : -1);
 
-        item2 = GetEquippedItem(ItemSlot.Shield);
-        stats.m_fShieldBlockValue = (item2 != null) ? item2.GetStats().m_fBlockPercent * 0.01f : 0f;
+        equippedItem = GetEquippedItem(ItemSlot.Shield);
+        stats.m_fShieldBlockValue = (equippedItem != null) ? equippedItem.GetStats().m_fBlockPercent * 0.01f : 0f;
         // An empty shield slot reports block level 1, not 0.
-        stats.m_iShieldBlockLevel = (item2 != null) ? item2.GetStats().m_iLevel : 1;
+        stats.m_iShieldBlockLevel = (equippedItem != null) ? equippedItem.GetStats().m_iLevel : 1;
     }
 
     // Inventory & Slot Handling
@@ -323,7 +323,7 @@ public class KnightState
         // Clear the slots
         for (int i = (int)ItemSlot.Helm; i < m_slots.Length; ++i)
         {
-            m_slots[(int)i].Clear();
+            m_slots[i].Clear();
         }
 
         // Populate the slots with equipped items info
