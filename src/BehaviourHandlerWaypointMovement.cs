@@ -135,15 +135,15 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 		Transform[] notOrientatedWheels = this.NotOrientatedWheels;
 		for (int i = 0; i < notOrientatedWheels.Length; i++)
 		{
-			Transform transform = notOrientatedWheels[i];
+			Transform wheel = notOrientatedWheels[i];
 			// Random starting roll on each wheel so wheels do not all show the same spoke angle.
-			transform.Rotate(new Vector3(UnityEngine.Random.Range(-180f, 180f), 0f, 0f));
+			wheel.Rotate(new Vector3(UnityEngine.Random.Range(-180f, 180f), 0f, 0f));
 		}
 		notOrientatedWheels = this.OrientatedWheelsXTransforms;
 		for (int i = 0; i < notOrientatedWheels.Length; i++)
 		{
-			Transform transform = notOrientatedWheels[i];
-			transform.Rotate(new Vector3(UnityEngine.Random.Range(-180f, 180f), 0f, 0f));
+			Transform wheel = notOrientatedWheels[i];
+			wheel.Rotate(new Vector3(UnityEngine.Random.Range(-180f, 180f), 0f, 0f));
 		}
 	}
 
@@ -187,10 +187,10 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 				// (positive gap) tips it back, braking tips it forward. Example: gap 0.5,
 				// ChasisMovementAmount 8 gives -4 degrees, clamped to ±ChasisRotLimit.
 				this.m_currentDiffSpeedMultiplier = Mathf.Lerp(this.m_currentDiffSpeedMultiplier, this.m_TargetSpeedMultiplier - this.m_CurrentSpeedMultiplier, 0.3f);
-				float num = Mathf.Clamp(-this.m_currentDiffSpeedMultiplier * this.ChasisMovementAmount, -this.ChasisRotLimit, this.ChasisRotLimit);
+				float chassisTilt = Mathf.Clamp(-this.m_currentDiffSpeedMultiplier * this.ChasisMovementAmount, -this.ChasisRotLimit, this.ChasisRotLimit);
 				// Smoothed at about 6 per second so the tilt eases in and out rather than
 				// snapping.
-				this.m_chassisRot = Mathf.Lerp(this.m_chassisRot, num, deltaTime * 6f);
+				this.m_chassisRot = Mathf.Lerp(this.m_chassisRot, chassisTilt, deltaTime * 6f);
 				this.Chasis.transform.rotation = base.transform.rotation * Quaternion.Euler(this.m_chassisRot, 0f, 0f);
 			}
 		}
@@ -227,34 +227,34 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 				// Vector3.one is only a placeholder; both branches overwrite it. With Y ignored
 				// the unit stays level when the path climbs; a purely vertical move direction
 				// would normalize to zero.
-				Vector3 one = Vector3.one;
+				Vector3 faceDir = Vector3.one;
 				if (this.m_ignoreYInOrientationTowardMoveDir)
 				{
-					one = this.TargetMoveDir;
-					one.y = 0f;
-					one.Normalize();
+					faceDir = this.TargetMoveDir;
+					faceDir.y = 0f;
+					faceDir.Normalize();
 				}
 				else
 				{
-					one = this.TargetMoveDir.normalized;
+					faceDir = this.TargetMoveDir.normalized;
 				}
-				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(one, Vector3.up), UnityEngine.Time.deltaTime * this.MaxRotationSpeed);
+				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(faceDir, Vector3.up), UnityEngine.Time.deltaTime * this.MaxRotationSpeed);
 			}
 		}
 		Transform[] notOrientatedWheels = this.NotOrientatedWheels;
 		for (int i = 0; i < notOrientatedWheels.Length; i++)
 		{
-			Transform transform = notOrientatedWheels[i];
+			Transform wheel = notOrientatedWheels[i];
 			// Wheels spin 45 degrees per second per unit of speed, negated when reversing.
-			float num2 = UnityEngine.Time.deltaTime * 45f;
-			transform.Rotate(new Vector3(num2 * this.BaseSpeed * this.m_CurrentSpeedMultiplier * (float)this.GetCurrentDirectionMultiplier(), 0f, 0f));
+			float wheelTurn = UnityEngine.Time.deltaTime * 45f;
+			wheel.Rotate(new Vector3(wheelTurn * this.BaseSpeed * this.m_CurrentSpeedMultiplier * this.GetCurrentDirectionMultiplier(), 0f, 0f));
 		}
 		notOrientatedWheels = this.OrientatedWheelsXTransforms;
 		for (int i = 0; i < notOrientatedWheels.Length; i++)
 		{
-			Transform transform = notOrientatedWheels[i];
-			float num3 = UnityEngine.Time.deltaTime * 45f;
-			transform.Rotate(new Vector3(num3 * this.BaseSpeed * this.m_CurrentSpeedMultiplier * (float)this.GetCurrentDirectionMultiplier(), 0f, 0f));
+			Transform wheel = notOrientatedWheels[i];
+			float wheelTurn = UnityEngine.Time.deltaTime * 45f;
+			wheel.Rotate(new Vector3(wheelTurn * this.BaseSpeed * this.m_CurrentSpeedMultiplier * this.GetCurrentDirectionMultiplier(), 0f, 0f));
 		}
 		if (this.OrientatedWheelsYTransforms.Length > 0)
 		{
@@ -264,11 +264,11 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 			SpawnerPathSample spawnerPathSample = this.m_Spawner.SampleAtDistance(distance + 4f, this.AttackableWaypNPC.GetSpawnOfset());
 			// Reversing flips the look-ahead vector so the steered wheels point along travel when
 			// backing up.
-			Vector3 forward = (spawnerPathSample.vPos - base.transform.position) * (float)this.GetCurrentDirectionMultiplier();
-			Quaternion quaternion = Quaternion.LookRotation(forward);
+			Vector3 forward = (spawnerPathSample.vPos - base.transform.position) * this.GetCurrentDirectionMultiplier();
+			Quaternion wheelRotation = Quaternion.LookRotation(forward);
 			// Euler angles are lerped 20% per frame toward the look-at yaw; this smooths the
 			// steering but does not handle angle wrap-around.
-			Vector3 eulerAngles = Vector3.Lerp(this.m_lastFrameOrientatedWheelEuler, quaternion.eulerAngles, 0.2f);
+			Vector3 eulerAngles = Vector3.Lerp(this.m_lastFrameOrientatedWheelEuler, wheelRotation.eulerAngles, 0.2f);
 			// Wheel yaw is kept within 45 degrees either side of the body yaw. The difference is
 			// taken on raw euler values in 0..360, so near the 0/360 wrap (body 350, wheels 10
 			// gives 340) the clamp snaps the wheels to 305.
@@ -280,8 +280,8 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 			{
 				eulerAngles.y = base.transform.rotation.eulerAngles.y - -45f;
 			}
-			quaternion.eulerAngles = eulerAngles;
-			this.OrientatedWheelsYTransforms[0].rotation = quaternion;
+			wheelRotation.eulerAngles = eulerAngles;
+			this.OrientatedWheelsYTransforms[0].rotation = wheelRotation;
 			for (int j = 1; j < this.OrientatedWheelsYTransforms.Length; j++)
 			{
 				this.OrientatedWheelsYTransforms[j].rotation = this.OrientatedWheelsYTransforms[0].rotation;
@@ -309,7 +309,7 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 		SpawnerPathSample spawnerPathSample = this.m_Spawner.SampleAtDistance(distance + this.m_fDistanceLookingForwardForOrientation, this.AttackableWaypNPC.GetSpawnOfset());
 		List<SpawnerWaypoint> waypoints = this.m_Spawner.GetWaypoints();
 		int furthestWaypointPassed = this.m_PathTracker.GetFurthestWaypointPassed();
-		Vector3 result;
+		Vector3 moveDir;
 		// The Pause / reverse checks look at the next waypoint, clamped into the list (furthest
 		// passed + 1, capped at Count - 1, floored at 0), so the last waypoint or an empty pass
 		// count never indexes out of range.
@@ -318,15 +318,15 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 			// Before a pause or a switch to reverse, the unit heads along the straight segment
 			// between the last passed waypoint and the next one instead of looking ahead, so it
 			// does not start turning onto the path beyond the stop.
-			SpawnerPathSample spawnerPathSample2 = this.m_Spawner.SampleAtDistance(waypoints[Mathf.Max(0, Mathf.Min(furthestWaypointPassed + 1, waypoints.Count - 1))].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
-			SpawnerPathSample spawnerPathSample3 = this.m_Spawner.SampleAtDistance(waypoints[Mathf.Max(0, Mathf.Min(furthestWaypointPassed, waypoints.Count - 1))].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
-			result = spawnerPathSample2.vPos - spawnerPathSample3.vPos;
+			SpawnerPathSample nextWaypointSample = this.m_Spawner.SampleAtDistance(waypoints[Mathf.Max(0, Mathf.Min(furthestWaypointPassed + 1, waypoints.Count - 1))].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
+			SpawnerPathSample passedWaypointSample = this.m_Spawner.SampleAtDistance(waypoints[Mathf.Max(0, Mathf.Min(furthestWaypointPassed, waypoints.Count - 1))].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
+			moveDir = nextWaypointSample.vPos - passedWaypointSample.vPos;
 		}
 		else
 		{
-			result = spawnerPathSample.vPos - base.transform.position;
+			moveDir = spawnerPathSample.vPos - base.transform.position;
 		}
-		return result.normalized;
+		return moveDir.normalized;
 	}
 
 	protected Vector3 CalculateTargetMoveDirOverShooting()
@@ -336,13 +336,13 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 		this.m_TargetSpeedMultiplier = 0f;
 		List<SpawnerWaypoint> waypoints = this.m_Spawner.GetWaypoints();
 		int furthestWaypointPassed = this.m_PathTracker.GetFurthestWaypointPassed();
-		SpawnerPathSample spawnerPathSample = this.m_Spawner.SampleAtDistance(waypoints[furthestWaypointPassed].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
+		SpawnerPathSample passedWaypointSample = this.m_Spawner.SampleAtDistance(waypoints[furthestWaypointPassed].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
 		// Needs at least two waypoints: furthest passed must be 1 or more, or this indexes -1.
-		SpawnerPathSample spawnerPathSample2 = this.m_Spawner.SampleAtDistance(waypoints[furthestWaypointPassed - 1].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
-		Vector3 a = spawnerPathSample.vPos - spawnerPathSample2.vPos;
+		SpawnerPathSample previousWaypointSample = this.m_Spawner.SampleAtDistance(waypoints[furthestWaypointPassed - 1].m_fDistance, this.AttackableWaypNPC.GetSpawnOfset());
+		Vector3 lastSegment = passedWaypointSample.vPos - previousWaypointSample.vPos;
 		// Scaling by the look-ahead distance before normalizing does not change the direction; a
 		// zero-length last segment gives Vector3.zero.
-		Vector3 normalized = (a * this.m_fDistanceLookingForwardForOrientation).normalized;
+		Vector3 normalized = (lastSegment * this.m_fDistanceLookingForwardForOrientation).normalized;
 		return normalized;
 	}
 
@@ -421,15 +421,15 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 		Vector3 forward = base.transform.forward;
 		// When reversing the target direction is flipped so the rear faces the target, unless
 		// bIgnoreReverse.
-		float num = (!bIgnoreReverse) ? ((float)this.GetCurrentDirectionMultiplier()) : 1f;
-		float max = PTMath.XZAngleBetweenVectors(forward, vDirToTarget * num);
+		float directionSign = (!bIgnoreReverse) ? this.GetCurrentDirectionMultiplier() : 1f;
+		float angleToTarget = PTMath.XZAngleBetweenVectors(forward, vDirToTarget * directionSign);
 		// Angle error is scaled so 45 degrees gives full turn rate, clamped to MaxRotationSpeed;
 		// squaring with sign keeps small errors gentle. Example: 22.5 degrees off gives -0.5,
 		// squared -0.25, times 250 and the step.
-		float num2 = Mathf.Clamp(-max / 45f, -this.MaxRotationSpeed, this.MaxRotationSpeed);
-		float num3 = num2 * Mathf.Abs(num2);
-		float num4 = 250f * num3 * fTimeStep;
-		base.transform.Rotate(Vector3.up, num4, Space.World);
+		float turnFraction = Mathf.Clamp(-angleToTarget / 45f, -this.MaxRotationSpeed, this.MaxRotationSpeed);
+		float easedTurn = turnFraction * Mathf.Abs(turnFraction);
+		float yawStep = 250f * easedTurn * fTimeStep;
+		base.transform.Rotate(Vector3.up, yawStep, Space.World);
 	}
 
 	private void SteerOnXAlongSpline()
@@ -518,14 +518,14 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 		{
 			// A zero parameter on each weapon command is sent to stop firing when the unit starts
 			// moving again.
-			WaypointCommand comm = new WaypointCommand(EWPCommand.PrimaryWeapon, 0f);
-			WaypointCommand comm2 = new WaypointCommand(EWPCommand.SecondaryWeapon, 0f);
-			WaypointCommand comm3 = new WaypointCommand(EWPCommand.TertiaryWeapon, 0f);
-			WaypointCommand comm4 = new WaypointCommand(EWPCommand.QuaternaryWeapon, 0f);
-			this.m_Attackable.ProcessCommand(comm);
-			this.m_Attackable.ProcessCommand(comm2);
-			this.m_Attackable.ProcessCommand(comm3);
-			this.m_Attackable.ProcessCommand(comm4);
+			WaypointCommand stopPrimary = new WaypointCommand(EWPCommand.PrimaryWeapon, 0f);
+			WaypointCommand stopSecondary = new WaypointCommand(EWPCommand.SecondaryWeapon, 0f);
+			WaypointCommand stopTertiary = new WaypointCommand(EWPCommand.TertiaryWeapon, 0f);
+			WaypointCommand stopQuaternary = new WaypointCommand(EWPCommand.QuaternaryWeapon, 0f);
+			this.m_Attackable.ProcessCommand(stopPrimary);
+			this.m_Attackable.ProcessCommand(stopSecondary);
+			this.m_Attackable.ProcessCommand(stopTertiary);
+			this.m_Attackable.ProcessCommand(stopQuaternary);
 		}
 		if (waypCom.fCommandParam == 0f && !string.IsNullOrEmpty(this.m_StopAudioID))
 		{
@@ -604,76 +604,76 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 			// The ray starts one height above the unit and reaches three heights below its pivot.
 			float maxDistance = approxHeight * 3f;
 			Vector3 position = base.transform.position;
-			RaycastHit raycastHit;
-			if (Physics.Raycast(position + Vector3.up * approxHeight, -Vector3.up, out raycastHit, approxHeight + maxDistance, LayerHelper.TerrainAlignmentLayerMask()))
+			RaycastHit hit;
+			if (Physics.Raycast(position + Vector3.up * approxHeight, -Vector3.up, out hit, approxHeight + maxDistance, LayerHelper.TerrainAlignmentLayerMask()))
 			{
-				Vector3 point = raycastHit.point;
-				Vector3 normal = raycastHit.normal;
+				Vector3 point = hit.point;
+				Vector3 normal = hit.normal;
 				if (this.m_alignToTerrain == EAlignToTerrain.FourPointTank || this.m_alignToTerrain == EAlignToTerrain.FourPointWheeled)
 				{
-					Vector3[] array = new Vector3[3];
-					int num = 0;
+					Vector3[] groundPoints = new Vector3[3];
+					int groundHits = 0;
 					for (int i = 0; i < 3; i++)
 					{
-						Vector3 b = position;
+						Vector3 probePosition = position;
 						if (i == 0)
 						{
-							b = b + base.transform.forward * this.m_alignToTerrainHL + base.transform.right * this.m_alignToTerrainHW;
+							probePosition = probePosition + base.transform.forward * this.m_alignToTerrainHL + base.transform.right * this.m_alignToTerrainHW;
 						}
 						if (i == 1)
 						{
-							b = b + base.transform.forward * this.m_alignToTerrainHL - base.transform.right * this.m_alignToTerrainHW;
+							probePosition = probePosition + base.transform.forward * this.m_alignToTerrainHL - base.transform.right * this.m_alignToTerrainHW;
 						}
 						if (i == 2)
 						{
-							b -= base.transform.forward * this.m_alignToTerrainHL;
+							probePosition -= base.transform.forward * this.m_alignToTerrainHL;
 						}
-						if (Physics.Raycast(b + Vector3.up * approxHeight, -Vector3.up, out raycastHit, approxHeight + maxDistance, LayerHelper.TerrainAlignmentLayerMask()))
+						if (Physics.Raycast(probePosition + Vector3.up * approxHeight, -Vector3.up, out hit, approxHeight + maxDistance, LayerHelper.TerrainAlignmentLayerMask()))
 						{
-							num++;
-							array[i] = raycastHit.point;
+							groundHits++;
+							groundPoints[i] = hit.point;
 						}
 					}
-					if (num == 3)
+					if (groundHits == 3)
 					{
 						// The three sampled points are two front corners and the rear centre; all
 						// three must hit ground, else the single centre ray is used.
-						Plane plane = new Plane(array[2], array[1], array[0]);
+						Plane plane = new Plane(groundPoints[2], groundPoints[1], groundPoints[0]);
 						float distance = 0f;
-						Vector3 vector = position + Vector3.up * approxHeight;
-						if (plane.Raycast(new Ray(vector, -Vector3.up), out distance))
+						Vector3 rayStart = position + Vector3.up * approxHeight;
+						if (plane.Raycast(new Ray(rayStart, -Vector3.up), out distance))
 						{
-							Vector3 vector2 = vector - Vector3.up * distance;
-							Debug.DrawLine(vector2, vector2 + plane.normal * 6f, Color.magenta);
+							Vector3 planePoint = rayStart - Vector3.up * distance;
+							Debug.DrawLine(planePoint, planePoint + plane.normal * 6f, Color.magenta);
 							// Tanks only accept the plane point if it is not below the centre hit,
 							// so they ride on top of bumps; wheeled units always take the plane.
-							if (vector2.y >= point.y || this.m_alignToTerrain != EAlignToTerrain.FourPointTank)
+							if (planePoint.y >= point.y || this.m_alignToTerrain != EAlignToTerrain.FourPointTank)
 							{
-								point = vector2;
+								point = planePoint;
 								normal = plane.normal;
 							}
 						}
 					}
 				}
-				Vector3 lhs = base.transform.forward;
+				Vector3 facing = base.transform.forward;
 				if (this.FaceTargetState == BehaviourHandlerWaypointMovement.EFaceDir.TowardsTarget)
 				{
-					lhs = this.TargetFaceDir.normalized;
+					facing = this.TargetFaceDir.normalized;
 				}
 				else if (this.FaceTargetState == BehaviourHandlerWaypointMovement.EFaceDir.Forward)
 				{
-					lhs = this.TargetMoveDir.normalized * (float)this.GetCurrentDirectionMultiplier();
+					facing = this.TargetMoveDir.normalized * this.GetCurrentDirectionMultiplier();
 				}
 				// Builds a frame whose up is the ground normal and whose forward is the facing
 				// direction projected onto the ground. A facing parallel to the normal gives a
 				// zero cross product and no usable rotation.
-				Vector3 vector3 = Vector3.Cross(lhs, normal);
-				vector3.Normalize();
-				Vector3 vector4 = Vector3.Cross(normal, vector3);
-				vector4.Normalize();
-				Quaternion quaternion = Quaternion.LookRotation(vector4, normal);
+				Vector3 side = Vector3.Cross(facing, normal);
+				side.Normalize();
+				Vector3 groundForward = Vector3.Cross(normal, side);
+				groundForward.Normalize();
+				Quaternion groundRotation = Quaternion.LookRotation(groundForward, normal);
 				this.m_groundPos = point;
-				this.m_groundRot = quaternion;
+				this.m_groundRot = groundRotation;
 				this.m_groundPosValid = true;
 			}
 		}
