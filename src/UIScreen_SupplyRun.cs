@@ -140,9 +140,9 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		SetUpRewards();
 		supplyRun.HideDropsites();
 		GameObject[] locators = m_map.GetComponent<UISupplyRunLocatorManager>().GetLocators();
-		foreach (GameObject obj in locators)
+		foreach (GameObject locator in locators)
 		{
-			obj.SetActive(value: false);
+			locator.SetActive(value: false);
 		}
 		m_rewardsPanel.SetActive(value: true);
 		m_adReceivedReward = false;
@@ -333,16 +333,16 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		}
 		// Picks one dropsite at random; Range with an int maximum excludes it, so every index is
 		// valid.
-		int num = UnityEngine.Random.Range(0, dropsites.Length);
-		m_activeDropsite = dropsites[num];
+		int dropsiteIndex = UnityEngine.Random.Range(0, dropsites.Length);
+		m_activeDropsite = dropsites[dropsiteIndex];
 		m_activeDropsite.SetActive(value: true);
 		// Locators and dropsites are matched by ID, not position; the title string uses the
 		// locator's one-based slot, such as STR_SUPPLY_RUN_DROPSITE2 for slot index 1.
 		for (i = 0; i < locators.Length; i++)
 		{
-			int iD = locators[i].GetComponent<UISupplyRunLocator>().GetID();
-			int iD2 = m_activeDropsite.GetComponent<SupplyRunDropsite>().GetID();
-			if (iD == iD2)
+			int locatorID = locators[i].GetComponent<UISupplyRunLocator>().GetID();
+			int dropsiteID = m_activeDropsite.GetComponent<SupplyRunDropsite>().GetID();
+			if (locatorID == dropsiteID)
 			{
 				locators[i].SetActive(value: true);
 				int dropsiteNum = i + 1;
@@ -360,7 +360,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		// least four entries.
 		bool[] supplyRunRewardCollected = GameData.GetInstance().GetPlayerData().GetSupplyRunRewardCollected();
 		SupplyRun supplyRun = FrontEnd.GetInstance().GetSupplyRun();
-		int num = playerData.GetSupplyRunSeed();
+		int seed = playerData.GetSupplyRunSeed();
 		for (int i = 0; i < supplyRunRewardCollected.Length; i++)
 		{
 			if (!supplyRunRewardCollected[i])
@@ -370,8 +370,8 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 				// different rewards yet stay the same across visits in one period.
 				if (i == 2 || i == 3)
 				{
-					m_rewards[i].RewardInstance = supplyRun.GetReward(i, num);
-					num++;
+					m_rewards[i].RewardInstance = supplyRun.GetReward(i, seed);
+					seed++;
 				}
 				else
 				{
@@ -393,15 +393,15 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		if (!supplyRunRewardCollected[2] && !supplyRunRewardCollected[3])
 		{
 			float rewardsTotalWeight = supplyRun.GetRewardsTotalWeight(m_rewards);
-			float weight = m_rewards[2].RewardInstance.GetRewardDef().GetWeight();
-			float weight2 = m_rewards[3].RewardInstance.GetRewardDef().GetWeight();
-			float chanceOfGettingItem = supplyRun.GetChanceOfGettingItem(weight, rewardsTotalWeight);
-			float chanceOfGettingItem2 = supplyRun.GetChanceOfGettingItem(weight2, rewardsTotalWeight);
-			if (chanceOfGettingItem2 > chanceOfGettingItem)
+			float slot2Weight = m_rewards[2].RewardInstance.GetRewardDef().GetWeight();
+			float slot3Weight = m_rewards[3].RewardInstance.GetRewardDef().GetWeight();
+			float slot2Chance = supplyRun.GetChanceOfGettingItem(slot2Weight, rewardsTotalWeight);
+			float slot3Chance = supplyRun.GetChanceOfGettingItem(slot3Weight, rewardsTotalWeight);
+			if (slot3Chance > slot2Chance)
 			{
-				RewardInstance rewardInstance = m_rewards[3].RewardInstance;
+				RewardInstance slot3Reward = m_rewards[3].RewardInstance;
 				m_rewards[3].RewardInstance = m_rewards[2].RewardInstance;
-				m_rewards[2].RewardInstance = rewardInstance;
+				m_rewards[2].RewardInstance = slot3Reward;
 				m_rewards[2].ShowReward();
 				m_rewards[3].ShowReward();
 			}
@@ -416,24 +416,24 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 	private void GiveReward(bool isFree = false)
 	{
 		SupplyRun supplyRun = FrontEnd.GetInstance().GetSupplyRun();
-		RewardInstance[] array = new RewardInstance[m_rewards.Length];
+		RewardInstance[] rewardInstances = new RewardInstance[m_rewards.Length];
 		for (int i = 0; i < m_rewards.Length; i++)
 		{
-			array[i] = m_rewards[i].RewardInstance;
+			rewardInstances[i] = m_rewards[i].RewardInstance;
 		}
-		int num = -1;
+		int rewardIndex = -1;
 		if (isFree)
 		{
-			num = CoreValues.Get().SupplyRunFreeRewardIndex;
+			rewardIndex = CoreValues.Get().SupplyRunFreeRewardIndex;
 		}
 		else
 		{
-			num = supplyRun.GetRandomRewardIndex(array);
+			rewardIndex = supplyRun.GetRandomRewardIndex(rewardInstances);
 		}
 		bool[] supplyRunRewardCollected = GameData.GetInstance().GetPlayerData().GetSupplyRunRewardCollected();
-		supplyRunRewardCollected[num] = true;
-		m_rewards[num].gameObject.SetActive(value: false);
-		RewardInstance rewardInstance = m_rewards[num].RewardInstance;
+		supplyRunRewardCollected[rewardIndex] = true;
+		m_rewards[rewardIndex].gameObject.SetActive(value: false);
+		RewardInstance rewardInstance = m_rewards[rewardIndex].RewardInstance;
 		rewardInstance.Award(ItemCrateType.Bonus);
 		GameData.GetInstance().RequestSaveGame();
 		PTDeltaDNAProducts myProducts = AnalyticsHelper.CreateProducts(new RewardInstance[1]
@@ -445,7 +445,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		// a paid run at the current m_spinCost.
 		if (SupplyRun.IsFreeSalvageAvailable())
 		{
-			transaction = AnalyticsHelper.CreatePurchaseTransaction("Salvage Team (FREE)", "Reward Tier: " + num, ECurrencyType.Hard, 0, myProducts);
+			transaction = AnalyticsHelper.CreatePurchaseTransaction("Salvage Team (FREE)", "Reward Tier: " + rewardIndex, ECurrencyType.Hard, 0, myProducts);
 		}
 		else if (m_adReceivedReward)
 		{
@@ -453,7 +453,7 @@ public class UIScreen_SupplyRun : UIFrontEndScreen
 		}
 		else
 		{
-			transaction = AnalyticsHelper.CreatePurchaseTransaction("Salvage Team", "Reward Tier: " + num, ECurrencyType.Hard, m_spinCost, myProducts);
+			transaction = AnalyticsHelper.CreatePurchaseTransaction("Salvage Team", "Reward Tier: " + rewardIndex, ECurrencyType.Hard, m_spinCost, myProducts);
 		}
 		Analytics.GetCastedInstance().RecordEvent_Transaction(transaction);
 	}
