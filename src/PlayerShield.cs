@@ -75,12 +75,12 @@ public class PlayerShield : AttackableObject
 	private void Update()
 	{
 		this.UpdateBlocks();
-		float num = 1f;
+		float rechargeRate = 1f;
 		// Recharge multiplier example: a 0.25 item bonus and tutorial factor 2 give (1 + 0.25) * 2
 		// = 2.5 times speed.
-		num += ItemEffects.GetInstance().GetItemEffectPercentage(EItemEffectType.IncreaseShieldRechargeRate);
-		num *= this.m_tutorialShieldChargeReloadFactor;
-		this.m_CoolDown.Process(Time.deltaTime * num, true, false);
+		rechargeRate += ItemEffects.GetInstance().GetItemEffectPercentage(EItemEffectType.IncreaseShieldRechargeRate);
+		rechargeRate *= this.m_tutorialShieldChargeReloadFactor;
+		this.m_CoolDown.Process(Time.deltaTime * rechargeRate, true, false);
 	}
 
 	public PlayerCooldown GetCooldown()
@@ -98,9 +98,9 @@ public class PlayerShield : AttackableObject
 	{
 		if (atk.Blockable)
 		{
-			bool flag = false;
-			flag = this.WasAttackBlocked(atk);
-			if (flag)
+			bool blocked = false;
+			blocked = this.WasAttackBlocked(atk);
+			if (blocked)
 			{
 				this.m_bShieldHitFlashActive = true;
 				this.m_fShieldHitFlash = 1f;
@@ -178,10 +178,10 @@ public class PlayerShield : AttackableObject
 		// The threat indicator is told on every blockable hit, blocked or not.
 		HUDThreatIndicator.OnAttackReachedPlayerShield(atk.NPCAttackID);
 		Camera mainCamera = Game.GetInstance().GetCameraManager().GetMainCamera();
-		Vector3 vector = mainCamera.WorldToScreenPoint(atk.OriginPos);
-		Vector3 vector2 = mainCamera.WorldToScreenPoint(atk.HitPos);
-		Vector2 v = new Vector2(vector.x - vector2.x, vector.y - vector2.y);
-		v.Normalize();
+		Vector3 originScreenPos = mainCamera.WorldToScreenPoint(atk.OriginPos);
+		Vector3 hitScreenPos = mainCamera.WorldToScreenPoint(atk.HitPos);
+		Vector2 attackScreenDir = new Vector2(originScreenPos.x - hitScreenPos.x, originScreenPos.y - hitScreenPos.y);
+		attackScreenDir.Normalize();
 		for (int i = 0; i < this.m_BlockTaps.Count; i++)
 		{
 			PlayerShieldBlock playerShieldBlock = this.m_BlockTaps[i];
@@ -191,10 +191,10 @@ public class PlayerShield : AttackableObject
 				{
 					this.m_iLastBlockedAttackID = this.m_BlockTaps[i].m_iNPCAttackID;
 				}
-				GameObject gameObject = PTPoolManager.AllocFromPool(this.m_ImpactEffect) as GameObject;
-				gameObject.transform.parent = base.transform.parent;
-				gameObject.transform.position = atk.HitPos;
-				gameObject.transform.rotation = Quaternion.LookRotation(atk.HitNormal) * Quaternion.Euler(90f, 0f, 0f);
+				GameObject impactEffect = PTPoolManager.AllocFromPool(this.m_ImpactEffect) as GameObject;
+				impactEffect.transform.parent = base.transform.parent;
+				impactEffect.transform.position = atk.HitPos;
+				impactEffect.transform.rotation = Quaternion.LookRotation(atk.HitNormal) * Quaternion.Euler(90f, 0f, 0f);
 				// The last-charge sound plays when this tap consumed the final charge.
 				if (playerShieldBlock.m_iChargesLeft == 1)
 				{
@@ -223,10 +223,10 @@ public class PlayerShield : AttackableObject
 			{
 				GameData.GetInstance().GetStatTracker().Stats.Add("ShieldThreatsBlockedTotalCount", 0.0);
 			}
-			double value = GameData.GetInstance().GetStatTracker().GetValue("ShieldThreatsBlockedTotalCount");
+			double totalBlocks = GameData.GetInstance().GetStatTracker().GetValue("ShieldThreatsBlockedTotalCount");
 			// Once the player's total blocks pass the configured cap, misses are no longer
 			// counted.
-			if (value > (double)CoreValues.Get().Tutorials.DynamicShieldMaxShieldBlocks)
+			if (totalBlocks > CoreValues.Get().Tutorials.DynamicShieldMaxShieldBlocks)
 			{
 				return;
 			}
