@@ -52,8 +52,8 @@ public class UIScreen_VIP : UIFrontEndScreen
 		// index level plus one.
 		if (!m_displayNewVIP && m_currentVIPLevel < CoreValues.Get().VIPBens.Count - 1)
 		{
-			int num = m_currentVIPLevel + 1;
-			m_title.text = GameText.Get("STR_BECOME_A_VIP_" + num);
+			int nextVIPLevel = m_currentVIPLevel + 1;
+			m_title.text = GameText.Get("STR_BECOME_A_VIP_" + nextVIPLevel);
 			m_message.text = GetCyclingTipString(m_currentVIPLevel);
 			m_yesButton.gameObject.SetActive(value: true);
 			m_noButton.gameObject.SetActive(value: true);
@@ -135,11 +135,11 @@ public class UIScreen_VIP : UIFrontEndScreen
 		{
 		case 1:
 		{
-			int num = currentVIPLevel + 1;
+			int nextVIPLevel = currentVIPLevel + 1;
 			// Tokens still needed for the next level; no lower bound is applied, so this can be
 			// zero or negative.
-			int num2 = CoreValues.Get().VIPBens[num].UnlockAt - GameData.GetInstance().GetPlayerData().GetVIPTokens();
-			result = string.Format(GameText.Get("STR_X_TO_UNLOCK_LOYALTY"), num2);
+			int tokensNeeded = CoreValues.Get().VIPBens[nextVIPLevel].UnlockAt - GameData.GetInstance().GetPlayerData().GetVIPTokens();
+			result = string.Format(GameText.Get("STR_X_TO_UNLOCK_LOYALTY"), tokensNeeded);
 			break;
 		}
 		case 2:
