@@ -63,14 +63,14 @@ public class PTMultipleUIFadeTweener : MonoBehaviour
 
     // Only the active group is faded; the other groups stay at whatever alpha Reset or earlier
     // cycles left.
-    foreach ( Transform transform in m_UIElementListToFade[m_indexUIGroupActive].m_transformList )
+    foreach ( Transform element in m_UIElementListToFade[m_indexUIGroupActive].m_transformList )
     {
-      CanvasRenderer componet = transform.GetComponent<CanvasRenderer>();
+      CanvasRenderer canvasRenderer = element.GetComponent<CanvasRenderer>();
 
-      if ( componet != null )
+      if ( canvasRenderer != null )
       {
         // The alpha can go above 1 during a fade-in, so it is capped before use.
-        componet.SetAlpha( Mathf.Min( 1f, m_activeElementAlphaValue ) );
+        canvasRenderer.SetAlpha( Mathf.Min( 1f, m_activeElementAlphaValue ) );
       }
     }
 
@@ -88,17 +88,17 @@ public class PTMultipleUIFadeTweener : MonoBehaviour
 
   private int GetNextUIGroupIndex()
   {
-    int num = m_indexUIGroupActive;
-    num++;
+    int nextIndex = m_indexUIGroupActive;
+    nextIndex++;
 
     // The group index wraps to 0, so the groups cycle forever; an empty array would fail at the
     // index.
-    if ( num >= m_UIElementListToFade.Length )
+    if ( nextIndex >= m_UIElementListToFade.Length )
     {
-      num = 0;
+      nextIndex = 0;
     }
 
-    return num;
+    return nextIndex;
   }
 
   /// <summary>
@@ -136,13 +136,13 @@ public class PTMultipleUIFadeTweener : MonoBehaviour
     {
       float alpha = i != 0 ? 0f : m_activeElementAlphaValue;
 
-      foreach ( Transform transform in m_UIElementListToFade[i].m_transformList )
+      foreach ( Transform element in m_UIElementListToFade[i].m_transformList )
       {
-        CanvasRenderer component = transform.GetComponent<CanvasRenderer>();
+        CanvasRenderer canvasRenderer = element.GetComponent<CanvasRenderer>();
 
-        if ( component != null )
+        if ( canvasRenderer != null )
         {
-          component.SetAlpha( alpha );
+          canvasRenderer.SetAlpha( alpha );
         }
       }
     }
