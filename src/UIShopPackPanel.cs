@@ -63,16 +63,16 @@ public class UIShopPackPanel : UIShopPanel
 
 		if( m_descriptionText != null )
 		{
-			string str = GameText.Get( m_IAPItem.Description );
+			string description = GameText.Get( m_IAPItem.Description );
 			// Only the text before the first literal backslash-n sequence is shown, so a
 			// multi-line description is cut to its first line on this card.
-			int index = str.IndexOf("\\n");
+			int index = description.IndexOf("\\n");
 			if( index >= 0 )
 			{
-				str = str.Substring( 0, index );
+				description = description.Substring( 0, index );
 			}
 
-			m_descriptionText.text = str;
+			m_descriptionText.text = description;
 		}
 
 		// Only expiring packs show the timer and the save percentage, overwriting whatever the
@@ -209,14 +209,14 @@ public class UIShopPackPanel : UIShopPanel
 		ItemDatabase itemDatabase = GameData.GetInstance().GetItemGenerator().GetItemDatabase();
 		// Only the first item's quality colours the whole string, so mixed-quality packs show one
 		// quality.
-		ItemDatabaseItem items = itemDatabase.FindItem( item.Items[0].ID );
-		ItemQuality itemQuality = items.GetDefaultQuality();
+		ItemDatabaseItem firstItem = itemDatabase.FindItem( item.Items[0].ID );
+		ItemQuality itemQuality = firstItem.GetDefaultQuality();
 
 		string tmproColor = InventoryItem.GetTMProColor( InventoryItem.GetQualityColor( itemQuality ));
 
 		string adjectiveID = "STRI_QUALITY_ADJECTIVE_Q" + (int) itemQuality;
 
-		int num = item.Items.Count;
+		int itemCount = item.Items.Count;
 
 		//Genders aren't done yet, so just default for now.
 		EGrammaticalGender itemOwnerGender = EGrammaticalGender.Masculine;
@@ -227,10 +227,10 @@ public class UIShopPackPanel : UIShopPanel
 		bool adjectiveNeedsToGoAfterNoun = GrammarHelper.IsAfterNounFromAdjectiveString( GrammarHelper.GetGrammarTag( adjectiveStr ));
 
 		// The plural form is chosen when the pack holds more than one item.
-		adjectiveStr = GrammarHelper.GetAdjective( adjectiveStr, num > 1, itemOwnerGender, true );
+		adjectiveStr = GrammarHelper.GetAdjective( adjectiveStr, itemCount > 1, itemOwnerGender, true );
 
 		string ItemQualityOpenTag = tmproColor + adjectiveStr.ToUpper();
-		string ItemNameTag = GrammarHelper.GetCountedNoun( "STR_SHOP_PACK_ITEMS", num );
+		string ItemNameTag = GrammarHelper.GetCountedNoun( "STR_SHOP_PACK_ITEMS", itemCount );
 
 		string finalString = null;
 		if( adjectiveNeedsToGoAfterNoun )
@@ -244,7 +244,7 @@ public class UIShopPackPanel : UIShopPanel
 
 		// Example result: "3 " followed by the coloured adjective and the counted noun, in the
 		// order the language needs.
-		return num + " " + finalString;
+		return itemCount + " " + finalString;
 	}
 
 
