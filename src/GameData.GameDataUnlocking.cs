@@ -337,7 +337,7 @@ public class GameDataUnlocking
 
     static int GetPatrolNumFromProgression()
     {
-        int num = 0;
+        int patrolCount = 0;
 
         GameDataLevel firstPatrolLevel = GameData.GetInstance().GetLevelByID(CoreValues.Get().Patrols.FirstProgressionPatrolSlotLevelID);
         GameDataLevel secondPatrolLevel = GameData.GetInstance().GetLevelByID(CoreValues.Get().Patrols.SecondProgressionPatrolSlotLevelID);
@@ -345,11 +345,11 @@ public class GameDataUnlocking
         // Clearing any challenge of each configured level earns one progression patrol, giving 0,
         // 1 or 2.
         if (firstPatrolLevel.IsAnyChallengeCleared())
-            num++;
+            patrolCount++;
         if (secondPatrolLevel.IsAnyChallengeCleared())
-            num++;
+            patrolCount++;
 
-        return num;
+        return patrolCount;
     }
 
     /// <summary>
