@@ -7,12 +7,12 @@ public class NewsHolder : MonoBehaviour
 
     public void Refresh()
     {
-        int num = GameData.GetInstance().GetSettings().GetNumberOfNewNewsItems();
+        int newItemCount = GameData.GetInstance().GetSettings().GetNumberOfNewNewsItems();
         // The counter hides itself completely when there are no new news items.
-        if (num > 0)
+        if (newItemCount > 0)
         {
             gameObject.SetActive(true);
-            m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), num);
+            m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), newItemCount);
         }
         else
         {

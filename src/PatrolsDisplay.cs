@@ -8,8 +8,8 @@ public class PatrolsDisplay : MonoBehaviour
 
     public void Refresh()
     {
-        int num = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
+        int patrolMedals = GameData.GetInstance().GetPlayerData().GetNumPatrolMedals();
         // Shows the patrol medal count using the shared integer format string.
-        m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), num);
+        m_numberText.text = string.Format(GameText.Get("STR_FORMAT_INT"), patrolMedals);
     }
 }
