@@ -139,19 +139,19 @@ public class QuestTypeMission : QuestTypeBase
             GameData gameData = GameData.GetInstance();
             GameDataLevel level = gameData.GetLevelByID(m_missionID);
             // Stars 0 and 1 both check the first rating slot; stars 3 checks slot 2.
-            int index = Mathf.Max(0, m_stars - 1);
+            int starLevel = Mathf.Max(0, m_stars - 1);
             if (evt == EQuestEvent.Mission)
             {
                 // Completion is recomputed from unlock data, so it can turn false again if that
                 // data says so.
-                m_isCompleted = GameDataUnlocking.GetLevelCompleted(m_missionID, 0, index);
+                m_isCompleted = GameDataUnlocking.GetLevelCompleted(m_missionID, 0, starLevel);
             }
             else
             {
                 // Challenge mode needs the level to exist; a missing mission ID yields a null
                 // level here.
-                int index2 = level.GetChallengeIndex(m_challengeID);
-                m_isCompleted = GameDataUnlocking.GetLevelCompleted(m_missionID, index2, index);
+                int challengeIndex = level.GetChallengeIndex(m_challengeID);
+                m_isCompleted = GameDataUnlocking.GetLevelCompleted(m_missionID, challengeIndex, starLevel);
             }
         }
     }
