@@ -112,11 +112,11 @@ public class UICurrencySpewInstance : PTPoolable
             float fromEnd = Mathf.Clamp01(1f-fromStart);
             // Outward burst finishes in the first half of the life; the pull to the destination
             // runs from 35% to about 100%.
-            float progress = PTMath.EaseIn(Mathf.Clamp01(fromEnd * 2f));
-            float progress2 = Mathf.SmoothStep(0f, 1f, Mathf.Clamp01((fromEnd - 0.35f) * 1.55f));
+            float burstProgress = PTMath.EaseIn(Mathf.Clamp01(fromEnd * 2f));
+            float pullProgress = Mathf.SmoothStep(0f, 1f, Mathf.Clamp01((fromEnd - 0.35f) * 1.55f));
 
-            Vector3 worldPos = Vector3.Lerp(m_localSrc, m_localMid, progress);
-            worldPos = Vector3.Lerp(worldPos, m_localDst, progress2);
+            Vector3 worldPos = Vector3.Lerp(m_localSrc, m_localMid, burstProgress);
+            worldPos = Vector3.Lerp(worldPos, m_localDst, pullProgress);
             transform.localPosition = worldPos;
 
             float fade = 1f;
