@@ -25,7 +25,7 @@ public class PTMath
 		float currCenterDistance;
 		float ratio;
 		float radius = 0.0001f;
-		float ratio2;
+		float ratioSquared;
 
 		// Two passes grow the sphere to enclose each point that lies outside it. The result is
 		// approximate, not the minimal sphere.
@@ -40,9 +40,9 @@ public class PTMath
 				if (currCenterDistance > radius)
 				{
 					ratio = currCenterDistance/radius;
-					ratio2 = ratio*ratio;
+					ratioSquared = ratio*ratio;
 					radius = 0.5f*(ratio + 1f/ratio)*radius;
-					currCenter = 0.5f*((1f + 1f/ratio2)*currCenter + (1f - 1f/ratio2)*currPoint);
+					currCenter = 0.5f*((1f + 1f/ratioSquared)*currCenter + (1f - 1f/ratioSquared)*currPoint);
 				}
 			}
 		}
@@ -129,19 +129,19 @@ public class PTMath
 
         // Overshoot: the sine peaks at pi/2, so the output goes past 1 before settling at exactly
         // 1 when the input is 1.
-        float l2 = 2.042035f;
-        float norm = Mathf.Sin(l2);
+        float endAngle = 2.042035f;
+        float norm = Mathf.Sin(endAngle);
 
-        float fOut = Mathf.Sin((fClamped * l2)) / norm;
+        float fOut = Mathf.Sin((fClamped * endAngle)) / norm;
         return fOut;
     }
     
 	public static float SinStep(float fT)
 	{
-		float fItem = Mathf.PI * fT;
+		float fAngle = Mathf.PI * fT;
 		// Equivalent to (1 - cos(pi*t))/2, an S-curve from 0 at t=0 to 1 at t=1. The input is not
 		// clamped.
-		return (Mathf.Cos(fItem - Mathf.PI) + 1f) * 0.5f;
+		return (Mathf.Cos(fAngle - Mathf.PI) + 1f) * 0.5f;
 	}   
 
 	/// <summary>
