@@ -66,11 +66,11 @@ public class HUDHealthBar : MonoBehaviour
 		m_fHitFlashSmall = Mathf.Max(0, m_fHitFlashSmall - (Time.deltaTime * 3.0f));
 
 		//Update Healthbar
-		float fp = player.GetHealthBarFillValue();
+		float fFill = player.GetHealthBarFillValue();
 
 		// Maps the player's 0..1 fill into the bar's usable range, e.g. with min 0.1 and max 0.9 a
 		// value of 0.5 gives 0.5.
-		float fLerped = Mathf.Lerp( m_fillValueMin, m_fillValueMax, fp );
+		float fLerped = Mathf.Lerp( m_fillValueMin, m_fillValueMax, fFill );
 		// Below a 0.005 gap the bar and particle transforms are left alone, which stops endless
 		// tiny lerp writes.
 		if( Mathf.Abs( m_currentFill - fLerped ) > 0.005f )
@@ -113,7 +113,7 @@ public class HUDHealthBar : MonoBehaviour
 		Color vignetteColorNew = m_vignetteColorNormal;
 		Color barColorNew = m_barColorNormal;
 
-		if( fp < m_lowHealthThreshold )
+		if( fFill < m_lowHealthThreshold )
 		{
 			if( m_lowHealthReached == false )
 			{
@@ -122,7 +122,7 @@ public class HUDHealthBar : MonoBehaviour
 				m_strAudioID = "HUD_Health_Low";
 				m_lowHealthReached = true;
 			}
-			if( fp < m_criticalHealthThreshold )
+			if( fFill < m_criticalHealthThreshold )
 			{
 				if( m_criticalHealthReached == false )
 				{
@@ -139,7 +139,7 @@ public class HUDHealthBar : MonoBehaviour
 			else
 				m_lowHealthPulseTimer += Time.deltaTime * m_lowHealthPulseRate;
 
-			float fp2 = (Mathf.Sin( m_lowHealthPulseTimer ) * 0.5f) + 0.5f;
+			float fPulse = (Mathf.Sin( m_lowHealthPulseTimer ) * 0.5f) + 0.5f;
 
 			// The sound repeats once per full sine cycle (2π), e.g. at rate 6 that is about every
 			// 1.05 seconds.
@@ -149,7 +149,7 @@ public class HUDHealthBar : MonoBehaviour
 				m_lowHealthPulseTimer = 0f;
 			}
 
-			vignetteColorNew = Color.Lerp( vignetteColorNew, m_vignetteColorLowHealth, fp2 );
+			vignetteColorNew = Color.Lerp( vignetteColorNew, m_vignetteColorLowHealth, fPulse );
 		}
 		else
 		{
@@ -160,8 +160,8 @@ public class HUDHealthBar : MonoBehaviour
 		{
 			// Sin goes negative for half of each cycle, so Color.Lerp clamps it and the bar holds
 			// the dark colour for that half.
-			float fp2 = Mathf.Sin(m_structuralIntegrityWarningPulseTimer* m_IntegrityWarningPulseRate);
-			barColorNew = Color.Lerp(m_structuralIntegrityWarningDarkColor, m_structuralIntegrityWarningLightColor, fp2);
+			float fPulse = Mathf.Sin(m_structuralIntegrityWarningPulseTimer* m_IntegrityWarningPulseRate);
+			barColorNew = Color.Lerp(m_structuralIntegrityWarningDarkColor, m_structuralIntegrityWarningLightColor, fPulse);
 			m_healthLossParticles.startColor = barColorNew;
 			// The timer is only counted down here, so the warning runs for its 3 seconds only
 			// while Process is being called.
