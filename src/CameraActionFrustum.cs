@@ -25,49 +25,49 @@ public class CameraActionFrustum {
 
         m_Objs.Add(Game.GetInstance().GetPlayer());
 
-        Vector3 v = Game.GetInstance().GetPlayer().GetPosition() - vCamPos;
-        vInitialDir = v.normalized; // Default direction
-        Vector3 vLeft = vInitialDir;
-        vLeft.y = 0.0f;
-        Vector3 vLeftDir = vLeft;
-        Vector3 vRightDir = vLeft;
-        Vector3 vUpDir = vLeft;
-        Vector3 vDownDir = vLeft;
+        Vector3 vToPlayer = Game.GetInstance().GetPlayer().GetPosition() - vCamPos;
+        vInitialDir = vToPlayer.normalized; // Default direction
+        Vector3 vFlatDir = vInitialDir;
+        vFlatDir.y = 0.0f;
+        Vector3 vLeftDir = vFlatDir;
+        Vector3 vRightDir = vFlatDir;
+        Vector3 vUpDir = vFlatDir;
+        Vector3 vDownDir = vFlatDir;
 
         float fUpAngle = Mathf.Asin(vInitialDir.y);
         float fDownAngle = Mathf.Asin(vInitialDir.y);
 
-        foreach (AttackableObject obj in m_Objs) {
-            Vector3 vPos = obj.transform.position;
+        foreach (AttackableObject attackable in m_Objs) {
+            Vector3 vPos = attackable.transform.position;
             Vector3 vToObj = vPos - vCamPos;
             // The horizontal perpendicular to the object direction widens each object to its left
             // and right edges by ApproxRadius.
             Vector3 vRadPerp = new Vector3(-vToObj.z, 0, vToObj.x).normalized;
 
-            Vector3 i = vToObj - vRadPerp * obj.ApproxRadius;
-            Vector3 i2 = vToObj + vRadPerp * obj.ApproxRadius;
-            i.y = i2.y = 0f;
+            Vector3 vLeftEdge = vToObj - vRadPerp * attackable.ApproxRadius;
+            Vector3 vRightEdge = vToObj + vRadPerp * attackable.ApproxRadius;
+            vLeftEdge.y = vRightEdge.y = 0f;
 
             // The 2D cross-product sign shows which side of the current edge the point lies on.
             // The edge is widened only when the point lies outside it.
-            if (vRightDir.x * -i2.z + vRightDir.z * i2.x < 0f) {
-                vRightDir = i2.normalized;
+            if (vRightDir.x * -vRightEdge.z + vRightDir.z * vRightEdge.x < 0f) {
+                vRightDir = vRightEdge.normalized;
             }
 
-            if (vLeftDir.x * -i.z + vLeftDir.z * i.x > 0f) {
-                vLeftDir = i.normalized;
+            if (vLeftDir.x * -vLeftEdge.z + vLeftDir.z * vLeftEdge.x > 0f) {
+                vLeftDir = vLeftEdge.normalized;
             }
 
             Vector3 vTempTarget = vToObj;
-            float fAngle2 = Mathf.Asin(vTempTarget.y / vTempTarget.magnitude);
-            if (fAngle2 < fDownAngle) {
-                fDownAngle = fAngle2;
+            float fElevation = Mathf.Asin(vTempTarget.y / vTempTarget.magnitude);
+            if (fElevation < fDownAngle) {
+                fDownAngle = fElevation;
             }
 
-            vTempTarget = vToObj + new Vector3(0, obj.ApproxHeight, 0);
-            fAngle2 = Mathf.Asin(vTempTarget.y / vTempTarget.magnitude);
-            if (fAngle2 > fUpAngle) {
-                fUpAngle = fAngle2;
+            vTempTarget = vToObj + new Vector3(0, attackable.ApproxHeight, 0);
+            fElevation = Mathf.Asin(vTempTarget.y / vTempTarget.magnitude);
+            if (fElevation > fUpAngle) {
+                fUpAngle = fElevation;
             }
         }
 
