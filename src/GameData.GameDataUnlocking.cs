@@ -238,11 +238,11 @@ public class GameDataUnlocking
         if (gameData.IsFeatureUnlocked(GameData.FeatureAccess.SubMissionsSlot4))
             submissionsUnlocked = 4;
 
-        bool tmp = false;
+        bool newlyUnlocked = false;
 
         for (int c=0; c<gameData.GetNumChapters(); ++c)
         {
-            if (GetChapterUnlocked(c, ref tmp))
+            if (GetChapterUnlocked(c, ref newlyUnlocked))
             {
                 GameDataChapter chapter = gameData.GetChapter(c);
                 for (int l=0; l<chapter.GetNumLevels(); ++l)
@@ -360,10 +360,10 @@ public class GameDataUnlocking
     {
         int chapterIndex = 0;
 
-        bool tmp = false;
+        bool newlyUnlocked = false;
         for (; chapterIndex<GameData.GetInstance().GetNumChapters(); ++chapterIndex)
         {
-            bool chapterUnlocked = GetChapterUnlocked(chapterIndex, ref tmp);
+            bool chapterUnlocked = GetChapterUnlocked(chapterIndex, ref newlyUnlocked);
             if (!chapterUnlocked)
                 break;
         }
@@ -392,10 +392,10 @@ public class GameDataUnlocking
     {
         int numUnlocked = 0;
         int numChapters = GameData.GetInstance().GetNumChapters();
-        bool tmp = false;
+        bool newlyUnlocked = false;
         for (int i=0; i<numChapters; ++i)
         {
-            if (GetChapterUnlocked(i, ref tmp))
+            if (GetChapterUnlocked(i, ref newlyUnlocked))
             {
                 ++numUnlocked;
             }
