@@ -9,13 +9,13 @@ internal class HitDistanceComparer : IComparer
 {
 	int IComparer.Compare(object a, object b)
 	{
-		RaycastHit raycastHit = (RaycastHit)a;
-		RaycastHit raycastHit2 = (RaycastHit)b;
-		if (raycastHit.distance > raycastHit2.distance)
+		RaycastHit hitA = (RaycastHit)a;
+		RaycastHit hitB = (RaycastHit)b;
+		if (hitA.distance > hitB.distance)
 		{
 			return 1;
 		}
-		if (raycastHit.distance < raycastHit2.distance)
+		if (hitA.distance < hitB.distance)
 		{
 			return -1;
 		}
