@@ -54,8 +54,8 @@ public class FacebookTest : MonoBehaviour
 
 	public void OnLogin( bool isLoggedIn, bool isFirstLogin )
 	{
-        bool flag = PTFacebook.HasPermission("user_friends");
-        Debug.Log("CHECKING PERMISSION:" + flag.ToString());
+        bool hasFriendsPermission = PTFacebook.HasPermission("user_friends");
+        Debug.Log("CHECKING PERMISSION:" + hasFriendsPermission.ToString());
 	}
 	
 	public void OnLogout( bool isLoggedIn )
