@@ -59,7 +59,7 @@ public class ServerRewardManager
         {
             if (rewardsData.isFromPeriodicChallenge)
             {
-                GameData.GetInstance().GetQuestSystem().HandleQuestEvent(EQuestEvent.Complete, (object)QuestTypeComplete.EComplete.PeriodicChallengeTop, (object)rewardsData.PlayerRankTierAchieved);
+                GameData.GetInstance().GetQuestSystem().HandleQuestEvent(EQuestEvent.Complete, QuestTypeComplete.EComplete.PeriodicChallengeTop, rewardsData.PlayerRankTierAchieved);
                 Analytics.GetCastedInstance().RecordEvent_ChallengeEnded(rewardsData.RewardSource, rewardsData.RewardTimeStampRef, rewardsData.PlayerRankTierAchieved, rewardsData.PlayerID, rewardsData.PlayerLBRank);
                 break;
             }
@@ -118,20 +118,20 @@ public class ServerRewardManager
     /// </summary>
     public void FinishRewardingProcessNextPendingAward()
     {
-        bool flag = GetInstance().RemovePendingRewardData(m_currentPendingRewardBeingCollected);
+        bool removed = GetInstance().RemovePendingRewardData(m_currentPendingRewardBeingCollected);
         BusyAwardingRewards = false;
     }
 
     public List<RewardInstance> GetAllRewardInstancesForGSReward(GSRewardsData gsRewardsData, int seed)
     {
-        List<RewardInstance> rewardInstanceList1 = new List<RewardInstance>();
+        List<RewardInstance> rewardInstances = new List<RewardInstance>();
         for (int index = 0; index < gsRewardsData.RewardIDs.Count; ++index)
         {
             string rewardId = gsRewardsData.RewardIDs[index];
             List<RewardInstance> rewardInstanceForRewardId = GetRewardInstanceForRewardID(rewardId, seed);
-            rewardInstanceList1.AddRange(rewardInstanceForRewardId);
+            rewardInstances.AddRange(rewardInstanceForRewardId);
         }
-        return rewardInstanceList1;
+        return rewardInstances;
     }
 
     public List<RewardInstance> GetRewardInstanceForRewardID(string rewardID, int seed)
