@@ -27,9 +27,9 @@ public class LeaderboardManager : MonoBehaviour
 	{
 		if (s_instance == null)
 		{
-			GameObject gameObject = new GameObject("[LeaderboardManager]");
-			UnityEngine.Object.DontDestroyOnLoad(gameObject);
-			s_instance = gameObject.AddComponent<LeaderboardManager>();
+			GameObject managerObject = new GameObject("[LeaderboardManager]");
+			UnityEngine.Object.DontDestroyOnLoad(managerObject);
+			s_instance = managerObject.AddComponent<LeaderboardManager>();
 		}
 		return s_instance;
 	}
@@ -47,42 +47,42 @@ public class LeaderboardManager : MonoBehaviour
 
 	public void ShowLeaderboard(string leaderboardName, ETimeScope timeScope)
 	{
-		string value = string.Empty;
+		string leaderboardId = string.Empty;
 		// Does nothing when not signed in or when the name has no mapping; timeScope is not used.
-		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out value))
+		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out leaderboardId))
 		{
-			PTGPGServicesManager.GetInstance().ShowLeaderboard(value);
+			PTGPGServicesManager.GetInstance().ShowLeaderboard(leaderboardId);
 		}
 	}
 
 	public void SubmitScore(string leaderboardName, long score)
 	{
-		string value = string.Empty;
-		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out value))
+		string leaderboardId = string.Empty;
+		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out leaderboardId))
 		{
 			// The long is cast to int, so scores above int.MaxValue wrap around.
-			PTGPGServicesManager.GetInstance().SubmitScore(value, (int)score);
+			PTGPGServicesManager.GetInstance().SubmitScore(leaderboardId, (int)score);
 		}
 	}
 
 	public void SubmitScore(string leaderboardName, int score)
 	{
-		string value = string.Empty;
-		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out value))
+		string leaderboardId = string.Empty;
+		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out leaderboardId))
 		{
-			PTGPGServicesManager.GetInstance().SubmitScore(value, score);
+			PTGPGServicesManager.GetInstance().SubmitScore(leaderboardId, score);
 		}
 	}
 
 	public void SubmitScore(string leaderboardName, float score)
 	{
-		string value = string.Empty;
-		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out value))
+		string leaderboardId = string.Empty;
+		if (PTGPGServicesManager.GetInstance().IsAuthenticated() && s_leaderboardMapping.TryGetValue(leaderboardName, out leaderboardId))
 		{
 			// Float scores are sent as hundredths: 12.345 becomes 1234, because the cast
 			// truncates.
-			int score2 = (int)(score * 100f);
-			PTGPGServicesManager.GetInstance().SubmitScore(value, score2);
+			int scoreInHundredths = (int)(score * 100f);
+			PTGPGServicesManager.GetInstance().SubmitScore(leaderboardId, scoreInHundredths);
 		}
 	}
 }
