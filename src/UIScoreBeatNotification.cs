@@ -42,11 +42,11 @@ public class UIScoreBeatNotification : UINotification
 	/// </summary>
 	public void SetUp(string strLevelNameId, string strLevelChallengeId, BackEndFriend friend)
 	{
-		string @string = GameText.Get("STR_SCOREBEAT_ONLEVEL0_CHALLENGEID1");
-		string string2 = GameText.Get(strLevelNameId);
-		string string3 = GameText.Get(strLevelChallengeId);
+		string format = GameText.Get("STR_SCOREBEAT_ONLEVEL0_CHALLENGEID1");
+		string levelName = GameText.Get(strLevelNameId);
+		string challengeName = GameText.Get(strLevelChallengeId);
 		this.m_YouBeatNameText.text = friend.GetSocialName();
-		this.m_OnLevelText.text = string.Format(@string, string2, string3);
+		this.m_OnLevelText.text = string.Format(format, levelName, challengeName);
 		this.m_ChallengeIcon.gameObject.SetActive(true);
 		this.m_ChallengeIcon.sprite = this.GetSpriteForChallenge(strLevelChallengeId);
 		this.m_ChallengeIcon.enabled = true;
@@ -73,10 +73,10 @@ public class UIScoreBeatNotification : UINotification
 	/// </summary>
 	public void SetUp(string strPeriodicChallengeLocID, BackEndFriend friend)
 	{
-		string @string = GameText.Get("STR_SCOREBEAT_ONPERIODIC_CHALLENGEID0");
-		string string2 = GameText.Get(strPeriodicChallengeLocID);
+		string format = GameText.Get("STR_SCOREBEAT_ONPERIODIC_CHALLENGEID0");
+		string challengeName = GameText.Get(strPeriodicChallengeLocID);
 		this.m_YouBeatNameText.text = friend.GetSocialName();
-		this.m_OnLevelText.text = string.Format(@string, string2);
+		this.m_OnLevelText.text = string.Format(format, challengeName);
 		if (friend.texAvatar != null)
 		{
 			this.m_FriendLevel.gameObject.SetActive(false);
@@ -100,16 +100,15 @@ public class UIScoreBeatNotification : UINotification
 	private Sprite GetSpriteForChallenge(string strLevelChallengeId)
 	{
 		Sprite result = this.m_ChallengeIcons[0].Icon;
-		int num = strLevelChallengeId.LastIndexOf('_');
-		int num2 = num + 1;
-		if (num != -1 && strLevelChallengeId.Length > num2)
+		int underscoreIndex = strLevelChallengeId.LastIndexOf('_');
+		int suffixStart = underscoreIndex + 1;
+		if (underscoreIndex != -1 && strLevelChallengeId.Length > suffixStart)
 		{
-			string text = strLevelChallengeId.Substring(num2);
-			UIScoreBeatNotification.ChallengeIconMapper[] mChallengeIcons = this.m_ChallengeIcons;
-			for (int i = 0; i < mChallengeIcons.Length; i++)
+			string suffix = strLevelChallengeId.Substring(suffixStart);
+			for (int i = 0; i < this.m_ChallengeIcons.Length; i++)
 			{
-				UIScoreBeatNotification.ChallengeIconMapper challengeIconMapper = mChallengeIcons[i];
-				if (text == challengeIconMapper.ChallengeId.ToUpper())
+				UIScoreBeatNotification.ChallengeIconMapper challengeIconMapper = this.m_ChallengeIcons[i];
+				if (suffix == challengeIconMapper.ChallengeId.ToUpper())
 				{
 					result = challengeIconMapper.Icon;
 					break;
