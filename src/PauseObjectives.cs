@@ -52,15 +52,15 @@ public class LostLootDisplay : MonoBehaviour
 		
 		// Destroy all existing items.
 		List<GameObject> oldItems = new List<GameObject>();
-		Transform t = m_itemTemplate.transform.parent;
-		for (int i = 0; i < t.childCount; i++)
+		Transform itemParent = m_itemTemplate.transform.parent;
+		for (int i = 0; i < itemParent.childCount; i++)
 		{
-            Transform t2 = t.GetChild(i);
+            Transform child = itemParent.GetChild(i);
 			// The template shares the parent with the copies, so it is skipped to keep it for
 			// later cloning.
-			if (t2.GetComponent<LostLootItem>() != null && t2 != m_itemTemplate.transform)
+			if (child.GetComponent<LostLootItem>() != null && child != m_itemTemplate.transform)
 			{
-				oldItems.Add(t2.gameObject);
+				oldItems.Add(child.gameObject);
 			}
 		}
 		foreach (GameObject go in oldItems)
@@ -161,23 +161,23 @@ public class PauseObjectives : MonoBehaviour
 	/// </summary>
 	private string GetProgressText(EObjectiveState state, string progressString)
 	{
-		string text = null;
+		string progressText = null;
 		if (state == EObjectiveState.Success)
 		{
-			text = " <#00ff00><sprite=3></color><sprite=2>";
+			progressText = " <#00ff00><sprite=3></color><sprite=2>";
 		}
 		else if (state == EObjectiveState.Failure)
 		{
-			text = " <#ff0000><sprite=7></color><sprite=6>";
+			progressText = " <#ff0000><sprite=7></color><sprite=6>";
 		}
 		else if (progressString == null)
 		{
-			text = " <#777777><sprite=5></color><sprite=4>";
+			progressText = " <#777777><sprite=5></color><sprite=4>";
 		}
 		else
 		{
-			text = progressString;
+			progressText = progressString;
 		}
-		return text;
+		return progressText;
 	}
 }
