@@ -118,7 +118,7 @@ public class LeaderboardPanel : MonoBehaviour
 	/// </summary>
 	private void RefreshView(LeaderboardView newView = LeaderboardView.Default)
 	{
-		bool flag = false;
+		bool needsRequest = false;
 		if (newView != LeaderboardView.Default)
 		{
 			if (m_selectedView != newView)
@@ -126,15 +126,15 @@ public class LeaderboardPanel : MonoBehaviour
 				ClearLeaderboardEntries();
 				m_hasData = false;
 				m_noScorePosted = false;
-				flag = true;
+				needsRequest = true;
 			}
 			m_selectedView = newView;
 		}
 		else
 		{
-			flag = true;
+			needsRequest = true;
 		}
-		if (flag)
+		if (needsRequest)
 		{
 			HideErrorAndProgressInfo();
 			SetTabBtnSelected(m_selectedView);
@@ -168,31 +168,31 @@ public class LeaderboardPanel : MonoBehaviour
 	{
 		HideErrorAndProgressInfo();
 		ClearLeaderboardEntries();
-		// num holds the index of the local player's row, and -1 if there is none.
-		int num = -1;
-		int num2 = 0;
+		// localPlayerRow holds the index of the local player's row, and -1 if there is none.
+		int localPlayerRow = -1;
+		int rowCount = 0;
 		foreach (LeaderboardUser lbEntry in lbEntries)
 		{
 			CreateLeaderboardEntry(lbEntry);
 			if (lbEntry.bIsLocalPlayer)
 			{
-				num = num2;
+				localPlayerRow = rowCount;
 			}
-			num2++;
+			rowCount++;
 		}
 		m_ScrollRect.StopMovement();
-		RectTransform component = m_Grid.GetComponent<RectTransform>();
-		Vector2 sizeDelta = component.sizeDelta;
-		// The grid height is set to fit exactly num2 rows so the scroll range matches the content.
-		sizeDelta.y = m_Grid.cellSize.y * (float)num2;
-		component.sizeDelta = sizeDelta;
+		RectTransform gridRect = m_Grid.GetComponent<RectTransform>();
+		Vector2 sizeDelta = gridRect.sizeDelta;
+		// The grid height is set to fit exactly rowCount rows so the scroll range matches the content.
+		sizeDelta.y = m_Grid.cellSize.y * rowCount;
+		gridRect.sizeDelta = sizeDelta;
 		// Outside the global view the list centres on the local player; index 0 falls through to
 		// the top row, which is the same position.
-		if (num > 0 && m_selectedView != LeaderboardView.Global)
+		if (localPlayerRow > 0 && m_selectedView != LeaderboardView.Global)
 		{
-			FocusOnRow(num);
+			FocusOnRow(localPlayerRow);
 		}
-		else if (num2 > 0)
+		else if (rowCount > 0)
 		{
 			FocusOnRow(0);
 		}
@@ -213,44 +213,44 @@ public class LeaderboardPanel : MonoBehaviour
 
 	private void FocusOnRow(int row)
 	{
-		RectTransform component = m_Grid.GetComponent<RectTransform>();
-		float y = m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y;
-		Vector2 anchoredPosition = component.anchoredPosition;
+		RectTransform gridRect = m_Grid.GetComponent<RectTransform>();
+		float viewHeight = m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y;
+		Vector2 anchoredPosition = gridRect.anchoredPosition;
 		// Offset that places the target row around the middle of the visible area.
-		float f = y * 0.5f - m_Grid.cellSize.y;
+		float centreOffset = viewHeight * 0.5f - m_Grid.cellSize.y;
 		// Clamped to the scrollable range, so rows near either end stop at the edge; with content
 		// shorter than the view the upper bound is negative and Clamp returns 0.
-		float y2 = Mathf.Clamp(m_Grid.cellSize.y * (float)row + f, 0f, Mathf.Max(0f, component.sizeDelta.y - y));
-		anchoredPosition.y = y2;
-		component.anchoredPosition = anchoredPosition;
+		float targetY = Mathf.Clamp(m_Grid.cellSize.y * row + centreOffset, 0f, Mathf.Max(0f, gridRect.sizeDelta.y - viewHeight));
+		anchoredPosition.y = targetY;
+		gridRect.anchoredPosition = anchoredPosition;
 	}
 
 	private void CreateLeaderboardEntry(LeaderboardUser lbUser)
 	{
-		GameObject gameObject = null;
+		GameObject entryObject = null;
 		// Reuses pooled rows from the end of the list before creating new ones.
 		if (m_unusedLeaderboardEntries.Count > 0)
 		{
-			gameObject = m_unusedLeaderboardEntries[m_unusedLeaderboardEntries.Count - 1];
-			m_unusedLeaderboardEntries.Remove(gameObject);
+			entryObject = m_unusedLeaderboardEntries[m_unusedLeaderboardEntries.Count - 1];
+			m_unusedLeaderboardEntries.Remove(entryObject);
 		}
 		else
 		{
-			gameObject = (UnityEngine.Object.Instantiate(m_leaderboardEntry) as GameObject);
+			entryObject = (UnityEngine.Object.Instantiate(m_leaderboardEntry) as GameObject);
 		}
 		if (m_leaderboardEntryParent != null)
 		{
 			// worldPositionStays is false so the row takes the layout's local position and scale.
-			gameObject.transform.SetParent(m_leaderboardEntryParent, false);
+			entryObject.transform.SetParent(m_leaderboardEntryParent, false);
 		}
 		else
 		{
-			gameObject.transform.SetParent(base.transform, false);
+			entryObject.transform.SetParent(base.transform, false);
 		}
-		LeaderboardEntry component = gameObject.GetComponent<LeaderboardEntry>();
-		component.Init(lbUser.iScore, lbUser.strDisplayName, lbUser.iRank, lbUser.texAvatar, lbUser.bIsLocalPlayer, lbUser.iLevel, lbUser.iGearRating, lbUser.strUID, m_allowViewKnightProfile);
-		gameObject.SetActive(true);
-		m_leaderboardEntries.Add(gameObject);
+		LeaderboardEntry entry = entryObject.GetComponent<LeaderboardEntry>();
+		entry.Init(lbUser.iScore, lbUser.strDisplayName, lbUser.iRank, lbUser.texAvatar, lbUser.bIsLocalPlayer, lbUser.iLevel, lbUser.iGearRating, lbUser.strUID, m_allowViewKnightProfile);
+		entryObject.SetActive(true);
+		m_leaderboardEntries.Add(entryObject);
 	}
 
 	/// <summary>
