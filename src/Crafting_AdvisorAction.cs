@@ -103,8 +103,8 @@ public class Crafting_AdvisorAction : MonoBehaviour
 			}
 			case WargearAdvisorActionType.HurryPipeline:
 			{
-                InventoryItem item2 = action.GetItem();
-                SetItemSprites(item2.GetSubType());
+                InventoryItem item = action.GetItem();
+                SetItemSprites(item.GetSubType());
                 m_otherIcon.gameObject.SetActive(false);
 				break;
 			}
@@ -145,16 +145,16 @@ public class Crafting_AdvisorAction : MonoBehaviour
 			}
 			case WargearAdvisorActionType.CraftNewItem:
 			{
-				int num2 = m_action.GetTargetGearScore();
-				return GameText.GetGearScoreString(num2);
+				int targetGearScore = m_action.GetTargetGearScore();
+				return GameText.GetGearScoreString(targetGearScore);
 			}
 			case WargearAdvisorActionType.HurryPipeline:
 			case WargearAdvisorActionType.CollectItem:
 			case WargearAdvisorActionType.EquipItem:
 			{
-                InventoryItem item2 = m_action.GetItem();
-                int num3 = item2.CalcGearScore();
-                return GameText.GetGearScoreString(num3);
+                InventoryItem item = m_action.GetItem();
+                int itemGearScore = item.CalcGearScore();
+                return GameText.GetGearScoreString(itemGearScore);
 			}
 			default:
 			{
@@ -285,20 +285,20 @@ public class Crafting_AdvisorAction : MonoBehaviour
 			case WargearAdvisorActionType.CraftNewItem:
 			{
 				int pipelineOrMission = action.GetPipelineOrMission();
-				ItemSubType targetSubType2 = action.GetTargetSubType();
-				UIScreen_Crafting.GetInstance().GoToPipeline(pipelineOrMission, targetSubType2);
+				ItemSubType targetSubType = action.GetTargetSubType();
+				UIScreen_Crafting.GetInstance().GoToPipeline(pipelineOrMission, targetSubType);
 				break;
 			}
 			case WargearAdvisorActionType.CollectItem:
 			{
-				int pipelineOrMission2 = action.GetPipelineOrMission();
-				UIScreen_Crafting.GetInstance().GoToPipeline(pipelineOrMission2, ItemSubType.None);
+				int pipelineIndex = action.GetPipelineOrMission();
+				UIScreen_Crafting.GetInstance().GoToPipeline(pipelineIndex, ItemSubType.None);
 				break;
 			}
 			case WargearAdvisorActionType.HurryPipeline:
 			{
-				int pipelineOrMission3 = action.GetPipelineOrMission();
-				UIScreen_Crafting.GetInstance().SkipCrafting(pipelineOrMission3);
+				int pipelineIndex = action.GetPipelineOrMission();
+				UIScreen_Crafting.GetInstance().SkipCrafting(pipelineIndex);
 				break;
 			}
 			case WargearAdvisorActionType.GoToSupplyDrop:
@@ -312,8 +312,8 @@ public class Crafting_AdvisorAction : MonoBehaviour
 			{
 				// For mission actions the pipeline-or-mission value holds a mission index; the
 				// challenge index is reset to 0 so the map does not open on a stale challenge.
-				int pipelineOrMission4 = action.GetPipelineOrMission();
-				UIActions_Missions.GetInstance().SetCurrentMission(pipelineOrMission4);
+				int missionIndex = action.GetPipelineOrMission();
+				UIActions_Missions.GetInstance().SetCurrentMission(missionIndex);
 				UIActions_Missions.GetInstance().SetSelectedChallengeIndex(0);
 				FrontEnd.GetInstance().GetWargearAdvisor().Deactivate();
 				UIActions.GetInstance().GoToScreen("CampaignMap");
@@ -331,12 +331,12 @@ public class Crafting_AdvisorAction : MonoBehaviour
 		UIActions_Missions.GetInstance().EnterMission();
 	}
 	/// <summary>
-	/// The flag stays true unless the action opens a different screen itself; only then is the
+	/// goToCrafting stays true unless the action opens a different screen itself; only then is the
 	/// crafting screen skipped.
 	/// </summary>
 	private void SetUpActionAndGoToCraftingScreenIfNeeded()
 	{
-		bool flag = true;
+		bool goToCrafting = true;
 		CraftingScreenMode craftingMode = CraftingScreenMode.Normal;
 		WargearAdvisor wargearAdvisor = FrontEnd.GetInstance().GetWargearAdvisor();
 		switch (m_action.GetActionType())
@@ -363,18 +363,18 @@ public class Crafting_AdvisorAction : MonoBehaviour
 				// salvage screen instead of crafting.
 				InventoryItem item = craftingData.ConvertCraftedItemToCrate(pipelineOrMission);
 				UIScreen_OpenSalvage.GetInstance().EnterSalvageScreen(null, item);
-				flag = false;
+				goToCrafting = false;
 				break;
 			}
 			case WargearAdvisorActionType.HurryPipeline:
 			{
 				craftingMode = CraftingScreenMode.Crafting;
-				int pipelineOrMission2 = m_action.GetPipelineOrMission();
-				wargearAdvisor.SetPreSelectedPipelineIndex(pipelineOrMission2);
+				int pipelineIndex = m_action.GetPipelineOrMission();
+				wargearAdvisor.SetPreSelectedPipelineIndex(pipelineIndex);
 				break;
 			}
 		}
-		if (flag)
+		if (goToCrafting)
 		{
 			UIScreen_Wargear.GetInstance().GoToCrafting(craftingMode);
 		}
