@@ -274,16 +274,16 @@ public class UICampaignMissionButton : UICampaignMapComponent
 		if (fullRefresh)
 		{
 			m_needToPlayUnlockAnim = m_level.GetNeedToPlayUnlockAnimOnMap();
-			CanvasGroup component = m_missionTitle.transform.parent.GetComponent<CanvasGroup>();
+			CanvasGroup titleGroup = m_missionTitle.transform.parent.GetComponent<CanvasGroup>();
 			// The title group starts hidden when an unlock animation is pending; the PTTweenAlpha
 			// restarted in Refresh fades it back in.
 			if (m_needToPlayUnlockAnim)
 			{
-				component.alpha = 0f;
+				titleGroup.alpha = 0f;
 			}
 			else
 			{
-				component.alpha = 1f;
+				titleGroup.alpha = 1f;
 			}
 		}
 		Refresh(fullRefresh);
@@ -314,9 +314,9 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			{
 				m_standardMissionRoot.SetActive(true);
 				m_patrolMissionRoot.SetActive(false);
-				PTTweenAlpha component = m_missionTitle.transform.parent.GetComponent<PTTweenAlpha>();
-				component.enabled = true;
-				component.RestartWithDelay(true);
+				PTTweenAlpha titleFade = m_missionTitle.transform.parent.GetComponent<PTTweenAlpha>();
+				titleFade.enabled = true;
+				titleFade.RestartWithDelay(true);
 				SetUpAsCampaignMission(m_level, fullRefresh);
 			}
 		}
@@ -350,8 +350,8 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			if (fullRefresh)
 			{
 				m_button.gameObject.name = "MissionButton" + m_missionID;
-				RectTransform component2 = m_button.gameObject.GetComponent<RectTransform>();
-				Vector2 sizeDelta = component2.sizeDelta;
+				RectTransform buttonRect = m_button.gameObject.GetComponent<RectTransform>();
+				Vector2 sizeDelta = buttonRect.sizeDelta;
 				// While an unlock is pending but has not started, the panel stays at locked width.
 				// During the animation the width is left alone here, because the animation code
 				// below drives it every frame.
@@ -372,7 +372,7 @@ public class UICampaignMissionButton : UICampaignMapComponent
 						sizeDelta.x = kWidthWhenLocked;
 					}
 				}
-				component2.sizeDelta = sizeDelta;
+				buttonRect.sizeDelta = sizeDelta;
 			}
 			if (m_unlockingInProgress)
 			{
@@ -380,14 +380,14 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				{
 					m_lockedIcon.gameObject.SetActive(false);
 				}
-				RectTransform component3 = m_button.gameObject.GetComponent<RectTransform>();
-				Vector2 sizeDelta2 = component3.sizeDelta;
+				RectTransform buttonRect = m_button.gameObject.GetComponent<RectTransform>();
+				Vector2 sizeDelta = buttonRect.sizeDelta;
 				m_unlockingAnimTimer += Time.deltaTime;
 				// The timer runs from 0 to 1 over kunlockAnimTime, and the width curve maps it
 				// onto 140 to 360. A curve value of 0.5 gives a width of 250.
 				float panelWidth = Mathf.Lerp(kWidthWhenLocked, kWidthWhenUnlocked, m_buttonPanelWidthCurve.Evaluate(m_unlockingAnimTimer));
-				sizeDelta2.x = panelWidth;
-				component3.sizeDelta = sizeDelta2;
+				sizeDelta.x = panelWidth;
+				buttonRect.sizeDelta = sizeDelta;
 				CanvasRenderer canvasRenderer = null;
 				if (!m_isPatrolMission)
 				{
@@ -435,11 +435,10 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			{
 				m_newIndicatorCampaign.SetActive(true);
 			}
-			GameObjectPosToggler[] thingsThatMoveWhenNew = m_thingsThatMoveWhenNew;
-			for (int i = 0; i < thingsThatMoveWhenNew.Length; i++)
+			for (int i = 0; i < m_thingsThatMoveWhenNew.Length; i++)
 			{
-				GameObjectPosToggler gameObjectPosToggler = thingsThatMoveWhenNew[i];
-				gameObjectPosToggler.Move();
+				GameObjectPosToggler toggler = m_thingsThatMoveWhenNew[i];
+				toggler.Move();
 			}
 		}
 		else
@@ -452,16 +451,15 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			{
 				m_newIndicatorCampaign.SetActive(false);
 			}
-			GameObjectPosToggler[] thingsThatMoveWhenNew2 = m_thingsThatMoveWhenNew;
-			for (int i = 0; i < thingsThatMoveWhenNew2.Length; i++)
+			for (int i = 0; i < m_thingsThatMoveWhenNew.Length; i++)
 			{
-				GameObjectPosToggler gameObjectPosToggler2 = thingsThatMoveWhenNew2[i];
-				gameObjectPosToggler2.Reset();
+				GameObjectPosToggler toggler = m_thingsThatMoveWhenNew[i];
+				toggler.Reset();
 			}
 		}
 		// Each button's entry tween is delayed by 0.2 seconds per sibling index, so buttons
 		// animate in one after another. The fourth sibling, at index 3, waits 0.6 seconds.
-		m_primaryTweener.delay = (float)base.transform.GetSiblingIndex() * 0.2f;
+		m_primaryTweener.delay = base.transform.GetSiblingIndex() * 0.2f;
 	}
 
 	public bool IsWaitingToPlayUnlockAnim()
@@ -545,10 +543,10 @@ public class UICampaignMissionButton : UICampaignMapComponent
 				int starsEarned = 0;
 				for (int i = 0; i < challenges.Count; i++)
 				{
-					GameDataChallenge gameDataChallenge = challenges[i];
-					if (gameDataChallenge.GetUnlocked())
+					GameDataChallenge challenge = challenges[i];
+					if (challenge.GetUnlocked())
 					{
-						starsEarned += gameDataChallenge.GetBestStars();
+						starsEarned += challenge.GetBestStars();
 						starsAvailable += 3;
 					}
 				}
@@ -576,37 +574,37 @@ public class UICampaignMissionButton : UICampaignMapComponent
 			m_challengeIconRoot.SetActive(true);
 			for (int j = 0; j < m_challengeIconRoot.transform.childCount; j++)
 			{
-				Image component = m_challengeIconRoot.transform.GetChild(j).GetComponent<Image>();
+				Image challengeIcon = m_challengeIconRoot.transform.GetChild(j).GetComponent<Image>();
 				if (j < challenges.Count)
 				{
 					if (fullRefresh)
 					{
-						component.sprite = m_missionIcons.GetSprite(challenges[j].GetID());
+						challengeIcon.sprite = m_missionIcons.GetSprite(challenges[j].GetID());
 					}
 					bool unlocked = challenges[j].GetUnlocked();
 					// SetActive is called only when the state actually changes, because Refresh
 					// can run every frame.
-					if (component.gameObject.activeSelf != unlocked)
+					if (challengeIcon.gameObject.activeSelf != unlocked)
 					{
-						component.gameObject.SetActive(unlocked);
+						challengeIcon.gameObject.SetActive(unlocked);
 					}
 					int bestStars = challenges[j].GetBestStars();
 					// Zero stars use the not-cleared colour, one or two stars use the cleared
 					// colour, and three stars use the 3-star colour.
-					Color notClearedColor = m_notClearedColor;
+					Color iconColor = m_notClearedColor;
 					if (bestStars >= 1)
 					{
-						notClearedColor = m_clearedColor;
+						iconColor = m_clearedColor;
 					}
 					if (bestStars == 3)
 					{
-						notClearedColor = m_3starColor;
+						iconColor = m_3starColor;
 					}
-					component.color = notClearedColor;
+					challengeIcon.color = iconColor;
 				}
-				else if (component.gameObject.activeSelf)
+				else if (challengeIcon.gameObject.activeSelf)
 				{
-					component.gameObject.SetActive(false);
+					challengeIcon.gameObject.SetActive(false);
 				}
 			}
 		}
@@ -721,11 +719,11 @@ public class UICampaignMissionButton : UICampaignMapComponent
 					{
 						// The cost is read again here so the dialog shows the current core value.
 						m_hardCurrencyHurryCost = CoreValues.Get().Patrols.RechargeCost;
-						UIDialog_PatrolRescan uIDialog_PatrolRescan = (UIDialog_PatrolRescan)PTUIDialogManager.GetListedDialog("UIDialog_PatrolRescan");
-						uIDialog_PatrolRescan.SetCurrency(ECurrencyType.Hard, m_hardCurrencyHurryCost);
-						uIDialog_PatrolRescan.SetOnPurchasePressed(Hurry);
-						uIDialog_PatrolRescan.SetOnVideoAdWatched(FreeHurry);
-						PTUIDialogManager.QueueDialog(uIDialog_PatrolRescan);
+						UIDialog_PatrolRescan rescanDialog = (UIDialog_PatrolRescan)PTUIDialogManager.GetListedDialog("UIDialog_PatrolRescan");
+						rescanDialog.SetCurrency(ECurrencyType.Hard, m_hardCurrencyHurryCost);
+						rescanDialog.SetOnPurchasePressed(Hurry);
+						rescanDialog.SetOnVideoAdWatched(FreeHurry);
+						PTUIDialogManager.QueueDialog(rescanDialog);
 					}
 				}
 			}
@@ -768,12 +766,12 @@ public class UICampaignMissionButton : UICampaignMapComponent
 	public void BeginSpecialMissionIntegrityOK()
 	{
 		PTUIDialogBase listedDialog = PTUIDialogManager.GetListedDialog("UIDialog_SpecialMission");
-		UIDialog_SpecialMission uIDialog_SpecialMission = listedDialog as UIDialog_SpecialMission;
-		m_specialMissionDialogDefinition.SetDialog(uIDialog_SpecialMission);
-		uIDialog_SpecialMission.SetUp(m_level.GetChallenge(0));
-		UnityEvent unityEvent = new UnityEvent();
-		unityEvent.AddListener(ActuallyEnterSpecialMission);
-		m_specialMissionDialogDefinition.SetOnButtonBEvent(unityEvent);
+		UIDialog_SpecialMission specialMissionDialog = listedDialog as UIDialog_SpecialMission;
+		m_specialMissionDialogDefinition.SetDialog(specialMissionDialog);
+		specialMissionDialog.SetUp(m_level.GetChallenge(0));
+		UnityEvent enterEvent = new UnityEvent();
+		enterEvent.AddListener(ActuallyEnterSpecialMission);
+		m_specialMissionDialogDefinition.SetOnButtonBEvent(enterEvent);
 		PTUIDialogManager.QueueDialog(m_specialMissionDialogDefinition);
 	}
 
