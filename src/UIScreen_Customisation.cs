@@ -376,12 +376,12 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		m_randomizeButton.SetActive(m_selectedSlot == ItemSlot.None && m_selectedTab != CustomisationTab.Liveries);
 		for (int i = 0; i < m_slots.Length; i++)
 		{
-			bool flag = m_slots[i].m_slot == m_selectedSlot;
-			m_slots[i].SetSelected(flag);
-			if (flag)
+			bool isSelected = m_slots[i].m_slot == m_selectedSlot;
+			m_slots[i].SetSelected(isSelected);
+			if (isSelected)
 			{
-				string text = GameText.Get(m_slots[i].GetSlotName());
-				m_selectedSlotLabel.text = text;
+				string slotName = GameText.Get(m_slots[i].GetSlotName());
+				m_selectedSlotLabel.text = slotName;
 			}
 		}
 	}
@@ -392,11 +392,11 @@ public class UIScreen_Customisation : UIFrontEndScreen
 	/// </summary>
 	public void BeginCurrentTab(bool preserveLockedSelectionAndRevertState = false)
 	{
-		bool flag = m_selectedTab == CustomisationTab.Liveries;
-		m_liveriesRoot.SetActive(flag);
-		bool flag2 = m_selectedTab == CustomisationTab.SimpleMode;
-		m_customisationRootSimple.SetActive(flag2);
-		m_customisationRoot.SetActive(!flag && !flag2);
+		bool isLiveries = m_selectedTab == CustomisationTab.Liveries;
+		m_liveriesRoot.SetActive(isLiveries);
+		bool isSimpleMode = m_selectedTab == CustomisationTab.SimpleMode;
+		m_customisationRootSimple.SetActive(isSimpleMode);
+		m_customisationRoot.SetActive(!isLiveries && !isSimpleMode);
 		if (!preserveLockedSelectionAndRevertState)
 		{
 			// This snapshot is what OnCancelUnlock restores when a locked item was only previewed.
@@ -407,10 +407,10 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		m_hasSlotBar = m_selectedTab == CustomisationTab.PrimaryPaint || m_selectedTab == CustomisationTab.DetailPaint;
 		m_randomizeButton.SetActive(m_selectedSlot == ItemSlot.None && m_selectedTab != CustomisationTab.Liveries);
 		// Simple mode always paints the whole knight, so it never shows the slot bar.
-		bool flag3 = m_hasSlotBar && !flag2;
-		m_slotBar.SetActive(flag3);
-		m_selectedSlotLabel.gameObject.SetActive(flag3);
-		if (!flag3)
+		bool showSlotBar = m_hasSlotBar && !isSimpleMode;
+		m_slotBar.SetActive(showSlotBar);
+		m_selectedSlotLabel.gameObject.SetActive(showSlotBar);
+		if (!showSlotBar)
 		{
 			OnSlotSelected(ItemSlot.None, skipUnlockCheck: true);
 		}
@@ -542,9 +542,9 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		KnightState activeKnightState = GameData.GetInstance().GetActiveKnightState();
 		// Tabs 4 and 5 (pattern and layout) apply only over a secondary colour, so they stay
 		// disabled until one is assigned.
-		bool flag = activeKnightState.IsSecondaryColorAssigned();
-		m_tabs.SetButtonInteractable(4, flag);
-		m_tabs.SetButtonInteractable(5, flag);
+		bool hasSecondaryColor = activeKnightState.IsSecondaryColorAssigned();
+		m_tabs.SetButtonInteractable(4, hasSecondaryColor);
+		m_tabs.SetButtonInteractable(5, hasSecondaryColor);
 		m_gdwg.ApplyAutomatedColoring();
 		m_buttonThumbnailMainColor.Refresh(m_customisationKnightState);
 		m_buttonThumbnailDetailColor.Refresh(m_customisationKnightState);
@@ -689,20 +689,19 @@ public class UIScreen_Customisation : UIFrontEndScreen
 
 	private void LiveriesTab_OnSelectionChanged()
 	{
-		KnightState customisationKnightState = m_customisationKnightState;
 		WargearLiveryData selection = m_liveryList.GetSelection();
 		if (selection != null)
 		{
 			if (selection.m_type == WargearLiveryType.Customizable)
 			{
 				m_gdwg.ApplyStoredCustomisableLivery();
-				customisationKnightState.ClearSpecialLivery();
-				customisationKnightState.ApplyAutomatedColoring();
+				m_customisationKnightState.ClearSpecialLivery();
+				m_customisationKnightState.ApplyAutomatedColoring();
 			}
 			else
 			{
-				customisationKnightState.ApplySpecialLivery(selection.m_id);
-				customisationKnightState.ApplyAutomatedColoring();
+				m_customisationKnightState.ApplySpecialLivery(selection.m_id);
+				m_customisationKnightState.ApplyAutomatedColoring();
 			}
 		}
 		if (selection != null)
@@ -843,15 +842,15 @@ public class UIScreen_Customisation : UIFrontEndScreen
 	private void UpdateBonusStatInfo()
 	{
 		GameDataWargear wargearData = GameData.GetInstance().GetWargearData();
-		EItemEffectType type = EItemEffectType.None;
+		EItemEffectType effectType = EItemEffectType.None;
 		float bonusValue = 0f;
-		string text = string.Empty;
-		bool customisationBonus = wargearData.GetCustomisationBonus(out type, out bonusValue, out text);
+		string bonusType = string.Empty;
+		bool customisationBonus = wargearData.GetCustomisationBonus(out effectType, out bonusValue, out bonusType);
 		if (customisationBonus)
 		{
 			// The bonus is shown as a percentage cut down to a whole number: 0.15 gives 15 and
 			// 0.159 also gives 15.
-			m_bonusStatInfo.text = text + "\n<#ffff00>" + ItemEffects.GetInstance().GetFormattedEffectString(type, (int)(bonusValue * 100f));
+			m_bonusStatInfo.text = bonusType + "\n<#ffff00>" + ItemEffects.GetInstance().GetFormattedEffectString(effectType, (int)(bonusValue * 100f));
 			m_bonusStatPanel.gameObject.SetActive(value: true);
 		}
 		else
@@ -922,8 +921,8 @@ public class UIScreen_Customisation : UIFrontEndScreen
 
 	public void CancelButtonPressed()
 	{
-		bool flag = m_customisationKnightState.IsCustomisationEqualTo(GameData.GetInstance().GetMainKnightState());
-		if (flag)
+		bool isUnchanged = m_customisationKnightState.IsCustomisationEqualTo(GameData.GetInstance().GetMainKnightState());
+		if (isUnchanged)
 		{
 			GoToCorrectScreen();
 		}
@@ -998,12 +997,12 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		// This edits the active state, which during this screen is the working copy. Randomised
 		// items skip UnlockCheck.
 		KnightState activeKnightState = GameData.GetInstance().GetActiveKnightState();
-		WargearColor randomColor = m_wgdb.GetRandomColor(WargearColorUsage.Primary);
-		WargearColor randomColor2 = m_wgdb.GetRandomColor(WargearColorUsage.Secondary);
-		WargearColor randomColor3 = m_wgdb.GetRandomColor(WargearColorUsage.Trim);
-		activeKnightState.SetPrimaryColor(ItemSlot.None, randomColor);
-		activeKnightState.SetSecondaryColor(ItemSlot.None, randomColor2);
-		activeKnightState.CurrentTrimColor = randomColor3.m_id;
+		WargearColor randomPrimaryColor = m_wgdb.GetRandomColor(WargearColorUsage.Primary);
+		WargearColor randomSecondaryColor = m_wgdb.GetRandomColor(WargearColorUsage.Secondary);
+		WargearColor randomTrimColor = m_wgdb.GetRandomColor(WargearColorUsage.Trim);
+		activeKnightState.SetPrimaryColor(ItemSlot.None, randomPrimaryColor);
+		activeKnightState.SetSecondaryColor(ItemSlot.None, randomSecondaryColor);
+		activeKnightState.CurrentTrimColor = randomTrimColor.m_id;
 		WargearTextureListEntry randomEmblem = m_wgdb.GetRandomEmblem();
 		activeKnightState.CurrentEmblem = randomEmblem.m_id;
 		WargearLiveryData livery = m_wgdb.GetLivery("LC1");
