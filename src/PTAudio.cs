@@ -185,17 +185,17 @@ public class PTAudio : MonoBehaviour
 	{
 		// A zero deltaTime, as when the game is paused with time scale 0, would stall the fade, so
 		// a fixed step of 0.03 is used instead.
-		float num = ((Time.deltaTime != 0f) ? Time.deltaTime : 0.03f);
+		float frameTime = ((Time.deltaTime != 0f) ? Time.deltaTime : 0.03f);
 		// Fades at one full volume unit per second, so 1 to 0 takes about a second.
-		m_fCurrentListenerVolume -= 1f * num;
+		m_fCurrentListenerVolume -= 1f * frameTime;
 		m_fCurrentListenerVolume = Mathf.Clamp01(m_fCurrentListenerVolume);
 		SetAudioListenerVolume(m_fCurrentListenerVolume);
 	}
 
 	private void Update_IncreaseListenerVolume()
 	{
-		float num = ((Time.deltaTime != 0f) ? Time.deltaTime : 0.03f);
-		m_fCurrentListenerVolume += 1f * num;
+		float frameTime = ((Time.deltaTime != 0f) ? Time.deltaTime : 0.03f);
+		m_fCurrentListenerVolume += 1f * frameTime;
 		m_fCurrentListenerVolume = Mathf.Clamp01(m_fCurrentListenerVolume);
 		SetAudioListenerVolume(m_fCurrentListenerVolume);
 	}
@@ -224,18 +224,18 @@ public class PTAudio : MonoBehaviour
 		{
 			return;
 		}
-		float num = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
-		int num2 = UnityEngine.Random.Range(0, value.Sounds.Length);
+		float volume = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
+		int soundIndex = UnityEngine.Random.Range(0, value.Sounds.Length);
 		AudioSource source = GetSource(null);
 		source.gameObject.transform.position = vPos;
-		source.clip = value.Sounds[num2];
+		source.clip = value.Sounds[soundIndex];
 		if (!value.ActAsMusic)
 		{
-			source.volume = num;
+			source.volume = volume;
 		}
 		else
 		{
-			source.volume = num * PTMusic.GetMasterVolume();
+			source.volume = volume * PTMusic.GetMasterVolume();
 		}
 		if (value.BypassDoppler)
 		{
@@ -269,7 +269,7 @@ public class PTAudio : MonoBehaviour
 	{
 		// Keeps the requested volume before a muted loop forces fVol to zero, so the stored and
 		// fade-up target is the unmuted level.
-		float num = fVol;
+		float requestedVolume = fVol;
 		if (strID == null || strID == string.Empty)
 		{
 			return null;
@@ -294,14 +294,14 @@ public class PTAudio : MonoBehaviour
 			}
 			if (m_fTime >= value.LastPlayedTime + value.MinIntervalBetween && value.Sounds.Length > 0)
 			{
-				int num2 = UnityEngine.Random.Range(0, value.Sounds.Length);
+				int soundIndex = UnityEngine.Random.Range(0, value.Sounds.Length);
 				AudioSource source = GetSource(AudioSourceParentTransform);
 				// With a parent the source stays at the parent's local origin instead of vPos.
 				if (AudioSourceParentTransform == null)
 				{
 					source.gameObject.transform.position = vPos;
 				}
-				source.clip = value.Sounds[num2];
+				source.clip = value.Sounds[soundIndex];
 				if (!value.ActAsMusic)
 				{
 					source.volume = fVol;
@@ -310,9 +310,9 @@ public class PTAudio : MonoBehaviour
 				{
 					source.volume = fVol * PTMusic.GetMasterVolume();
 				}
-				float num3 = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
-				source.volume *= num3;
-				num *= num3;
+				float volumeScale = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
+				source.volume *= volumeScale;
+				requestedVolume *= volumeScale;
 				if (value.BypassDoppler)
 				{
 					source.dopplerLevel = 0f;
@@ -337,10 +337,10 @@ public class PTAudio : MonoBehaviour
 				{
 					// Waits 0.4 s then raises the silent loop to its intended volume at one unit
 					// per second.
-					iEnumerator = FadeUpOverTime(source, 1f, source.volume, num, 0.4f);
+					iEnumerator = FadeUpOverTime(source, 1f, source.volume, requestedVolume, 0.4f);
 					StartCoroutine(iEnumerator);
 				}
-				UpdateStoredAudioValues(source, num, iEnumerator);
+				UpdateStoredAudioValues(source, requestedVolume, iEnumerator);
 				if (Looping)
 				{
 					m_LoopingAudioSourceList.Add(source);
@@ -361,12 +361,12 @@ public class PTAudio : MonoBehaviour
 		{
 			return;
 		}
-		float num = fVol;
+		float requestedVolume = fVol;
 		PTSoundEffect value = null;
 		if (m_Dict.TryGetValue(strID, out value) && (string.IsNullOrEmpty(value.Tag) || !m_mutedTags.Contains(value.Tag)) && m_fTime >= value.LastPlayedTime + value.MinIntervalBetween && value.Sounds.Length > 0)
 		{
-			int num2 = UnityEngine.Random.Range(0, value.Sounds.Length);
-			ASToUse.clip = value.Sounds[num2];
+			int soundIndex = UnityEngine.Random.Range(0, value.Sounds.Length);
+			ASToUse.clip = value.Sounds[soundIndex];
 			// -1 means no override; any other value replaces fVol and ignores ActAsMusic scaling,
 			// though VolumeMin/Max still multiplies it.
 			if (volumeOverride != k_fVolumeOverrideDefault)
@@ -381,9 +381,9 @@ public class PTAudio : MonoBehaviour
 			{
 				ASToUse.volume = fVol * PTMusic.GetMasterVolume();
 			}
-			float num3 = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
-			ASToUse.volume *= num3;
-			num *= num3;
+			float volumeScale = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
+			ASToUse.volume *= volumeScale;
+			requestedVolume *= volumeScale;
 			if (value.BypassDoppler)
 			{
 				ASToUse.dopplerLevel = 0f;
@@ -442,7 +442,7 @@ public class PTAudio : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool found = false;
 		AudioSource audioSource = null;
 		foreach (AudioSource loopingAudioSource in m_LoopingAudioSourceList)
 		{
@@ -452,16 +452,16 @@ public class PTAudio : MonoBehaviour
 				if ((bool)loopingAudioSource && loopingAudioSource.clip.Equals(other))
 				{
 					audioSource = loopingAudioSource;
-					flag = true;
+					found = true;
 					break;
 				}
 			}
-			if (flag)
+			if (found)
 			{
 				break;
 			}
 		}
-		if (flag)
+		if (found)
 		{
 			audioSource.Stop();
 			audioSource.loop = false;
@@ -504,7 +504,7 @@ public class PTAudio : MonoBehaviour
 			return;
 		}
 		AudioSource audioSource = null;
-		IEnumerator enumerator = null;
+		IEnumerator pendingFadeUp = null;
 		foreach (AudioSource loopingAudioSource in m_LoopingAudioSourceList)
 		{
 			if (loopingAudioSource.Equals(src))
@@ -522,14 +522,14 @@ public class PTAudio : MonoBehaviour
 			if (storedAudioValue.audioSrc == src)
 			{
 				// Stops any pending fade-up on this source so it cannot fight the fade-down.
-				enumerator = storedAudioValue.iEnum;
+				pendingFadeUp = storedAudioValue.iEnum;
 				break;
 			}
 		}
 		audioSource.transform.parent = base.transform;
 		// Fades at two units per second, so full volume reaches zero in about half a second, then
 		// the source is stopped.
-		StartCoroutine(FadeDownOverTime(audioSource, 2f, audioSource.volume, 0f, enumerator));
+		StartCoroutine(FadeDownOverTime(audioSource, 2f, audioSource.volume, 0f, pendingFadeUp));
 	}
 
 	private IEnumerator FadeDownOverTime(AudioSource src, float fadeRate, float startVolume, float endVolume, IEnumerator iEnum)
