@@ -24,8 +24,8 @@ public class Crafting_LockedPipeline : MonoBehaviour
 		int currentlySelectedPipelineIndex = craftingData.GetCurrentlySelectedPipelineIndex();
 		// The price table is indexed by pipeline, so it needs an entry for every lockable pipeline
 		// index.
-		int num = CoreValues.Get().PUC[currentlySelectedPipelineIndex];
-		m_lockedPipelineButtonText.text = GameText.GetCurrencyString(ECurrencyType.Hard, num);
+		int unlockPrice = CoreValues.Get().PUC[currentlySelectedPipelineIndex];
+		m_lockedPipelineButtonText.text = GameText.GetCurrencyString(ECurrencyType.Hard, unlockPrice);
 		for (int i = 0; i < m_slots.Length; i++)
 		{
 			m_slots[i].Refresh(false, true);

@@ -19,32 +19,32 @@ public class SettingsScreenOrganiser : MonoBehaviour
 
 	private void Awake()
 	{
-		using (List<Transform>.Enumerator enumerator = this.ShowOnlyOnAndroid.GetEnumerator())
+		using (List<Transform>.Enumerator androidRows = this.ShowOnlyOnAndroid.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (androidRows.MoveNext())
 			{
-				Transform current = enumerator.Current;
-				current.gameObject.SetActive(true);
+				Transform androidRow = androidRows.Current;
+				androidRow.gameObject.SetActive(true);
 			}
 		}
-		using (List<Transform>.Enumerator enumerator2 = this.MoveToLeftOnAndroid.GetEnumerator())
+		using (List<Transform>.Enumerator leftRows = this.MoveToLeftOnAndroid.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (leftRows.MoveNext())
 			{
-				Transform current2 = enumerator2.Current;
+				Transform leftRow = leftRows.Current;
 				// Passing false keeps local layout values, so the row fits the new column's
 				// layout. SetAsLastSibling keeps the list order as the display order.
-				current2.SetParent(this.LeftColumn, false);
-				current2.SetAsLastSibling();
+				leftRow.SetParent(this.LeftColumn, false);
+				leftRow.SetAsLastSibling();
 			}
 		}
-		using (List<Transform>.Enumerator enumerator3 = this.MoveToRightOnAndroid.GetEnumerator())
+		using (List<Transform>.Enumerator rightRows = this.MoveToRightOnAndroid.GetEnumerator())
 		{
-			while (enumerator3.MoveNext())
+			while (rightRows.MoveNext())
 			{
-				Transform current3 = enumerator3.Current;
-				current3.SetParent(this.RightColumn, false);
-				current3.SetAsLastSibling();
+				Transform rightRow = rightRows.Current;
+				rightRow.SetParent(this.RightColumn, false);
+				rightRow.SetAsLastSibling();
 			}
 		}
 	}
