@@ -570,30 +570,30 @@ public class Inventory
     {
         // This counts every entry in the list, crates included, and reads it through the GameData
         // inventory rather than this instance.
-        int num = GameData.GetInstance().GetInventory().GetNumItemsIfKnownToBeNoCrates();
+        int itemCount = GameData.GetInstance().GetInventory().GetNumItemsIfKnownToBeNoCrates();
 
         InventoryLimits inventoryLimits = CoreValues.Get().InventoryLimits;
 
         // Thresholds are tested from the highest down, so the first one reached wins. For example,
         // with Low 100 and Mid 200, 150 items gives Soft. Note that the Mid threshold maps to
         // Severe.
-        if (num >= inventoryLimits.UltraHard)
+        if (itemCount >= inventoryLimits.UltraHard)
         {
             m_limitStatus = LimitStatus.UltraHard;
         }
-        else if (num >= inventoryLimits.SuperHard)
+        else if (itemCount >= inventoryLimits.SuperHard)
         {
             m_limitStatus = LimitStatus.SuperHard;
         }
-        else if (num >= inventoryLimits.Hard)
+        else if (itemCount >= inventoryLimits.Hard)
         {
             m_limitStatus = LimitStatus.Hard;
         }
-        else if (num >= inventoryLimits.Mid)
+        else if (itemCount >= inventoryLimits.Mid)
         {
             m_limitStatus = LimitStatus.Severe;
         }
-        else if (num >= inventoryLimits.Low)
+        else if (itemCount >= inventoryLimits.Low)
         {
             m_limitStatus = LimitStatus.Soft;
         }
