@@ -34,15 +34,15 @@ public class RewardSystem
     foreach (XmlNode selectNode in node.SelectNodes("RewardScalingTable"))
     {
       XmlElement xml = selectNode as XmlElement;
-      string @string = XmlUtil.GetString(xml, "ID", string.Empty);
+      string tableId = XmlUtil.GetString(xml, "ID", string.Empty);
       // Dictionary.Add throws on a duplicate ID, so every table and set ID must be unique.
-      m_scalingTables.Add(@string, new RewardScalingTable(xml));
+      m_scalingTables.Add(tableId, new RewardScalingTable(xml));
     }
     foreach (XmlNode selectNode in node.SelectNodes("RewardSet"))
     {
       XmlElement xml = selectNode as XmlElement;
-      string @string = XmlUtil.GetString(xml, "ID", string.Empty);
-      m_rewardSets.Add(@string, new RewardSet(xml));
+      string setId = XmlUtil.GetString(xml, "ID", string.Empty);
+      m_rewardSets.Add(setId, new RewardSet(xml));
     }
 
   }
@@ -114,28 +114,28 @@ public class RewardSystem
       defIdx = set.GetWeightedRandomRewardDefIdx(null, false, rng);
       setId = rewardDef.GetSubset();
     }
-    RewardDefCustomisation rewardDef1 = set.GetRewardDef(defIdx) as RewardDefCustomisation;
-    if (rewardDef1 != null)
+    RewardDefCustomisation customisationDef = set.GetRewardDef(defIdx) as RewardDefCustomisation;
+    if (customisationDef != null)
     {
       // A customisation is made unpickable once picked. If every definition in the set is then at
       // zero weight, the parent definition is zeroed too.
-      rewardDef1.SetWeight(0.0f);
-      int num1 = 0;
-      List<RewardDef>.Enumerator enumerator = set.GetAllRewardDef().GetEnumerator();
+      customisationDef.SetWeight(0.0f);
+      int zeroWeightCount = 0;
+      List<RewardDef>.Enumerator setDefs = set.GetAllRewardDef().GetEnumerator();
       try
       {
-        while (enumerator.MoveNext())
+        while (setDefs.MoveNext())
         {
-          RewardDef current = enumerator.Current;
-          if (current.GetWeight() <= 0.0)
-            ++num1;
+          RewardDef setDef = setDefs.Current;
+          if (setDef.GetWeight() <= 0.0)
+            ++zeroWeightCount;
         }
       }
       finally
       {
-        enumerator.Dispose();
+        setDefs.Dispose();
       }
-      if (num1 >= set.GetNumRewardDefs())
+      if (zeroWeightCount >= set.GetNumRewardDefs())
         rewardDef.SetWeight(0.0f);
     }
     return new RewardInstance(setId, defIdx, scalingLevel, seed);
@@ -193,14 +193,14 @@ public class RewardSystem
   /// </summary>
   public int ScaleRewardValue(int unscaledValue, string scalingTableID, int scalingLevel)
   {
-    int num = unscaledValue;
+    int scaledValue = unscaledValue;
     if (scalingTableID != null && scalingTableID != string.Empty)
     {
       RewardScalingTable scalingTable = null;
       if (m_scalingTables.TryGetValue(scalingTableID, out scalingTable))
-        num = scalingTable.ScaleValue(unscaledValue, scalingLevel);
+        scaledValue = scalingTable.ScaleValue(unscaledValue, scalingLevel);
     }
-    return num;
+    return scaledValue;
   }
 
   /// <summary>
