@@ -247,17 +247,17 @@ public class WargearDatabase : ScriptableObject
     /// </summary>
     public List<ItemSubType> GetUnlockedItemSubTypes()
     {
-        List<ItemSubType> list = new List<ItemSubType>();
+        List<ItemSubType> unlockedSubTypes = new List<ItemSubType>();
         int numItemDefs = s_ItemDefs.Length;
 
         for (int i = 0; i < numItemDefs; i++)
         {
             if (s_ItemDefs[i].unlocked ==  true)
             {
-				list.Add( s_ItemDefs[i].subType );
+				unlockedSubTypes.Add( s_ItemDefs[i].subType );
             }
         }        
-        return list;
+        return unlockedSubTypes;
     }
 
     /// <summary>
@@ -266,17 +266,17 @@ public class WargearDatabase : ScriptableObject
     /// </summary>
     public List<ItemSubType> GetUnlockedForCraftingItemSubTypes()
     {
-        List<ItemSubType> list = new List<ItemSubType>();
+        List<ItemSubType> unlockedSubTypes = new List<ItemSubType>();
 		int numItemDefs = s_ItemDefs.Length;
 		
 		for( int i = 0; i < numItemDefs; i++ )
 		{
 			if( GameData.GetInstance().IsItemSubTypeUnlockedForCrafting(s_ItemDefs[i].subType) == true )
 			{
-				list.Add( s_ItemDefs[i].subType );
+				unlockedSubTypes.Add( s_ItemDefs[i].subType );
 			}
 		}
-		return list;
+		return unlockedSubTypes;
     }
 	
     // Displayed Wargear Database methods ----------------------------------------------------------
@@ -622,10 +622,10 @@ public class WargearDatabase : ScriptableObject
 
 		for( int lockState = 0 ; lockState <= 3 ; ++lockState )
 		{
-			for( int list = 0 ; list < col.Count ; ++list )
+			for( int index = 0 ; index < col.Count ; ++index )
 			{
-				if( procList[list] == lockState )
-					newList.Add( col[list] );
+				if( procList[index] == lockState )
+					newList.Add( col[index] );
 			}
 		}
 
@@ -655,10 +655,10 @@ public class WargearDatabase : ScriptableObject
 		
 		for( int lockState = 0 ; lockState <= 3 ; ++lockState )
 		{
-			for( int list = 0 ; list < src.Count ; ++list )
+			for( int index = 0 ; index < src.Count ; ++index )
 			{
-				if( procList[list] == lockState )
-					newList.Add( src[list] );
+				if( procList[index] == lockState )
+					newList.Add( src[index] );
 			}
 		}
 		
@@ -688,10 +688,10 @@ public class WargearDatabase : ScriptableObject
 		
 		for( int lockState = 0 ; lockState <= 3 ; ++lockState )
 		{
-			for( int list = 0 ; list < src.Count ; ++list )
+			for( int index = 0 ; index < src.Count ; ++index )
 			{
-				if( procList[list] == lockState )
-					newList.Add( src[list] );
+				if( procList[index] == lockState )
+					newList.Add( src[index] );
 			}
 		}
 		
