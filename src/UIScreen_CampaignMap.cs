@@ -457,7 +457,7 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
                 Vector2 delta = inputPos - m_inputState.startPos;
                 // Drag distance is measured in screen heights; one screen height of horizontal
                 // drag moves exactly one chapter.
-                delta /= (float)Screen.height;
+                delta /= Screen.height;
 
                 // If we've pinned the map scrolling at an edge...
                 if(m_inputState.isPinned && delta.x != 0)
