@@ -315,44 +315,44 @@ public class UIScreen_Home : UIFrontEndScreen
                 // Set FB button message
                 if( m_facebookLoggedInLastChecked )
                 {
-                    string height = GameText.Get( "STR_FB_INVITE_FRIENDS" );
-                    string depth = string.Empty;
+                    string headline = GameText.Get( "STR_FB_INVITE_FRIENDS" );
+                    string detail = string.Empty;
                     if ( canReward == true )
                     {
-                        depth = string.Format( GameText.Get( "STR_FB_EARN_X_GOLD_PER_FRIEND" ), CoreValues.Get().SocialValues.HardCurrencyPerRewardedFBInvite );
+                        detail = string.Format( GameText.Get( "STR_FB_EARN_X_GOLD_PER_FRIEND" ), CoreValues.Get().SocialValues.HardCurrencyPerRewardedFBInvite );
                     }
                     else
                     {
-                        depth = GameText.Get( "STR_FB_INVITE_FRIENDS" );
+                        detail = GameText.Get( "STR_FB_INVITE_FRIENDS" );
                     }
-                    m_facebookButtonTextA.text = height;
-                    m_facebookButtonTextB.text = depth;
+                    m_facebookButtonTextA.text = headline;
+                    m_facebookButtonTextB.text = detail;
                 }
                 else
                 {
                     // We are not logged in and never have logged in so show the initial Facebook logged in reward
                     // E.g Facebook Connect! 100 Gold
 
-                    string height = GameText.Get( "STR_FBCONNECT" );
-                    string depth = string.Empty;
+                    string headline = GameText.Get( "STR_FBCONNECT" );
+                    string detail = string.Empty;
                     GameDataPlayer thePlayer = GameData.GetInstance().GetPlayerData();
                     // Not logged in and never rewarded: shows the one-time connect reward amount.
                     if ( !thePlayer.GetHasRecievedFacebookIncentive() )
                     {
-                        depth = GameText.GetCurrencyString( ECurrencyType.Hard, CoreValues.Get().FacebookIncentiveHardCurrency );
+                        detail = GameText.GetCurrencyString( ECurrencyType.Hard, CoreValues.Get().FacebookIncentiveHardCurrency );
                     }
                     else if ( canReward == true )
                     {
-                        depth = string.Format( GameText.Get( "STR_FB_EARN_X_GOLD_PER_FRIEND" ), CoreValues.Get().SocialValues.HardCurrencyPerRewardedFBInvite );
+                        detail = string.Format( GameText.Get( "STR_FB_EARN_X_GOLD_PER_FRIEND" ), CoreValues.Get().SocialValues.HardCurrencyPerRewardedFBInvite );
                     }
                     else
                     {
-                        depth = GameText.Get( "STR_FB_INVITE_FRIENDS" );
+                        detail = GameText.Get( "STR_FB_INVITE_FRIENDS" );
                     }
 
 
-                    m_facebookButtonTextA.text = height;
-                    m_facebookButtonTextB.text = depth;
+                    m_facebookButtonTextA.text = headline;
+                    m_facebookButtonTextB.text = detail;
                 }
             }
         }
