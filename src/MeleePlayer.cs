@@ -227,7 +227,7 @@ public class MeleePlayer : MeleeAnimator
             fSlowdownEnd = ( m_CurrentSequence.ActionTime - m_fActionWindowInputTime );
           }
 
-          float fFreezeLerp = (float)PTMath.UnLerp( fSlowdownStart, fSlowdownEnd, m_fAnimTimer );
+          float fFreezeLerp = PTMath.UnLerp( fSlowdownStart, fSlowdownEnd, m_fAnimTimer );
           float fSlower = Mathf.Lerp( 1f, 0f, fFreezeLerp );
           // The square makes the approach to a standstill smoother. At half-way through the
           // slowdown the scale is 0.25 times the wanted scale.
@@ -339,7 +339,7 @@ public class MeleePlayer : MeleeAnimator
         }
 
         // The continue tracks chain into the next sequence. Hit_Kill and Miss_Die end the fight.
-        if( m_eOutcomeTrack == EMeleeTrack.Miss_Continue || (int)m_eOutcomeTrack == (int)EMeleeTrack.Hit_Continue )
+        if( m_eOutcomeTrack == EMeleeTrack.Miss_Continue || m_eOutcomeTrack == EMeleeTrack.Hit_Continue )
         {
           m_iSequenceCount++;
           MeleeSequence previousSequence = m_CurrentSequence;
