@@ -45,8 +45,8 @@ public class WeaponItemGenerator {
         }
 
         XmlNodeList suffixNodes = xdef.SelectNodes("Suffix");
-        foreach (XmlNode node2 in suffixNodes) {
-            m_Suffixes.Add(new WeaponItemGeneratorSuffix(node2 as XmlElement));
+        foreach (XmlNode suffixNode in suffixNodes) {
+            m_Suffixes.Add(new WeaponItemGeneratorSuffix(suffixNode as XmlElement));
         }
     }
 
