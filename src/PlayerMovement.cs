@@ -226,9 +226,9 @@ public class PlayerMovement
 		GameSpline spline = this.m_Player.GetSpline();
 		float splineDistance = this.m_Player.GetSplineTracker().GetDistance();
 		// Steers at a point 5 units further along the spline than the tracked distance.
-		GameSplineSample gameSplineSample = spline.SampleAtDistance(splineDistance + c_fSteeringTargetDistFowards);
-		Debug.DrawLine(this.m_MainTransform.position, gameSplineSample.vPos, Color.cyan);
-		this.SteerTowards(gameSplineSample.vPos, fTimeStep);
+		GameSplineSample steeringTarget = spline.SampleAtDistance(splineDistance + c_fSteeringTargetDistFowards);
+		Debug.DrawLine(this.m_MainTransform.position, steeringTarget.vPos, Color.cyan);
+		this.SteerTowards(steeringTarget.vPos, fTimeStep);
 		// Lerp factor is fTimeStep * 1.5, so at 60 fps the speed closes about 2.5% of the gap each
 		// frame.
 		this.m_fCurWalkSpeed = Mathf.Lerp(this.m_fCurWalkSpeed, this.m_fTargetWalkSpeed, fTimeStep * 1.5f);
@@ -242,10 +242,10 @@ public class PlayerMovement
 		this.m_Animator.speed = this.m_fCurAnimSpeed;
 		this.m_Animator.SetFloat("WalkSpeed", this.m_fDirectionMultiplier * this.m_fCurWalkSpeed);
 		Vector3 position = this.m_MainTransform.position;
-		GameSplineSample gameSplineSample2 = spline.SampleAtDistance(splineDistance);
+		GameSplineSample currentSample = spline.SampleAtDistance(splineDistance);
 		// Only height follows the spline; horizontal position comes from the animation and
 		// steering.
-		position.y = gameSplineSample2.vPos.y;
+		position.y = currentSample.vPos.y;
 		this.m_MainTransform.position = position;
 	}
 
@@ -262,8 +262,8 @@ public class PlayerMovement
 		// the path.
 		float angleToTarget = PTMath.XZAngleBetweenVectors(forward, toTarget * this.m_fDirectionMultiplier);
 		float turnFraction = Mathf.Clamp(-angleToTarget / 45f, -1f, 1f);
-		float f = turnFraction * Mathf.Abs(turnFraction);
-		float yawStep = 250f * f * fTimeStep;
+		float turnScale = turnFraction * Mathf.Abs(turnFraction);
+		float yawStep = 250f * turnScale * fTimeStep;
 		this.m_MainTransform.Rotate(new Vector3(0f, yawStep, 0f));
 	}
 
@@ -279,12 +279,12 @@ public class PlayerMovement
 	{
 		GameSpline spline = this.m_Player.GetSpline();
 		int index = spline.ControlPointToRealPoint(iStartPoint);
-		GameSplineSample gameSplineSample = spline.SampleAtPoint(index);
+		GameSplineSample startSample = spline.SampleAtPoint(index);
 		// Flattening the direction keeps the initial facing level on sloped splines.
-		gameSplineSample.vDir.y = 0f;
-		gameSplineSample.vDir.Normalize();
-		this.m_MainTransform.position = gameSplineSample.vPos;
-		this.m_MainTransform.LookAt(gameSplineSample.vPos + gameSplineSample.vDir);
+		startSample.vDir.y = 0f;
+		startSample.vDir.Normalize();
+		this.m_MainTransform.position = startSample.vPos;
+		this.m_MainTransform.LookAt(startSample.vPos + startSample.vDir);
 	}
 
 	public void SetWaitingToStopShootingToResumeSpeed()
