@@ -208,7 +208,7 @@ public class UIMapLineRenderer : MaskableGraphic, IMaterialModifier
 
 	protected override void OnFillVBO(List<UIVertex> vbo)
 	{
-		Color32 color32 = Color.white;
+		Color32 vertexColor = Color.white;
 		
 		if (m_points.Count > 1)
 		{
@@ -250,10 +250,10 @@ public class UIMapLineRenderer : MaskableGraphic, IMaterialModifier
 				v2.uv0.y = nextV;
 				v3.uv0.y = v;
 				
-				v0.color = color32;
-				v1.color = color32;
-				v2.color = color32;
-				v3.color = color32;
+				v0.color = vertexColor;
+				v1.color = vertexColor;
+				v2.color = vertexColor;
+				v3.color = vertexColor;
 				
 				vbo.Add(v0);
 				vbo.Add(v1);
