@@ -310,9 +310,9 @@ public class Player : AttackableObject
         recognizer.gestureRecognizedEvent += BeginSwipeAction;
         TouchKit.addGestureRecognizer(recognizer);
 
-        TKPressRecognizer recognizer3 = new TKPressRecognizer();
-        recognizer3.gestureRecognizedEvent += OnPress;
-        TouchKit.addGestureRecognizer(recognizer3);
+        TKPressRecognizer pressRecognizer = new TKPressRecognizer();
+        pressRecognizer.gestureRecognizedEvent += OnPress;
+        TouchKit.addGestureRecognizer(pressRecognizer);
     }
 
     private void DisableTouchGestures()
