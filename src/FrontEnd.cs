@@ -394,7 +394,7 @@ public class FrontEnd : MonoBehaviour
 				m_cameraDragStart = Vector2.Lerp(m_cameraDragStart, mousePos, 2.0f * Time.deltaTime);
 				dragVel = mousePos - m_cameraDragStart;
 				// Dividing by screen height keeps the drag speed independent of resolution.
-				dragVel /= (float)Screen.height;
+				dragVel /= Screen.height;
 				m_cameraRotVel = dragVel * 400.0f;
 			}
 
@@ -617,9 +617,9 @@ public class FrontEnd : MonoBehaviour
             if (i > 0)
                 strCam = strCam + "_43";
 
-	        for (int i2 = 0; i2 < m_FE3DCameraPositions.transform.childCount; i2++)
+	        for (int childIndex = 0; childIndex < m_FE3DCameraPositions.transform.childCount; childIndex++)
 	        {
-		        Transform trans = m_FE3DCameraPositions.transform.GetChild(i2);
+		        Transform trans = m_FE3DCameraPositions.transform.GetChild(childIndex);
                 if (trans.name == strCam)
 			    {
                     m_camRotLimits = trans.GetComponent<FECameraRotationLimits>();
