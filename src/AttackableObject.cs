@@ -938,29 +938,28 @@ public class AttackableObject : PTPoolable
 
 		if( newListenerID != string.Empty )
         {
-			List<KeyEventSub> subs = eventsToSub;
             // An empty subscription list leaves the unit with no listener ID.
-            if(subs.Count > 0)
+            if(eventsToSub.Count > 0)
             {
                 m_sKeyEventListenerID = newListenerID;
 
-				foreach( KeyEventSub sub in subs )
+				foreach( KeyEventSub sub in eventsToSub )
 				{
 					string functionName = sub.GetFunctionName();
 					if( functionName != string.Empty )
 					{
 						// The named method must be public with the OnNotify signature, otherwise
 						// delegate creation throws.
-						System.Reflection.MethodInfo mi = this.GetType().GetMethod( functionName );
-						System.Reflection.MethodInfo mi2 = this.GetType().GetMethod( "StartDefaultBehaviour" );
+						System.Reflection.MethodInfo callbackMethod = this.GetType().GetMethod( functionName );
+						System.Reflection.MethodInfo defaultMethod = this.GetType().GetMethod( "StartDefaultBehaviour" );
 
-						KeyEventListener.OnNotify del = (KeyEventListener.OnNotify)Delegate.CreateDelegate( typeof( KeyEventListener.OnNotify ), this, mi );
-						KeyEventListener.OnNotify del2 = (KeyEventListener.OnNotify)Delegate.CreateDelegate( typeof( KeyEventListener.OnNotify ), this, mi2 );
+						KeyEventListener.OnNotify callback = (KeyEventListener.OnNotify)Delegate.CreateDelegate( typeof( KeyEventListener.OnNotify ), this, callbackMethod );
+						KeyEventListener.OnNotify defaultCallback = (KeyEventListener.OnNotify)Delegate.CreateDelegate( typeof( KeyEventListener.OnNotify ), this, defaultMethod );
 
 						KeyEventListener listener = KeyEventManager.GetInstance().GetListenerByID( newListenerID );
 
 						if( listener != null )
-							listener.Subscribe( sub, del, del2, ref m_sKeyEventRefID );
+							listener.Subscribe( sub, callback, defaultCallback, ref m_sKeyEventRefID );
 					}
 					else
 					{
