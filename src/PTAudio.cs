@@ -217,19 +217,19 @@ public class PTAudio : MonoBehaviour
 		{
 			return;
 		}
-		PTSoundEffect value = null;
+		PTSoundEffect soundEffect = null;
 		// Rejects unknown IDs, muted tags, sounds still inside their minimum interval, and entries
 		// with no clips.
-		if (!m_Dict.TryGetValue(strID, out value) || (!string.IsNullOrEmpty(value.Tag) && m_mutedTags.Contains(value.Tag)) || !(m_fTime >= value.LastPlayedTime + value.MinIntervalBetween) || value.Sounds.Length <= 0)
+		if (!m_Dict.TryGetValue(strID, out soundEffect) || (!string.IsNullOrEmpty(soundEffect.Tag) && m_mutedTags.Contains(soundEffect.Tag)) || !(m_fTime >= soundEffect.LastPlayedTime + soundEffect.MinIntervalBetween) || soundEffect.Sounds.Length <= 0)
 		{
 			return;
 		}
-		float volume = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
-		int soundIndex = UnityEngine.Random.Range(0, value.Sounds.Length);
+		float volume = UnityEngine.Random.Range(soundEffect.VolumeMin, soundEffect.VolumeMax);
+		int soundIndex = UnityEngine.Random.Range(0, soundEffect.Sounds.Length);
 		AudioSource source = GetSource(null);
 		source.gameObject.transform.position = vPos;
-		source.clip = value.Sounds[soundIndex];
-		if (!value.ActAsMusic)
+		source.clip = soundEffect.Sounds[soundIndex];
+		if (!soundEffect.ActAsMusic)
 		{
 			source.volume = volume;
 		}
@@ -237,7 +237,7 @@ public class PTAudio : MonoBehaviour
 		{
 			source.volume = volume * PTMusic.GetMasterVolume();
 		}
-		if (value.BypassDoppler)
+		if (soundEffect.BypassDoppler)
 		{
 			source.dopplerLevel = 0f;
 		}
@@ -246,18 +246,18 @@ public class PTAudio : MonoBehaviour
 			source.dopplerLevel = 1f;
 		}
 		// Pitch is uniform in 1 ± PitchRandomness, e.g. 0.1 gives 0.9 to 1.1.
-		source.pitch = 1f + UnityEngine.Random.Range(0f - value.PitchRandomness, value.PitchRandomness);
-		source.maxDistance = value.MaxDistance;
-		source.bypassEffects = value.BypassEffects;
+		source.pitch = 1f + UnityEngine.Random.Range(0f - soundEffect.PitchRandomness, soundEffect.PitchRandomness);
+		source.maxDistance = soundEffect.MaxDistance;
+		source.bypassEffects = soundEffect.BypassEffects;
 		// Music-like sounds and always-play sounds ignore AudioListener.volume, which
 		// MuteSoundEffects sets to zero.
-		source.ignoreListenerVolume = ((!value.ActAsMusic) ? bAlwaysPlay : true);
+		source.ignoreListenerVolume = ((!soundEffect.ActAsMusic) ? bAlwaysPlay : true);
 		UpdateStoredAudioValues(source);
 		source.Play();
-		value.LastPlayedTime = m_fTime;
-		if (!string.IsNullOrEmpty(value.Tag))
+		soundEffect.LastPlayedTime = m_fTime;
+		if (!string.IsNullOrEmpty(soundEffect.Tag))
 		{
-			AddTaggedASToList(value.Tag, source);
+			AddTaggedASToList(soundEffect.Tag, source);
 		}
 	}
 
@@ -274,12 +274,12 @@ public class PTAudio : MonoBehaviour
 		{
 			return null;
 		}
-		PTSoundEffect value = null;
-		if (m_Dict.TryGetValue(strID, out value))
+		PTSoundEffect soundEffect = null;
+		if (m_Dict.TryGetValue(strID, out soundEffect))
 		{
-			if (!string.IsNullOrEmpty(value.Tag))
+			if (!string.IsNullOrEmpty(soundEffect.Tag))
 			{
-				if (m_mutedTags.Contains(value.Tag))
+				if (m_mutedTags.Contains(soundEffect.Tag))
 				{
 					return null;
 				}
@@ -292,17 +292,17 @@ public class PTAudio : MonoBehaviour
 				}
 				fVol = 0f;
 			}
-			if (m_fTime >= value.LastPlayedTime + value.MinIntervalBetween && value.Sounds.Length > 0)
+			if (m_fTime >= soundEffect.LastPlayedTime + soundEffect.MinIntervalBetween && soundEffect.Sounds.Length > 0)
 			{
-				int soundIndex = UnityEngine.Random.Range(0, value.Sounds.Length);
+				int soundIndex = UnityEngine.Random.Range(0, soundEffect.Sounds.Length);
 				AudioSource source = GetSource(AudioSourceParentTransform);
 				// With a parent the source stays at the parent's local origin instead of vPos.
 				if (AudioSourceParentTransform == null)
 				{
 					source.gameObject.transform.position = vPos;
 				}
-				source.clip = value.Sounds[soundIndex];
-				if (!value.ActAsMusic)
+				source.clip = soundEffect.Sounds[soundIndex];
+				if (!soundEffect.ActAsMusic)
 				{
 					source.volume = fVol;
 				}
@@ -310,10 +310,10 @@ public class PTAudio : MonoBehaviour
 				{
 					source.volume = fVol * PTMusic.GetMasterVolume();
 				}
-				float volumeScale = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
+				float volumeScale = UnityEngine.Random.Range(soundEffect.VolumeMin, soundEffect.VolumeMax);
 				source.volume *= volumeScale;
 				requestedVolume *= volumeScale;
-				if (value.BypassDoppler)
+				if (soundEffect.BypassDoppler)
 				{
 					source.dopplerLevel = 0f;
 				}
@@ -321,17 +321,17 @@ public class PTAudio : MonoBehaviour
 				{
 					source.dopplerLevel = 1f;
 				}
-				source.pitch = 1f + UnityEngine.Random.Range(0f - value.PitchRandomness, value.PitchRandomness);
-				source.maxDistance = value.MaxDistance;
-				source.bypassEffects = value.BypassEffects;
-				source.ignoreListenerVolume = value.ActAsMusic;
+				source.pitch = 1f + UnityEngine.Random.Range(0f - soundEffect.PitchRandomness, soundEffect.PitchRandomness);
+				source.maxDistance = soundEffect.MaxDistance;
+				source.bypassEffects = soundEffect.BypassEffects;
+				source.ignoreListenerVolume = soundEffect.ActAsMusic;
 				source.loop = Looping;
 				source.playOnAwake = Looping;
 				// Overrides the BypassEffects value assigned a few lines above; the caller's flag
 				// always wins here.
 				source.bypassEffects = bBypassEffects;
 				source.Play();
-				value.LastPlayedTime = m_fTime;
+				soundEffect.LastPlayedTime = m_fTime;
 				IEnumerator iEnumerator = null;
 				if (s_bSFXMuted && Looping)
 				{
@@ -345,9 +345,9 @@ public class PTAudio : MonoBehaviour
 				{
 					m_LoopingAudioSourceList.Add(source);
 				}
-				if (!string.IsNullOrEmpty(value.Tag))
+				if (!string.IsNullOrEmpty(soundEffect.Tag))
 				{
-					AddTaggedASToList(value.Tag, source);
+					AddTaggedASToList(soundEffect.Tag, source);
 				}
 				return source;
 			}
@@ -362,18 +362,18 @@ public class PTAudio : MonoBehaviour
 			return;
 		}
 		float requestedVolume = fVol;
-		PTSoundEffect value = null;
-		if (m_Dict.TryGetValue(strID, out value) && (string.IsNullOrEmpty(value.Tag) || !m_mutedTags.Contains(value.Tag)) && m_fTime >= value.LastPlayedTime + value.MinIntervalBetween && value.Sounds.Length > 0)
+		PTSoundEffect soundEffect = null;
+		if (m_Dict.TryGetValue(strID, out soundEffect) && (string.IsNullOrEmpty(soundEffect.Tag) || !m_mutedTags.Contains(soundEffect.Tag)) && m_fTime >= soundEffect.LastPlayedTime + soundEffect.MinIntervalBetween && soundEffect.Sounds.Length > 0)
 		{
-			int soundIndex = UnityEngine.Random.Range(0, value.Sounds.Length);
-			ASToUse.clip = value.Sounds[soundIndex];
+			int soundIndex = UnityEngine.Random.Range(0, soundEffect.Sounds.Length);
+			ASToUse.clip = soundEffect.Sounds[soundIndex];
 			// -1 means no override; any other value replaces fVol and ignores ActAsMusic scaling,
 			// though VolumeMin/Max still multiplies it.
 			if (volumeOverride != k_fVolumeOverrideDefault)
 			{
 				ASToUse.volume = volumeOverride;
 			}
-			else if (!value.ActAsMusic)
+			else if (!soundEffect.ActAsMusic)
 			{
 				ASToUse.volume = fVol;
 			}
@@ -381,10 +381,10 @@ public class PTAudio : MonoBehaviour
 			{
 				ASToUse.volume = fVol * PTMusic.GetMasterVolume();
 			}
-			float volumeScale = UnityEngine.Random.Range(value.VolumeMin, value.VolumeMax);
+			float volumeScale = UnityEngine.Random.Range(soundEffect.VolumeMin, soundEffect.VolumeMax);
 			ASToUse.volume *= volumeScale;
 			requestedVolume *= volumeScale;
-			if (value.BypassDoppler)
+			if (soundEffect.BypassDoppler)
 			{
 				ASToUse.dopplerLevel = 0f;
 			}
@@ -392,20 +392,20 @@ public class PTAudio : MonoBehaviour
 			{
 				ASToUse.dopplerLevel = 1f;
 			}
-			ASToUse.pitch = 1f + UnityEngine.Random.Range(0f - value.PitchRandomness, value.PitchRandomness);
-			ASToUse.maxDistance = value.MaxDistance;
-			ASToUse.bypassEffects = value.BypassEffects;
-			ASToUse.ignoreListenerVolume = value.ActAsMusic;
+			ASToUse.pitch = 1f + UnityEngine.Random.Range(0f - soundEffect.PitchRandomness, soundEffect.PitchRandomness);
+			ASToUse.maxDistance = soundEffect.MaxDistance;
+			ASToUse.bypassEffects = soundEffect.BypassEffects;
+			ASToUse.ignoreListenerVolume = soundEffect.ActAsMusic;
 			ASToUse.loop = false;
 			ASToUse.playOnAwake = false;
 			ASToUse.Play();
-			value.LastPlayedTime = m_fTime;
+			soundEffect.LastPlayedTime = m_fTime;
 			// The caller's source may carry an old tag from a previous sound, so it is detached
 			// before the new tag is recorded.
 			TryRemoveASFromTaggedAudioSources(ASToUse);
-			if (!string.IsNullOrEmpty(value.Tag))
+			if (!string.IsNullOrEmpty(soundEffect.Tag))
 			{
-				AddTaggedASToList(value.Tag, ASToUse);
+				AddTaggedASToList(soundEffect.Tag, ASToUse);
 			}
 			UpdateStoredAudioValues(ASToUse);
 		}
@@ -437,8 +437,8 @@ public class PTAudio : MonoBehaviour
 	/// </summary>
 	public void StopLoopingSound(string soundID)
 	{
-		PTSoundEffect value = null;
-		if (!m_Dict.TryGetValue(soundID, out value))
+		PTSoundEffect soundEffect = null;
+		if (!m_Dict.TryGetValue(soundID, out soundEffect))
 		{
 			return;
 		}
@@ -446,7 +446,7 @@ public class PTAudio : MonoBehaviour
 		AudioSource audioSource = null;
 		foreach (AudioSource loopingAudioSource in m_LoopingAudioSourceList)
 		{
-			AudioClip[] sounds = value.Sounds;
+			AudioClip[] sounds = soundEffect.Sounds;
 			foreach (AudioClip other in sounds)
 			{
 				if ((bool)loopingAudioSource && loopingAudioSource.clip.Equals(other))
@@ -585,15 +585,15 @@ public class PTAudio : MonoBehaviour
 				return m_Sources[i];
 			}
 		}
-		GameObject gameObject = new GameObject("Source_" + count);
-		gameObject.transform.parent = ((ParentTransform == null) ? base.transform : ParentTransform);
-		gameObject.transform.localPosition = Vector3.zero;
-		AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+		GameObject sourceObject = new GameObject("Source_" + count);
+		sourceObject.transform.parent = ((ParentTransform == null) ? base.transform : ParentTransform);
+		sourceObject.transform.localPosition = Vector3.zero;
+		AudioSource audioSource = sourceObject.AddComponent<AudioSource>();
 		audioSource.playOnAwake = false;
 		audioSource.rolloffMode = AudioRolloffMode.Logarithmic;
 		audioSource.minDistance = 10f;
 		audioSource.maxDistance = 150f;
-		AudioLowPassFilter audioLowPassFilter = gameObject.AddComponent<AudioLowPassFilter>();
+		AudioLowPassFilter audioLowPassFilter = sourceObject.AddComponent<AudioLowPassFilter>();
 		// New sources start at the current low-pass state without a sweep.
 		audioLowPassFilter.cutoffFrequency = ((!m_bLowPassFilterEnabled) ? 22000 : 6000);
 		m_Sources.Add(audioSource);
@@ -614,11 +614,11 @@ public class PTAudio : MonoBehaviour
 					return;
 				}
 			}
-			PTStoredAudioValues pTStoredAudioValues = new PTStoredAudioValues();
-			pTStoredAudioValues.audioSrc = aSrc;
-			pTStoredAudioValues.pitch = aSrc.pitch;
-			pTStoredAudioValues.volume = aSrc.volume;
-			m_StoredAudioValues.Add(pTStoredAudioValues);
+			PTStoredAudioValues storedValues = new PTStoredAudioValues();
+			storedValues.audioSrc = aSrc;
+			storedValues.pitch = aSrc.pitch;
+			storedValues.volume = aSrc.volume;
+			m_StoredAudioValues.Add(storedValues);
 		}
 	}
 
@@ -638,14 +638,14 @@ public class PTAudio : MonoBehaviour
 				return;
 			}
 		}
-		PTStoredAudioValues pTStoredAudioValues = new PTStoredAudioValues();
-		pTStoredAudioValues.audioSrc = aSrc;
-		pTStoredAudioValues.pitch = aSrc.pitch;
+		PTStoredAudioValues storedValues = new PTStoredAudioValues();
+		storedValues.audioSrc = aSrc;
+		storedValues.pitch = aSrc.pitch;
 		// A new entry stores the source's actual volume rather than fVol, unlike the update path
 		// above.
-		pTStoredAudioValues.volume = aSrc.volume;
-		pTStoredAudioValues.iEnum = iEnum;
-		m_StoredAudioValues.Add(pTStoredAudioValues);
+		storedValues.volume = aSrc.volume;
+		storedValues.iEnum = iEnum;
+		m_StoredAudioValues.Add(storedValues);
 	}
 
 	public bool CheckAudioCount()
@@ -915,10 +915,10 @@ public class PTAudio : MonoBehaviour
 				return;
 			}
 		}
-		TaggedAudioSource taggedAudioSource2 = new TaggedAudioSource();
-		taggedAudioSource2.Tag = tag;
-		taggedAudioSource2.src = src;
-		m_taggedAudioSources.Add(taggedAudioSource2);
+		TaggedAudioSource newTaggedSource = new TaggedAudioSource();
+		newTaggedSource.Tag = tag;
+		newTaggedSource.src = src;
+		m_taggedAudioSources.Add(newTaggedSource);
 	}
 
 	private static void SetAudioListenerVolume(float volume)
