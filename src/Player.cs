@@ -284,9 +284,9 @@ public class Player : AttackableObject
 
     bool IsTouchOverPlayer( Vector2 vTouchScreenPos )
     {
-        Camera Camera = CameraManager.GetInstance().GetMainCamera();
+        Camera mainCamera = CameraManager.GetInstance().GetMainCamera();
 
-        Ray screenRay = Camera.ScreenPointToRay(new Vector3(vTouchScreenPos.x, vTouchScreenPos.y, 0f));
+        Ray screenRay = mainCamera.ScreenPointToRay(new Vector3(vTouchScreenPos.x, vTouchScreenPos.y, 0f));
 
         RaycastHit hit;
         if (Physics.Raycast(screenRay, out hit, 1000.0f, LayerHelper.GetWeaponSelectLayer()))
