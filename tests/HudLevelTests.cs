@@ -173,15 +173,14 @@ public class HudLevelTests : System.IDisposable
 		return part.AddComponent<T>();
 	}
 
-	[Fact]
-	public void StopUnitsObjectiveCountsAKilledUnitsRemovalAsNoMiss()
+	// An objective to stop two units, begun, with the HUD widget the HUD would have handed it.
+	static ObjectiveStopUnits BegunStopUnits(int missesAllowed)
 	{
 		EnginePlayer.Reset();
 		ObjectiveManager.GetInstance().Reset(false);
 		ObjectiveStopUnits stop = new GameObject("stop units").AddComponent<ObjectiveStopUnits>();
 		stop.m_NumUnitsToStop = 2;
-		stop.m_MissesAllowed = 0;
-		// Begun, with the HUD widget the HUD would have handed it.
+		stop.m_MissesAllowed = missesAllowed;
 		HUDObjectivePercentageBar bar = Asleep<HUDObjectivePercentageBar>();
 		bar.CounterLabel = Part<TextMeshProUGUI>(bar);
 		bar.BarFill = Part<Image>(bar);
@@ -189,6 +188,13 @@ public class HudLevelTests : System.IDisposable
 		typeof(Objective).GetField("m_HUDObjective", k_fields).SetValue(stop, bar);
 		typeof(Objective).GetField("m_eState", k_fields).SetValue(stop, EObjectiveState.Active);
 		stop.enabled = true;
+		return stop;
+	}
+
+	[Fact]
+	public void StopUnitsObjectiveCountsAKilledUnitsRemovalAsNoMiss()
+	{
+		ObjectiveStopUnits stop = BegunStopUnits(0);
 		// Units with no health left: killed, as the kill reports them.
 		AttackableObject first = Asleep<AttackableObject>();
 		AttackableObject second = Asleep<AttackableObject>();
@@ -206,18 +212,7 @@ public class HudLevelTests : System.IDisposable
 	[Fact]
 	public void StopUnitsObjectiveSucceedsWithTheAllowedMissThrough()
 	{
-		EnginePlayer.Reset();
-		ObjectiveManager.GetInstance().Reset(false);
-		ObjectiveStopUnits stop = new GameObject("stop units").AddComponent<ObjectiveStopUnits>();
-		stop.m_NumUnitsToStop = 2;
-		stop.m_MissesAllowed = 1;
-		HUDObjectivePercentageBar bar = Asleep<HUDObjectivePercentageBar>();
-		bar.CounterLabel = Part<TextMeshProUGUI>(bar);
-		bar.BarFill = Part<Image>(bar);
-		bar.Icon = Part<Image>(bar);
-		typeof(Objective).GetField("m_HUDObjective", k_fields).SetValue(stop, bar);
-		typeof(Objective).GetField("m_eState", k_fields).SetValue(stop, EObjectiveState.Active);
-		stop.enabled = true;
+		ObjectiveStopUnits stop = BegunStopUnits(1);
 		AttackableObject through = Asleep<AttackableObject>();
 		SetField(through, "m_fCurrentHP", 10f);
 		AttackableObject killed = Asleep<AttackableObject>();
