@@ -240,13 +240,12 @@ public class TutorialScreenManager
 			return;
 
 		m_LastTargetID = targetID;
-		// The pause button is hidden before the target lookup, so if no valid target is found it
-		// stays hidden until HideTutorialScreen turns it back on.
-		Game.GetInstance().GetHUD().GetPauseButton().ToggleButton(false);
 
 		AttackableObjectReference tutorialTargetRef = AttackableObjectManager.GetFirstActiveObjectRefWithID( targetID );
         if ( tutorialTargetRef != null && tutorialTargetRef.IsValid() )
         {
+			// the pause button stays hidden while the tutorial is up; HideTutorialScreen turns it back on
+			Game.GetInstance().GetHUD().GetPauseButton().ToggleButton(false);
             // The screen array is indexed by the enum value, so the order of tutorialScreens must
             // match TutorialScreen.
             PTUIScreenManager.ActivateScreen( tutorialScreens[ (int)tutorialScreen ],

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using Xunit;
+using Host;
 
 [Collection("Engine")]
 public class HudLevelTests : System.IDisposable
@@ -164,6 +165,30 @@ public class HudLevelTests : System.IDisposable
 		stage.OnEnter();
 		Assert.True(dialog.activeSelf);
 		Assert.Equal("blocks left", dialogText.StringID);
+	}
+
+	// RS01 being played, the level's tutorial action for the cannon names a target no longer there (as
+	// one the player has already killed): no tutorial opens, and the back button still pauses.
+	[Fact]
+	public void TutorialWithItsTargetGoneLeavesThePauseButtonUp()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played();
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission",
+				"UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
+			LevelActionSequencer sequencer = new GameObject("tutorial").AddComponent<LevelActionSequencer>();
+			LevelAction_UI show = new LevelAction_UI();
+			show.Command = LevelActionUICommand.ShowTutorialScreen;
+			show.m_tutorialScreen = TutorialScreen.CannonWeapon;
+			show.m_targetID = "killed";
+			sequencer.GetLevelActions().Add(show);
+
+			sequencer.Begin();
+			EnginePlayer.RunFrames(2);
+			HostRun.Act(log, "back");
+			Assert.True(Boot.Screen == "PauseMenu", log.ToString());
+		});
 	}
 
 	static T Part<T>(Component owner) where T : Component
