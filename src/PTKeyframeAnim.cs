@@ -199,9 +199,8 @@ public class PTKeyframeAnim : MonoBehaviour
 		{
 			// Modulo the time values
 			
-			float fWrappedTime 	= fTime % fDur;
-			// For negative time (looping reverse), % keeps the sign, so the frame index goes
-			// negative.
+			// % keeps the sign, so negative time (looping reverse) is wrapped again from the clip end.
+			float fWrappedTime 	= ((fTime % fDur) + fDur) % fDur;
 			float fLoopPos     	= fWrappedTime / fDur;
 			
 			float fFramePos    	= fLoopPos * iNumFrames;

@@ -411,27 +411,37 @@ public class GameplayTests : System.IDisposable
 		}
 	}
 
-	[Fact]
-	public void KeyframeClipPlayedBackwardsStartsOnItsLastFrameAndEndsOnItsFirst()
+	// A unit's keyframe animator with one two-second clip of four baked frames.
+	static PTKeyframeAnim MakeKeyframeUnit(bool bLooping, out PTKeyframeAnimClip clip, out Mesh[] frames, out MeshFilter filter)
 	{
-		EnginePlayer.Reset();
-		EnginePlayer.FrameTime = 0.5f;
-		// A two-second clip of four baked frames, played once.
-		PTKeyframeAnimClip clip = ScriptableObject.CreateInstance<PTKeyframeAnimClip>();
-		Mesh[] frames = new Mesh[4];
+		clip = ScriptableObject.CreateInstance<PTKeyframeAnimClip>();
+		frames = new Mesh[4];
 		for (int i = 0; i < frames.Length; i++)
 		{
 			frames[i] = new Mesh();
 			clip.AddKeyframe(frames[i]);
 		}
 		clip.SetDuration(2f);
-		clip.SetLooping(false);
+		clip.SetLooping(bLooping);
 		GameObject go = new GameObject("unit");
-		MeshFilter filter = go.AddComponent<MeshFilter>();
+		filter = go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>();
 		PTKeyframeAnim anim = go.AddComponent<PTKeyframeAnim>();
 		anim.m_AnimSet = ScriptableObject.CreateInstance<PTKeyframeAnimSet>();
 		anim.m_AnimSet.Clips = new PTKeyframeAnimClip[] { clip };
+		return anim;
+	}
+
+	[Fact]
+	public void KeyframeClipPlayedBackwardsStartsOnItsLastFrameAndEndsOnItsFirst()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.5f;
+		// Played once.
+		PTKeyframeAnimClip clip;
+		Mesh[] frames;
+		MeshFilter filter;
+		PTKeyframeAnim anim = MakeKeyframeUnit(false, out clip, out frames, out filter);
 
 		anim.Play(0, true);
 		Assert.Same(frames[3], filter.sharedMesh);
@@ -441,6 +451,24 @@ public class GameplayTests : System.IDisposable
 		EnginePlayer.RunFrames(2);
 		Assert.Same(frames[0], filter.sharedMesh);
 		Assert.False(anim.IsPlaying());
+	}
+
+	[Fact]
+	public void LoopingKeyframeClipPlayedBackwardsWrapsFromItsFirstFrameToItsLast()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.5f;
+		PTKeyframeAnimClip clip;
+		Mesh[] frames;
+		MeshFilter filter;
+		PTKeyframeAnim anim = MakeKeyframeUnit(true, out clip, out frames, out filter);
+
+		anim.Play(0, true);
+		// Two seconds back reach the clip's start; half a second more is on its last frame again.
+		EnginePlayer.RunFrames(5);
+		Assert.Equal(0, EnginePlayer.ExceptionCount);
+		Assert.Same(frames[3], filter.sharedMesh);
+		Assert.True(anim.IsPlaying());
 	}
 
 	[Fact]
