@@ -76,6 +76,8 @@ public class PTKeyframeAnim : MonoBehaviour
 			m_fTimer 		= m_CurrentClip.GetDuration();
 		}
 
+		// No frame played yet, so a footstep on the first frame sounds.
+		m_iFrame		= -1;
 		Set(m_CurrentClip, m_fTimer); 
 	}
 
@@ -239,8 +241,8 @@ public class PTKeyframeAnim : MonoBehaviour
 		
 		// Lerp between animation frames...
 		Mesh m = clip.GetFrame(iCurFrame);
-		// Fires on every frame spent on a footstep frame, not once per step.
-		if (clip.FootstepAudio(iCurFrame))
+		// Fires once per step: only when the frame index changes to a footstep frame.
+		if (iCurFrame != m_iFrame && clip.FootstepAudio(iCurFrame))
 		{
 			PTAudio.GetInstance().Play(m_FootstepAudioID, transform.position, false);
 		}

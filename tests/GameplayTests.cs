@@ -472,6 +472,39 @@ public class GameplayTests : System.IDisposable
 	}
 
 	[Fact]
+	public void KeyframeFootstepSoundsOncePerStepAndAgainWhenTheClipStartsAgain()
+	{
+		EnginePlayer.Reset();
+		EnginePlayer.FrameTime = 0.125f;
+		// A footstep sound longer than the walk, so each one played takes a source of its own.
+		GameObject audioObject = new GameObject("audio");
+		audioObject.SetActive(false);
+		PTAudio audio = audioObject.AddComponent<PTAudio>();
+		PTSoundEffect step = new PTSoundEffect();
+		step.ID = "Step";
+		step.Sounds = new AudioClip[] { new AudioClip { length = 10f } };
+		audio.m_Sounds.Add(step);
+		audioObject.SetActive(true);
+		PTKeyframeAnimClip clip;
+		Mesh[] frames;
+		MeshFilter filter;
+		PTKeyframeAnim anim = MakeKeyframeUnit(true, out clip, out frames, out filter);
+		anim.m_FootstepAudioID = "Step";
+		// Steps on the first and third of the four half-second frames.
+		typeof(PTKeyframeAnimClip).GetField("FootstepFrames", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(clip, new bool[] { true, false, true, false });
+
+		anim.Play(0);
+		EnginePlayer.RunFrames(3);
+		Assert.Equal(1, audioObject.transform.childCount);
+		anim.Play(0);
+		Assert.Equal(2, audioObject.transform.childCount);
+		// A second on: four render frames on the third frame.
+		EnginePlayer.RunFrames(11);
+		Assert.Same(frames[2], filter.sharedMesh);
+		Assert.Equal(3, audioObject.transform.childCount);
+	}
+
+	[Fact]
 	public void CooldownRefillsOneChargeACycleAndSaysWhenFull()
 	{
 		EnginePlayer.Reset();
