@@ -289,7 +289,7 @@ public class Bullet
 
 					if( impact )
 					{
-						impact.transform.localPosition = vTo;
+						impact.transform.localPosition = m_vPos;
 						impact.transform.localRotation = Quaternion.identity;
 					}
 				}
