@@ -522,11 +522,11 @@ public class Player : AttackableObject
 
     void TriggerDynamicCarapaceTutorial(string nPCAttackID)
     {
-        GameObject hud = (GameObject)Instantiate(m_dynamicCarapaceTutorialPrefab);
         AttackableObjectReference objRef = AttackableObjectManager.GetFirstActiveObjectRefWithID(nPCAttackID);
 
         if (objRef != null && objRef.IsValid())
         {
+            GameObject hud = (GameObject)Instantiate(m_dynamicCarapaceTutorialPrefab);
             hud.GetComponent<WeaponTutorial>().AttackableObject = objRef.Attackable;
             hud.GetComponent<WeaponTutorial>().Show();
 

@@ -621,6 +621,33 @@ public class GameplayTests : System.IDisposable
 		Assert.False(shield.IsAttackBlocked(7));
 	}
 
+	// In a mission, RS02 cleared and the carapace weapon's tutorial not yet shown, hits from a unit no
+	// longer in the level (its shot outlived it) show no tutorial and leave none behind.
+	[Fact]
+	public void HitsFromAUnitGoneLeaveNoCarapaceTutorialBehind()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Played("RS01", "RS02");
+			HostRun.Act(log, "UIActions.GoToScreen CampaignMap", "UICampaignMissionButton.SelectThisMission", "UIActions_Missions.EnterMission", "LoadingScreenContent.ContinueButtonPressed");
+			Player player = Game.GetInstance().GetPlayer();
+			// The tutorial's prefab, which the host's player lacks.
+			GameObject prefab = new GameObject("carapace tutorial");
+			prefab.AddComponent<WeaponTutorial>();
+			typeof(Player).GetField("m_dynamicCarapaceTutorialPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(player, prefab);
+
+			for (int i = 0; i < 2; i++)
+			{
+				AttackInfo atk = new AttackInfo(AttackType.Stubber, AttackSource.Enemy, 1f, "gone");
+				atk.SourceFaction = FactionType.Chaos;
+				player.OnAttacked(atk);
+			}
+			// Only the prefab itself.
+			Assert.Single(Object.FindObjectsOfType<WeaponTutorial>());
+			Assert.True(EnginePlayer.ExceptionCount == 0, log.ToString());
+		});
+	}
+
 	[Fact]
 	public void LightingHelperStartsInGameLightingAndSwitchesToEachBakeSetUp()
 	{
