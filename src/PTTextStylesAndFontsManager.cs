@@ -111,5 +111,11 @@ public class PTTextStylesAndFontsManager : ScriptableObject {
         {
             m_AllStyles[i].SelectFontSet( fontSet );
         }
+
+        // Restyles the text already shown, which otherwise keeps the old font set.
+        if( forceTextRefresh )
+        {
+            PTTextStyleManager.ForceReapplyTextStyle();
+        }
     }
 }

@@ -211,6 +211,39 @@ public class UiFrameworkTests
 		Assert.Equal(1, challenge.HardCurrencyAttemptCount);
 	}
 
+	// The player changes language to Russian: text already shown on Home takes the Cyrillic font set's
+	// size from its style (a style of the manager's; the manager here holds none, so the test gives it one).
+	[Fact]
+	public void ALanguageChangeRestylesTheTextAlreadyShown()
+	{
+		HostRun.FromHome(log =>
+		{
+			PTTextStyle style = ScriptableObject.CreateInstance<PTTextStyle>();
+			JsonUtility.FromJsonOverwrite("{\"m_styleDefs\":[{\"m_fontSet\":" + (int)EPTFontSet.Latin + ",\"m_fontName\":\"Latin\",\"m_size\":30},{\"m_fontSet\":" + (int)EPTFontSet.Cyrillic + ",\"m_fontName\":\"Cyrillic\",\"m_size\":24}]}", style);
+			PTTextStylesAndFontsManager fonts = Resources.Load("PTTextStylesAndFontsManager") as PTTextStylesAndFontsManager;
+			System.Reflection.FieldInfo styles = typeof(PTTextStylesAndFontsManager).GetField("m_AllStyles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			object shipped = styles.GetValue(fonts);
+			PTLanguage language = PTLanguages.GetCurrentLanguage();
+			styles.SetValue(fonts, new[] { style });
+			try
+			{
+				// The language as it is: the style takes its Latin def, which the label shows.
+				GameText.SetLanguage(language);
+				PTTextMeshPro label = Object.FindObjectOfType<UIScreen_Home>().GetComponentInChildren<PTTextMeshPro>();
+				label.textStyle = style;
+				Assert.Equal(30f, label.fontSize);
+
+				GameText.SetLanguage(PTLanguage.ru_RU);
+				Assert.Equal(24f, label.fontSize);
+			}
+			finally
+			{
+				styles.SetValue(fonts, shipped);
+				GameText.SetLanguage(language);
+			}
+		});
+	}
+
 	private static GameDataPlayer StartGameData()
 	{
 		if (!GameData.IsInitialised())
