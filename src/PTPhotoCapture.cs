@@ -148,6 +148,11 @@ public class PTPhotoCapture : MonoBehaviour
             Texture2D texture = m_overlayCapture.CheckForOutput();
             if( texture != null )
             {
+                // The sharing panel that showed the previous capture has already let it go.
+                if( m_capturedTexture != null )
+                {
+                    Destroy( m_capturedTexture );
+                }
                 m_capturedTexture = texture;
                 m_phase = Phase.Idle;
             }
@@ -237,6 +242,10 @@ public class PTPhotoCapture : MonoBehaviour
         {
             m_bloomRT1.Release();
             m_bloomRT1 = null;
+        }
+        if( m_capturedTexture != null )
+        {
+            Destroy( m_capturedTexture );
         }
         m_capturedTexture = null;
         m_jpgBytes = null;

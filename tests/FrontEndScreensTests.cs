@@ -384,6 +384,26 @@ public class FrontEndScreensTests
 		});
 	}
 
+	// A second photo, taken after going back to posing, replaces the first, whose texture is destroyed;
+	// leaving the screen destroys the second's.
+	[Fact]
+	public void EachPhotoTakenAndLeavingThePhotoScreenDestroyTheTextureLetGo()
+	{
+		HostRun.FromHome(log =>
+		{
+			HostRun.Act(log, "UIActions.GoToScreen KnightPhoto", "UIScreen_KnightPhoto.TakePhoto", "frames 30");
+			PTPhotoCapture capture = Object.FindObjectOfType<UIScreen_KnightPhoto>().GetCapture();
+			Texture2D first = capture.GetCapturedTexture();
+			HostRun.Act(log, "UIScreen_KnightPhoto.NotNowButton", "UIScreen_KnightPhoto.TakePhoto", "frames 30");
+			Texture2D second = capture.GetCapturedTexture();
+			Assert.True(second != null && first == null);
+
+			HostRun.Act(log, "UIScreen_KnightPhoto.NotNowButton", "UIActions.GoToScreen Home");
+			Assert.True(second == null);
+			NoException(log);
+		});
+	}
+
 	// A photo taken and posted to Facebook, confirmed: the login asked for is never answered, so the
 	// sharing panel waits until the screen's 15 s time-out puts it back.
 	[Fact]
