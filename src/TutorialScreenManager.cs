@@ -244,8 +244,8 @@ public class TutorialScreenManager
 		AttackableObjectReference tutorialTargetRef = AttackableObjectManager.GetFirstActiveObjectRefWithID( targetID );
         if ( tutorialTargetRef != null && tutorialTargetRef.IsValid() )
         {
-			// the pause button stays hidden while the tutorial is up; HideTutorialScreen turns it back on
-			Game.GetInstance().GetHUD().GetPauseButton().ToggleButton(false);
+            // The pause button stays hidden while the tutorial is up; HideTutorialScreen turns it back on.
+            Game.GetInstance().GetHUD().GetPauseButton().ToggleButton(false);
             // The screen array is indexed by the enum value, so the order of tutorialScreens must
             // match TutorialScreen.
             PTUIScreenManager.ActivateScreen( tutorialScreens[ (int)tutorialScreen ],
